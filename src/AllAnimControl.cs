@@ -1,0 +1,105 @@
+using Assets.Scripts.Pelvavik.Car;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Toggle button for the all-parts animation; flag true means closed, so the next press opens.
+/// </summary>
+public class AllAnimControl : MonoBehaviour
+{
+
+	public RawImage imageButton;
+	public Texture2D AllOpened;
+	public Texture2D AllClosed;
+
+	bool _flag = true;
+	public bool flag
+	{
+		get
+		{
+			return _flag;
+		}
+		set
+		{
+			_flag = value;
+			UpdateImage();
+		}
+	}
+
+	/// <summary>
+	///     Вкл/Выкл компонент
+	/// </summary>
+	public void SetEnabled(bool e)
+	{
+		// Disabling resets to closed so the icon is right when shown again.
+		if (!e) flag = true;
+		gameObject.SetActive(e);
+	}
+
+	public void ToggleAll()
+	{
+		if (flag)
+		{
+			OpenAll();
+
+		}
+		else
+		{
+			CloseAll();
+		}
+
+	}
+
+	/// <summary>
+	/// Returns the first AllAnims animator among objects tagged CarMod, or null if none.
+	/// </summary>
+	Animator GetAllAnimator()
+	{
+		Animator result = null;
+		var carsModsGos = GameObject.FindGameObjectsWithTag("CarMod");
+		for (int i = 0; i < carsModsGos.Length; i++)
+		{
+			CarModification[] catrModifications = carsModsGos[i].GetComponents<CarModification>();
+
+			foreach (var mod in catrModifications)
+			{
+				if (mod.Type == CarObject.ModType.AllAnims)
+				{
+					result = mod.Animator;
+					break;
+				}
+				if (result != null) break;
+			}
+
+		}
+		return result;
+	}
+	public void UpdateImage()
+	{
+
+		imageButton.texture = (flag ? AllOpened : AllClosed);
+
+	}
+
+	public void OpenAll()
+	{
+		var mod = GetAllAnimator();
+		// With no animator the flag and icon stay unchanged.
+		if (mod == null) return;
+		mod.Play("UP", 0);
+		flag = false;
+	}
+
+	public void CloseAll()
+	{
+		var mod = GetAllAnimator();
+		if (mod == null) return;
+		mod.Play("DOWN", 0);
+		flag = true;
+	}
+
+
+	public void EnableSecondScene(bool enable)
+	{
+	}
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Pelvavik.UI
+{
+    /// <summary>
+    /// Publishes the element's left and right edges in world x every frame, for other components to
+    /// read.
+    /// </summary>
+    public class BoundsTransform : MonoBehaviour
+    {
+
+        public float xMin;
+        public float xMax;
+
+        RectTransform MyTransform;
+        protected virtual void Start()
+        {
+            MyTransform = GetComponent<RectTransform>();
+        }
+
+        protected virtual void Update()
+        {
+            Rect worldRect = MyTransform.rect;
+
+            xMin = MyTransform.TransformPoint(worldRect.xMin, 0, 0).x;
+            xMax = MyTransform.TransformPoint(worldRect.xMax, 0, 0).x;
+        }
+    }
+}

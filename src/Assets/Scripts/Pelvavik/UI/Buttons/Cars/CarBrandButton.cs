@@ -1,0 +1,11 @@
+using UnityEngine;
+using Networking;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.Pelvavik.UI.Buttons.Cars
+{
+    public class CarBrandButton : MenuButton
+    {
+        public Text MyText;
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using Networking;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.Pelvavik.UI.Buttons.Cars
+{
+    public class CarKuzovButton : MenuButton
+    {
+        public Text MyText;
+
+        public int FirstIndex;
+
+        public int SecondIndex;
+
+    }
+}

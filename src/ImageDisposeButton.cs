@@ -1,0 +1,73 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+using Networking;
+using UnityEngine.Events;
+
+public class ImageDisposeButton : ImageButton
+{
+    public object MyExtra = string.Empty;
+
+    public string image = string.Empty;
+
+    public string udate = string.Empty;
+
+    protected Coroutine loadingCoroutine;
+
+    protected bool wasActive = false;
+
+    public void SetExtra(object e)
+    {
+        MyExtra = e;
+    }
+
+    protected virtual void OnDisable()
+    {
+        if (!wasActive)
+            return;
+
+        HideImage();
+    }
+
+    public void HideImage()
+    {
+        if (Image == null)
+            return;
+
+        if (!wasActive) 
+            return;
+
+        MyImage.enabled = false;
+        DropLoading();
+        Image.Dispose();
+        wasActive = false;
+    }
+
+    public virtual void Show()
+    {
+        StartCoroutine(ShowImage());
+    }
+
+    public virtual IEnumerator ShowImage()
+    {
+        if (Image != null && !wasActive)
+        { 
+            wasActive = true;
+            DropLoading();
+            yield return LoadImage();
+        }
+    }
+
+    public override bool SetImage(ResourceObject img)
+    {
+        DropLoading();
+        return base.SetImage(img);
+    }
+
+   protected void DropLoading()
+    {
+        if (loadingCoroutine != null)
+            StopCoroutine(loadingCoroutine);
+        loadingCoroutine = null;
+    }
+}

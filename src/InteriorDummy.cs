@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class InteriorDummy : MonoBehaviour
+{
+    public InteriorObject dummyInterior;
+
+    public InteriorDummy()
+    {
+    }
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+/// <summary>
+/// A clickable marker for one InteriorNode; it sets its own material, layer and BoxCollider in
+/// Awake.
+/// </summary>
+public class InteriorMark : MonoBehaviour
+{
+    public InteriorNode myNode;
+    public Collider myCollider;
+    public MeshRenderer mr;
+    private bool cEnabled;
+
+    public InteriorMark()
+    {
+        this.cEnabled = true;
+    }
+
+
+    private void Awake()
+    {
+        this.mr = base.GetComponent<MeshRenderer>();
+        this.mr.sharedMaterial = RootContainer.RC.interiorPanel.markMaterial;
+        base.gameObject.layer = LayerMask.NameToLayer("InteriorNodeMark");
+        this.myCollider = base.gameObject.AddComponent<BoxCollider>();
+    }
+
+    public void SetNode(InteriorNode node)
+    {
+        this.myNode = node;
+    }
+
+    public void SetEnabled(bool e)
+    {
+        // The state starts as true, so SetEnabled(true) right after creation does nothing.
+        if (this.cEnabled == e)
+        {
+            return;
+        }
+        this.mr.enabled = e;
+        this.myCollider.enabled = e;
+        this.cEnabled = e;
+    }
+
+    public void Tap()
+    {
+        this.myNode.SelectMe();
+    }
+}

@@ -1,0 +1,144 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using System.Diagnostics;
+
+/// <summary>
+/// Picker button that reports its language through ChangeLanguage when clicked.
+/// </summary>
+public class LanguageButton : MonoBehaviour
+{
+    public Action<LangInfo> ChangeLanguage;
+    public Button btn;
+    public Image img;
+    LangInfo myLang;
+    public void Init(LangInfo Lang)
+    {
+        myLang = Lang;
+        img.sprite = myLang.image;
+        gameObject.name = string.Format("{0} ({1})", myLang.name, myLang.shortName);
+        // Init adds a listener each time it is called, so calling it twice makes one click fire
+        // twice.
+        btn.onClick.AddListener(Clicked);
+    }
+
+    void Clicked()
+    {
+        if (ChangeLanguage != null)
+            ChangeLanguage(myLang);
+    }
+}
+
+/// <summary>
+/// One selectable language: display name, flag sprite, enum code and its loaded translation table.
+/// </summary>
+[Serializable]
+public class LangInfo
+{
+    public Sprite image;
+    public string name;
+    public Language shortName;
+    public Translations translations;
+    public bool valid;
+
+    public void Load()
+    {
+        translations = new Translations(this);
+        // valid is false when the resource is missing or not text; such languages are skipped by
+        // the manager and the picker.
+        valid = translations.Load();
+    }
+
+    public string GetString(string name)
+    {
+        // An unloaded language returns the key unchanged, so the key is what gets displayed.
+        if (translations == null)
+            return name;
+
+        return translations.GetForName(name);
+    }
+}
+
+public class Translations
+{
+    public LangInfo info;
+    Dictionary<string, string> values;
+
+    public Translations(LangInfo myInfo)
+    {
+        this.info = myInfo;
+        this.values = new Dictionary<string, string>();
+    }
+
+    public string GetForName(string name)
+    {
+        if (values == null)
+            return name;
+
+        // Missing keys fall back to the key itself rather than throwing.
+        if (!values.ContainsKey(name))
+            return name;
+
+        return values[name];
+    }
+
+    public bool Load()
+    {
+        // The resource name is the enum name plus ".LANG", for example RU.LANG.
+        string filename = info.shortName + ".LANG";
+        UnityEngine.Object o = Resources.Load(filename);
+        if (o == null)
+        {
+            UnityEngine.Debug.LogErrorFormat("Unable to find asset {0}", filename);
+            return false;
+        }
+
+        TextAsset text = o as TextAsset;
+        if (text == null)
+        {
+            UnityEngine.Debug.LogErrorFormat("Unable to cast TextAsset {0}", filename);
+            return false;
+        }
+
+        Stopwatch w = new Stopwatch();
+        w.Start();
+        string txt = text.text;
+        if (txt == null)
+        {
+            UnityEngine.Debug.LogErrorFormat("Unable to get text {0}", filename);
+            return false;
+        }
+        
+        string[] reduce = new string[] { "=" };
+        // Entries are separated by ';' and written as _key = "value", for example _play = "Play";
+        // becomes "#_play" -> "Play".
+        string[] splitted = txt.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+        foreach (string s1 in splitted)
+        {
+            if (s1 == null)
+                continue;
+            // Splitting on '=' keeps only the part before a second '=', so a value containing '='
+            // is cut short.
+            string[] keyval1 = s1.Split(reduce, StringSplitOptions.RemoveEmptyEntries);
+            if (keyval1 == null || keyval1.Length < 2)
+                continue;
+
+            string first = keyval1[0].Trim();
+            // Only keys starting with '_' are kept; the '#' is added so the stored key matches the
+            // "#_" prefix that LangString looks for.
+            if (!first.StartsWith("_"))
+                continue;
+
+            first = "#" + first;
+            string second = keyval1[1].Trim().Replace("\"", string.Empty);
+
+            // A later duplicate key overwrites the earlier one.
+            values[first] = second;
+        }
+
+        long e = w.ElapsedMilliseconds;
+        return true;
+    }
+}

@@ -1,0 +1,102 @@
+using Assets.Scripts.Pelvavik.Car;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Toggle button for the spoiler, shown by tint: white when down, red when up.
+/// </summary>
+public class SpoilerControl : MonoBehaviour
+{
+
+	public RawImage imageButton;
+
+	bool _flag = true;
+	public bool flag
+	{
+		get
+		{
+			return _flag;
+		}
+		set
+		{
+			_flag = value;
+			UpdateColor();
+		}
+	}
+
+	/// <summary>
+	///     Вкл/Выкл компонент
+	/// </summary>
+	public void SetEnabled(bool e)
+	{
+		// Disabling resets to down so the tint is right when shown again.
+		if (!e) flag = true;
+		gameObject.SetActive(e);
+	}
+
+	public void toggleSpoiler()
+	{
+		if (flag)
+		{
+			UpSp();
+
+		}
+		else
+		{
+			DownSp();
+		}
+
+	}
+
+	/// <summary>
+	/// Returns the first SpoilerAnimation animator among objects tagged CarMod, or null if none.
+	/// </summary>
+	Animator GetSpoilerAnimator()
+	{
+		Animator result = null;
+		var carsModsGos = GameObject.FindGameObjectsWithTag("CarMod");
+		for (int i = 0; i < carsModsGos.Length; i++)
+		{
+			CarModification[] catrModifications = carsModsGos[i].GetComponents<CarModification>();
+
+			foreach (var mod in catrModifications)
+			{
+				if (mod.Type == CarObject.ModType.SpoilerAnimation)
+				{
+					result = mod.Animator;
+					break;
+				}
+				if (result != null) break;
+			}
+
+		}
+		return result;
+	}
+	public void UpdateColor()
+	{
+		imageButton.color = (flag ? new Color(1f,1f,1f,1f) : new Color(1f,0,0,1f));
+
+	}
+
+	public void UpSp()
+	{
+		var mod = GetSpoilerAnimator();
+		// With no animator the flag and tint stay unchanged.
+		if (mod == null) return;
+		mod.Play("UP", 0);
+		flag = false;
+	}
+
+	public void DownSp()
+	{
+		var mod = GetSpoilerAnimator();
+		if (mod == null) return;
+		mod.Play("DOWN", 0);
+		flag = true;
+	}
+
+
+	public void EnableSecondScene(bool enable)
+	{
+	}
+}

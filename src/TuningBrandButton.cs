@@ -1,0 +1,7 @@
+using Networking;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TuningBrandButton : MenuButton
+{
+}

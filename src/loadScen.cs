@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Scene loader by build index, either passed in or taken from the field x.
+/// </summary>
+public class loadScen : MonoBehaviour {
+    public int x;
+
+    public void loadLevel(int x)
+    {
+        SceneManager.LoadScene(x);
+    }
+    public void loadlevl()
+    {
+        SceneManager.LoadScene(x);
+    }
+}
