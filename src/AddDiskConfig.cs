@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using Networking;
 using static CarsButtonsPanel;
-using apiDisk;
+using static apiDisk;
 
 public class AddDiskConfig : MonoBehaviour
 {

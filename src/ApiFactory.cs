@@ -1,18 +1,16 @@
 using System;
-using CarsButtonsPanel;
+using static CarsButtonsPanel;
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
-using Banners;
-using BanerImage;
-using Garage.GarageApiAnswers;
+using static BanerImage;
+using static Garage.GarageApiAnswers;
 using Pelvavik.API;
-using Menu.CarScreenPanel;
 using Tools;
-using TuningsButtonsPanel;
+using static TuningsButtonsPanel;
 using VersionChecker;
 using Object = System.Object;
-using apiDisk;
+using static apiDisk;
 
 public class ApiFactory
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using Garage.GarageApiAnswers;
+using static Garage.GarageApiAnswers;
 using UnityEngine.Events;
 using Tools;
 
@@ -221,7 +221,7 @@ public class BrakesPanel : MonoBehaviour, IBundleDownloaded {
 		if (args.Action == BundleDownloadingArgs.EventType.Progress)
 			return;
 
-		if (args.Action == BundleDownloadingArgs.EventType.Default)
+		if (args.Action == BundleDownloadingArgs.EventType.Unknown)
 			return;
 
 		if (args.Action == BundleDownloadingArgs.EventType.Completed)

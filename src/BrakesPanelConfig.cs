@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Tools;
 using UnityEngine.Networking;
-using Garage.GarageApiAnswers;
+using static Garage.GarageApiAnswers;
 
 
 /// <summary>

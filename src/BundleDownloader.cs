@@ -12,6 +12,7 @@ public class BundleDownloadingArgs
         Completed,
         Progress,
         Unknown,
+        Started,
     }   
     public EventType Action = EventType.Unknown;
     public Object Extra;

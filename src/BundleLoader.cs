@@ -4,8 +4,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Collections;
 using UnityEngine;
-using Networking;
-using Pelvavik.ClientElementLoader;
 using System.Collections.Generic;
 
 public class BundleLoader : IDisposable

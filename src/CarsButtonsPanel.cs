@@ -8,7 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Assets.Scripts.Pelvavik.UI.Buttons.Cars;
 using Assets.Scripts.Pelvavik.UI;
-using Dranoria.SDK.Helper;
 using UI.Garage;
 using Garage;
 using com.brirevio.ad;

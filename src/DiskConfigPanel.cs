@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Networking;
 using Client;
 using Tools;
 using static CarsButtonsPanel;

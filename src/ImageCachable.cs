@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Networking;
 using DG.Tweening;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using Networking;
 using UnityEngine.Events;
 
 public class ImageDisposeButton : ImageButton

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets.Scripts.Pelvavik.UI;
 using UnityEngine.Networking;
-using Networking;
 using UnityEngine.Events;
 
 public class MenuButton : ImageDisposeButton

@@ -1,4 +1,3 @@
-using Networking;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Networking;
 using Client;
 using Tools;
 using static TuningsButtonsPanel;

@@ -4,14 +4,12 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using apiDisk;
+using static apiDisk;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using Assets.Scripts.Pelvavik.UI;
 using DG.Tweening;
 using UI.Garage;
-using VoiceControl;
-using YandexMetricaWrapper;
 
 public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 {
@@ -1400,7 +1398,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 Destroy(loadingImg);
                 loadingImg = null;
 
-                if (args.Action == BundleDownloadingArgs.EventType.Failed)
+                if (args.Action == BundleDownloadingArgs.EventType.Error)
                 {
                     Debug.LogErrorFormat("Error happened while downloading bundle {0}", args.Error);
                     return;

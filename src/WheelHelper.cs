@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class WheelHelper
 {
-    private static string[] WheelName = new string[] {"FL", "FR", "BL", "BR"};
+    public static string[] WheelName = new string[] {"FL", "FR", "BL", "BR"};
     private static GameObject[] Wheels = new GameObject[4];
 
     //since all wheels are same, we can just find this ones every frame

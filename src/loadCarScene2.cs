@@ -1,5 +1,4 @@
 using System;
-using Assets.Phase2.Scripts;
 using Assets.Scripts;
 using UnityEngine;
 using System.Collections;
@@ -43,7 +42,7 @@ public class loadCarScene2 : MonoBehaviour
 			if (prefab == null)
 				throw new ArgumentNullException("CarResorceName");
 
-			RootContainer.RC.carContainer.InstallCar(prefab);
+			RootContainer.RC.carContainer.InstallCar(prefab, null, false, true);
 			flag = true;
 			return;
 		}
@@ -51,7 +50,7 @@ public class loadCarScene2 : MonoBehaviour
 		GameObject com = Resources.Load(CarResourceName) as GameObject;
 		if (com == null)
 			throw new ArgumentNullException("CarResorceName");
-        RootContainer.RC.carContainer.InstallCar(com);
+        RootContainer.RC.carContainer.InstallCar(com, null, false, true);
 
 		// Defaults are written only when there is no stored car and no pending tuning id.
 		if (!PlayerPrefs.HasKey("saveCarJson") || String.IsNullOrEmpty(PlayerPrefs.GetString("saveCarJson")))

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Tools;
 using ServerAPI;
-using AccountRequestAnswers;
+using static Account.AccountRequestAnswers;
 using Pelvavik.API;
 
 namespace Account

@@ -1,11 +1,12 @@
 using UnityEngine;
 using System;
-using Dordanix;
 
 namespace Account
 {
     public partial class AccountRequestAnswers
     {
+        public interface IAccountApiAnswer : ServerAPI.IApiAnswer { }
+
         /// <summary>
         /// Public fields on a [Serializable] class are filled by field name, so the snake_case
         /// names must match the response keys.

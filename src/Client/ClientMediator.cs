@@ -1,12 +1,10 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Tools;
-using apiTuning;
-using apiDisk;
-using apiCars;
+using static apiDisk;
 using System;
 using System.Linq;
-using CarsButtonsPanel;
+using static CarsButtonsPanel;
 using Account;
 
 

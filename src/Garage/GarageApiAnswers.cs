@@ -7,6 +7,8 @@ namespace Garage
 {
     public partial class GarageApiAnswers
     {
+        public interface IGarageApiAnswer : ServerAPI.IApiAnswer { }
+
         [Serializable]
         public class AddUCarAnswer : IGarageApiAnswer
         {

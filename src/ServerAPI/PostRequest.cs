@@ -7,6 +7,8 @@ using LitJson;
 
 namespace ServerAPI
 {
+	public interface IApiAnswer { }
+
 	/// <summary>
 	/// Builds a form POST to the API and fills an AnswerContainer with the outcome.
 	/// </summary>

@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.Events;
 
 namespace Pelvavik.TouchInput {
+    public enum TouchPhase { Begin, Proceed, End }
+
     /// <summary>
     /// Turns mouse or touch input into tap, drag and pinch callbacks; positions are in viewport
     /// space, 0..1 on each axis.

@@ -1,4 +1,3 @@
-using Coroutines;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;

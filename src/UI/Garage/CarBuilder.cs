@@ -1,8 +1,5 @@
 using Garage;
-using Garage.Car;
-using Garage.Disk;
 using Tools;
-using UI.Tuning;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;

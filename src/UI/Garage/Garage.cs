@@ -1,6 +1,6 @@
 using DG.Tweening;
 using Garage;
-using Garage.GarageApiAnswers;
+using static Garage.GarageApiAnswers;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

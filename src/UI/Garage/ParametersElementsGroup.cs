@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Client;
 using ServerAPI;
-using Garage.GarageApiAnswers;
+using static Garage.GarageApiAnswers;
 
 namespace UI.Garage
 {

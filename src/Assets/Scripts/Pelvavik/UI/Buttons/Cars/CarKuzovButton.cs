@@ -1,5 +1,4 @@
 using UnityEngine;
-using Networking;
 using UnityEngine.UI;
 
 namespace Assets.Scripts.Pelvavik.UI.Buttons.Cars
