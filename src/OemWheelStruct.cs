@@ -18,7 +18,7 @@ public class OemWheelStruct
 
     public ulong udateOEMAndr;
 
-    public brandlogo brandlogo;
+    public brandlogo brandlogo = new brandlogo();
 
     public bool isValid()
     {

@@ -64,25 +64,19 @@ namespace UnityEngine
         internal static void ActivationChanged(GameObject g, bool nowActive)
         {
             if (g.IsAsset) return;
-            if (deferDepth > 0) { if (nowActive && !deferred.Contains(g)) deferred.Add(g); if (nowActive) return; }
+            if (deferDepth > 0 && nowActive) { foreach (var d in g.Walk(false)) if (!deferred.Contains(d)) deferred.Add(d); return; }
             Activate(g, nowActive, true);
         }
         static void Activate(GameObject g, bool on, bool recurse)
         {
-            if (on)
+            foreach (var c in g.components.ToArray())
             {
-                foreach (var c in g.components.ToArray()) if (!c.destroyed) Wake(c);
+                if (on) { if (!c.destroyed) Wake(c); }
+                else { SetLive(c, false); StopCoroutines(c); }
             }
-            else
-            {
-                foreach (var c in g.components.ToArray())
-                {
-                    if (c is Behaviour b && b.enabled && c.awoken) Send(c, "OnDisable");
-                    StopCoroutines(c);
-                }
-            }
-            foreach (var ch in g.transform.children.ToArray())
-                if (ch.gameObject.activeSelf) Activate(ch.gameObject, on, recurse);
+            if (recurse)
+                foreach (var ch in g.transform.children.ToArray())
+                    if (ch.gameObject.activeSelf) Activate(ch.gameObject, on, true);
         }
         static void Wake(Component c)
         {
@@ -93,7 +87,14 @@ namespace UnityEngine
                 Send(c, "Awake");
                 if (c.destroyed || !c.go.activeInHierarchy) return;
             }
-            if (!(c is Behaviour b) || b.enabled) Send(c, "OnEnable");
+            if (!(c is Behaviour b) || b.enabled) SetLive(c, true);
+        }
+        /// <summary>Sends OnEnable or OnDisable when a component's enabled-and-active state changes.</summary>
+        internal static void SetLive(Component c, bool on)
+        {
+            if (c.live == on || !c.awoken) return;
+            c.live = on;
+            Send(c, on ? "OnEnable" : "OnDisable");
         }
 
         internal static MethodInfo FindMethod(Type t, string name, int args)
@@ -207,6 +208,7 @@ namespace UnityEngine
             foreach (var l in later.Where(l => l.at <= Time.time + 1e-5f && l.frame < Time.frameCount).ToList()) { later.Remove(l); l.act(); }
             behaviours.RemoveAll(c => c.destroyed);
             started.RemoveWhere(c => c.destroyed);
+            Input.EndFrame();
             Time.Advance(FrameTime);
             FrameEnded?.Invoke();
         }

@@ -110,7 +110,7 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject go;
-        internal bool awoken;
+        internal bool awoken, live;
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
         public override string name { get => go?.name; set { if (go != null) go.name = value; } }
@@ -134,7 +134,7 @@ namespace UnityEngine
         internal void DestroyComponent()
         {
             if (this is Transform) { go.DestroyTree(); return; }
-            if (this is Behaviour b && b.enabled && go.activeInHierarchy && awoken) Engine.Send(this, "OnDisable");
+            Engine.SetLive(this, false);
             if (awoken) Engine.Send(this, "OnDestroy");
             Engine.StopCoroutines(this);
             go.components.Remove(this);
@@ -152,8 +152,8 @@ namespace UnityEngine
             {
                 if (isEnabled == value) return;
                 isEnabled = value;
-                if (go == null || !go.activeInHierarchy || !awoken || go.IsAsset) return;
-                Engine.Send(this, value ? "OnEnable" : "OnDisable");
+                if (go == null || !go.activeInHierarchy || go.IsAsset) return;
+                Engine.SetLive(this, value);
             }
         }
         public bool isActiveAndEnabled => isEnabled && go != null && go.activeInHierarchy;

@@ -56,10 +56,12 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int index, LoadSceneMode mode) => LoadScene(index);
         public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(IndexOf(name));
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) => LoadSceneAsync(IndexOf(name));
+        /// <summary>Game time an asynchronous load takes to reach 0.9, as a phone loading a large scene.</summary>
+        public static float AsyncLoadSeconds = 6.5f;
         public static AsyncOperation LoadSceneAsync(int index)
         {
             var op = new AsyncOperation();
-            pending.Add((index, op, 10));
+            pending.Add((index, op, Math.Max(1, (int)(AsyncLoadSeconds / Engine.FrameTime))));
             return op;
         }
         /// <summary>Host: loads a scene now (the first scene at start).</summary>
@@ -77,7 +79,7 @@ namespace UnityEngine.SceneManagement
             for (var i = 0; i < pending.Count; i++)
             {
                 var (index, op, left) = pending[i];
-                if (left > 0) { op.prog = Math.Min(0.9f, op.prog + 0.9f / 9); pending[i] = (index, op, left - 1); continue; }
+                if (left > 0) { op.prog = Math.Min(0.9f, op.prog + 0.9f * Engine.FrameTime / AsyncLoadSeconds); pending[i] = (index, op, left - 1); continue; }
                 if (!op.allowSceneActivation) { op.prog = 0.9f; continue; }
                 pending.RemoveAt(i);
                 LoadNow(index);
