@@ -43,6 +43,7 @@ public static partial class GameScenes
         BrakesUi(canvas, rc);
         cars.messageBox = MessageBox("CarsMessageBox", canvas, "Install this car?", cars.OnPositiveMBClick, null);
         tuning.messageBox = MessageBox("TuningMessageBox", canvas, "Install this body kit?", tuning.OnPositiveMBClick, tuning.OnNegativeMBClick);
+        JobsUi(canvas, rc);
     }
 
     static void Settings(Transform canvas, RootContainer rc)
