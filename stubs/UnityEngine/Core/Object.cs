@@ -95,7 +95,7 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 if (t.IsInstanceOfType(go)) all.Add(go);
-                foreach (var c in go.components) if (t.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) all.Add(c);
+                foreach (var c in go.components) if (t.IsInstanceOfType(c)) all.Add(c);
             }
             return all.ToArray();
         }
