@@ -9,6 +9,8 @@ public static partial class GameScenes
 {
     /// <summary>Names under src/Resources: the car shown before any bundle arrives, and the default rim (front and rear).</summary>
     public const string CarResource = "DefaultCar", DiskResource = "DefaultDisk";
+    /// <summary>The car paint shader (as on the c-paint parts of the car bundles).</summary>
+    const string CarPaintShader = "Beffio/Car Paint Opaque";
 
     static void BuildMainScene()
     {
@@ -32,13 +34,13 @@ public static partial class GameScenes
         container.matToneGlass = Mat("ToneGlass", new Color(0, 0, 0, 0));
         var painter = cc.GetComponent<CarPainter>();
         var grey = new Color(0.7f, 0.7f, 0.7f);
-        painter.GlossMaterial = Mat("Gloss", grey);
-        painter.MatteMaterial = Mat("Matte", grey);
-        painter.MetalMaterial = Mat("Metal", grey);
-        painter.ChromeMaterial = Mat("Chrome", grey);
-        painter.ChromeMatteMaterial = Mat("ChromeMatte", grey);
-        painter.ChameleonMaterial = Mat("Chameleon", grey);
-        painter.CarbonMaterial = Mat("Carbon", grey);
+        painter.GlossMaterial = Mat("Gloss", grey, CarPaintShader);
+        painter.MatteMaterial = Mat("Matte", grey, CarPaintShader);
+        painter.MetalMaterial = Mat("Metal", grey, CarPaintShader);
+        painter.ChromeMaterial = Mat("Chrome", grey, CarPaintShader);
+        painter.ChromeMatteMaterial = Mat("ChromeMatte", grey, CarPaintShader);
+        painter.ChameleonMaterial = Mat("Chameleon", grey, CarPaintShader);
+        painter.CarbonMaterial = Mat("Carbon", grey, CarPaintShader);
         painter.currentMaterial = painter.MatteMaterial;
 
         var rcGo = Obj("RootContainer", null);

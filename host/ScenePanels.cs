@@ -22,13 +22,8 @@ public static partial class GameScenes
 
         Settings(canvas, rc);
         Controls(canvas, rc);
-        var paint = Hidden(Ui("CarPaintPanel", canvas)).transform;
-        rc.carPainter.t = Add<LangString>(Ui("ModeName", paint));
-        rc.carPainter.SecondColorBtn = Btn("SecondColorButton", paint, "2");
-        rc.carPainter.textOne = Txt("TextOne", paint, "1").gameObject;
-        var diskPaint = Hidden(Ui("DiskPaintPanel", canvas)).transform;
-        rc.painterController.Button = Btn("PaintButton", diskPaint, "Paint").gameObject;
-        rc.painterController.resetBtn = Btn("ResetButton", diskPaint, "Reset").gameObject;
+        Hidden(Ui("CarPaintPanel", canvas));
+        Hidden(Ui("DiskPaintPanel", canvas));
         Ui("WheelPainterButtons", canvas, typeof(WheelPainterButtonsContainer));
         var cachePanel = Ui("CachePanel", canvas).transform;
         cache.CacheSizeText = Txt("CacheSize", cachePanel, "");

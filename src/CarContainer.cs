@@ -114,9 +114,9 @@ public class CarContainer : MonoBehaviour
         if (!isResource)
             FindObjectOfType<loadCarScene2>().FreeCarResource();
 
-        // Glossy is applied only when dropValues is false; otherwise ForceUpdate keeps the current
+        // Glossy is applied only when dropValues is true; otherwise ForceUpdate keeps the current
         // mode.
-        if (!dropValues)
+        if (dropValues)
             RootContainer.RC.carPainter.SetMode(PaintMode.Glossy);
 
         // Clearing the flag makes the next Update run Reinit on the new car.

@@ -63,11 +63,6 @@ public class CarPainter : MonoBehaviour {
 
     public void SetColorGlass(Color c)
     {
-        // dirty makes Update save the choice and sync the picker. Any later call with the same
-        // colour clears it again within the frame.
-        dirty = (lastColor != c);
-        lastColor = c;
-
         if (BackgroundPainterImage != null)
         {
             // The tint material changes only when a background image is set; without one, only the
@@ -94,9 +89,6 @@ public class CarPainter : MonoBehaviour {
     }
 
     public void SetColor2 (Color c) {
-        dirty = (lastColor != c);
-        lastColor = c; 
-
         foreach (string tmp in MaterialColorProps) {
             if (tmp == "_Color_2") {
                 currentMaterial.SetColor (tmp, c);
@@ -222,11 +214,7 @@ public class CarPainter : MonoBehaviour {
 
     void Start()
     {
-        // NameMod runs with Nmod at 0, so the label shows the first mode even if a different saved
-        // mode is restored below.
         textOne.SetActive (false); 
-		NameMod ();
-
 
         if (PlayerPrefs.HasKey("saveColorRGBA"))
         {
@@ -248,13 +236,12 @@ public class CarPainter : MonoBehaviour {
             SetMode(PaintMode.Matte);
         }
 
-        
-
+        Nmod = Math.Max(0, Array.IndexOf(ModOrder, currentPaintMode));
+		NameMod ();
     }
 
     /// <summary>
-    /// The colour is stored packed as one int. Only the first colour is saved, since SetColor2 also
-    /// overwrites lastColor.
+    /// The colour is stored packed as one int. Only the first colour is saved.
     /// </summary>
     void Save()
     {
@@ -281,9 +268,10 @@ public class CarPainter : MonoBehaviour {
     }
 
 	/// <summary>
-	/// Cycles over 0..6. These numbers go through the PaintMode cast while NameMod labels them by
-	/// its own order, so the two must match the enum values.
+	/// Cycles over 0..6, the steps of ModOrder, which NameMod labels.
 	/// </summary>
+	static readonly PaintMode[] ModOrder = { PaintMode.Glossy, PaintMode.Matte, PaintMode.Metal, PaintMode.Chameleon, PaintMode.Chrome, PaintMode.ChromeMatte, PaintMode.Carbon };
+
 	public void SetModPlus() {
 		
 		Nmod++;
@@ -292,7 +280,7 @@ public class CarPainter : MonoBehaviour {
 			Nmod = 0;
 		}
 
-        SetMode(Nmod);
+        SetMode(ModOrder[Nmod]);
 
 		NameMod ();
 
@@ -306,7 +294,7 @@ public class CarPainter : MonoBehaviour {
 			Nmod = 6;
 		}
 
-        SetMode(Nmod);
+        SetMode(ModOrder[Nmod]);
 
         NameMod ();
 

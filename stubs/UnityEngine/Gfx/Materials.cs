@@ -17,7 +17,7 @@ namespace UnityEngine
         static readonly Dictionary<string, string[]> builtIn = new Dictionary<string, string[]>
         {
             ["Standard"] = new[] { "_Color", "_MainTex", "_Glossiness", "_Metallic", "_BumpMap", "_OcclusionMap", "_EmissionColor", "_EmissionMap" },
-            ["Beffio/Car Paint Opaque"] = new[] { "_DiffuseColor", "_DiffuseMap", "_MatCapLookup", "_ReflectionMap" },
+            ["Beffio/Car Paint Opaque"] = new[] { "_Color", "_Color_2", "_MainTex", "_DiffuseColor", "_DiffuseMap", "_MatCapLookup", "_ReflectionMap" },
         };
         Shader() { }
         public static Shader Find(string name) => name == null ? null : Get(name, null);
