@@ -236,7 +236,7 @@ public class CarPainter : MonoBehaviour {
             SetMode(PaintMode.Matte);
         }
 
-        Nmod = Math.Max(0, Array.IndexOf(ModOrder, currentPaintMode));
+        Nmod = (int)currentPaintMode;
 		NameMod ();
     }
 
@@ -268,10 +268,9 @@ public class CarPainter : MonoBehaviour {
     }
 
 	/// <summary>
-	/// Cycles over 0..6, the steps of ModOrder, which NameMod labels.
+	/// Cycles over 0..6. These numbers go through the PaintMode cast while NameMod labels them by
+	/// its own order, so the two must match the enum values.
 	/// </summary>
-	static readonly PaintMode[] ModOrder = { PaintMode.Glossy, PaintMode.Matte, PaintMode.Metal, PaintMode.Chameleon, PaintMode.Chrome, PaintMode.ChromeMatte, PaintMode.Carbon };
-
 	public void SetModPlus() {
 		
 		Nmod++;
@@ -280,7 +279,7 @@ public class CarPainter : MonoBehaviour {
 			Nmod = 0;
 		}
 
-        SetMode(ModOrder[Nmod]);
+        SetMode(Nmod);
 
 		NameMod ();
 
@@ -294,7 +293,7 @@ public class CarPainter : MonoBehaviour {
 			Nmod = 6;
 		}
 
-        SetMode(ModOrder[Nmod]);
+        SetMode(Nmod);
 
         NameMod ();
 

@@ -1,14 +1,15 @@
 /// <summary>
-/// Paint mode of the car body; saved as its number in saveColorMode.
+/// Paint mode of the car body. The steps of CarPainter's mode buttons are cast to it in NameMod's
+/// order, and the number is saved in saveColorMode; None is the value before any mode is set.
 /// </summary>
 public enum PaintMode
 {
-    None,
-    Matte,
     Glossy,
-    Chrome,
+    Matte,
     Metal,
-    ChromeMatte,
     Chameleon,
-    Carbon
+    Chrome,
+    ChromeMatte,
+    Carbon,
+    None
 }
