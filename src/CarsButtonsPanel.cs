@@ -750,11 +750,10 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
     public void BackToClasses()
     {
         BrandImage.transform.parent.gameObject.SetActive(true);
-        // dontDestroyClasses is set after the coroutine starts. This works because the coroutine
-        // yields on its requests before it reads the flag. With every request cached and no yield,
-        // the flag would be read before it is set.
-        StartCoroutine(LoadModelBodiesWithoutModelIdAndCreateButtons(Brand, brands[CurrentBrand].useclass));
+        // The flag is set before the coroutine starts: with every request cached it reads the flag
+        // without yielding first.
         dontDestroyClasses = true;
+        StartCoroutine(LoadModelBodiesWithoutModelIdAndCreateButtons(Brand, brands[CurrentBrand].useclass));
     }
     private void SetupKuzovButtonHandler(CarKuzovButton button)
     {
