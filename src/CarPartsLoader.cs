@@ -235,9 +235,8 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         }
        
         StartCoroutine(SaveTuning(tuning));
-        // Second lookup returns the tuning itself rather than the car built from it; this also
-        // runs the wheel and brand storing of the first call again.
-        string car = GetTuningJson(id, true, false);
+        // Second lookup returns the tuning itself rather than the car built from it.
+        string car = GetTuningJson(id, true, true);
         TuningsButtonsPanel.TuningAerodynamics meshAndBundle = JsonUtility.FromJson<TuningsButtonsPanel.TuningAerodynamics>(car);
         PlayerPrefs.SetString("saveCarJson", tuning);
         var kuzov = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(tuning);
