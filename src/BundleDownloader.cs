@@ -106,8 +106,6 @@ public class BundleDownloader : MonoBehaviour {
 				}
 				if (!String.IsNullOrEmpty(Loader.Error))
 				{
-					// An error reaches only the persistent handler. The per-download handler still
-					// receives Completed afterwards, possibly with a null Bundle.
 					PersistantHandler(new BundleDownloadingArgs { Action = BundleDownloadingArgs.EventType.Error, Progress = -1, Extra = dObject.extra, Error = Loader.Error});
 				}
 				yield return Loader.DownloadComplete ();
@@ -121,7 +119,8 @@ public class BundleDownloader : MonoBehaviour {
                 // before the entry is removed.
                 yield return StartCoroutine(dObject.parent.ProceedBundle(args));
             }
-            dObject.handler(args);
+            // A download that gave no bundle ends with Error for the caller's handler.
+            dObject.handler(loadedBundle != null ? args : new BundleDownloadingArgs { Action = BundleDownloadingArgs.EventType.Error, Progress = -1, Extra = dObject.extra, Error = "no bundle from " + bundleResource.url });
 		    // Removing the entry here is what lets the same bundle be downloaded again.
 		    DetachCustomHandler(bundleResource);
             loadedBundle = null;
