@@ -180,12 +180,12 @@ namespace ApiServer
         JsonArray KuzovRefs(JsonNode item) => Arr(Ids(item, "kuzovs").Select(id => Find("bodies", id)).Where(b => b != null).Select(b =>
             (JsonNode)new JsonObject { ["marka_id"] = I(b, "marka_id"), ["model_id"] = I(b, "model_id"), ["kuzov_id"] = I(b, "id") }));
 
-        /// <summary>Kits by maker (brand_id), body (kuzov_id) and car brand (marka_id); 0 = any.</summary>
+        /// <summary>Kits by maker (brand_id), body (kuzov_id) and car brand (marka_id); 0 or below = any (the game sends -2 for "my car").</summary>
         IEnumerable<JsonNode> Kits(IDictionary<string, string> q)
         {
             int brand = Arg(q, "brand_id"), kuzov = Arg(q, "kuzov_id"), marka = Arg(q, "marka_id");
-            return All("kits").Where(k => (brand == 0 || I(k, "brand_id") == brand) && Ids(k, "kuzovs").Any(b =>
-                (kuzov == 0 || b == kuzov) && (marka == 0 || I(Find("bodies", b), "marka_id") == marka)));
+            return All("kits").Where(k => (brand <= 0 || I(k, "brand_id") == brand) && Ids(k, "kuzovs").Any(b =>
+                (kuzov <= 0 || b == kuzov) && (marka <= 0 || I(Find("bodies", b), "marka_id") == marka)));
         }
 
         /// <summary>TuningsButtonsPanel.TuningAerodynamics.</summary>
