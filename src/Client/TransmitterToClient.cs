@@ -32,6 +32,7 @@ namespace Client
             }
 
             AccountManager.Instance.OnUserLogOn += OnUserLogOn;
+            AccountManager.Instance.OnUserLogOut += OnUserLogOut;
             OnAppStarted();
         }
 

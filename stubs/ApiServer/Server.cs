@@ -200,7 +200,7 @@ namespace ApiServer
                 if (full.EndsWith(".json")) type = "application/json";
                 return File.ReadAllBytes(full);
             }
-            if (Catalog.ImagePaths.Contains(path)) { type = "image/png"; return blankPng; }
+            if (Catalog.ImagePaths.Contains(path) || path.StartsWith("/storage/avatars/")) { type = "image/png"; return blankPng; }
             status = 404;
             type = "text/plain";
             return Encoding.UTF8.GetBytes("not found: " + path);
@@ -336,7 +336,7 @@ namespace ApiServer
             return new JsonObject { ["id"] = u.Id, ["first_name"] = "", ["last_name"] = "", ["nickname"] = u.Email.Split('@')[0], ["email"] = u.Email,
                 ["sex"] = 0, ["phone"] = "", ["bdate"] = "", ["hide_age"] = 0, ["hide_bdate"] = 0, ["about"] = "", ["rdate"] = u.RegDate,
                 ["udate"] = u.RegDate, ["lang_id"] = u.LangId, ["country_id"] = 0, ["country_name"] = "", ["city_id"] = 0, ["city_name"] = "",
-                ["avatar_url"] = "", ["wallpaper_url"] = "" };
+                ["avatar_url"] = "https://api.velvevo.example/storage/avatars/" + u.Id + ".png", ["wallpaper_url"] = "" };
         }
 
         void Mail(string to, string text)

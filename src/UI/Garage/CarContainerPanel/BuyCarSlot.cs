@@ -3,7 +3,7 @@ using UnityEngine;
 namespace UI.Garage.CarContainerPanel
 {
     /// <summary>
-    /// Plus slot for adding a car; the stored action is never called on click.
+    /// Plus slot for buying a car slot; a click calls the stored action.
     /// </summary>
     public class BuyCarSlot : GarageLayoutSlot
     {
@@ -17,6 +17,7 @@ namespace UI.Garage.CarContainerPanel
         protected override void OnClicked()
         {
             Debug.Log("BuyCarSlot");
+            if (OnItemSelected != null) OnItemSelected();
         }
 
         public delegate void PlusCarSelected();
