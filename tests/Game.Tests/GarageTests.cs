@@ -30,6 +30,13 @@ namespace Game.Tests
         }
         int Count(string text) => Regex.Matches(Printed, Regex.Escape(text)).Count;
         static string[] Slots => Find(G + "Cars").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToArray();
+        void Rim(string button, int id)
+        {
+            if (Find(Rims + "DisksFrame")?.activeInHierarchy != true) Run($"click \"{Rims}BrandsFrame/IndexOfButton - 0\"");
+            Until(() => Find($"{Rims}DisksFrame/{button}") != null, "rims");
+            Run($"click \"{Rims}DisksFrame/{button}\"");
+            Until(() => PlayerPrefs.GetString("saveDiskJson").Contains($"\"id\":{id}"), "rim " + id);
+        }
         void WaitForTheCar() => Until(() => Find("CarRoot/CarContainer/25671(Clone)") != null, "the car from the server");
 
         [Fact]
@@ -49,6 +56,7 @@ namespace Game.Tests
             Run("restart");
             Until(() => Find(G + "Cars/EmptySlot(Clone)") != null, "the paid slot");
             WaitForTheCar();
+            Rim("IndexOfButton - 1", 5002);
             Run("click Canvas/GarageButton", "click " + G + "Cars/EmptySlot(Clone)");
             Assert.False(Shown(G + "LoadButton"));
             Run("click " + G + "SaveButton");
@@ -59,17 +67,16 @@ namespace Game.Tests
             var colour = painter.lastColor;
             var front = Find("Canvas/Settings/SliderViletFront").GetComponent<Slider>();
 
-            Run("click Canvas/Garage/CloseButton", $"click \"{Rims}BrandsFrame/IndexOfButton - 0\"");
-            Until(() => Find(Rims + "DisksFrame/IndexOfButton - 1") != null, "rims");
-            Run($"click \"{Rims}DisksFrame/IndexOfButton - 1\"");
-            Until(() => PlayerPrefs.GetString("saveDiskJson").Contains("\"id\":5002"), "rim 5002");
+            Rim("IndexOfButton - 0", 5001);
             Run("slider Canvas/Settings/SliderViletFront 0.05");
             painter.SetColor(Color.red);
-            Run("click Canvas/GarageButton", "click " + G + "Cars/CarSlot(Clone)");
+            Run("click " + G + "Cars/CarSlot(Clone)");
             Assert.Equal("Regera I'15", TextAt(G + "Parameters/#_CarBody/Name"));
-            Assert.Equal("REGERA 2016", TextAt(G + "Parameters/#_Disks/Name"));
+            Assert.Equal("VX-10", TextAt(G + "Parameters/#_Disks/Name"));
+            Run("click " + G + "Parameters/#_Disks/WhereToBuy");
+            Assert.Contains("[native] openMap(0, \"310\")", Printed);
             Run("click " + G + "LoadButton");
-            Until(() => PlayerPrefs.GetString("saveDiskJson").Contains("\"id\":9848") && painter.lastColor == colour && front.value == 0, "the saved car back");
+            Until(() => PlayerPrefs.GetString("saveDiskJson").Contains("\"id\":5002") && painter.lastColor == colour && front.value == 0, "the saved car back");
 
             front.value = 0.05f;
             var refreshed = Count("BuyedSlotsCount 1");
