@@ -178,6 +178,7 @@ help                this list";
                 case InputField x: sb.Append($" [input \"{x.text}\"]"); break;
                 case uCPf.ColorPicker x: sb.Append($" [colour {Hex(x.color)}]"); break;
                 case Button x: if (!x.interactable) sb.Append(" [disabled]"); break;
+                case CanvasGroup x when x.alpha < 1: sb.Append($" [alpha {x.alpha:0.##}]"); break;
                 case Image x when x.enabled:
                     if (x.sprite != null && !string.IsNullOrEmpty(x.sprite.name)) sb.Append($" [image {x.sprite.name}]");
                     if (x.color.a < 1) sb.Append($" [alpha {x.color.a:0.##}]");
