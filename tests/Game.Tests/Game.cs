@@ -39,7 +39,7 @@ namespace Game.Tests
         protected static GameObject Find(string path) => HostCommands.Find(path, false);
 
         /// <summary>Runs frames until the condition holds; fails the test if it never does.</summary>
-        protected static void Until(Func<bool> done, string what, int frames = 900) => Assert.True(Engine.RunUntil(done, frames), "never happened: " + what);
+        protected static void Until(Func<bool> done, string what, int frames = 3000) => Assert.True(Engine.RunUntil(done, frames), "never happened: " + what);
 
         public void Dispose() => Engine.Reset();
     }

@@ -145,7 +145,7 @@ namespace Game.Tests
             var b = Find("CarBuilder").GetComponent<CarBuilder>();
             PlayerPrefs.SetString("Brakes", "{}");
             b.isLoad = true;
-            b.saveParams = new GarageApiAnswers.GetUCarsAnswer { color = "123456", material = "3", offset_front = 0.02f, offset_rear = 0.03f, razval = 4,
+            b.saveParams = new GarageApiAnswers.GetUCarsAnswer { color = "123456", material = ((int)PaintMode.Chrome).ToString(), offset_front = 0.02f, offset_rear = 0.03f, razval = 4,
                 suspension = -0.05f, toneGlass = 0.5f, texture = "none", wheel_diam = 19, wheel = JsonUtility.FromJson<apiDisk.CarDisk>(PlayerPrefs.GetString("saveDiskJson")),
                 wheel_paints = new List<GarageApiAnswers.WheelPaint> { new GarageApiAnswers.WheelPaint { part = "Spoke_Face", color = "FF0000", mode = "Matte" } },
                 brake_paints = new List<GarageApiAnswers.BrakePaint>(), tuning_brakes = new GarageApiAnswers.TuningBrakes() };

@@ -217,7 +217,7 @@ namespace UnityEngine
         /// <summary>Runs frames until the condition holds or the limit is reached; returns whether it held.</summary>
         public static bool RunUntil(Func<bool> done, int maxFrames = 3000)
         {
-            for (var i = 0; i < maxFrames; i++) { if (done()) return true; RunFrame(); if (i % 10 == 9) System.Threading.Thread.Sleep(1); }
+            for (var i = 0; i < maxFrames; i++) { if (done()) return true; RunFrame(); System.Threading.Thread.Sleep(1); }
             return done();
         }
         /// <summary>Hook for tween libraries advanced by the loop.</summary>
