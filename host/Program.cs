@@ -1,6 +1,7 @@
 // The host, "the start": stands in for the engine's player and the native app around the game.
-// It starts the server stand-in (unless GAME_SERVER_URL names one already running), registers the
-// two scenes, loads the first and reads typed commands, one a line, until the end of input.
+// It starts the server stand-in on GAME_SERVER_URL (unless given --no-server, for a server already
+// running there), registers the two scenes, loads the first and reads typed commands, one a line,
+// until the end of input.
 using System;
 using UnityEngine;
 
@@ -9,9 +10,9 @@ public static class Program
     public static int Main(string[] args)
     {
         ApiServer.Server server = null;
-        if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+        if (Array.IndexOf(args, "--no-server") < 0)
         {
-            server = ApiServer.Server.Start("http://127.0.0.1:5080/");
+            server = ApiServer.Server.Start(Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:5080/");
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
         }
         var host = new HostCommands(Console.Out);
