@@ -80,7 +80,7 @@ public class BrakesPanel : MonoBehaviour, IBundleDownloaded {
 		brakes = request.Data;
 
 		// Чистим все карточки с тормозами
-		foreach (Transform child in BrakesFrame.GetComponentInChildren<Transform>()) {
+		foreach (Transform child in BrakesFrame.GetComponentInChildren<Transform>(true)) {
 			Destroy (child.gameObject);
 		}
 		// показываем ui для просмотра тормозов
