@@ -385,6 +385,10 @@ public class instalDisksScena2 : MonoBehaviour
 		if (fr == null) fr = GameObject.FindGameObjectWithTag("FR");
 		if (bl == null) bl = GameObject.FindGameObjectWithTag("BL");
 		if (br == null) br = GameObject.FindGameObjectWithTag("BR");
+		if (FL == null) FL = GameObject.Find("FL");
+		if (FR == null) FR = GameObject.Find("FR");
+		if (BL == null) BL = GameObject.Find("BL");
+		if (BR == null) BR = GameObject.Find("BR");
 
 
 		// Base positions are recopied only when the FL brake moves; a move of the other three
