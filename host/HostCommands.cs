@@ -18,6 +18,7 @@ click PATH          click the button at PATH
 slider PATH VALUE   set the slider at PATH
 toggle PATH on|off  set the toggle at PATH
 input PATH TEXT     type TEXT into the input field at PATH and end the edit
+color PATH RRGGBB   pick a colour in the colour picker at PATH
 key KEY             press and release a key (KeyCode name, e.g. F9, Space)
 touch X Y           tap the screen at pixel X Y
 drag X1 Y1 X2 Y2 [N]  drag one finger from X1 Y1 to X2 Y2 over N frames (10 by default)
@@ -72,6 +73,9 @@ help                this list";
                 var f = Get<InputField>(a[1]);
                 f.Type(a.Length > 2 ? a[2] : "");
                 Engine.RunFrame(); break;
+            case "color":
+                if (!ColorUtility.TryParseHtmlString(a[2], out var col)) throw new ArgumentException("not a colour: " + a[2]);
+                Get<uCPf.ColorPicker>(a[1]).color = col; Engine.RunFrame(); break;
             case "key":
                 var k = (KeyCode)Enum.Parse(typeof(KeyCode), a[1], true);
                 Input.Press(k); Engine.RunFrame(); Input.Release(k); Engine.RunFrame(); break;
