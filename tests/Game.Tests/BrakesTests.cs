@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BrakesTests : GameTest
+    {
+        public BrakesTests(ServerFixture f) : base(f) { }
+
+        const string Panel = "Canvas/BrakesPanel/", Card = "BrakesFrame/BrakesConfig(Clone)/", Painter = "Canvas/BrakesPaintPanel/";
+        static readonly string[] Mounts = { "FL", "FR", "BL", "BR" };
+
+        void MainScene()
+        {
+            Until(() => SceneManager.GetActiveScene().name == "diskKonfig", "main scene");
+            Until(() => Find("CarRoot/CarContainer/25671(Clone)") != null && Find(Panel + "BrandsFrame")?.transform.childCount == 2, "car and brake makers");
+        }
+
+        /// <summary>The caliper group on each wheel mount, when one is installed and shown.</summary>
+        static bool Installed() => Mounts.All(m => GameObject.FindWithTag(m)?.transform.Cast<Transform>()
+            .Any(t => t.gameObject.activeSelf && t.name == (m[0] == 'F' ? "group_fl(Clone)" : "group_bl(Clone)")) == true);
+
+        /// <summary>What the shown parts with this tag on the four mounts have, e.g. their colours as RRGGBB.</summary>
+        static string[] Parts(string tag, Func<Material, string> what) => Mounts.Select(m => what(GameObject.FindWithTag(m)
+            .GetComponentsInChildren<Renderer>().Single(r => r.gameObject.tag == tag).sharedMaterial)).Distinct().ToArray();
+        static string[] Colors(string tag) => Parts(tag, m => ColorUtility.ToHtmlStringRGB(m.color));
+
+        static string Titles(string frame) => string.Join(",", Find(frame).transform.Cast<Transform>()
+            .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentsInChildren<UnityEngine.UI.Text>().First().text));
+
+        string Native(params string[] lines)
+        {
+            var w = new StringWriter();
+            var old = Console.Out;
+            Console.SetOut(w);
+            try { Run(lines); } finally { Console.SetOut(old); }
+            return w.ToString();
+        }
+
+        [Fact]
+        public void MakerCaliperInstallWhereToBuyPaintAndRestart()
+        {
+            MainScene();
+            Run("click " + Panel + "BrandsFrame/BrakesBrandButton(Clone)");
+            Until(() => Titles(Panel + "BrakesFrame") == "SB-6 Sport,SB-4 Street", "Stahlberg calipers");
+            Run("click " + Panel + "BackButtonToBrands", "click " + Panel + "BrandsFrame/BrakesBrandButton(Clone)[1]");
+            Until(() => Titles(Panel + "BrakesFrame") == "Corsa Race 8", "only Corsa calipers");
+            Run("click " + Panel + "BrakesFrame/BrakesButton(Clone)");
+            Until(Installed, "calipers on four wheels");
+            Assert.Equal(new[] { "1A33CC" }, Colors("support_paint"));
+            Until(() => Find(Panel + Card + "ButtonPaint").activeSelf, "Paint after the download");
+            Assert.Equal("Corsa Race 8", Find(Panel + Card + "Title").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Contains("[native] openMap(0, \"420\")", Native("click " + Panel + Card + "ButtonBuy"));
+
+            Run("click " + Panel + Card + "ButtonPaint", "frames 50");
+            Assert.False(Find("Canvas/BrakesPanel").activeSelf);
+            Run("color " + Painter + "ColorPicker 00FF00", "click " + Painter + "LogoButton", "color " + Painter + "ColorPicker 0000FF");
+            Assert.Equal(new[] { "00FF00" }, Colors("support_paint"));
+            Assert.Equal(new[] { "0000FF" }, Colors("support_label_paint"));
+            Run("click " + Painter + "CloseButton");
+            Assert.True(Find("Canvas/BrakesPanel").activeSelf);
+
+            Run("restart");
+            MainScene();
+            Until(Installed, "calipers back after the restart");
+            Until(() => Colors("support_paint").SequenceEqual(new[] { "00FF00" }), "support colour back");
+            Assert.Equal(new[] { "0000FF" }, Colors("support_label_paint"));
+            Run("click " + Panel + "BackButtonToConfig");
+            Assert.Equal("Corsa Race 8", Titles("Canvas/BrakesConfigPanel/BrakesFrame"));
+            Assert.Contains("openMap(0, \"420\")", Native("click Canvas/BrakesConfigPanel/" + Card + "ButtonBuy"));
+        }
+
+        [Fact]
+        public void NativeAppAsksForBrakesByIdWhileLoadingAndInTheMainScene()
+        {
+            Run("send ClientMediator LoadBrakes 4102");
+            Assert.Equal("4102", PlayerPrefs.GetString("NeedToLoadBrakesId"));
+            MainScene();
+            Until(Installed, "stored caliper installed in the main scene");
+            Assert.Equal(new[] { "E6CC1A" }, Colors("support_paint"));
+            Assert.False(PlayerPrefs.HasKey("NeedToLoadBrakesId"));
+
+            Run("send ClientMediator LoadBrakes 4201");
+            Until(() => Colors("support_paint").SequenceEqual(new[] { "1A33CC" }), "caliper 4201 replaces 4102");
+            Assert.Equal(4201, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
+            Run("send ClientMediator LoadBrakes 999", "frames 60");
+            Assert.Equal(new[] { "1A33CC" }, Colors("support_paint"));
+            Assert.Equal(4201, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
+        }
+
+        [Fact]
+        public void OemCardHasNoActionsAndNoCaliperWithoutTheNewBrakesSwitch()
+        {
+            MainScene();
+            Run("click " + Panel + "BackButtonToConfig");
+            Assert.Equal("OEM Brakes", Titles("Canvas/BrakesConfigPanel/BrakesFrame"));
+            Assert.False(Find("Canvas/BrakesConfigPanel/" + Card + "ButtonBuy").activeSelf);
+            Assert.False(Find("Canvas/BrakesConfigPanel/" + Card + "ButtonPaint").activeSelf);
+
+            RootContainer.RC.instalDisks.EnableNewBrakes = false;
+            Run("send ClientMediator LoadBrakes 4101", "frames 60");
+            Assert.False(Installed());
+            Assert.Equal(new[] { "CC1A1A" }, Colors("support_paint"));
+        }
+
+        [Fact]
+        public void FinishChangesOnlyInSupportModeAndCloseUpSeesThroughTheNearestWheel()
+        {
+            MainScene();
+            Run("click " + Panel + "BrandsFrame/BrakesBrandButton(Clone)");
+            Until(() => Find(Panel + "BrakesFrame/BrakesButton(Clone)") != null, "calipers");
+            Run("click " + Panel + "BrakesFrame/BrakesButton(Clone)");
+            Until(() => Find(Panel + Card + "ButtonPaint").activeSelf, "Paint after the download");
+            Run("click " + Panel + Card + "ButtonPaint", "frames 50");
+            var wheel = Camera.main.transform.parent.GetComponent<Rotation>().nearestWheel;
+            Assert.All(wheel.GetComponentsInChildren<Renderer>(), r => Assert.StartsWith("TransparentDisk", r.sharedMaterial.name));
+
+            Run("click " + Painter + "MateButton", "color " + Painter + "ColorPicker FF8000");
+            Assert.Equal(new[] { "Mate (Instance)" }, Parts("support_paint", m => m.name));
+            Assert.Equal(new[] { "FF8000" }, Colors("support_paint"));
+            Run("click " + Painter + "LogoButton", "click " + Painter + "ChromeButton");
+            Assert.Equal(new[] { "Mate (Instance)" }, Parts("support_paint", m => m.name));
+            Assert.Equal(new[] { "FF8000" }, Colors("support_paint"));
+            Assert.Equal(new[] { "FFFFFF" }, Colors("support_label_paint"));
+            Run("click " + Painter + "CloseButton", "frames 30");
+            Assert.DoesNotContain(wheel.GetComponentsInChildren<Renderer>(), r => r.sharedMaterial.name.StartsWith("TransparentDisk"));
+            Run("restart");
+            MainScene();
+            Until(() => Installed() && Parts("support_paint", m => m.name).SequenceEqual(new[] { "Mate (Instance)" }), "finish back after the restart");
+            Assert.Equal(new[] { "FF8000" }, Colors("support_paint"));
+        }
+    }
+}
