@@ -30,7 +30,7 @@ namespace Game.Tests
         static string[] Colors(string tag) => Parts(tag, m => ColorUtility.ToHtmlStringRGB(m.color));
 
         static string Titles(string frame) => string.Join(",", Find(frame).transform.Cast<Transform>()
-            .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentsInChildren<UnityEngine.UI.Text>().First().text));
+            .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentsInChildren<UnityEngine.UI.Text>(true).First().text));
 
         string Native(params string[] lines)
         {
