@@ -177,6 +177,7 @@ help                this list";
                     if (x.sprite != null && !string.IsNullOrEmpty(x.sprite.name)) sb.Append($" [image {x.sprite.name}]");
                     if (x.color.a < 1) sb.Append($" [alpha {x.color.a:0.##}]");
                     break;
+                case Camera x when x.transform.localEulerAngles != Vector3.zero: sb.Append($" ^{x.transform.localEulerAngles}"); break;
                 case Renderer x when x.enabled:
                     foreach (var m in x.sharedMaterials.Where(m => m != null))
                         sb.Append($" <{m.name}{(m.HasProperty("_Color") ? " " + Hex(m.color) : "")}>");

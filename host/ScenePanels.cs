@@ -34,7 +34,7 @@ public static partial class GameScenes
         cache.CacheSizeText = Txt("CacheSize", cachePanel, "");
         cache.CacheNoteText = Txt("CacheNote", cachePanel, "");
         rc.interiorMenu = Add<InteriorMenu>(Ui("InteriorMenu", canvas));
-        rc.interiorMenu.InteriorButton = Hidden(Btn("InteriorButton", rc.interiorMenu.transform, "Interior").gameObject);
+        rc.interiorMenu.InteriorButton = Hidden(Btn("InteriorButton", canvas, "Interior").gameObject);
         builder.GarageLoader = Hidden(Ui("GarageLoader", canvas, typeof(Image)));
 
         var cars = CarsUi(canvas, rc, builder, loader);
