@@ -18,7 +18,7 @@ namespace Game.Tests
                 "CarsPanel/ModelsFrame/IndexOfButton - 0|0", "CarsMessageBox/Panel/ButtonYes", "InteriorButton" }.Take(open ? 5 : 4))
             {
                 Until(() => Find("Canvas/" + b)?.activeInHierarchy == true, b);
-                Run($"click \"Canvas/{b}\"");
+                Run("frames 10", $"click \"Canvas/{b}\"");
             }
             Until(() => open ? Find(Interior) != null : Find("Canvas/InteriorButton").activeSelf, "the interior or its button");
         }
