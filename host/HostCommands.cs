@@ -173,13 +173,15 @@ help                this list";
                 case Toggle x: sb.Append(x.isOn ? " [on]" : " [off]"); break;
                 case InputField x: sb.Append($" [input \"{x.text}\"]"); break;
                 case Button x: if (!x.interactable) sb.Append(" [disabled]"); break;
+                case CanvasGroup x when x.enabled && x.alpha < 1: sb.Append($" [alpha {x.alpha:0.##}]"); break;
                 case Image x when x.enabled:
                     if (x.sprite != null && !string.IsNullOrEmpty(x.sprite.name)) sb.Append($" [image {x.sprite.name}]");
                     if (x.color.a < 1) sb.Append($" [alpha {x.color.a:0.##}]");
+                    if (x.color.r < 1 || x.color.g < 1 || x.color.b < 1) sb.Append($" [colour {Hex(x.color)}]");
                     break;
                 case Renderer x when x.enabled:
                     foreach (var m in x.sharedMaterials.Where(m => m != null))
-                        sb.Append($" <{m.name}{(m.HasProperty("_Color") ? " " + Hex(m.color) : "")}>");
+                        sb.Append($" <{m.name}{(m.HasProperty("_Color") ? " " + Hex(m.color) : "")}{(m.mainTexture != null ? " " + m.mainTexture.name : "")}>");
                     break;
             }
         if (t.localPosition != Vector3.zero && !(t is RectTransform)) sb.Append($" @{t.localPosition}");
