@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MainScreenTests : GameTest
+    {
+        public MainScreenTests(ServerFixture f) : base(f) { }
+
+        void MainScene() => Until(() => SceneManager.GetActiveScene().name == "diskKonfig" && Find("Canvas/FeedbackButton") != null, "main scene");
+
+        /// <summary>What the stand-ins print to the console while the commands run.</summary>
+        static string Printed(Action run)
+        {
+            var old = Console.Out;
+            var w = new StringWriter();
+            Console.SetOut(w);
+            try { run(); } finally { Console.SetOut(old); }
+            return w.ToString();
+        }
+
+        [Fact]
+        public void FeedbackWithEmailAndTextReachesServerAndShowsSuccess()
+        {
+            MainScene();
+            var panel = Find("Canvas/FeedBackPanel").GetComponent<CanvasGroup>();
+            Run("click Canvas/FeedbackButton", "frames 15");
+            Assert.Equal(1, panel.alpha);
+            Assert.Equal("E-mail*", Find("Canvas/FeedBackPanel/EmailLabel").GetComponent<Text>().text);
+            var before = Server.Feedbacks.Count;
+            Run("input Canvas/FeedBackPanel/Email me@example.com", "input Canvas/FeedBackPanel/Topic Rims",
+                "input Canvas/FeedBackPanel/Text Great wheels", "click Canvas/FeedBackPanel/SendButton");
+            Until(() => Find("Canvas/DialogBuilder/DialogWindow(Clone)") != null, "the result dialog");
+            var sent = Server.Feedbacks.Skip(before).Single();
+            Assert.Equal(("me@example.com", "Rims", "Great wheels", "1"), (sent.Email, sent.Topic, sent.Text, sent.SenderType));
+            Assert.Contains("Device: stand-in device", sent.AppType);
+            Assert.Equal("#_Success", Find("Canvas/DialogBuilder/DialogWindow(Clone)/Message").GetComponent<Text>().text);
+            Run("frames 15");
+            Assert.Equal(0, panel.alpha);
+            Assert.Equal("", Find("Canvas/FeedBackPanel/Text").GetComponent<InputField>().text);
+        }
+
+        [Fact]
+        public void FeedbackWithBadEmailOrEmptyTextTurnsThatFieldRedAndSendsNothing()
+        {
+            MainScene();
+            var before = Server.Feedbacks.Count;
+            Image email = Find("Canvas/FeedBackPanel/Email").GetComponent<Image>(), text = Find("Canvas/FeedBackPanel/Text").GetComponent<Image>();
+            Run("click Canvas/FeedbackButton", "frames 15", "input Canvas/FeedBackPanel/Email me@example",
+                "click Canvas/FeedBackPanel/SendButton", "frames 30");
+            Assert.Equal((Color.red, Color.white), (email.color, text.color));
+            Run("input Canvas/FeedBackPanel/Email me@example.com", "click Canvas/FeedBackPanel/SendButton", "frames 30");
+            Assert.Equal((Color.white, Color.red), (email.color, text.color));
+            Assert.Equal(before, Server.Feedbacks.Count);
+            Assert.Null(Find("Canvas/DialogBuilder/DialogWindow(Clone)"));
+        }
+
+        [Fact]
+        public void BannerMaterialCarriesTheTextureFromTheServersBundle()
+        {
+            MainScene();
+            var banner = Find("Scene/Banner").GetComponent<MaterialInstance>();
+            Until(() => banner.MyMaterial.mainTexture != null, "the banner texture");
+            Assert.Equal("Banner_1", banner.MyMaterial.mainTexture.name);
+            Assert.Same(banner.MyMaterial, banner.GetComponent<MeshRenderer>().sharedMaterial);
+        }
+
+        [Fact]
+        public void ShareWritesScreenshotCallsNativeShareAndBringsUiBackAndVideoModeHidesThenRestores()
+        {
+            MainScene();
+            var ui = Find("Canvas").GetComponent<CanvasGroup>();
+            var rotation = Find("camTarget").GetComponent<Rotation>();
+            var file = Path.Combine(Application.persistentDataPath, "screenshot.png");
+            var printed = Printed(() =>
+            {
+                Run("click Canvas/ShareButton");
+                Assert.Equal((0f, false, false, true), (ui.alpha, rotation.enabled, Find("Canvas/ArButton").activeSelf, Find("OverlayCanvas/ScreenShotLogo").activeSelf));
+                Run("frames 95");
+            });
+            Assert.True(File.Exists(file));
+            Assert.Contains("[renderer] screenshot " + file, printed);
+            Assert.Contains("[native] parse(\"file://" + file + "\")", printed);
+            Assert.Contains("[native] startActivity()", printed);
+            Assert.Equal((1f, true, true, false), (ui.alpha, rotation.enabled, Find("Canvas/ArButton").activeSelf, Find("OverlayCanvas/ScreenShotLogo").activeSelf));
+
+            Run("click Canvas/UiOffButton");
+            Assert.Equal((0f, false, false, true), (ui.alpha, Find("Canvas/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
+            Run("click OverlayCanvas/UiOnButton");
+            Assert.Equal((1f, true, true, false), (ui.alpha, Find("Canvas/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
+        }
+
+        [Fact]
+        public void EachCarConfirmCallsTheAdStandInAndStepsTheCounterAndFlagZeroTurnsAdsOff()
+        {
+            MainScene();
+            var platform = Application.platform;
+            Application.platform = RuntimePlatform.Android;
+            try
+            {
+                Until(() => Find("Canvas/CarsPanel/BrandsFrame/IndexOfButton - 0") != null, "a brand button");
+                Run("click \"Canvas/CarsPanel/BrandsFrame/IndexOfButton - 0\"", "frames 30", "click \"Canvas/CarsPanel/ClassesFrame/IndexOfButton - 1\"");
+                Until(() => Find("Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0") != null, "a body button");
+                var rc = RootContainer.RC;
+                var printed = Printed(() =>
+                {
+                    foreach (var i in new[] { 1, 2 })
+                        Run("click \"Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0\"", "click Canvas/CarsMessageBox/Panel/ButtonYes", "frames 30");
+                });
+                Assert.Equal(2, printed.Split('\n').Count(l => l.StartsWith("[native] videoforUnity(\"CarsPanel\")")));
+                Assert.Equal(2, rc.SecondAd);
+            }
+            finally { Application.platform = platform; }
+
+            Assert.Equal("1", File.ReadAllText(Path.Combine(Application.persistentDataPath, "noads")).Trim());
+            Assert.True(RootContainer.RC.showAds);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "noads"), "0");
+            Run("frames 31");
+            Assert.False(RootContainer.RC.showAds);
+        }
+    }
+}
