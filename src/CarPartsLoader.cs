@@ -108,6 +108,9 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
     }
     public void OpenAr()
     {
+        var enableAd = RootContainer.RC.carContainer.transform.parent.GetComponent<UnityEngine.XR.iOS.EnableAd>();
+        if (!enableAd.isEnabled)
+            enableAd.TurnOnAD();
     }
 
     /// <summary>

@@ -45,7 +45,7 @@ public class swipeModMainPanel : MonoBehaviour {
 			                        Animator anim = mainPanel.GetComponent<Animator> ();
 			                        anim.enabled = true;
 			                        anim.Play ("downPanel");
-			                        NewOrbitCam swipe = target.GetComponent<NewOrbitCam>();
+			                        OrbitCamera swipe = target.GetComponent<OrbitCamera>();
 
 			                        swipe.SetHasPanel(false);
                                     buttonOn.SetActive (true);

@@ -381,6 +381,12 @@ public class instalDisksScena2 : MonoBehaviour
 			if (rotMeshBR == null) rotMeshBR = GameObject.Find("rotMeshBR");
 		}
 
+		if (FL == null)
+		{
+			GameObject[] wheels = WheelHelper.FindWheels();
+			FL = wheels[0]; FR = wheels[1]; BL = wheels[2]; BR = wheels[3];
+		}
+
 		if (fl == null) fl = GameObject.FindGameObjectWithTag("FL");
 		if (fr == null) fr = GameObject.FindGameObjectWithTag("FR");
 		if (bl == null) bl = GameObject.FindGameObjectWithTag("BL");
