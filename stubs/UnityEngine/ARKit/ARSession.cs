@@ -1,4 +1,4 @@
-// Stand-in for the ARKit plugin's session types: hit tests are answered against the floor plane y = 0 seen through Camera.main.
+// Stand-in for the ARKit plugin's session types and plane generator: hit tests are answered against the floor plane y = 0 seen through Camera.main.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,6 +39,27 @@ namespace UnityEngine.XR.iOS
             }
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[ar] hitTest({0:F2}, {1:F2}) -> {2}", point.x, point.y, hits.Count));
             return hits;
+        }
+    }
+
+    /// <summary>The plugin's plane generator: while active it asks the session for the floor under the screen centre and keeps one
+    /// plane (the prefab) on that anchor, as the plugin does for each plane the session detects.</summary>
+    public class UnityARGeneratePlane : MonoBehaviour
+    {
+        public GameObject planePrefab;
+        GameObject plane;
+        Vector3 anchor;
+        void Update()
+        {
+            if (plane == null)
+            {
+                var hits = UnityARSessionNativeInterface.GetARSessionNativeInterface().HitTest(new ARPoint { x = 0.5, y = 0.5 }, ARHitTestResultType.ARHitTestResultTypeEstimatedHorizontalPlane);
+                if (hits.Count == 0) return;
+                anchor = UnityARMatrixOps.GetPosition(hits[0].worldTransform);
+                plane = Instantiate(planePrefab);
+                Console.WriteLine("[ar] plane added at " + anchor);
+            }
+            plane.transform.position = anchor;
         }
     }
 

@@ -187,7 +187,8 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        internal static void Later(float delay, Action act, object owner = null, string name = null) => later.Add((Time.time + delay, Time.frameCount, act, owner, name));
+        /// <summary>Runs act at the end of the first frame after delay; thisFrame lets a zero delay end with the current frame (Destroy).</summary>
+        internal static void Later(float delay, Action act, object owner = null, string name = null, bool thisFrame = false) => later.Add((Time.time + delay, Time.frameCount - (thisFrame ? 1 : 0), act, owner, name));
         internal static void CancelLater(object owner, string name) => later.RemoveAll(l => ReferenceEquals(l.owner, owner) && (name == null || l.name == name));
         internal static bool IsLater(object owner, string name) => later.Any(l => ReferenceEquals(l.owner, owner) && l.name == name);
 

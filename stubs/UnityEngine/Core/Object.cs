@@ -33,7 +33,7 @@ namespace UnityEngine
         {
             if (!Alive(o) || o.destroyQueued) return;
             o.destroyQueued = true;
-            Engine.Later(t, () => DestroyImmediate(o));
+            Engine.Later(t, () => DestroyImmediate(o), thisFrame: true);
         }
         public static void DestroyImmediate(Object o, bool allowAssets = false)
         {
