@@ -173,6 +173,7 @@ help                this list";
                 case Toggle x: sb.Append(x.isOn ? " [on]" : " [off]"); break;
                 case InputField x: sb.Append($" [input \"{x.text}\"]"); break;
                 case Button x: if (!x.interactable) sb.Append(" [disabled]"); break;
+                case Camera x when x.enabled: sb.Append($" [fov {x.fieldOfView:0.#}]"); break;
                 case CanvasGroup x when x.enabled && x.alpha < 1: sb.Append($" [alpha {x.alpha:0.##}]"); break;
                 case Image x when x.enabled:
                     if (x.sprite != null && !string.IsNullOrEmpty(x.sprite.name)) sb.Append($" [image {x.sprite.name}]");
@@ -184,7 +185,9 @@ help                this list";
                         sb.Append($" <{m.name}{(m.HasProperty("_Color") ? " " + Hex(m.color) : "")}{(m.mainTexture != null ? " " + m.mainTexture.name : "")}>");
                     break;
             }
-        if (t.localPosition != Vector3.zero && !(t is RectTransform)) sb.Append($" @{t.localPosition}");
+        if (t.localPosition != Vector3.zero && (!(t is RectTransform) || t.parent is RectTransform)) sb.Append($" @{t.localPosition}");
+        if (t.localRotation != Quaternion.identity && !(t is RectTransform)) sb.Append($" ^{t.localEulerAngles}");
+        if (t.localScale != Vector3.one && !(t is RectTransform)) sb.Append($" x{t.localScale}");
         sb.AppendLine();
         foreach (Transform ch in t) PrintTree(ch, depth + 1, sb);
     }
