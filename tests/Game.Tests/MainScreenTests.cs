@@ -12,7 +12,7 @@ namespace Game.Tests
     {
         public MainScreenTests(ServerFixture f) : base(f) { }
 
-        void MainScene() => Until(() => SceneManager.GetActiveScene().name == "diskKonfig" && Find("Canvas/FeedbackButton") != null, "main scene");
+        void MainScene() => Until(() => SceneManager.GetActiveScene().name == "diskKonfig" && Find("Canvas/Buttons/FeedbackButton") != null, "main scene");
 
         /// <summary>What the stand-ins print to the console while the commands run.</summary>
         static string Printed(Action run)
@@ -29,7 +29,7 @@ namespace Game.Tests
         {
             MainScene();
             var panel = Find("Canvas/FeedBackPanel").GetComponent<CanvasGroup>();
-            Run("click Canvas/FeedbackButton", "frames 15");
+            Run("click Canvas/Buttons/FeedbackButton", "frames 15");
             Assert.Equal(1, panel.alpha);
             Assert.Equal("E-mail*", Find("Canvas/FeedBackPanel/EmailLabel").GetComponent<Text>().text);
             var before = Server.Feedbacks.Count;
@@ -51,7 +51,7 @@ namespace Game.Tests
             MainScene();
             var before = Server.Feedbacks.Count;
             Image email = Find("Canvas/FeedBackPanel/Email").GetComponent<Image>(), text = Find("Canvas/FeedBackPanel/Text").GetComponent<Image>();
-            Run("click Canvas/FeedbackButton", "frames 15", "input Canvas/FeedBackPanel/Email me@example",
+            Run("click Canvas/Buttons/FeedbackButton", "frames 15", "input Canvas/FeedBackPanel/Email me@example",
                 "click Canvas/FeedBackPanel/SendButton", "frames 30");
             Assert.Equal((Color.red, Color.white), (email.color, text.color));
             Run("input Canvas/FeedBackPanel/Email me@example.com", "click Canvas/FeedBackPanel/SendButton", "frames 30");
@@ -79,20 +79,20 @@ namespace Game.Tests
             var file = Path.Combine(Application.persistentDataPath, "screenshot.png");
             var printed = Printed(() =>
             {
-                Run("click Canvas/ShareButton");
-                Assert.Equal((0f, false, false, true), (ui.alpha, rotation.enabled, Find("Canvas/ArButton").activeSelf, Find("OverlayCanvas/ScreenShotLogo").activeSelf));
+                Run("click Canvas/Buttons/ShareButton");
+                Assert.Equal((0f, false, false, true), (ui.alpha, rotation.enabled, Find("Canvas/Buttons/ArButton").activeSelf, Find("OverlayCanvas/ScreenShotLogo").activeSelf));
                 Run("frames 95");
             });
             Assert.True(File.Exists(file));
             Assert.Contains("[renderer] screenshot " + file, printed);
             Assert.Contains("[native] parse(\"file://" + file + "\")", printed);
             Assert.Contains("[native] startActivity()", printed);
-            Assert.Equal((1f, true, true, false), (ui.alpha, rotation.enabled, Find("Canvas/ArButton").activeSelf, Find("OverlayCanvas/ScreenShotLogo").activeSelf));
+            Assert.Equal((1f, true, true, false), (ui.alpha, rotation.enabled, Find("Canvas/Buttons/ArButton").activeSelf, Find("OverlayCanvas/ScreenShotLogo").activeSelf));
 
             Run("click Canvas/UiOffButton");
-            Assert.Equal((0f, false, false, true), (ui.alpha, Find("Canvas/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
+            Assert.Equal((0f, false, false, true), (ui.alpha, Find("Canvas/Buttons/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
             Run("click OverlayCanvas/UiOnButton");
-            Assert.Equal((1f, true, true, false), (ui.alpha, Find("Canvas/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
+            Assert.Equal((1f, true, true, false), (ui.alpha, Find("Canvas/Buttons/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
         }
 
         [Fact]
