@@ -228,6 +228,9 @@ public static partial class GameScenes
         control.ButtonOff = Btn("PanelOffButton", canvas, "v", () => control.SetEnabled(false)).gameObject;
         control.ButtonOn = swipe.buttonOn = Hidden(Btn("PanelOnButton", canvas, "^", () => control.SetEnabled(true)).gameObject);
         swipe.minSwipeDistY = 200;
+        var row = Add<PositionSetter>(buttons.gameObject);
+        control.ButtonOff.GetComponent<Button>().onClick.AddListener(() => row.SetPositionY(-800));
+        control.ButtonOn.GetComponent<Button>().onClick.AddListener(() => row.SetPositionY(0));
         var toggle = Add<Slider>(Ui("PanelSwitch", panel.transform));
         var slide = Add<SlideToggle>(toggle.gameObject);
         Set(slide, "handler", Btn("Handle", toggle.transform, ""));

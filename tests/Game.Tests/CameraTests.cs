@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Pelvavik.TouchInput;
+using TouchInput = Pelvavik.TouchInput.TouchInput;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -109,6 +109,17 @@ namespace Game.Tests
             Run("drag 300 700 700 600 10");
             var ray = Camera.main.ScreenPointToRay(new Vector3(660, 610)); // the last point held down
             Assert.True(Vector3.Distance(ray.GetPoint(-ray.origin.y / ray.direction.y), car.transform.position) < 0.01f);
+
+            var yaw = car.transform.eulerAngles.y;
+            for (var i = 0; i <= 10; i++)
+            {
+                var d = Quaternion.Euler(0, 0, 3 * i) * new Vector3(150, 0);
+                var phase = i == 0 ? UnityEngine.TouchPhase.Began : UnityEngine.TouchPhase.Moved;
+                Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(540, 400) - (Vector2)d, phase = phase }, new Touch { fingerId = 1, position = new Vector2(540, 400) + (Vector2)d, phase = phase });
+                Engine.RunFrame();
+            }
+            Input.SetTouches();
+            Assert.Equal(-30 * 0.125f, Mathf.DeltaAngle(yaw, car.transform.eulerAngles.y), 2);
 
             Run("frames 150");
             Assert.Null(Find("Canvas/TwoFingersRotate(Clone)"));

@@ -16,7 +16,7 @@ namespace UnityEngine
         static int nextId = 1;
         readonly int id = nextId++;
         string objName;
-        internal bool destroyed, destroyQueued;
+        internal bool destroyed;
         public HideFlags hideFlags;
         public virtual string name { get => objName; set => objName = value; }
         public int GetInstanceID() => id;
@@ -31,8 +31,7 @@ namespace UnityEngine
 
         public static void Destroy(Object o, float t = 0)
         {
-            if (!Alive(o) || o.destroyQueued) return;
-            o.destroyQueued = true;
+            if (!Alive(o)) return;
             Engine.Later(t, () => DestroyImmediate(o), thisFrame: true);
         }
         public static void DestroyImmediate(Object o, bool allowAssets = false)
