@@ -79,12 +79,6 @@ public static partial class GameScenes
     }
 
     static Panel SubPanel(string name, Transform parent) => Add<Panel>(Hidden(Ui(name, parent)));
-    static InputField Field(string name, Transform parent)
-    {
-        var f = Add<InputField>(Ui(name, parent));
-        f.textComponent = Txt("Text", f.transform, "");
-        return f;
-    }
     static Button NoAds(Transform parent)
     {
         var b = Btn("NoAdsButton", parent, "No ads");
