@@ -8,7 +8,7 @@ public static partial class GameScenes
 {
     static partial void InteriorJobUi(Transform canvas, RootContainer rc)
     {
-        if (Object.FindObjectOfType<TouchInput>() == null) Obj("TouchInput", null, typeof(TouchInput));
+        Obj("TouchInput", null, typeof(TouchInput));
         var root = Add<InteriorRoot>(Hidden(Obj("InteriorRoot", null)));
         var cam = Hidden(Obj("InteriorCamera", root.transform, typeof(Camera)));
         root.myCamera = Add<InteriorCamera>(cam);

@@ -15,7 +15,6 @@ public static partial class GameScenes
         var mainUi = Add<CanvasGroup>(canvas.gameObject);
         var overlay = Ui("OverlayCanvas", null, typeof(Canvas)).transform;
         var buttons = Ui("Buttons", canvas).transform;
-        Dialogs(canvas);
         Feedback(canvas, buttons);
         var scene = Obj("Scene", null).transform;
         Banner(scene);
@@ -25,17 +24,6 @@ public static partial class GameScenes
         var rotation = CameraRig(canvas, orbit);
         Ar(rc, canvas, overlay, buttons, scene, share, rotation);
         Helpers(canvas, rc, buttons, scene, orbit, rotation);
-    }
-
-    /// <summary>The dialog builder and its window prefab, unless another panel's scene part made them.</summary>
-    static void Dialogs(Transform canvas)
-    {
-        if (Object.FindObjectOfType<DialogBuilder>() != null) return;
-        var w = Add<DialogWindow>(Ui("DialogWindow", null, typeof(CanvasGroup), typeof(CanvasFader)));
-        w.Message = Txt("Message", w.transform, "");
-        w.ButtonsPanel = (RectTransform)Ui("Buttons", w.transform).transform;
-        w.ButtonPrefab = Prefab(Btn("Button", null, ""));
-        Add<DialogBuilder>(Ui("DialogBuilder", canvas)).DialogWindowPrefab = Prefab(w);
     }
 
     static void Feedback(Transform canvas, Transform buttons)
@@ -91,9 +79,8 @@ public static partial class GameScenes
         s.mainPanel = mainUi;
         s.orbCamera = orbit;
         s.ScreenShotLogo = Hidden(Ui("ScreenShotLogo", overlay, typeof(Image)));
-        var garage = Object.FindObjectOfType<UI.Garage.Garage>();
-        s.Garage = garage != null ? garage.GetComponent<CanvasGroup>() : Fade(Ui("Garage", canvas, typeof(CanvasGroup)), false);
-        s.OptionsPanel = garage != null && garage.OptionPanel != null ? garage.OptionPanel.GetComponent<CanvasGroup>() : Fade(Ui("OptionPanel", canvas, typeof(CanvasGroup)), false);
+        s.Garage = canvas.Find("Garage").GetComponent<CanvasGroup>();
+        s.OptionsPanel = canvas.Find("OptionPanel").GetComponent<CanvasGroup>();
         Btn("ShareButton", buttons, "Share", s.Share);
         Btn("ShareLinkButton", buttons, "Share link", () => TransmitterToClient.Instance.shareIt("https://carviewer.example/"));
         s.ArBtn = Add<CanvasGroup>(Btn("ArButton", buttons, "AR").gameObject).gameObject;
@@ -104,7 +91,7 @@ public static partial class GameScenes
 
     static void Ads(Transform canvas, Transform buttons)
     {
-        var purchaser = Object.FindObjectOfType<Purchaser>() ?? Add<Purchaser>(Obj("Purchaser", null));
+        var purchaser = Object.FindObjectOfType<Purchaser>();
         var sub = Ui("SubscribePanel", canvas, typeof(CanvasGroup));
         var panel = Add<SubscribePanel>(sub);
         Fade(sub, false);
@@ -146,7 +133,6 @@ public static partial class GameScenes
         prefs.SecondSceneCamOrbitCamera = orbit;
         prefs.SecondSceneCamAntialiasing = Add<Antialiasing>(orbit.cam.gameObject);
         Add<Toggle>(Ui("CloseUpToggle", canvas)).onValueChanged.AddListener(rot.SetDiskObserve);
-        if (Object.FindObjectOfType<Pelvavik.TouchInput.TouchInput>() == null) Obj("TouchInput", null, typeof(Pelvavik.TouchInput.TouchInput));
         return rot;
     }
 
@@ -166,8 +152,7 @@ public static partial class GameScenes
         ad.scene = scene.gameObject;
         ad.CarParent = rc.carContainer.gameObject;
         ad.Disks = rc.instalDisks.gameObject;
-        var interior = Object.FindObjectOfType<InteriorRoot>();
-        ad.Interior = interior != null ? interior.gameObject : Obj("Interior", null);
+        ad.Interior = HostCommands.Find("InteriorRoot");
         ad.TouchInput = Object.FindObjectOfType<Pelvavik.TouchInput.TouchInput>().gameObject;
         ad.MainUI = canvas.gameObject;
         ad.AllButtonsLayer = buttons.gameObject;

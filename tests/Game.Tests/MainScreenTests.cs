@@ -35,11 +35,11 @@ namespace Game.Tests
             var before = Server.Feedbacks.Count;
             Run("input Canvas/FeedBackPanel/Email me@example.com", "input Canvas/FeedBackPanel/Topic Rims",
                 "input Canvas/FeedBackPanel/Text Great wheels", "click Canvas/FeedBackPanel/SendButton");
-            Until(() => Find("Canvas/DialogBuilder/DialogWindow(Clone)") != null, "the result dialog");
+            Until(() => Find("Canvas/Dialogs/Dialog(Clone)") != null, "the result dialog");
             var sent = Server.Feedbacks.Skip(before).Single();
             Assert.Equal(("me@example.com", "Rims", "Great wheels", "1"), (sent.Email, sent.Topic, sent.Text, sent.SenderType));
             Assert.Contains("Device: stand-in device", sent.AppType);
-            Assert.Equal("#_Success", Find("Canvas/DialogBuilder/DialogWindow(Clone)/Message").GetComponent<Text>().text);
+            Assert.Equal("#_Success", Find("Canvas/Dialogs/Dialog(Clone)/Message").GetComponent<Text>().text);
             Run("frames 15");
             Assert.Equal(0, panel.alpha);
             Assert.Equal("", Find("Canvas/FeedBackPanel/Text").GetComponent<InputField>().text);
@@ -57,7 +57,7 @@ namespace Game.Tests
             Run("input Canvas/FeedBackPanel/Email me@example.com", "click Canvas/FeedBackPanel/SendButton", "frames 30");
             Assert.Equal((Color.white, Color.red), (email.color, text.color));
             Assert.Equal(before, Server.Feedbacks.Count);
-            Assert.Null(Find("Canvas/DialogBuilder/DialogWindow(Clone)"));
+            Assert.Null(Find("Canvas/Dialogs/Dialog(Clone)"));
         }
 
         [Fact]
