@@ -173,6 +173,7 @@ help                this list";
                 case Toggle x: sb.Append(x.isOn ? " [on]" : " [off]"); break;
                 case InputField x: sb.Append($" [input \"{x.text}\"]"); break;
                 case Button x: if (!x.interactable) sb.Append(" [disabled]"); break;
+                case Animator x when x.enabled && !string.IsNullOrEmpty(x.State): sb.Append($" [state {x.State}]"); break;
                 case Image x when x.enabled:
                     if (x.sprite != null && !string.IsNullOrEmpty(x.sprite.name)) sb.Append($" [image {x.sprite.name}]");
                     if (x.color.a < 1) sb.Append($" [alpha {x.color.a:0.##}]");
@@ -183,6 +184,8 @@ help                this list";
                     break;
             }
         if (t.localPosition != Vector3.zero && !(t is RectTransform)) sb.Append($" @{t.localPosition}");
+        if (t.localRotation != Quaternion.identity && !(t is RectTransform)) sb.Append($" rot{t.localEulerAngles}");
+        if (t.localScale != Vector3.one && !(t is RectTransform)) sb.Append($" x{t.localScale}");
         sb.AppendLine();
         foreach (Transform ch in t) PrintTree(ch, depth + 1, sb);
     }

@@ -79,8 +79,8 @@ public class scaleDiskButton : MonoBehaviour
         var minDiskDiameter = 16;
 
 
-        var prevText = buttonPrev.GetComponentInChildren<Text>();
-        var nextText = buttonNext.GetComponentInChildren<Text>();
+        var prevText = buttonPrev.GetComponentInChildren<Text>(true);
+        var nextText = buttonNext.GetComponentInChildren<Text>(true);
 
         var data = JsonUtility.FromJson<apiDisk.CarDisk>(PlayerPrefs.GetString("saveDiskJson"));
         if (data == null)
@@ -104,8 +104,8 @@ public class scaleDiskButton : MonoBehaviour
     /// </summary>
     public void SetupOneSize(int toyN)
     {
-        var prevText = buttonPrev.GetComponentInChildren<Text>();
-        var nextText = buttonNext.GetComponentInChildren<Text>();
+        var prevText = buttonPrev.GetComponentInChildren<Text>(true);
+        var nextText = buttonNext.GetComponentInChildren<Text>(true);
 
         nextText.text = string.Empty;
         prevText.text = string.Empty;

@@ -50,14 +50,14 @@ public class scaleDiskButtonAll : MonoBehaviour
         // passed to the filter below.
         if (currentRadius < MaxR)
         {
-            buttonNext.GetComponentInChildren<Text>().text = (currentRadius + 1).ToString();
+            buttonNext.GetComponentInChildren<Text>(true).text = (currentRadius + 1).ToString();
             currentScaleText.GetComponentInChildren<Text>().text = currentRadius.ToString();
-            buttonPrev.GetComponentInChildren<Text>().text = (currentRadius - 1).ToString();
+            buttonPrev.GetComponentInChildren<Text>(true).text = (currentRadius - 1).ToString();
             buttonNext.gameObject.SetActive(true);
 
             if (currentRadius > MinR)
             {
-                buttonPrev.GetComponentInChildren<Text>().text = (currentRadius - 1).ToString();
+                buttonPrev.GetComponentInChildren<Text>(true).text = (currentRadius - 1).ToString();
                 buttonPrev.gameObject.SetActive(true);
             }
             else if (currentRadius == MinR)

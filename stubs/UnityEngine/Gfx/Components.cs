@@ -91,7 +91,9 @@ namespace UnityEngine
             if (states.Count > 0 && !states.Contains(state)) { Debug.LogWarning($"Animator {name}: no state {state}"); return; }
             current = state;
         }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo(current ?? states.FirstOrDefault());
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo(State);
+        /// <summary>Host: the current state's name.</summary>
+        public string State => current ?? states.FirstOrDefault();
         void Set(string n, object v) { var i = names.IndexOf(n); if (i < 0) { names.Add(n); values.Add(v); } else values[i] = v; }
         T Get<T>(string n) { var i = names.IndexOf(n); return i >= 0 && values[i] is T t ? t : default; }
         public void SetBool(string n, bool v) => Set(n, v);
