@@ -24,6 +24,9 @@ public static partial class GameScenes
         Obj("CarPartsLoader", null, typeof(CarPartsLoader));
         Add<loadCarScene2>(Obj("LoadCar", null)).CarResourceName = CarResource;
 
+        // The wheel set-up starts before the car container, so the saved ride height read in CarContainer.Start
+        // is not zeroed again by instalDisksScena2.DropCarValues.
+        var disks = Obj("Disks", null, typeof(instalDisksScena2));
         var carRoot = Obj("CarRoot", null).transform;
         var cc = Obj("CarContainer", carRoot, typeof(CarContainer), typeof(CarPainter));
         var container = cc.GetComponent<CarContainer>();
@@ -47,7 +50,6 @@ public static partial class GameScenes
         rc.carContainer = container;
         rc.carPainter = painter;
 
-        var disks = Obj("Disks", null);
         rc.instalDisks = Add<instalDisksScena2>(disks);
         rc.instalDisks.pDiskResource = rc.instalDisks.zDiskResource = DiskResource;
         var disksObject = Add<DisksObject>(disks);

@@ -53,6 +53,8 @@ public static partial class GameScenes
         DiameterButtons(card, true);
         Add<ActivateNewDiskConfig>(holder).DiskConfigPanel = card.gameObject;
         Btn("CurrentDiskButton", settings, "My rims", () => holder.SetActive(!holder.activeSelf));
+        Btn("StopButton", settings, "Stop", rc.instalDisks.stopRot);
+        Btn("ResetPosadkaButton", settings, "Reset", rc.carContainer.ResetPosadka);
 
         // The rims tab: pressed again while open, it goes back to the rim makers.
         var tab = Btn("DisksTab", canvas, "Rims");

@@ -1259,7 +1259,8 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         PlayerPrefs.Save();
 
         // _builder is set only by CarLoad. It picks whether the builder rebuilds the rest of the
-        // car or the camber is reset to 0, and it is always cleared at the end of this method.
+        // car or, for a car the user chose (not one restored at start), the camber is reset to 0;
+        // it is always cleared at the end of this method.
         if (_builder)
         {
             try
@@ -1270,7 +1271,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
             }
             catch { }
         }
-        else
+        else if (!firstTime)
         {
             RootContainer.RC.instalDisks.razval.value = 0;
             PlayerPrefs.SetFloat("saveRazval", 0);

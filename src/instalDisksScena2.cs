@@ -172,6 +172,10 @@ public class instalDisksScena2 : MonoBehaviour
 		{
 			viletDiskFront.value = PlayerPrefs.GetFloat("saveViletFront");
 		}
+		if (PlayerPrefs.HasKey("saveViletAll"))
+		{
+			viletDiskAll.value = PlayerPrefs.GetFloat("saveViletAll");
+		}
 
 		LoadRazval();
 						

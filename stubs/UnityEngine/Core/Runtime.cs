@@ -101,7 +101,8 @@ namespace UnityEngine
         public static void SetFloat(string k, float v) => Set(k, v);
         public static void SetString(string k, string v) => Set(k, v ?? "");
         public static int GetInt(string k, int d = 0) => V.TryGetValue(k, out var v) && v is int i ? i : d;
-        public static float GetFloat(string k, float d = 0) => V.TryGetValue(k, out var v) && v is float f ? f : d;
+        /// <summary>A float with a whole value comes back from the file as a number without a point, read as an int.</summary>
+        public static float GetFloat(string k, float d = 0) => V.TryGetValue(k, out var v) ? v is float f ? f : v is int n ? n : d : d;
         public static string GetString(string k, string d = "") => V.TryGetValue(k, out var v) && v is string s ? s : d;
         public static bool HasKey(string k) => V.ContainsKey(k);
         public static void DeleteKey(string k) { if (V.Remove(k)) Save(); }
