@@ -13,7 +13,7 @@ public class HostCommands
     public const string Help =
 @"frames N            run N frames (a frame is 1/30 s)
 wait PATH [N]       run frames until the object at PATH is active (at most N frames, 600 by default)
-print [PATH]        print the active objects (under PATH) with their texts, values and material colours
+print [PATH]        print the active objects (under PATH) with their texts, values, material colours, animator states and transforms
 click PATH          click the button at PATH
 slider PATH VALUE   set the slider at PATH
 toggle PATH on|off  set the toggle at PATH
