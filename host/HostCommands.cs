@@ -13,7 +13,7 @@ public class HostCommands
     public const string Help =
 @"frames N            run N frames (a frame is 1/30 s)
 wait PATH [N]       run frames until the object at PATH is active (at most N frames, 600 by default)
-print [PATH]        print the active objects (under PATH) with their texts, values and material colours
+print [PATH]        print the active objects (under PATH) with their texts, values, material colours, animator states and transforms
 click PATH          click the button at PATH
 slider PATH VALUE   set the slider at PATH
 toggle PATH on|off  set the toggle at PATH
@@ -180,6 +180,7 @@ help                this list";
                 case Button x: if (!x.interactable) sb.Append(" [disabled]"); break;
                 case Camera x when x.enabled: sb.Append($" [fov {x.fieldOfView:0.#}]"); break;
                 case CanvasGroup x when x.enabled && x.alpha < 1: sb.Append($" [alpha {x.alpha:0.##}]"); break;
+                case Animator x when x.enabled && !string.IsNullOrEmpty(x.State): sb.Append($" [state {x.State}]"); break;
                 case Image x when x.enabled:
                     if (x.sprite != null && !string.IsNullOrEmpty(x.sprite.name)) sb.Append($" [image {x.sprite.name}]");
                     if (x.color.a < 1) sb.Append($" [alpha {x.color.a:0.##}]");
