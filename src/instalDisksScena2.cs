@@ -385,20 +385,10 @@ public class instalDisksScena2 : MonoBehaviour
 			if (rotMeshBR == null) rotMeshBR = GameObject.Find("rotMeshBR");
 		}
 
-		if (FL == null)
-		{
-			GameObject[] wheels = WheelHelper.FindWheels();
-			FL = wheels[0]; FR = wheels[1]; BL = wheels[2]; BR = wheels[3];
-		}
-
 		if (fl == null) fl = GameObject.FindGameObjectWithTag("FL");
 		if (fr == null) fr = GameObject.FindGameObjectWithTag("FR");
 		if (bl == null) bl = GameObject.FindGameObjectWithTag("BL");
 		if (br == null) br = GameObject.FindGameObjectWithTag("BR");
-		if (FL == null) FL = GameObject.Find("FL");
-		if (FR == null) FR = GameObject.Find("FR");
-		if (BL == null) BL = GameObject.Find("BL");
-		if (BR == null) BR = GameObject.Find("BR");
 
 
 		// Base positions are recopied only when the FL brake moves; a move of the other three

@@ -104,7 +104,9 @@ namespace Game.Tests
             try
             {
                 Until(() => Find("Canvas/CarsPanel/BrandsFrame/IndexOfButton - 0") != null, "a brand button");
-                Run("click \"Canvas/CarsPanel/BrandsFrame/IndexOfButton - 0\"", "frames 30", "click \"Canvas/CarsPanel/ClassesFrame/IndexOfButton - 1\"");
+                Run("click \"Canvas/CarsPanel/BrandsFrame/IndexOfButton - 0\"");
+                Until(() => Find("Canvas/CarsPanel/ClassesFrame/IndexOfButton - 1") != null, "a class button");
+                Run("click \"Canvas/CarsPanel/ClassesFrame/IndexOfButton - 1\"");
                 Until(() => Find("Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0") != null, "a body button");
                 var rc = RootContainer.RC;
                 var printed = Printed(() =>

@@ -37,6 +37,7 @@ namespace Game.Tests
             Run($"click \"{Disks}/IndexOfButton - 0\"");
             var black = new Color(0.05f, 0.05f, 0.05f);
             Until(() => Wheels.All(w => On(w, black)), "KF-1 on all four wheels", Slow);
+            Run("frames 2");
             Assert.Contains("\"id\":5101", PlayerPrefs.GetString("saveDiskJson"));
             var card = Find(Disks + "/DiskConfig").transform;
             Assert.Equal(new[] { "Black", "KF-1", "17" }, new[] { "Title", "Body", "Size" }.Select(n => card.Find(n).GetComponent<Text>().text));
