@@ -314,7 +314,7 @@ namespace UnityEngine
                 foreach (var x in list) nl.Add(Copy(x, typeof(object), map));
                 return nl;
             }
-            if (t.IsSerializable && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null && !t.Namespace?.StartsWith("System") == true)
+            if (t.IsSerializable && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null && t.Namespace?.StartsWith("System") != true)
             {
                 var n = Activator.CreateInstance(t, true);
                 map[v] = n;

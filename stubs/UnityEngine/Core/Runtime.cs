@@ -69,7 +69,9 @@ namespace UnityEngine
         public static string dataPath => AppContext.BaseDirectory;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static event LogCallback logMessageReceived { add => Debug.Logged += value; remove => Debug.Logged -= value; }
-        public static void RegisterLogCallback(LogCallback cb) { if (cb != null) Debug.Logged += cb; }
+        /// <summary>The one legacy handler: registering replaces it, null removes it.</summary>
+        public static void RegisterLogCallback(LogCallback cb) { Debug.Logged -= legacy; legacy = cb; Debug.Logged += cb; }
+        static LogCallback legacy;
         public static void OpenURL(string url) => Console.WriteLine($"[native] openURL(\"{url}\")");
         public static void ExternalEval(string script) => Console.WriteLine($"[native] externalEval(\"{script}\")");
         public static bool Quitting { get; private set; }
