@@ -173,6 +173,7 @@ help                this list";
                 case Toggle x: sb.Append(x.isOn ? " [on]" : " [off]"); break;
                 case InputField x: sb.Append($" [input \"{x.text}\"]"); break;
                 case Button x: if (!x.interactable) sb.Append(" [disabled]"); break;
+                case AudioSource x: sb.Append(x.isPlaying ? $" [playing {x.clip.name}]" : " [stopped]"); break;
                 case Image x when x.enabled:
                     if (x.sprite != null && !string.IsNullOrEmpty(x.sprite.name)) sb.Append($" [image {x.sprite.name}]");
                     if (x.color.a < 1) sb.Append($" [alpha {x.color.a:0.##}]");
