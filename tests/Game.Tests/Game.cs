@@ -29,6 +29,7 @@ namespace Game.Tests
             Server = f.Server;
             var dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Directory.CreateDirectory(Path.Combine(dir, "cache")); // FileSystem's static constructor makes it only in the first test's folder
             Host = new HostCommands(Output);
             Host.Start();
         }
