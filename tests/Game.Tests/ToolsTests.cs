@@ -128,7 +128,8 @@ namespace Game.Tests
             try
             {
                 Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
-                void StampsRead() { Until(() => UnityEngine.Object.FindObjectOfType<CacheManagerUI>()?.lastUpdate?.items?.update_wheels > 0, "update stamps read"); Run("frames 2"); }
+                // The answer is waited for in frames, which run faster than a request when nothing else is loading.
+                void StampsRead() { Until(() => UnityEngine.Object.FindObjectOfType<CacheManagerUI>()?.lastUpdate?.items?.update_wheels > 0, "update stamps read", 30000); Run("frames 2"); }
                 StampsRead();
                 var stale = CacheManagerUI.requestCachePath + "stale";
                 Directory.CreateDirectory(CacheManagerUI.requestCachePath);
