@@ -181,6 +181,7 @@ help                this list";
                 case Camera x when x.enabled: sb.Append($" [fov {x.fieldOfView:0.#}]"); break;
                 case CanvasGroup x when x.enabled && x.alpha < 1: sb.Append($" [alpha {x.alpha:0.##}]"); break;
                 case Animator x when x.enabled && !string.IsNullOrEmpty(x.State): sb.Append($" [state {x.State}]"); break;
+                case AudioSource x: sb.Append(x.isPlaying ? $" [playing {x.clip.name}]" : " [stopped]"); break;
                 case Image x when x.enabled:
                     if (x.sprite != null && !string.IsNullOrEmpty(x.sprite.name)) sb.Append($" [image {x.sprite.name}]");
                     if (x.color.a < 1) sb.Append($" [alpha {x.color.a:0.##}]");
