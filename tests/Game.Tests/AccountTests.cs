@@ -32,7 +32,7 @@ namespace Game.Tests
         {
             const string ok = DialogPath + "/Buttons/Button(Clone)";
             Until(() => Find(ok)?.GetComponent<Button>().IsInteractable() == true, "dialog " + message);
-            Assert.Equal(message, TextAt(DialogPath + "/Message"));
+            Assert.Equal(LanguagesManager.GetString(message), TextAt(DialogPath + "/Message"));
             Run("click " + ok);
             Until(() => Find(DialogPath) == null, "dialog closed");
         }

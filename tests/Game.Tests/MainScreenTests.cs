@@ -39,7 +39,7 @@ namespace Game.Tests
             var sent = Server.Feedbacks.Skip(before).Single();
             Assert.Equal(("me@example.com", "Rims", "Great wheels", "1"), (sent.Email, sent.Topic, sent.Text, sent.SenderType));
             Assert.Contains("Device: stand-in device", sent.AppType);
-            Assert.Equal("#_Success", Find("Canvas/Dialogs/Dialog(Clone)/Message").GetComponent<Text>().text);
+            Assert.Equal(LanguagesManager.GetString("#_Success"), Find("Canvas/Dialogs/Dialog(Clone)/Message").GetComponent<Text>().text);
             Run("frames 15");
             Assert.Equal(0, panel.alpha);
             Assert.Equal("", Find("Canvas/FeedBackPanel/Text").GetComponent<InputField>().text);

@@ -18,7 +18,7 @@ namespace Game.Tests
         static string Look(Renderer r) => r.sharedMaterial.name.Replace(" (Instance)", "") + " " + Hex(r.sharedMaterial.color);
         /// <summary>Each wheel part's material and colour, by wheel and part name.</summary>
         static Dictionary<string, string> RimLooks() => RimParts().ToDictionary(p => p.transform.parent.parent.name + "/" + p.name, p => Look(p.GetComponent<Renderer>()));
-        static string Mode() => Find(Car + "ModeName").GetComponent<LangString>().nonLocalizedText;
+        static string Mode() => Find(Car + "ModeName").GetComponent<LangString>().text;
 
         static void Ready() => Until(() => Body().Length == 5 && Find("CarRoot/CarContainer").transform.GetChild(0).name == "25671(Clone)"
             && RimParts().Length == 28 && RimParts().Count(p => p.name == "Window") == 4, "the saved car with its rims");
@@ -39,7 +39,7 @@ namespace Game.Tests
             Run("frames 2", "restart");
             Ready();
             Assert.All(Body(), r => Assert.Equal("Chameleon #2040C0FF", Look(r)));
-            Assert.Equal("#_Chameleon", Mode());
+            Assert.Equal(LanguagesManager.GetString("#_Chameleon"), Mode());
             Run("click Canvas/CarPaintButton");
             Assert.Contains("FirstColorPicker [colour #2040C0FF]", HostCommands.Print(Find("Canvas/CarPaintPanel")));
         }
@@ -49,7 +49,7 @@ namespace Game.Tests
         {
             Ready();
             Run("click Canvas/CarPaintButton", $"click {Car}Textures/carbon");
-            Assert.Equal("#_Matte", Mode());
+            Assert.Equal(LanguagesManager.GetString("#_Matte"), Mode());
             var steps = new List<string>();
             for (var i = 0; i < 7; i++)
             {
@@ -57,10 +57,11 @@ namespace Game.Tests
                 Assert.Equal("carbon", Body()[0].sharedMaterial.mainTexture.name);
                 steps.Add(Body()[0].sharedMaterial.name + " " + Mode() + (Find(Car + "ColorButtons/SecondColorButton").activeSelf ? " 2" : ""));
             }
-            Assert.Equal(new[] { "Metal #_metallic", "Chameleon #_Chameleon 2", "Chrome #_Crome", "ChromeMatte #_CromeMatte", "Carbon #_Carbon", "Gloss #_Glosy", "Matte #_Matte" }, steps);
+            Assert.Equal(new[] { "Metal #_metallic", "Chameleon #_Chameleon 2", "Chrome #_Crome", "ChromeMatte #_CromeMatte", "Carbon #_Carbon", "Gloss #_Glosy", "Matte #_Matte" }
+                .Select(s => System.Text.RegularExpressions.Regex.Replace(s, "#_\\w+", k => LanguagesManager.GetString(k.Value))), steps);
             Run($"click {Car}ModeMinus", $"click {Car}ModeMinus");
             Assert.All(Body(), r => Assert.Equal("Carbon", r.sharedMaterial.name));
-            Assert.Equal("#_Carbon", Mode());
+            Assert.Equal(LanguagesManager.GetString("#_Carbon"), Mode());
             Run($"click {Car}Textures/NoTexture");
             Assert.Null(Body()[0].sharedMaterial.mainTexture);
         }
@@ -135,7 +136,7 @@ namespace Game.Tests
             Until(() => RimParts().Length == 28 && RimLooks().Count(kv => kv.Value == "Glossy #FF0000FF") == 4, "the written rim paint");
             Assert.All(RimLooks().Where(kv => kv.Value == "Glossy #FF0000FF"), kv => Assert.EndsWith("/Lip", kv.Key));
             Assert.All(Body(), r => Assert.Equal("ChromeMatte #11AA33FF", Look(r)));
-            Assert.Equal("#_CromeMatte", Mode());
+            Assert.Equal(LanguagesManager.GetString("#_CromeMatte"), Mode());
         }
     }
 }
