@@ -14,7 +14,7 @@ public class HostCommands
 @"frames N            run N frames (a frame is 1/30 s)
 wait PATH [N]       run frames until the object at PATH is active (at most N frames, 600 by default)
 print [PATH]        print the active objects (under PATH) with their texts, values, material colours, animator states and transforms
-click PATH          click the button at PATH
+click PATH          click the button at PATH (any other object there gets a finger's tap)
 slider PATH VALUE   set the slider at PATH
 toggle PATH on|off  set the toggle at PATH
 input PATH TEXT     type TEXT into the input field at PATH and end the edit
@@ -64,8 +64,8 @@ help                this list";
                 break;
             case "print": output.Write(Print(a.Length > 1 ? Find(a[1]) : null)); break;
             case "click":
-                var b = Get<Button>(a[1]);
-                if (!b.Press()) output.WriteLine("! not clickable: " + a[1]);
+                var b = Find(a[1]).GetComponent<Button>();
+                if (!(b != null ? b.Press() : UnityEngine.EventSystems.EventSystem.Tap(Find(a[1])))) output.WriteLine("! not clickable: " + a[1]);
                 Engine.RunFrame(); break;
             case "slider": Get<Slider>(a[1]).value = Float(a[2]); Engine.RunFrame(); break;
             case "toggle": Get<Toggle>(a[1]).isOn = a[2] == "on"; Engine.RunFrame(); break;
