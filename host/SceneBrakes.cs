@@ -1,7 +1,6 @@
 // The host's code standing in for the engine's scene files: the brakes job (the current brakes card, the brakes painter with its colour picker, the switcher and the close-up).
 using uCPf;
 using UnityEngine;
-using UnityEngine.XR.iOS;
 
 public static partial class GameScenes
 {
@@ -46,8 +45,6 @@ public static partial class GameScenes
         sw.activateObj = new[] { panel.gameObject };
         var rot = Object.FindObjectOfType<Rotation>();
         rot.TransparentDiskMaterial = Mat("TransparentDisk", Color.white);
-        rot.MovingCurve = rot.RotatingCurve = rot.MovingExitCurve = rot.RotatingExitCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
-        rot.enableArScript = Add<EnableAd>(Hidden(Obj("EnableAd", null)));
         sw.Enabled.AddListener(() => rot.SetDiskObserveBrakes(true));
         sw.Disabled.AddListener(() => rot.SetDiskObserveBrakes(false));
         rc.instalDisks.EnableNewBrakes = true;
