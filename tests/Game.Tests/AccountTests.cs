@@ -19,7 +19,7 @@ namespace Game.Tests
             Console.SetOut(TextWriter.Synchronized(printed));
             Until(() => Find(U + "AuthPanel")?.activeInHierarchy == true, "the sign-in form");
         }
-        public new void Dispose() { base.Dispose(); Console.SetOut(console); }
+        public override void Dispose() { base.Dispose(); Console.SetOut(console); }
 
         protected string Printed => printed.ToString();
         protected static string Token => PlayerPrefs.GetString("AccessToken");

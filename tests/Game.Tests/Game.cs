@@ -42,6 +42,6 @@ namespace Game.Tests
         /// <summary>Runs frames until the condition holds; fails the test if it never does.</summary>
         protected static void Until(Func<bool> done, string what, int frames = 3000) => Assert.True(Engine.RunUntil(done, frames), "never happened: " + what);
 
-        public void Dispose() => Engine.Reset();
+        public virtual void Dispose() => Engine.Reset();
     }
 }
