@@ -99,7 +99,7 @@ public static partial class GameScenes
         Btn("CloseButton", sub.transform, "Close", panel.Hide);
         Add<DisableButtons>(Btn("RestoreButton", sub.transform, "Restore", purchaser.RestorePurchasesButton).gameObject);
         var b = Btn("NoAdsButton", buttons, "No ads", panel.Show);
-        Add<ButtonNoAdsTurnOff>(b.gameObject).disableNoAdsSprite = Sprite.Create(Tex("NoAdsBought"), new Rect(0, 0, 4, 4), Vector2.zero);
+        Add<ButtonNoAdsTurnOff>(b.gameObject).disableNoAdsSprite = Blank("NoAdsBought");
     }
 
     static CanvasGroup Fade(GameObject go, bool shown)

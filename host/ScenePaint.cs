@@ -72,6 +72,4 @@ public static partial class GameScenes
         p.onValueChanged.AddListener(changed);
         return p;
     }
-
-    static Sprite Blank(string name) => Sprite.Create(Tex(name), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
 }

@@ -119,17 +119,6 @@ namespace ApiServer
             }
         }
 
-        /// <summary>Marks one order (the order_id in the AddOrder answer) as paid.</summary>
-        public bool MarkOrderPaid(int orderId)
-        {
-            lock (gate)
-            {
-                Order o = orders.Find(x => x.Id == orderId);
-                if (o != null) o.Paid = true;
-                return o != null;
-            }
-        }
-
         /// <summary>Registers (or re-signs in) a user directly and returns a fresh access token.</summary>
         public string AddUser(string email, string password)
         {
@@ -290,7 +279,7 @@ namespace ApiServer
                     if ((u = UserOf(a)) == null) return Err(BadToken, "Invalid token");
                     if (u.Cars.RemoveAll(c => c["ucar_id"] == Str(a, "ucar_id")) == 0) return Err(NotFound, "Unknown ucar_id");
                     return Ok(new JsonObject { ["id"] = Arg(a, "ucar_id") });
-                // purchases: an order stays unpaid until a test marks it paid (MarkOrdersPaid / MarkOrderPaid)
+                // purchases: an order stays unpaid until a test marks it paid (MarkOrdersPaid)
                 case "addorder":
                     if ((u = UserOf(a)) == null) return Err(BadToken, "Invalid token");
                     var order = new Order { Id = nextOrder++, UserId = u.Id, ProductId = Arg(a, "productId"),

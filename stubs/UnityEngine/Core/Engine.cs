@@ -23,8 +23,6 @@ namespace UnityEngine
         internal static readonly Scene DontDestroyScene = new Scene("DontDestroyOnLoad", -1);
         /// <summary>Seconds of game time each frame advances.</summary>
         public static float FrameTime = 1f / 30f;
-        /// <summary>Runs after each frame; the host prints or checks state here.</summary>
-        public static event Action FrameEnded;
 
         internal static void Register(GameObject g) => objects.Add(g);
         internal static void Unregister(GameObject g) => objects.Remove(g);
@@ -211,7 +209,6 @@ namespace UnityEngine
             started.RemoveWhere(c => c.destroyed);
             Input.EndFrame();
             Time.Advance(FrameTime);
-            FrameEnded?.Invoke();
         }
         /// <summary>Runs n frames.</summary>
         public static void Run(int frames) { for (var i = 0; i < frames; i++) RunFrame(); }
@@ -271,12 +268,8 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime => Engine.FrameTime * timeScale;
-        public static float unscaledDeltaTime => Engine.FrameTime;
-        public static float unscaledTime => time;
-        public static float realtimeSinceStartup => time;
         public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1;
-        public static float smoothDeltaTime => deltaTime;
         public static int frameCount { get; private set; }
         public static float timeSinceLevelLoad => time - levelLoadTime;
         internal static float levelLoadTime;

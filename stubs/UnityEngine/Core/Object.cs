@@ -8,7 +8,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, NotEditable = 8, HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Object
@@ -17,7 +16,6 @@ namespace UnityEngine
         readonly int id = nextId++;
         string objName;
         internal bool destroyed;
-        public HideFlags hideFlags;
         public virtual string name { get => objName; set => objName = value; }
         public int GetInstanceID() => id;
         public override int GetHashCode() => id;
@@ -160,7 +158,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -182,7 +179,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() => Engine.CancelLater(this, null);
         public void CancelInvoke(string method) => Engine.CancelLater(this, method);
-        public bool IsInvoking(string method) => Engine.IsLater(this, method);
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -285,7 +281,6 @@ namespace UnityEngine
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshFilter>(); g.AddComponent<MeshRenderer>(); return g; }
 
         internal void DestroyTree()
         {
@@ -339,8 +334,6 @@ namespace UnityEngine
             return copy;
         }
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum LogType { Error, Assert, Warning, Log, Exception }
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         internal static event Application.LogCallback Logged;
         static void Write(LogType t, object m, string trace = "")
         {
@@ -31,13 +30,10 @@ namespace UnityEngine
         public static void LogException(Exception e, Object ctx) => LogException(e);
         public static void Assert(bool c, object m = null) { if (!c) Write(LogType.Assert, m ?? "Assertion failed"); }
         public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void Break() { }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Icelandic = 19, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -46,14 +42,9 @@ namespace UnityEngine
         public static RuntimePlatform platform = Enum.TryParse<RuntimePlatform>(Environment.GetEnvironmentVariable("GAME_PLATFORM"), out var p) ? p : RuntimePlatform.IPhonePlayer;
         public static bool isEditor => platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.Android;
         public static string version = "1.0";
-        public static string productName = "CarConfigurator";
         public static string identifier = "com.example.carconfigurator";
-        public static int targetFrameRate = 30;
-        public static bool runInBackground;
         public static SystemLanguage systemLanguage = SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         /// <summary>Setting GAME_DATA_DIR names the folder; by default one under the system temp folder.</summary>
         public static string persistentDataPath
         {
@@ -65,17 +56,12 @@ namespace UnityEngine
                 return d;
             }
         }
-        public static string temporaryCachePath { get { var d = Path.Combine(persistentDataPath, "tmp"); Directory.CreateDirectory(d); return d; } }
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static event LogCallback logMessageReceived { add => Debug.Logged += value; remove => Debug.Logged -= value; }
         /// <summary>The one legacy handler: registering replaces it, null removes it.</summary>
         public static void RegisterLogCallback(LogCallback cb) { Debug.Logged -= legacy; legacy = cb; Debug.Logged += cb; }
         static LogCallback legacy;
         public static void OpenURL(string url) => Console.WriteLine($"[native] openURL(\"{url}\")");
         public static void ExternalEval(string script) => Console.WriteLine($"[native] externalEval(\"{script}\")");
-        public static bool Quitting { get; private set; }
-        public static void Quit() { Quitting = true; Console.WriteLine("[native] quit()"); }
+        public static void Quit() => Console.WriteLine("[native] quit()");
     }
 
     /// <summary>Preferences kept in a file under persistentDataPath, written on Save and at every change.</summary>
@@ -110,8 +96,6 @@ namespace UnityEngine
         public static void DeleteKey(string k) { if (V.Remove(k)) Save(); }
         public static void DeleteAll() { V.Clear(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, System.Text.Json.JsonSerializer.Serialize(V));
-        /// <summary>The keys held, for the developer tools.</summary>
-        public static IEnumerable<string> Keys => V.Keys.ToList();
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -127,7 +111,7 @@ namespace UnityEngine
     }
     public struct Touch
     {
-        public int fingerId; public Vector2 position, deltaPosition, rawPosition; public float deltaTime, pressure, maximumPossiblePressure; public int tapCount; public TouchPhase phase;
+        public int fingerId, tapCount; public Vector2 position, deltaPosition; public float deltaTime; public TouchPhase phase;
     }
 
     /// <summary>Input as the host sets it: keys, mouse and touches for the coming frame.</summary>
@@ -138,7 +122,6 @@ namespace UnityEngine
         public static Vector3 mousePosition;
         public static DeviceOrientation deviceOrientation = DeviceOrientation.Portrait;
         public static bool touchPressureSupported => false;
-        public static bool multiTouchEnabled = true;
         public static int touchCount => touchList.Length;
         public static Touch[] touches => touchList.ToArray();
         public static Touch GetTouch(int i) => touchList[i];
@@ -152,7 +135,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
         public static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0;
-        public static float GetAxisRaw(string name) => GetAxis(name);
 
         /// <summary>Host: a key goes down (held until Release).</summary>
         public static void Press(KeyCode k) { if (held.Add(k)) down.Add(k); }
@@ -164,23 +146,14 @@ namespace UnityEngine
         internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); touchList = new Touch[0]; axes.Clear(); }
     }
 
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
     public static class Screen
     {
         public static int width = 1080, height = 1920;
-        public static float dpi = 326;
-        public static ScreenOrientation orientation = ScreenOrientation.Portrait;
-        public static bool autorotateToPortrait, autorotateToLandscapeLeft, autorotateToLandscapeRight, autorotateToPortraitUpsideDown;
-        public static int sleepTimeout;
-        public static Rect safeArea => new Rect(0, 0, width, height);
     }
-    public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
     public static class SystemInfo
     {
         public static string deviceModel => "stand-in device";
-        public static string deviceName => "stand-in";
-        public static string deviceUniqueIdentifier => "00000000-0000-0000-0000-000000000000";
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static int systemMemorySize => 4096;
         public static int graphicsMemorySize => 1024;
@@ -201,7 +174,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponentAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
-    public static class Gizmos { public static Color color; public static void DrawLine(Vector3 a, Vector3 b) { } public static void DrawWireSphere(Vector3 c, float r) { } public static void DrawSphere(Vector3 c, float r) { } public static void DrawWireCube(Vector3 c, Vector3 s) { } }
 }
 namespace UnityEngine.Serialization
 {

@@ -27,9 +27,7 @@ namespace UnityEngine.SceneManagement
         public string name { get; }
         public int buildIndex { get; }
         internal Scene(string name, int index) { this.name = name; buildIndex = index; }
-        public bool isLoaded => SceneManager.GetActiveScene().buildIndex == buildIndex && buildIndex >= 0;
         public bool IsValid() => name != null;
-        public GameObject[] GetRootGameObjects() { var me = this; return Engine.Roots.Where(g => g.scene == me).ToArray(); }
         public static bool operator ==(Scene a, Scene b) => a.name == b.name && a.buildIndex == b.buildIndex;
         public static bool operator !=(Scene a, Scene b) => !(a == b);
         public override bool Equals(object o) => o is Scene s && s == this;
@@ -42,7 +40,6 @@ namespace UnityEngine.SceneManagement
         static Scene active;
         static readonly List<(int index, AsyncOperation op, int framesLeft)> pending = new List<(int, AsyncOperation, int)>();
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCountInBuildSettings => scenes.Count;
 
         /// <summary>Host: adds a scene to the build list; its builder creates the scene's objects in code.</summary>
         public static void Register(string name, Action build) => scenes.Add((name, build));

@@ -31,15 +31,11 @@ namespace UnityEngine
     public sealed class MeshFilter : Component { public Mesh sharedMesh; }
     public sealed class ReflectionProbe : Behaviour { }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     public class Camera : Behaviour
     {
         public float fieldOfView = 60, orthographicSize = 5, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
         public bool orthographic;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor = Color.black;
-        public int cullingMask = -1;
-        public RenderTexture targetTexture;
         /// <summary>The first enabled camera tagged "MainCamera" in the loaded scenes.</summary>
         public static Camera main => FindObjectsOfType(typeof(Camera)).Cast<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
         public float aspect => (float)Screen.width / Screen.height;
@@ -63,19 +59,12 @@ namespace UnityEngine
             return new Ray(o, orthographic ? transform.forward : o - transform.position);
         }
         public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
-        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
         public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
         public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
         public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * Screen.width, p.y * Screen.height, p.z);
     }
 
     public class RuntimeAnimatorController : Object { }
-    public struct AnimatorStateInfo
-    {
-        readonly string state;
-        internal AnimatorStateInfo(string state) { this.state = state; }
-        public bool IsName(string name) => state != null && (name == state || name.EndsWith("." + state));
-    }
     /// <summary>States come from the asset (the first is current); Play switches at once. Parameters keep their values.</summary>
     public class Animator : Behaviour
     {
@@ -84,26 +73,20 @@ namespace UnityEngine
         readonly List<string> names = new List<string>();
         readonly List<object> values = new List<object>();
         public float speed = 1;
-        public RuntimeAnimatorController runtimeAnimatorController;
 
         public void Play(string state, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             if (states.Count > 0 && !states.Contains(state)) { Debug.LogWarning($"Animator {name}: no state {state}"); return; }
             current = state;
         }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo(State);
         /// <summary>Host: the current state's name.</summary>
         public string State => current ?? states.FirstOrDefault();
         void Set(string n, object v) { var i = names.IndexOf(n); if (i < 0) { names.Add(n); values.Add(v); } else values[i] = v; }
         T Get<T>(string n) { var i = names.IndexOf(n); return i >= 0 && values[i] is T t ? t : default; }
         public void SetBool(string n, bool v) => Set(n, v);
-        public bool GetBool(string n) => Get<bool>(n);
-        public void SetTrigger(string n) => Set(n, true);
-        public void ResetTrigger(string n) => Set(n, false);
         public void SetFloat(string n, float v) => Set(n, v);
         public float GetFloat(string n) => Get<float>(n);
         public void SetInteger(string n, int v) => Set(n, v);
-        public int GetInteger(string n) => Get<int>(n);
     }
 
     public struct Keyframe
@@ -116,7 +99,6 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) { var s = (v1 - v0) / (t1 - t0); return new AnimationCurve(new Keyframe(t0, v0, s, s), new Keyframe(t1, v1, s, s)); }
         public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
         /// <summary>Hermite interpolation between keys; clamped outside them.</summary>
         public float Evaluate(float t)
@@ -139,15 +121,12 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1;
         public bool loop, mute;
         bool playing; float start, paused;
         public float time { get => playing ? Time.time - start : paused; set { paused = value; start = Time.time - value; } }
         public bool isPlaying => playing && clip != null && (loop || Time.time - start < clip.length);
         public void Play() { if (clip == null) return; start = Time.time - paused; paused = 0; playing = true; }
         public void Stop() { playing = false; paused = 0; }
-        public void Pause() { if (playing) paused = time; playing = false; }
-        public void UnPause() => Play();
     }
 
     public class Collider : Component

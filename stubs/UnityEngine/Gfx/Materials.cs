@@ -56,8 +56,6 @@ namespace UnityEngine
         /// <summary>What SetColor stored; white for a colour the shader declares but nobody set, clear for one it lacks.</summary>
         public Color GetColor(string n) => props.TryGetValue(n, out var v) && v is Vector4 c ? c : HasProperty(n) ? Color.white : Color.clear;
         public Color GetColor(int id) => GetColor(Shader.NameOf(id));
-        public void SetVector(string n, Vector4 v) => props[n] = v;
-        public Vector4 GetVector(string n) => props.TryGetValue(n, out var v) && v is Vector4 c ? c : Vector4.zero;
         public void SetTexture(string n, Texture t) => props[n] = t;
         public Texture GetTexture(string n) => props.TryGetValue(n, out var v) ? v as Texture : null;
         public void SetFloat(string n, float f) => props[n] = f;
@@ -65,14 +63,11 @@ namespace UnityEngine
         public void SetInt(string n, int i) => SetFloat(n, i);
         public int GetInt(string n) => (int)GetFloat(n);
         public void EnableKeyword(string k) => keywords.Add(k);
-        public void DisableKeyword(string k) => keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => keywords.Contains(k);
         public void CopyPropertiesFromMaterial(Material m) { props = new Dictionary<string, object>(m.props); keywords = new HashSet<string>(m.keywords); }
         public bool SetPass(int pass) => true;
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
     public enum SpriteMeshType { FullRect, Tight }
 
@@ -80,7 +75,6 @@ namespace UnityEngine
     {
         public int width { get; internal set; }
         public int height { get; internal set; }
-        public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode;
     }
 
@@ -99,9 +93,6 @@ namespace UnityEngine
             int W(int v, int n) => wrapMode == TextureWrapMode.Repeat ? (v % n + n) % n : Mathf.Clamp(v, 0, n - 1);
             return W(y, height) * width + W(x, width);
         }
-        public Color GetPixel(int x, int y) => px.Length == 0 ? Color.clear : px[At(x, y)];
-        public void SetPixel(int x, int y, Color c) { if (px.Length == 0) return; px[At(x, y)] = c; png = null; }
-        public Color[] GetPixels() => (Color[])px.Clone();
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length != px.Length) throw new ArgumentException("SetPixels: the array size does not match the texture");
@@ -181,7 +172,6 @@ namespace UnityEngine
         public static string[] names = { "Very Low", "Low", "Medium", "High", "user Low", "user High" };
         static int level = 5;
         public static ColorSpace activeColorSpace = ColorSpace.Gamma;
-        public static int antiAliasing;
         public static int GetQualityLevel() => Math.Min(level, names.Length - 1);
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Mathf.Clamp(index, 0, names.Length - 1);
     }

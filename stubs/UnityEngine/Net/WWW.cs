@@ -106,7 +106,6 @@ namespace UnityEngine
         public string error => job.done ? job.error : null;
         public string text => job.text;
         public byte[] bytes => job.done ? job.data : new byte[0];
-        public Dictionary<string, string> responseHeaders => job.done ? job.headers : new Dictionary<string, string>();
         /// <summary>A texture from the downloaded image, made once.</summary>
         public Texture2D texture { get { if (tex == null) { tex = new Texture2D(2, 2); tex.LoadImage(bytes); } return tex; } }
         public void LoadImageIntoTexture(Texture2D t) => t.LoadImage(bytes);

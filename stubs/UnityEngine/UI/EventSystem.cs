@@ -97,17 +97,5 @@ namespace UnityEngine.EventSystems
             if (press != null && press == Handler<IPointerClickHandler>(go)) Send<IPointerClickHandler>(press, h => h.OnPointerClick(e));
             return true;
         }
-        /// <summary>Host: a finger goes down on the object at one screen point and drags to another in even steps (no click follows).</summary>
-        public static bool Drag(GameObject go, Vector2 from, Vector2 to, int steps = 5)
-        {
-            if (!Reachable(go)) return false;
-            var e = new PointerEventData(current) { position = from };
-            Send<IPointerDownHandler>(Handler<IPointerDownHandler>(go), h => h.OnPointerDown(e));
-            var drag = Handler<IDragHandler>(go);
-            Send<IBeginDragHandler>(drag, h => h.OnBeginDrag(e));
-            for (var i = 1; i <= steps; i++) { e.position = Vector2.Lerp(from, to, (float)i / steps); Send<IDragHandler>(drag, h => h.OnDrag(e)); }
-            Send<IEndDragHandler>(drag, h => h.OnEndDrag(e));
-            return true;
-        }
     }
 }
