@@ -12,7 +12,7 @@ public static partial class GameScenes
 
         // The four wheels that carry the rims and tyres; instalDisksScena2 moves them onto the car's brakes (tags FL..BR).
         // The right ones are turned round, so "left" pushes each wheel out and they roll one way.
-        foreach (var w in WheelHelper.WheelName)
+        foreach (var w in System.Enum.GetNames(typeof(WheelHelper.CarWheels)))
             Obj(w, rc.instalDisks.transform).transform.localEulerAngles = new Vector3(0, w[1] == 'R' ? 180 : 0, 0);
 
         // The diameter filter stepper: "∞" (15, no filter) up to 24.

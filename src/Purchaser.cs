@@ -49,21 +49,21 @@ public class Purchaser : Singleton<Purchaser>
 
     public void _SaveNoAds(int state)
     {
-        StreamWriter streamWriter = File.CreateText(Application.persistentDataPath + "/noads");
+        StreamWriter streamWriter = File.CreateText(Application.persistentDataPath + "noads");
         streamWriter.WriteLine(state);
         streamWriter.Close();
     }
 
     public int _GetNoAds()
     {
-        string text = File.ReadAllText(Application.persistentDataPath + "/noads");
+        string text = File.ReadAllText(Application.persistentDataPath + "noads");
         int.TryParse(text, out var result);
         return result;
     }
 
     public bool _HasNoAds()
     {
-        return File.Exists(Application.persistentDataPath + "/noads");
+        return File.Exists(Application.persistentDataPath + "noads");
     }
 
     private void Start()

@@ -2,7 +2,8 @@ using UnityEngine;
 
 public class WheelHelper
 {
-    public static string[] WheelName = new string[] {"FL", "FR", "BL", "BR"};
+    public enum CarWheels { FL, FR, BL, BR }
+    private static string[] WheelName = new string[] {"FL", "FR", "BL", "BR"};
     private static GameObject[] Wheels = new GameObject[4];
 
     //since all wheels are same, we can just find this ones every frame

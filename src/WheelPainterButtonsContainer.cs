@@ -11,8 +11,6 @@ public class WheelPainterButtonsContainer : MonoBehaviour
 
     void Awake()
     {
-        if (Buttons.Count == 0)
-            Buttons.AddRange(GetComponentsInChildren<WheelPainterButton>(true));
         foreach (WheelPainterButton button in Buttons)
             button.Container = this;
     }

@@ -159,10 +159,10 @@ public class instalDisksScena2 : MonoBehaviour
 
 		GameObject[] wheels = WheelHelper.FindWheels();
 
-		FL = wheels[System.Array.IndexOf(WheelHelper.WheelName, "FL")];
-		FR = wheels[System.Array.IndexOf(WheelHelper.WheelName, "FR")];
-		BL = wheels[System.Array.IndexOf(WheelHelper.WheelName, "BL")];
-		BR = wheels[System.Array.IndexOf(WheelHelper.WheelName, "BR")];
+		FL = wheels[(int)WheelHelper.CarWheels.FL];
+		FR = wheels[(int)WheelHelper.CarWheels.FR];
+		BL = wheels[(int)WheelHelper.CarWheels.BL];
+		BR = wheels[(int)WheelHelper.CarWheels.BR];
 
 		if (PlayerPrefs.HasKey("saveViletBack"))
 		{

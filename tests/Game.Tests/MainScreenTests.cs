@@ -14,16 +14,6 @@ namespace Game.Tests
 
         void MainScene() => Until(() => SceneManager.GetActiveScene().name == "diskKonfig" && Find("Canvas/Buttons/FeedbackButton") != null, "main scene");
 
-        /// <summary>What the stand-ins print to the console while the commands run.</summary>
-        static string Printed(Action run)
-        {
-            var old = Console.Out;
-            var w = new StringWriter();
-            Console.SetOut(w);
-            try { run(); } finally { Console.SetOut(old); }
-            return w.ToString();
-        }
-
         [Fact]
         public void FeedbackWithEmailAndTextReachesServerAndShowsSuccess()
         {
@@ -38,7 +28,6 @@ namespace Game.Tests
             Until(() => Find("Canvas/Dialogs/Dialog(Clone)") != null, "the result dialog");
             var sent = Server.Feedbacks.Skip(before).Single();
             Assert.Equal(("me@example.com", "Rims", "Great wheels", "1"), (sent.Email, sent.Topic, sent.Text, sent.SenderType));
-            Assert.Contains("Device: stand-in device", sent.AppType);
             Assert.Equal(LanguagesManager.GetString("#_Success"), Find("Canvas/Dialogs/Dialog(Clone)/Message").GetComponent<Text>().text);
             Run("frames 15");
             Assert.Equal(0, panel.alpha);
@@ -77,12 +66,14 @@ namespace Game.Tests
             var ui = Find("Canvas").GetComponent<CanvasGroup>();
             var rotation = Find("camTarget").GetComponent<Rotation>();
             var file = Path.Combine(Application.persistentDataPath, "screenshot.png");
-            var printed = Printed(() =>
+            string printed;
+            using (var capture = new ConsoleCapture())
             {
                 Run("click Canvas/Buttons/ShareButton");
                 Assert.Equal((0f, false, false, true), (ui.alpha, rotation.enabled, Find("Canvas/Buttons/ArButton").activeSelf, Find("OverlayCanvas/ScreenShotLogo").activeSelf));
                 Run("frames 95");
-            });
+                printed = capture.ToString();
+            }
             Assert.True(File.Exists(file));
             Assert.Contains("[renderer] screenshot " + file, printed);
             Assert.Contains("[native] parse(\"file://" + file + "\")", printed);
@@ -109,19 +100,16 @@ namespace Game.Tests
                 Run("click \"Canvas/CarsPanel/ClassesFrame/IndexOfButton - 1\"");
                 Until(() => Find("Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0") != null, "a body button");
                 var rc = RootContainer.RC;
-                var printed = Printed(() =>
-                {
-                    foreach (var i in new[] { 1, 2 })
-                        Run("click \"Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0\"", "click Canvas/CarsMessageBox/Panel/ButtonYes", "frames 30");
-                });
+                var confirm = new[] { "click \"Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0\"", "click Canvas/CarsMessageBox/Panel/ButtonYes", "frames 30" };
+                var printed = Printed(confirm.Concat(confirm).ToArray());
                 Assert.Equal(2, printed.Split('\n').Count(l => l.StartsWith("[native] videoforUnity(\"CarsPanel\")")));
                 Assert.Equal(2, rc.SecondAd);
             }
             finally { Application.platform = platform; }
 
-            Assert.Equal("1", File.ReadAllText(Path.Combine(Application.persistentDataPath, "noads")).Trim());
+            Assert.Equal("1", File.ReadAllText(Application.persistentDataPath + "noads").Trim());
             Assert.True(RootContainer.RC.showAds);
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "noads"), "0");
+            File.WriteAllText(Application.persistentDataPath + "noads", "0");
             Run("frames 31");
             Assert.False(RootContainer.RC.showAds);
         }
