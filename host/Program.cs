@@ -1,7 +1,6 @@
 // The host, "the start": stands in for the engine's player and the native app around the game.
-// It starts the server stand-in on GAME_SERVER_URL (unless given --no-server, for a server already
-// running there), registers the two scenes, loads the first and reads typed commands, one a line,
-// until the end of input.
+// It starts the server stand-in on GAME_SERVER_URL, registers the two scenes, loads the first and
+// reads typed commands, one a line, until the end of input.
 using System;
 using UnityEngine;
 
@@ -9,12 +8,8 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        ApiServer.Server server = null;
-        if (Array.IndexOf(args, "--no-server") < 0)
-        {
-            server = ApiServer.Server.Start(Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:5080/");
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
-        }
+        var server = ApiServer.Server.Start(null);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
         var host = new HostCommands(Console.Out);
         host.Start();
         string line;
@@ -23,7 +18,7 @@ public static class Program
             try { host.Run(line); }
             catch (Exception e) { Console.WriteLine("! " + e.Message); }
         }
-        server?.Stop();
+        server.Stop();
         return 0;
     }
 }

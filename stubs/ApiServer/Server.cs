@@ -12,7 +12,6 @@ using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace ApiServer
@@ -45,8 +44,6 @@ namespace ApiServer
         public readonly List<Feedback> Feedbacks = new List<Feedback>();
         /// <summary>Mails the server "sent" (recovery codes, new passwords), as "to: text"; each is also printed.</summary>
         public readonly List<string> Outbox = new List<string>();
-        /// <summary>Print one line per request (on when run alone).</summary>
-        public bool LogRequests;
 
         static readonly JsonSerializerOptions JsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         readonly object gate = new object();
@@ -78,9 +75,6 @@ namespace ApiServer
             var s = new Server { DataDir = Path.GetFullPath(dataDir ?? DefaultDataDir()), Url = "http://" + uri.Host + ":" + port + "/" };
             s.Catalog = new Catalog(s.DataDir);
             s.blankPng = File.ReadAllBytes(Path.Combine(s.DataDir, "blank.png"));
-            foreach (string f in Directory.GetFiles(Path.Combine(s.DataDir, "storage"), "*", SearchOption.AllDirectories))
-                if (!f.EndsWith(".json") && new FileInfo(f).Length % 16 == 0)
-                    Console.Error.WriteLine("[server] warning: " + f + " is a multiple of 16 bytes long; the game would take it for an encrypted bundle");
             s.listener = new HttpListener();
             s.listener.Prefixes.Add(s.Url);
             s.listener.Start();
@@ -163,8 +157,6 @@ namespace ApiServer
                     body = Encoding.UTF8.GetBytes(json);
                 }
                 else body = ReadFile(path, out type, out status);
-                if (LogRequests)
-                    Console.WriteLine("[server] " + ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery + " -> " + status + ", " + body.Length + " bytes");
                 rs.StatusCode = status;
                 rs.ContentType = type;
                 rs.ContentLength64 = body.Length;
@@ -295,9 +287,8 @@ namespace ApiServer
         }
 
         // ---- accounts
-        /// <summary>The game sends the password as its lower-case MD5 hex with ishash=1; a plain one is hashed here.</summary>
-        static string PasswordOf(Dictionary<string, string> a) =>
-            Str(a, "ishash") == "1" ? Str(a, "password").ToLowerInvariant() : Md5(Str(a, "password"));
+        /// <summary>The game sends the password as its lower-case MD5 hex (with ishash=1).</summary>
+        static string PasswordOf(Dictionary<string, string> a) => Str(a, "password").ToLowerInvariant();
         static string Md5(string s) => Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(s)));
         static string Now() => DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         User UserOf(Dictionary<string, string> a) => tokens.TryGetValue(Str(a, "token"), out User u) ? u : null;
@@ -400,23 +391,6 @@ namespace ApiServer
             Console.WriteLine("[server] feedback #" + Feedbacks.Count + " from " + f.Email + " (sendertype " + f.SenderType + "; " + f.AppType + "): ["
                 + f.Topic + "] " + f.Text);
             return Ok(new JsonObject { ["id"] = Feedbacks.Count });
-        }
-    }
-
-    static class Program
-    {
-        /// <summary>Runs alone: listens on GAME_SERVER_URL (default http://127.0.0.1:5080/) until Ctrl+C.</summary>
-        static void Main()
-        {
-            using (Server s = Server.Start(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
-            {
-                s.LogRequests = true;
-                Console.WriteLine("[server] game server stand-in on " + s.Url + " (data " + s.DataDir + "); Ctrl+C stops it");
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (o, e) => { e.Cancel = true; stop.Set(); };
-                AppDomain.CurrentDomain.ProcessExit += (o, e) => stop.Set();
-                stop.Wait();
-            }
         }
     }
 }
