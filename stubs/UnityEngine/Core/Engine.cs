@@ -15,7 +15,7 @@ namespace UnityEngine
         static readonly List<Component> behaviours = new List<Component>();
         static readonly HashSet<Component> started = new HashSet<Component>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(float at, int frame, Action act, object owner, string name)> later = new List<(float, int, Action, object, string)>();
+        static readonly List<(float at, int frame, Action act)> later = new List<(float, int, Action)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static int deferDepth;
         static readonly List<GameObject> deferred = new List<GameObject>();
@@ -186,9 +186,7 @@ namespace UnityEngine
         }
 
         /// <summary>Runs act at the end of the first frame after delay; thisFrame lets a zero delay end with the current frame (Destroy).</summary>
-        internal static void Later(float delay, Action act, object owner = null, string name = null, bool thisFrame = false) => later.Add((Time.time + delay, Time.frameCount - (thisFrame ? 1 : 0), act, owner, name));
-        internal static void CancelLater(object owner, string name) => later.RemoveAll(l => ReferenceEquals(l.owner, owner) && (name == null || l.name == name));
-        internal static bool IsLater(object owner, string name) => later.Any(l => ReferenceEquals(l.owner, owner) && l.name == name);
+        internal static void Later(float delay, Action act, bool thisFrame = false) => later.Add((Time.time + delay, Time.frameCount - (thisFrame ? 1 : 0), act));
 
         static bool Live(Component c) => !c.destroyed && c.go != null && c.go.activeInHierarchy && !c.go.IsAsset && (!(c is Behaviour b) || b.enabled);
 

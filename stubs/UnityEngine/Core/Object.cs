@@ -170,16 +170,7 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator e) => Engine.StopCoroutine(this, e);
         public void StopCoroutine(string method) => Engine.StopCoroutines(this, method);
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
-        public void Invoke(string method, float time) => Engine.Later(time, () => { if (Alive(this)) Engine.Send(this, method); }, this, method);
-        public void InvokeRepeating(string method, float time, float rate)
-        {
-            Action tick = null;
-            tick = () => { if (!Alive(this)) return; Engine.Send(this, method); Engine.Later(rate, tick, this, method); };
-            Engine.Later(time, tick, this, method);
-        }
-        public void CancelInvoke() => Engine.CancelLater(this, null);
-        public void CancelInvoke(string method) => Engine.CancelLater(this, method);
-        public static void print(object message) => Debug.Log(message);
+        public void Invoke(string method, float time) => Engine.Later(time, () => { if (Alive(this)) Engine.Send(this, method); });
     }
 
     public class GameObject : Object

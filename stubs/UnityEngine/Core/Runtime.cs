@@ -29,7 +29,6 @@ namespace UnityEngine
         public static void LogException(Exception e) => Write(LogType.Exception, e, e?.StackTrace);
         public static void LogException(Exception e, Object ctx) => LogException(e);
         public static void Assert(bool c, object m = null) { if (!c) Write(LogType.Assert, m ?? "Assertion failed"); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
@@ -42,8 +41,6 @@ namespace UnityEngine
         public static RuntimePlatform platform = Enum.TryParse<RuntimePlatform>(Environment.GetEnvironmentVariable("GAME_PLATFORM"), out var p) ? p : RuntimePlatform.IPhonePlayer;
         public static bool isEditor => platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor;
         public static bool isPlaying => true;
-        public static string version = "1.0";
-        public static string identifier = "com.example.carconfigurator";
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         /// <summary>Setting GAME_DATA_DIR names the folder; by default one under the system temp folder.</summary>
         public static string persistentDataPath

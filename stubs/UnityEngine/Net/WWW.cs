@@ -15,17 +15,14 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         readonly CancellationTokenSource cts = new CancellationTokenSource();
-        volatile bool aborted;
         internal volatile bool done;
         internal volatile int received;
-        internal long length = -1, code;
+        internal long length = -1;
         internal byte[] data = new byte[0];
         internal string error;
-        internal readonly Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-        internal HttpJob(string url, string method, byte[] body, IEnumerable<KeyValuePair<string, string>> reqHeaders, int timeout = 0)
+        internal HttpJob(string url, string method, byte[] body, IEnumerable<KeyValuePair<string, string>> reqHeaders)
         {
-            if (timeout > 0) cts.CancelAfter(timeout * 1000);
             var hs = reqHeaders?.ToList() ?? new List<KeyValuePair<string, string>>();
             Task.Run(() => Run(url ?? "", method, body, hs));
         }
@@ -57,9 +54,6 @@ namespace UnityEngine
                     if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null)
                     { msg.Content.Headers.Remove(h.Key); msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
                 using var resp = await client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, cts.Token);
-                code = (int)resp.StatusCode;
-                headers["STATUS"] = $"HTTP/{resp.Version} {code} {resp.ReasonPhrase}";
-                foreach (var h in resp.Headers.Concat(resp.Content.Headers)) headers[h.Key] = string.Join(", ", h.Value);
                 length = resp.Content.Headers.ContentLength ?? -1;
                 var ms = new MemoryStream();
                 using (var s = await resp.Content.ReadAsStreamAsync(cts.Token))
@@ -69,9 +63,9 @@ namespace UnityEngine
                     while ((n = await s.ReadAsync(buf, cts.Token)) > 0) { ms.Write(buf, 0, n); received += n; }
                 }
                 data = ms.ToArray();
-                if (code >= 400) error = $"{code} {resp.ReasonPhrase}";
+                if ((int)resp.StatusCode >= 400) error = $"{(int)resp.StatusCode} {resp.ReasonPhrase}";
             }
-            catch (OperationCanceledException) { error = aborted ? "Request aborted" : "Request timeout"; }
+            catch (OperationCanceledException) { error = "Request aborted"; }
             catch (HttpRequestException e) { error = e.HttpRequestError == HttpRequestError.NameResolutionError ? "Cannot resolve destination host" : "Cannot connect to destination host"; }
             catch (Exception e) when (e is UriFormatException || e is InvalidOperationException || e is ArgumentException) { error = "Malformed URL: " + url; }
             catch (Exception e) { error = e.Message; }
@@ -81,7 +75,7 @@ namespace UnityEngine
         internal float progress => done ? 1 : length > 0 ? Math.Min(received / (float)length, 0.99f) : 0;
         internal string text => done ? Decode(data) : "";
         internal static string Decode(byte[] b) => b == null ? "" : new UTF8Encoding(false).GetString(b).TrimStart('\uFEFF');
-        internal void Abort() { if (!done) { aborted = true; cts.Cancel(); } }
+        internal void Abort() { if (!done) cts.Cancel(); }
     }
 
     public class WWW : CustomYieldInstruction, IDisposable
