@@ -11,17 +11,15 @@ namespace Game.Tests
     public abstract class AccountGameTest : GameTest, IDisposable
     {
         protected const string U = "Canvas/OptionPanel/OptionWindow/UserPanel/", DialogPath = "Canvas/Dialogs/Dialog(Clone)";
-        readonly TextWriter console = Console.Out;
-        readonly StringWriter printed = new StringWriter();
+        readonly ConsoleCapture printed = new ConsoleCapture();
 
         protected AccountGameTest(ServerFixture f) : base(f)
         {
-            Console.SetOut(TextWriter.Synchronized(printed));
             Until(() => Find(U + "AuthPanel")?.activeInHierarchy == true, "the sign-in form");
         }
-        public override void Dispose() { base.Dispose(); Console.SetOut(console); }
+        public override void Dispose() { base.Dispose(); printed.Dispose(); }
 
-        protected string Printed => printed.ToString();
+        protected new string Printed => printed.ToString();
         protected static string Token => PlayerPrefs.GetString("AccessToken");
         protected static string NewEmail() => Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
         protected static string TextAt(string path) => Find(path).GetComponent<Text>().text;

@@ -32,17 +32,8 @@ namespace Game.Tests
         static string Titles(string frame) => string.Join(",", Find(frame).transform.Cast<Transform>()
             .Where(t => t.gameObject.activeSelf).Select(t => t.GetComponentsInChildren<UnityEngine.UI.Text>(true).First().text));
 
-        string Native(params string[] lines)
-        {
-            var w = new StringWriter();
-            var old = Console.Out;
-            Console.SetOut(w);
-            try { Run(lines); } finally { Console.SetOut(old); }
-            return w.ToString();
-        }
-
         [Fact]
-        public void MakerCaliperInstallWhereToBuyPaintAndRestart()
+        public void MakerCaliperInstallWhereToBuyPaintWithTheCloseUpAndRestart()
         {
             MainScene();
             Run("click " + Panel + "BrandsFrame/BrakesBrandButton(Clone)");
@@ -54,24 +45,28 @@ namespace Game.Tests
             Assert.Equal(new[] { "1A33CC" }, Colors("support_paint"));
             Until(() => Find(Panel + Card + "ButtonPaint").activeSelf, "Paint after the download");
             Assert.Equal("Corsa Race 8", Find(Panel + Card + "Title").GetComponent<UnityEngine.UI.Text>().text);
-            Assert.Contains("[native] openMap(0, \"420\")", Native("click " + Panel + Card + "ButtonBuy"));
+            Assert.Contains("[native] openMap(0, \"420\")", Printed("click " + Panel + Card + "ButtonBuy"));
 
             Run("click " + Panel + Card + "ButtonPaint", "frames 50");
             Assert.False(Find("Canvas/BrakesPanel").activeSelf);
-            Run("color " + Painter + "ColorPicker 00FF00", "click " + Painter + "LogoButton", "color " + Painter + "ColorPicker 0000FF");
+            var wheel = Camera.main.transform.parent.GetComponent<Rotation>().nearestWheel;
+            Assert.All(wheel.GetComponentsInChildren<Renderer>(), r => Assert.StartsWith("TransparentDisk", r.sharedMaterial.name));
+            Run("click " + Painter + "MateButton", "color " + Painter + "ColorPicker 00FF00", "click " + Painter + "LogoButton", "click " + Painter + "ChromeButton", "color " + Painter + "ColorPicker 0000FF");
+            Assert.Equal(new[] { "Mate (Instance)" }, Parts("support_paint", m => m.name));
             Assert.Equal(new[] { "00FF00" }, Colors("support_paint"));
             Assert.Equal(new[] { "0000FF" }, Colors("support_label_paint"));
-            Run("click " + Painter + "CloseButton");
+            Run("click " + Painter + "CloseButton", "frames 30");
             Assert.True(Find("Canvas/BrakesPanel").activeSelf);
+            Assert.DoesNotContain(wheel.GetComponentsInChildren<Renderer>(), r => r.sharedMaterial.name.StartsWith("TransparentDisk"));
 
             Run("restart");
             MainScene();
-            Until(Installed, "calipers back after the restart");
-            Until(() => Colors("support_paint").SequenceEqual(new[] { "00FF00" }), "support colour back");
+            Until(() => Installed() && Parts("support_paint", m => m.name).SequenceEqual(new[] { "Mate (Instance)" }), "calipers and finish back after the restart");
+            Assert.Equal(new[] { "00FF00" }, Colors("support_paint"));
             Assert.Equal(new[] { "0000FF" }, Colors("support_label_paint"));
             Run("click " + Panel + "BackButtonToConfig");
             Assert.Equal("Corsa Race 8", Titles("Canvas/BrakesConfigPanel/BrakesFrame"));
-            Assert.Contains("openMap(0, \"420\")", Native("click Canvas/BrakesConfigPanel/" + Card + "ButtonBuy"));
+            Assert.Contains("openMap(0, \"420\")", Printed("click Canvas/BrakesConfigPanel/" + Card + "ButtonBuy"));
         }
 
         [Fact]
@@ -105,33 +100,6 @@ namespace Game.Tests
             Run("send ClientMediator LoadBrakes 4101", "frames 60");
             Assert.False(Installed());
             Assert.Equal(new[] { "CC1A1A" }, Colors("support_paint"));
-        }
-
-        [Fact]
-        public void FinishChangesOnlyInSupportModeAndCloseUpSeesThroughTheNearestWheel()
-        {
-            MainScene();
-            Run("click " + Panel + "BrandsFrame/BrakesBrandButton(Clone)");
-            Until(() => Find(Panel + "BrakesFrame/BrakesButton(Clone)") != null, "calipers");
-            Run("click " + Panel + "BrakesFrame/BrakesButton(Clone)");
-            Until(() => Find(Panel + Card + "ButtonPaint").activeSelf, "Paint after the download");
-            Run("click " + Panel + Card + "ButtonPaint", "frames 50");
-            var wheel = Camera.main.transform.parent.GetComponent<Rotation>().nearestWheel;
-            Assert.All(wheel.GetComponentsInChildren<Renderer>(), r => Assert.StartsWith("TransparentDisk", r.sharedMaterial.name));
-
-            Run("click " + Painter + "MateButton", "color " + Painter + "ColorPicker FF8000");
-            Assert.Equal(new[] { "Mate (Instance)" }, Parts("support_paint", m => m.name));
-            Assert.Equal(new[] { "FF8000" }, Colors("support_paint"));
-            Run("click " + Painter + "LogoButton", "click " + Painter + "ChromeButton");
-            Assert.Equal(new[] { "Mate (Instance)" }, Parts("support_paint", m => m.name));
-            Assert.Equal(new[] { "FF8000" }, Colors("support_paint"));
-            Assert.Equal(new[] { "FFFFFF" }, Colors("support_label_paint"));
-            Run("click " + Painter + "CloseButton", "frames 30");
-            Assert.DoesNotContain(wheel.GetComponentsInChildren<Renderer>(), r => r.sharedMaterial.name.StartsWith("TransparentDisk"));
-            Run("restart");
-            MainScene();
-            Until(() => Installed() && Parts("support_paint", m => m.name).SequenceEqual(new[] { "Mate (Instance)" }), "finish back after the restart");
-            Assert.Equal(new[] { "FF8000" }, Colors("support_paint"));
         }
     }
 }

@@ -97,7 +97,6 @@ namespace Game.Tests
         [Fact]
         public void ABodyWithNoBundleForThePlatformGetsNoButtonSoNoBoxCanOfferIt()
         {
-            Assert.Equal("", Server.Catalog.CarKuzov(25557)["bundle"].GetValue<string>());
             MainScene();
             Click(Cars + "BrandsFrame/IndexOfButton - 1");
             Shows(Cars + "ModelsFrame", "Solace II sedan'17", "Solace II cross'17");

@@ -13,6 +13,16 @@ namespace Game.Tests
         public void Dispose() => Server.Stop();
     }
 
+    /// <summary>Takes what is printed to the console until it is disposed.</summary>
+    public sealed class ConsoleCapture : IDisposable
+    {
+        readonly TextWriter console = Console.Out;
+        readonly StringWriter printed = new StringWriter();
+        public ConsoleCapture() => Console.SetOut(TextWriter.Synchronized(printed));
+        public override string ToString() => printed.ToString();
+        public void Dispose() => Console.SetOut(console);
+    }
+
     [CollectionDefinition("game")]
     public class GameCollection : ICollectionFixture<ServerFixture> { }
 
@@ -38,6 +48,14 @@ namespace Game.Tests
         protected void Run(params string[] lines) { foreach (var l in lines) Host.Run(l); }
 
         protected static GameObject Find(string path) => HostCommands.Find(path, false);
+
+        /// <summary>What the game prints to the console (Debug.Log, the native stand-in) while the commands run.</summary>
+        protected string Printed(params string[] lines)
+        {
+            using var printed = new ConsoleCapture();
+            Run(lines);
+            return printed.ToString();
+        }
 
         /// <summary>Runs frames until the condition holds; fails the test if it never does.</summary>
         protected static void Until(Func<bool> done, string what, int frames = 3000) => Assert.True(Engine.RunUntil(done, frames), "never happened: " + what);

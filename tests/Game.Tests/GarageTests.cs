@@ -50,18 +50,20 @@ namespace Game.Tests
             var token = LogIn();
             Run("click Canvas/OptionPanel/CloseButton", "click Canvas/GarageButton");
             Buy();
+            Buy();
             Assert.Equal(new[] { "BuyCarSlot" }, Slots);
 
-            Assert.Equal(1, Server.MarkOrdersPaid(token));
+            Assert.Equal(2, Server.MarkOrdersPaid(token));
             Run("restart");
-            Until(() => Find(G + "Cars/EmptySlot(Clone)") != null, "the paid slot");
+            Until(() => Find(G + "Cars/EmptySlot(Clone)") != null, "the paid slots");
+            Assert.Equal(new[] { "EmptySlot(Clone)", "EmptySlot(Clone)", "BuyCarSlot" }, Slots);
             WaitForTheCar();
             Rim("IndexOfButton - 1", 5002);
             Run("click Canvas/GarageButton", "click " + G + "Cars/EmptySlot(Clone)");
             Assert.False(Shown(G + "LoadButton"));
             Run("click " + G + "SaveButton");
             Until(() => Find(G + "Cars/CarSlot(Clone)") != null, "the saved car");
-            Assert.Equal(new[] { "CarSlot(Clone)", "BuyCarSlot" }, Slots);
+            Assert.Equal(new[] { "CarSlot(Clone)", "EmptySlot(Clone)", "BuyCarSlot" }, Slots);
             Assert.Equal("Regera I'15", TextAt(G + "Cars/CarSlot(Clone)/Name"));
             var painter = RootContainer.RC.carPainter;
             var colour = painter.lastColor;
@@ -79,32 +81,16 @@ namespace Game.Tests
             Until(() => PlayerPrefs.GetString("saveDiskJson").Contains("\"id\":5002") && painter.lastColor == colour && front.value == 0, "the saved car back");
 
             front.value = 0.05f;
-            var refreshed = Count("BuyedSlotsCount 1");
+            var refreshed = Count("BuyedSlotsCount 2");
             Run("click " + G + "Cars/CarSlot(Clone)", "click " + G + "ReplaceButton");
             Dialog("#_Replase_Question");
-            Until(() => Count("BuyedSlotsCount 1") > refreshed, "the garage again");
+            Until(() => Count("BuyedSlotsCount 2") > refreshed, "the garage again");
             front.value = 0;
             Run("click " + G + "Cars/CarSlot(Clone)", "click " + G + "LoadButton");
             Until(() => front.value == 0.05f, "the replaced offset");
 
             Run("send Garage TestRemoveAllCars");
             Until(() => Find(G + "Cars/CarSlot(Clone)") == null && Find(G + "Cars/EmptySlot(Clone)") != null, "an empty garage");
-        }
-
-        [Fact]
-        public void EmptySlotsArePaidSlotsLessSavedCarsBeforeTheBuyTile()
-        {
-            var token = LogIn();
-            WaitForTheCar();
-            Run("click Canvas/GarageButton");
-            Buy();
-            Buy();
-            Assert.Equal(2, Server.MarkOrdersPaid(token));
-            Buy();
-            Assert.Equal(new[] { "EmptySlot(Clone)", "EmptySlot(Clone)", "BuyCarSlot" }, Slots);
-            Run("click " + G + "Cars/EmptySlot(Clone)[1]", "click " + G + "SaveButton");
-            Until(() => Find(G + "Cars/CarSlot(Clone)") != null, "the saved car");
-            Assert.Equal(new[] { "CarSlot(Clone)", "EmptySlot(Clone)", "BuyCarSlot" }, Slots);
         }
 
         [Fact]

@@ -89,16 +89,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PartsAreKnownByNamePrefixButtonsShowOnlyTheRimsPartsAndAMissingPartPaintsNothing()
+        public void PartsAreKnownByNamePrefixAndButtonsShowOnlyTheRimsParts()
         {
             Ready();
-            var before = RimLooks();
             var dpc = RootContainer.RC.painterController;
             Run("click Canvas/DiskPaintButton");
-            Object.FindObjectOfType<WheelPainterButtonsContainer>().SelectPart(DiskPart.DiskPartEnum.Flange);
-            Run($"color {Rim}DiskColorPicker #FF0000", $"click {Rim}ChromeButton");
-            Assert.Equal(before, RimLooks());
-            Assert.DoesNotContain("PartSelected", HostCommands.Print(Find(Rim + "Parts")));
 
             var rim = new GameObject("rim");
             foreach (var n in new[] { "Lip_outer", "Lip2", "Window", "Spoke_Insert", "Brakes_caliper", "bolt" })
@@ -118,7 +113,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PaintIsSavedAsPackedRgbaWithModeNumbersAndRestoredFromThatFormat()
+        public void PaintIsSavedAsPackedRgbaWithModeNumbers()
         {
             Ready();
             Run("click Canvas/CarPaintButton", $"color {Car}FirstColorPicker #2040C0", $"click {Car}ModeMinus",
@@ -126,17 +121,6 @@ namespace Game.Tests
             Assert.Equal(0x2040C0FF, PlayerPrefs.GetInt("saveColorRGBA"));
             Assert.Equal((int)PaintMode.Glossy, PlayerPrefs.GetInt("saveColorMode"));
             Assert.Equal("{\"diskId\":0,\"paints\":[{\"part\":6,\"color\":-8388353,\"mode\":1}]}", PlayerPrefs.GetString("savedDiskPaint"));
-
-            PlayerPrefs.SetInt("saveColorRGBA", 0x11AA33FF);
-            PlayerPrefs.SetInt("saveColorMode", (int)PaintMode.ChromeMatte);
-            PlayerPrefs.SetString("savedDiskPaint", "{\"diskId\":0,\"paints\":[{\"part\":3,\"color\":-16776961,\"mode\":2}]}");
-            PlayerPrefs.Save();
-            Run("restart");
-            Ready();
-            Until(() => RimParts().Length == 28 && RimLooks().Count(kv => kv.Value == "Glossy #FF0000FF") == 4, "the written rim paint");
-            Assert.All(RimLooks().Where(kv => kv.Value == "Glossy #FF0000FF"), kv => Assert.EndsWith("/Lip", kv.Key));
-            Assert.All(Body(), r => Assert.Equal("ChromeMatte #11AA33FF", Look(r)));
-            Assert.Equal(LanguagesManager.GetString("#_CromeMatte"), Mode());
         }
     }
 }

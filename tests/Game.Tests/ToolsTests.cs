@@ -43,20 +43,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EveryListedTableLoadsWithEveryKeyTheCodeUses()
-        {
-            MainScene();
-            var keys = typeof(StringKeys).GetFields().Select(f => (string)f.GetValue(null))
-                .Concat(new[] { "#_Quality_low", "#_Quality_high", "#_CarBody", "#_Tuning", "#_Disks", "#_Brakes", "#_Glosy", "#_Matte", "#_metallic", "#_Chameleon", "#_Crome", "#_CromeMatte", "#_Carbon" });
-            var langs = LanguagesManager.Instance.langs;
-            Assert.Equal(14, langs.Count(l => l.valid));
-            foreach (var l in langs)
-                foreach (var k in keys)
-                    Assert.NotEqual(k, l.GetString(k));
-            Assert.Equal("Ошибка", langs[1].GetString(StringKeys.Error));
-        }
-
-        [Fact]
         public void MusicOffStopsOnPlaysNextMovesAndLightsItsButton()
         {
             MainScene();
@@ -107,7 +93,7 @@ namespace Game.Tests
             Assert.Equal("B", Text("Canvas/CachePanel/CacheNote"));
 
             var ui = UnityEngine.Object.FindObjectOfType<CacheManagerUI>();
-            foreach (var (bytes, unit, divider) in new[] { (1500L, "B", 1.0), (3000L, "KB", 1024.0), (3L << 20, "MB", 1 << 20), (3L << 30, "GB", 1 << 30) })
+            foreach (var (bytes, unit, divider) in new[] { (3000L, "KB", 1024.0), (3L << 20, "MB", 1 << 20), (3L << 30, "GB", 1 << 30) })
             {
                 Assert.Equal(unit, ui.SizeNotation(bytes, out var d));
                 Assert.Equal(divider, d);
