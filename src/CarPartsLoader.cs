@@ -157,7 +157,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         var wheel = JsonUtility.FromJson<apiDisk.CarDisk>(disk);
         PlayerPrefs.SetString("logwheel", id);
         Debug.Log("LoadWheel = " + id);
-        RootContainer.RC.DiskApi.LoadWheel(wheel, null);
+        RootContainer.RC.DiskApi.LoadAndInstall(wheel, null);
         // Same rule as for a tuning's stock wheel, e.g. minD 17 and maxD 19 give 18 - 15 = 3.
         int diam = (wheel.maxD + wheel.minD) / 2 - 15;
         PlayerPrefs.SetInt("intKeyDisk", diam);
