@@ -86,10 +86,23 @@ namespace Game.Tests
 
             Run("send ClientMediator LoadBrakes 4201");
             Until(() => Colors("support_paint").SequenceEqual(new[] { "1A33CC" }), "caliper 4201 replaces 4102");
+            Run("frames 5"); // the download's end saves its brakes again, after the earlier downloads' ends
             Assert.Equal(4201, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
             Run("send ClientMediator LoadBrakes 999", "frames 60");
             Assert.Equal(new[] { "1A33CC" }, Colors("support_paint"));
             Assert.Equal(4201, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
+            Assert.Empty(BundleDownloader.Single.Objects); // each download ran to its end
+
+            Run("restart");
+            MainScene();
+            Until(() => Installed() && BundleDownloader.Single.Objects.Count == 0, "saved calipers back, every download ended");
+            Run("click " + Panel + "BrandsFrame/BrakesBrandButton(Clone)");
+            Until(() => Find(Panel + "BrakesFrame/BrakesButton(Clone)[1]") != null, "Stahlberg calipers");
+            foreach (var (i, title) in new[] { (0, "SB-6 Sport"), (1, "SB-4 Street") })
+            {
+                Run($"click {Panel}BrakesFrame/BrakesButton(Clone)[{i}]", "frames 2");
+                Assert.Equal(title, Find(Panel + Card + "Title").GetComponent<UnityEngine.UI.Text>().text);
+            }
         }
 
         [Fact]
