@@ -23,7 +23,7 @@ public static partial class GameScenes
         Obj("TransmitterToClient", null, typeof(TransmitterToClient));
         Obj("AccountManager", null, typeof(AccountManager));
         Mediator("diskKonfig");
-        Obj("CarPartsLoader", null, typeof(CarPartsLoader));
+        var parts = Add<CarPartsLoader>(Obj("CarPartsLoader", null));
         Add<loadCarScene2>(Obj("LoadCar", null)).CarResourceName = CarResource;
 
         // The wheel set-up starts before the car container, so the saved ride height read in CarContainer.Start
@@ -77,5 +77,7 @@ public static partial class GameScenes
         Obj("EventSystem", null, typeof(EventSystem));
 
         MainUi(rc, cache, builder, disksObject);
+        // An OpenAr the native app sent during the load screen waits for the main scene's car.
+        rc.Cars.CarInstalled += (s, e) => parts.CanOpenAr();
     }
 }

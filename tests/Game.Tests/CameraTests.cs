@@ -126,6 +126,10 @@ namespace Game.Tests
             Run("click OverlayCanvas/BackAr");
             Assert.Equal((false, true, true, 1f), (ad.isEnabled, Find("Scene").activeSelf, Find("camTarget/Main Camera").activeSelf, ui.GetComponent<CanvasGroup>().alpha));
             Assert.Equal((Vector3.zero, Vector3.one), (car.transform.position, car.transform.localScale));
+
+            Run("restart", "send ClientMediator OpenAr 25671");
+            Until(() => Find("CarRoot")?.GetComponent<EnableAd>().isEnabled == true, "AR view asked for during the load screen");
+            Assert.NotNull(Find("CarRoot/CarContainer/25671(Clone)"));
         }
     }
 }
