@@ -27,9 +27,9 @@ public static partial class GameScenes
         Add<loadCarScene2>(Obj("LoadCar", null)).CarResourceName = CarResource;
 
         // The wheel set-up starts before the car container, so the saved ride height read in CarContainer.Start
-        // is not zeroed again by instalDisksScena2.DropCarValues.
-        var disks = Obj("Disks", null, typeof(instalDisksScena2));
+        // is not zeroed again by instalDisksScena2.DropCarValues. The wheels sit in the car's root, which the AR placement moves.
         var carRoot = Obj("CarRoot", null).transform;
+        var disks = Obj("Disks", carRoot, typeof(instalDisksScena2));
         var cc = Obj("CarContainer", carRoot, typeof(CarContainer), typeof(CarPainter));
         var container = cc.GetComponent<CarContainer>();
         container.Car_ref = Obj("Car_ref", carRoot);

@@ -104,6 +104,8 @@ namespace Game.Tests
 
             Run("slider OverlayCanvas/ArSizePanel/SliderArSize 0.25", "frames 1");
             Assert.Equal(Vector3.one * 0.25f, car.transform.localScale);
+            var wheel = Find("CarRoot/Disks/FL").transform;
+            Assert.Equal(0.25f * wheel.localScale.x, wheel.lossyScale.x, 3); // the wheels are scaled with the car
             Assert.Equal("1:4.0", Find("OverlayCanvas/ArSizePanel/SizeText").GetComponent<Text>().text);
 
             Run("drag 300 700 700 600 10");

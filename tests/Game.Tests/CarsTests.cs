@@ -33,7 +33,7 @@ namespace Game.Tests
         {
             var c = Find("CarRoot/CarContainer").transform;
             return c.childCount == 1 && c.GetChild(0).name == car && new[] { "FL", "FR", "BL", "BR" }
-                .All(w => Find("Disks/" + w).transform.Cast<Transform>().Any(t => t.name.StartsWith("disk")));
+                .All(w => Find("CarRoot/Disks/" + w).transform.Cast<Transform>().Any(t => t.name.StartsWith("disk")));
         }, car + " with rims", 3000);
 
         protected void Click(string path)

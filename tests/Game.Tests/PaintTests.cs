@@ -13,7 +13,7 @@ namespace Game.Tests
         const string Car = "Canvas/CarPaintPanel/", Rim = "Canvas/DiskPaintPanel/";
 
         static Renderer[] Body() => Find("CarRoot/CarContainer")?.GetComponentsInChildren<Renderer>().Where(r => r.name.StartsWith("c-paint")).ToArray() ?? new Renderer[0];
-        static DiskPart[] RimParts() => Find("Disks")?.GetComponentsInChildren<DiskPart>().Where(p => p.Part != DiskPart.DiskPartEnum.Unknown).ToArray() ?? new DiskPart[0];
+        static DiskPart[] RimParts() => Find("CarRoot/Disks")?.GetComponentsInChildren<DiskPart>().Where(p => p.Part != DiskPart.DiskPartEnum.Unknown).ToArray() ?? new DiskPart[0];
         static string Hex(Color c) => "#" + ColorUtility.ToHtmlStringRGBA(c);
         static string Look(Renderer r) => r.sharedMaterial.name.Replace(" (Instance)", "") + " " + Hex(r.sharedMaterial.color);
         /// <summary>Each wheel part's material and colour, by wheel and part name.</summary>

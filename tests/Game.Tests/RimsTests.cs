@@ -15,11 +15,11 @@ namespace Game.Tests
         /// <summary>The active buttons under a frame: the rim's label, or the maker's logo when the label is hidden.</summary>
         static string[] Shown(string frame) => Find(frame).transform.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name.StartsWith("IndexOf"))
             .Select(t => t.GetChild(0).gameObject.activeSelf ? t.GetComponentInChildren<Text>().text : t.GetComponent<Image>().sprite?.name).ToArray();
-        static Color Spoke(string wheel) => Find($"Disks/{wheel}/disk{wheel}0/Spoke_Face").GetComponent<Renderer>().sharedMaterial.color;
-        static bool On(string wheel, Color c) => Find($"Disks/{wheel}/disk{wheel}0/Spoke_Face") != null && Spoke(wheel) == c;
+        static Color Spoke(string wheel) => Find($"CarRoot/Disks/{wheel}/disk{wheel}0/Spoke_Face").GetComponent<Renderer>().sharedMaterial.color;
+        static bool On(string wheel, Color c) => Find($"CarRoot/Disks/{wheel}/disk{wheel}0/Spoke_Face") != null && Spoke(wheel) == c;
         const int Slow = 3000; // frames to wait for the server's answers, which come in real time
         static readonly string[] Wheels = { "FL", "FR", "BL", "BR" };
-        void Started() => Until(() => Find(Brands)?.transform.childCount == 2 && Find("Disks/FL/diskFL0") != null, "rim makers and default rims", Slow);
+        void Started() => Until(() => Find(Brands)?.transform.childCount == 2 && Find("CarRoot/Disks/FL/diskFL0") != null, "rim makers and default rims", Slow);
 
         [Fact]
         public void DiameterPicksMakerAndRimThatGoesOnAllWheelsWithCardSizeStepsAndSurvivesRestart()
@@ -43,14 +43,14 @@ namespace Game.Tests
             Assert.Equal(new[] { "Black", "KF-1", "17" }, new[] { "Title", "Body", "Size" }.Select(n => card.Find(n).GetComponent<Text>().text));
 
             Run("frames 2", $"click {Disks}/DiskConfig/NextButton");
-            var fl = Find("Disks/FL").transform;
+            var fl = Find("CarRoot/Disks/FL").transform;
             Assert.Equal("18", card.Find("Size").GetComponent<Text>().text);
             Assert.Equal(Vector3.one, fl.localScale);
             Assert.Equal("nito18", fl.Find("toyNFL").GetChild(0).name);
             Assert.Equal(-0.014f, Find("CarRoot/CarContainer").transform.GetChild(0).localPosition.y, 4);
 
             Run("restart");
-            Until(() => Find("Disks/FL/diskFL0") != null && Wheels.All(w => On(w, black)), "KF-1 restored", Slow);
+            Until(() => Find("CarRoot/Disks/FL/diskFL0") != null && Wheels.All(w => On(w, black)), "KF-1 restored", Slow);
             Run("send ClientMediator LoadWheel 5002");
             Until(() => Wheels.All(w => On(w, new Color(0.3f, 0.32f, 0.35f))), "VX-10 asked for by the native app", Slow);
         }
@@ -100,7 +100,7 @@ namespace Game.Tests
                 Run("frames 5");
                 Assert.False(loader.activeSelf);
             }
-            string Model(string w) => Find($"Disks/{w}/disk{w}0").transform.GetChild(0).name;
+            string Model(string w) => Find($"CarRoot/Disks/{w}/disk{w}0").transform.GetChild(0).name;
 
             Proceed("All");
             Assert.All(Wheels, w => Assert.Equal("All", Model(w)));

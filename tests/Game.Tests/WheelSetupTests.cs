@@ -9,11 +9,11 @@ namespace Game.Tests
     {
         public WheelSetupTests(ServerFixture f) : base(f)
         {
-            Until(() => Find("CarRoot/CarContainer/25671(Clone)") != null && Find("Disks/FL/diskFL0") != null && Wheel("FL").position.y > 0.3f, "car on its wheels", 3000);
+            Until(() => Find("CarRoot/CarContainer/25671(Clone)") != null && Find("CarRoot/Disks/FL/diskFL0") != null && Wheel("FL").position.y > 0.3f, "car on its wheels", 3000);
         }
 
         const string S = "Canvas/Settings/", Car = "CarRoot/CarContainer/25671(Clone)/";
-        static Transform Wheel(string w) => Find("Disks/" + w).transform;
+        static Transform Wheel(string w) => Find("CarRoot/Disks/" + w).transform;
         static string State(string pivot) => Find(Car + "Body/" + pivot).GetComponent<Animator>().State;
 
         [Fact]
