@@ -152,7 +152,7 @@ public static partial class GameScenes
         ad.scene = scene.gameObject;
         ad.CarParent = rc.carContainer.gameObject;
         ad.Disks = rc.instalDisks.gameObject;
-        ad.Interior = HostCommands.Find("InteriorRoot");
+        ad.Interior = rc.carContainer.Wall_fer; // the anchor of the car's own interior parts (CarContainer.Reinit), not the salon view
         ad.TouchInput = Object.FindObjectOfType<Pelvavik.TouchInput.TouchInput>().gameObject;
         ad.MainUI = canvas.gameObject;
         ad.AllButtonsLayer = buttons.gameObject;

@@ -127,6 +127,7 @@ namespace Game.Tests
             Assert.Null(Find("Canvas/TwoFingersRotate(Clone)"));
             Run("click OverlayCanvas/BackAr");
             Assert.Equal((false, true, true, 1f), (ad.isEnabled, Find("Scene").activeSelf, Find("camTarget/Main Camera").activeSelf, ui.GetComponent<CanvasGroup>().alpha));
+            Assert.False(Find("InteriorRoot").activeSelf); // the salon view and its camera stay off in the car view
             Assert.Equal((Vector3.zero, Vector3.one), (car.transform.position, car.transform.localScale));
         }
     }
