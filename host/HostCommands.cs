@@ -23,6 +23,7 @@ key KEY             press and release a key (KeyCode name, e.g. F9, Space)
 touch X Y           tap the screen at pixel X Y
 drag X1 Y1 X2 Y2 [N]  drag one finger from X1 Y1 to X2 Y2 over N frames (10 by default)
 pinch D1 D2 [N]     two fingers around the screen centre, from distance D1 to D2 over N frames
+twist DEGREES [N]   two fingers turning DEGREES (anticlockwise) around the screen centre over N frames
 send OBJECT METHOD [ARG]  send a message to an object, as the native app does
 restart             quit and start the game again (PlayerPrefs and the disk cache stay)
 help                this list";
@@ -82,6 +83,7 @@ help                this list";
             case "touch": Touch(new Vector2(Float(a[1]), Float(a[2])), new Vector2(Float(a[1]), Float(a[2])), 1); break;
             case "drag": Touch(new Vector2(Float(a[1]), Float(a[2])), new Vector2(Float(a[3]), Float(a[4])), Int(a, 5, 10)); break;
             case "pinch": Pinch(Float(a[1]), Float(a[2]), Int(a, 3, 10)); break;
+            case "twist": Twist(Float(a[1]), Int(a, 2, 10)); break;
             case "send":
                 var go = GameObject.Find(a[1]) ?? throw new ArgumentException("no object " + a[1]);
                 if (a.Length > 3) go.SendMessage(a[2], a[3]); else go.SendMessage(a[2]);
@@ -152,6 +154,23 @@ help                this list";
             Input.SetTouches(
                 new UnityEngine.Touch { fingerId = 0, position = c - new Vector2(d / 2, 0), deltaPosition = new Vector2((d - dp) / -2, 0), phase = phase, deltaTime = Time.deltaTime },
                 new UnityEngine.Touch { fingerId = 1, position = c + new Vector2(d / 2, 0), deltaPosition = new Vector2((d - dp) / 2, 0), phase = phase, deltaTime = Time.deltaTime });
+            Engine.RunFrame();
+        }
+        Input.SetTouches();
+        Engine.RunFrame();
+    }
+
+    /// <summary>Two fingers 300 pixels apart turning about the screen centre; they lift a frame after the last turn, so all of it is seen.</summary>
+    static void Twist(float degrees, int frames)
+    {
+        var c = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        for (var i = 0; i <= frames + 1; i++)
+        {
+            Vector2 r = Quaternion.Euler(0, 0, degrees * Math.Min(i, frames) / frames) * new Vector3(150, 0), rp = Quaternion.Euler(0, 0, degrees * Math.Min(Math.Max(0, i - 1), frames) / frames) * new Vector3(150, 0);
+            var phase = i == 0 ? TouchPhase.Began : i > frames ? TouchPhase.Ended : TouchPhase.Moved;
+            Input.SetTouches(
+                new UnityEngine.Touch { fingerId = 0, position = c - r, deltaPosition = rp - r, phase = phase, deltaTime = Time.deltaTime },
+                new UnityEngine.Touch { fingerId = 1, position = c + r, deltaPosition = r - rp, phase = phase, deltaTime = Time.deltaTime });
             Engine.RunFrame();
         }
         Input.SetTouches();

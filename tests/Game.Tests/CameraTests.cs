@@ -113,15 +113,8 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(ray.GetPoint(-ray.origin.y / ray.direction.y), car.transform.position) < 0.01f);
 
             var yaw = car.transform.eulerAngles.y;
-            for (var i = 0; i <= 10; i++)
-            {
-                var d = Quaternion.Euler(0, 0, 3 * i) * new Vector3(150, 0);
-                var phase = i == 0 ? UnityEngine.TouchPhase.Began : UnityEngine.TouchPhase.Moved;
-                Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(540, 400) - (Vector2)d, phase = phase }, new Touch { fingerId = 1, position = new Vector2(540, 400) + (Vector2)d, phase = phase });
-                Engine.RunFrame();
-            }
-            Input.SetTouches();
-            Assert.Equal(-30 * 0.125f, Mathf.DeltaAngle(yaw, car.transform.eulerAngles.y), 2);
+            Run("twist 45");
+            Assert.Equal(-45 * 0.125f, Mathf.DeltaAngle(yaw, car.transform.eulerAngles.y), 2);
 
             Run("frames 150");
             Assert.Null(Find("Canvas/TwoFingersRotate(Clone)"));
