@@ -104,6 +104,8 @@ namespace Game.Tests
 
             Run("slider OverlayCanvas/ArSizePanel/SliderArSize 0.25", "frames 1");
             Assert.Equal(Vector3.one * 0.25f, car.transform.localScale);
+            var wheel = Find("CarRoot/Disks/FL").transform;
+            Assert.Equal(0.25f * wheel.localScale.x, wheel.lossyScale.x, 3); // the wheels are scaled with the car
             Assert.Equal("1:4.0", Find("OverlayCanvas/ArSizePanel/SizeText").GetComponent<Text>().text);
 
             Run("drag 300 700 700 600 10");
@@ -111,20 +113,14 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(ray.GetPoint(-ray.origin.y / ray.direction.y), car.transform.position) < 0.01f);
 
             var yaw = car.transform.eulerAngles.y;
-            for (var i = 0; i <= 10; i++)
-            {
-                var d = Quaternion.Euler(0, 0, 3 * i) * new Vector3(150, 0);
-                var phase = i == 0 ? UnityEngine.TouchPhase.Began : UnityEngine.TouchPhase.Moved;
-                Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(540, 400) - (Vector2)d, phase = phase }, new Touch { fingerId = 1, position = new Vector2(540, 400) + (Vector2)d, phase = phase });
-                Engine.RunFrame();
-            }
-            Input.SetTouches();
-            Assert.Equal(-30 * 0.125f, Mathf.DeltaAngle(yaw, car.transform.eulerAngles.y), 2);
+            Run("twist 45");
+            Assert.Equal(-45 * 0.125f, Mathf.DeltaAngle(yaw, car.transform.eulerAngles.y), 2);
 
             Run("frames 150");
             Assert.Null(Find("Canvas/TwoFingersRotate(Clone)"));
             Run("click OverlayCanvas/BackAr");
             Assert.Equal((false, true, true, 1f), (ad.isEnabled, Find("Scene").activeSelf, Find("camTarget/Main Camera").activeSelf, ui.GetComponent<CanvasGroup>().alpha));
+            Assert.False(Find("InteriorRoot").activeSelf); // the salon view and its camera stay off in the car view
             Assert.Equal((Vector3.zero, Vector3.one), (car.transform.position, car.transform.localScale));
 
             Run("restart", "send ClientMediator OpenAr 25671");
