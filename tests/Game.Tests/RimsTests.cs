@@ -55,7 +55,7 @@ namespace Game.Tests
             var vx = new Color(0.3f, 0.32f, 0.35f);
             Until(() => Wheels.All(w => On(w, vx)), "VX-10 asked for by the native app", Slow);
             Run("frames 60", "restart");
-            Until(() => Find("Disks/FL/diskFL0") != null && Wheels.All(w => On(w, vx)), "VX-10 restored", Slow);
+            Until(() => Find("CarRoot/Disks/FL/diskFL0") != null && Wheels.All(w => On(w, vx)), "VX-10 restored", Slow);
             Assert.Contains("\"id\":5002", PlayerPrefs.GetString("saveDiskJson"));
         }
 
