@@ -1151,6 +1151,8 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 
 		if (needRecreate)
 		{
+			// The maker filter reads the rims of the current mode, so they are loaded first.
+			yield return MakeDiskRequest();
 			if (brandsCoroutine != null)
 				StopCoroutine(brandsCoroutine);
 

@@ -70,15 +70,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OemModeListsOnlyTheCarsStockRimsAndCustomModeBringsTheMakersBack()
+        public void OemModeAtAChosenSizeListsOnlyTheCarsStockRimWhichInstallsAndCustomModeBringsTheMakersBack()
         {
             Started();
-            Run($"click {Panel}/OEMButton");
+            Run($"click {Panel}/SizeScroll/Content/Size20", "frames 3", $"click {Panel}/OEMButton");
             Until(() => Find(Brands).transform.childCount == 1 && Shown(Brands).Length == 1, "the OEM maker", Slow);
             Run($"click \"{Brands}/IndexOfButton - 0\"");
             Until(() => Shown(Disks).SequenceEqual(new[] { "REGERA 2016" }), "the car's OEM rim", Slow);
             Run($"click \"{Disks}/IndexOfButton - 0\"");
-            Until(() => Find(Disks + "/DiskConfig") != null, "OEM rim card", Slow);
+            Until(() => Find(Disks + "/DiskConfig") != null && Wheels.All(w => On(w, new Color(0.25f, 0.25f, 0.27f))), "OEM rim card and rim", Slow);
             Assert.False(Find(Disks + "/DiskConfig/WhereToBuy").activeSelf);
             Run($"click {Panel}/BackButton");
             Run($"click {Panel}/AllWheelsButton");
