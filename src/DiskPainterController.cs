@@ -56,10 +56,18 @@ public class DiskPainterController : MonoBehaviour
     {
         this.parts = this.AllParts;
         List<DiskPaintInfo.DiskPaintColors> paints = this.currentPaintInfo.paints;
-        bool flag = true;
         // Parts on the "Beffio/Car Paint Opaque" shader read their tint from "_DiffuseColor";
         // other shaders use "_Color". The same split recurs throughout this class.
         Shader shader = Shader.Find("Beffio/Car Paint Opaque");
+        // No entry yet: one is appended first, so the loop below paints the material each renderer shows.
+        if (!paints.Exists(p => p.part == this.CurrentPart))
+        {
+            paints.Add(new DiskPaintInfo.DiskPaintColors
+            {
+                color = Util.ColorToInt(c),
+                part = this.CurrentPart
+            });
+        }
         for (int i = 0; i < paints.Count; i++)
         {
             if (paints[i].part == this.CurrentPart)
@@ -132,20 +140,10 @@ public class DiskPainterController : MonoBehaviour
                         }
                     }
                 }
-                flag = false;
                 // Only the first entry for CurrentPart is touched, so entries are expected to be
                 // unique per part.
                 break;
             }
-        }
-        // No entry yet: a new one is appended with a default mode.
-        if (flag)
-        {
-            paints.Add(new DiskPaintInfo.DiskPaintColors
-            {
-                color = Util.ColorToInt(c),
-                part = this.CurrentPart
-            });
         }
         foreach (DiskPainter diskPainter in this.Painters)
         {

@@ -67,14 +67,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LipColourAndModePaintOnlyLipsOfAllFourWheelsRestartBringsThemBackResetRestoresTheRim()
+        public void FirstPicksOnWindowAndLipPaintThosePartsOfAllFourWheelsRestartBringsThemBackResetRestoresTheRim()
         {
             Ready();
             var before = RimLooks();
-            Run("click Canvas/DiskPaintButton", $"click {Rim}Parts/Lip", $"color {Rim}DiskColorPicker #FF8000", $"click {Rim}MatteButton");
+            Dictionary<string, string> Painted(string lip) => before.ToDictionary(kv => kv.Key, kv => kv.Key.EndsWith("/Lip") ? lip : kv.Key.EndsWith("/Window") ? "Matte #0080FFFF" : kv.Value);
+            Run("click Canvas/DiskPaintButton", $"click {Rim}Parts/Window", $"color {Rim}DiskColorPicker #0080FF",
+                $"click {Rim}Parts/Lip", $"click {Rim}GlossyButton", $"color {Rim}DiskColorPicker #FF8000");
+            Assert.Equal(Painted("Glossy #FF8000FF"), RimLooks());
+            Run($"click {Rim}MatteButton");
             Assert.Equal("PartSelected", Find(Rim + "Parts/Lip").GetComponent<Image>().sprite.name);
             Assert.Equal("PartNormal", Find(Rim + "Parts/Window").GetComponent<Image>().sprite.name);
-            var painted = before.ToDictionary(kv => kv.Key, kv => kv.Key.EndsWith("/Lip") ? "Matte #FF8000FF" : kv.Value);
+            var painted = Painted("Matte #FF8000FF");
             Assert.Equal(4, painted.Count(kv => kv.Value == "Matte #FF8000FF"));
             Assert.Equal(painted, RimLooks());
 
