@@ -261,7 +261,11 @@ public static partial class GameScenes
         Add<PanelCenterer>(rc.DiskApi.DisksLayout.gameObject);
         Add<BackButton>(rc.DiskApi.BackButton.gameObject).Groups = new[] { rc.DiskApi.DisksLayout };
         if (rc.SizeScroll != null)
-            Add<ScrollButton>(Btn("ScrollTopButton", rc.SizeScroll.transform, "Top").gameObject).ButtonN = 1;
+        {
+            var top = Add<ScrollButton>(Btn("ScrollTopButton", rc.SizeScroll.transform, "Top").gameObject);
+            top.ButtonN = 1;
+            top.GetComponent<Button>().onClick.AddListener(top.SetPosition);
+        }
         var fit = Add<MaxSize>(canvas.Find("FeedBackPanel").gameObject);
         fit.sizeFit = (RectTransform)canvas;
         fit.lockWidth = fit.lockHeight = true;
