@@ -136,6 +136,7 @@ help                this list";
             if (i == 0) Input.Press(KeyCode.Mouse0);
             if (i == frames) Input.Release(KeyCode.Mouse0);
             Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = p, deltaPosition = p - prev, phase = phase, tapCount = 1, deltaTime = Time.deltaTime });
+            UnityEngine.EventSystems.EventSystem.Finger(phase, p);
             Engine.RunFrame();
         }
         Input.SetTouches();

@@ -204,7 +204,13 @@ public static partial class GameScenes
     /// <summary>The interface helpers, each on the screen it serves.</summary>
     static void Helpers(Transform canvas, RootContainer rc, Transform buttons, Transform scene, OrbitCamera orbit, Rotation rotation)
     {
-        Add<SwipePanel>(canvas.Find("Settings").gameObject);
+        // SwipePanel opens at the height it starts at and closes at -124 (at once on a release at 40 or lower); its handle is the 30
+        // under that height and a finger counts within 80 of the centre line: a 160-wide strip whose top edge is the open height,
+        // 150, clear of the default rectangle at the centre and of the size list's next button.
+        var settings = (RectTransform)Add<SwipePanel>(Add<Image>(canvas.Find("Settings").gameObject).gameObject).transform;
+        settings.pivot = new Vector2(0.5f, 0);
+        settings.sizeDelta = new Vector2(160, 150);
+        settings.anchoredPosition = new Vector2(0, 150);
         var panel = Ui("MainPanel", canvas, typeof(Animator));
         var swipe = Add<swipeModMainPanel>(panel);
         var control = Add<MainPanelControl>(panel);

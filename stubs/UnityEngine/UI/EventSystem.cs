@@ -97,5 +97,29 @@ namespace UnityEngine.EventSystems
             if (press != null && press == Handler<IPointerClickHandler>(go)) Send<IPointerClickHandler>(press, h => h.OnPointerClick(e));
             return true;
         }
+
+        static GameObject dragged;
+        static bool dragging;
+        /// <summary>Host: the finger's phase at a screen point each frame, as the engine's input module reads it: the press picks the
+        /// nearest drag handler up from the topmost object under the finger (the last drawn, in hierarchy order); that one gets
+        /// begin-drag at the first move, drag at each move and end-drag when the finger lifts.</summary>
+        public static void Finger(TouchPhase phase, Vector2 p)
+        {
+            var e = new PointerEventData(current) { position = p };
+            if (phase == TouchPhase.Began)
+            {
+                var top = Hits(p).OrderBy(g => Depth(g.transform)).LastOrDefault();
+                dragged = top == null ? null : Handler<IDragHandler>(top.gameObject);
+                dragging = false;
+            }
+            else if (phase == TouchPhase.Moved)
+            {
+                if (!dragging) Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(e));
+                dragging = true;
+                Send<IDragHandler>(dragged, h => h.OnDrag(e));
+            }
+            else if (dragging) { dragging = false; Send<IEndDragHandler>(dragged, h => h.OnEndDrag(e)); }
+        }
+        static string Depth(Transform t) => (t.parent == null ? "" : Depth(t.parent)) + t.GetSiblingIndex().ToString("D5") + "/";
     }
 }
