@@ -87,6 +87,7 @@ public class BundleDownloader : MonoBehaviour {
     {
         AssetBundle loadedBundle = null;
         var dObject = Objects[bundleResource];
+        PersistantHandler(new BundleDownloadingArgs { Action = BundleDownloadingArgs.EventType.Started, Extra = dObject.extra });
 		BundleLoader Loader = null;
 		using(Loader = new BundleLoader (bundleResource, autoUnload, CacheStyle.None)) {
             // Tries the cache first. The network path runs only when no bundle came back from the
