@@ -32,21 +32,22 @@ help                this list";
 
     public HostCommands(TextWriter output) { this.output = output; }
 
-    static readonly System.Collections.Generic.List<(System.Reflection.FieldInfo field, object value)> statics = new System.Collections.Generic.List<(System.Reflection.FieldInfo, object)>();
-
-    /// <summary>Registers the scenes once, loads scene 0 and runs its first frame. A start after the
-    /// first sets the game's static fields back to their first values, as a new process would.</summary>
+    /// <summary>Registers the scenes once, loads scene 0 and runs its first frame. A start after the first
+    /// clears the game's static fields and runs their type initialisers again, as a new process would.</summary>
     public void Start()
     {
-        if (!registered)
-        {
-            GameScenes.Register(); registered = true;
-            foreach (var t in typeof(RootContainer).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-                    if (!f.IsLiteral && !f.IsInitOnly) statics.Add((f, f.GetValue(null)));
-        }
-        else foreach (var (f, v) in statics) f.SetValue(null, v);
         Engine.Reset();
+        if (!registered) { GameScenes.Register(); registered = true; }
+        else foreach (var t in typeof(RootContainer).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+        {
+            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            if (t.TypeInitializer == null) continue;
+            var init = new System.Reflection.Emit.DynamicMethod("init", null, Type.EmptyTypes, t, true); // reflection would not run it twice
+            var il = init.GetILGenerator();
+            il.Emit(System.Reflection.Emit.OpCodes.Call, t.TypeInitializer); il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            init.Invoke(null, null);
+        }
         PlayerPrefs.Reload();
         SceneManager.LoadNow(0);
         Engine.RunFrame();

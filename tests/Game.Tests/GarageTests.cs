@@ -32,6 +32,7 @@ namespace Game.Tests
         static string[] Slots => Find(G + "Cars").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToArray();
         void Rim(string button, int id)
         {
+            Until(() => Find(Rims + "BrandsFrame/IndexOfButton - 0") != null, "rim brands"); // a restart reads the list again
             if (Find(Rims + "DisksFrame")?.activeInHierarchy != true) Run($"click \"{Rims}BrandsFrame/IndexOfButton - 0\"");
             Until(() => Find($"{Rims}DisksFrame/{button}") != null, "rims");
             Run($"click \"{Rims}DisksFrame/{button}\"");
