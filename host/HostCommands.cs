@@ -18,6 +18,7 @@ click PATH          click the button at PATH (any other object there gets a fing
 slider PATH VALUE   set the slider at PATH
 toggle PATH on|off  set the toggle at PATH
 input PATH TEXT     type TEXT into the input field at PATH and end the edit
+dropdown PATH N     choose option N (from 0) of the dropdown at PATH
 color PATH #RRGGBB  pick a colour in the colour picker at PATH
 key KEY             press and release a key (KeyCode name, e.g. F9, Space)
 touch X Y           tap the screen at pixel X Y
@@ -74,6 +75,7 @@ help                this list";
                 var f = Get<InputField>(a[1]);
                 f.Type(a.Length > 2 ? a[2] : "");
                 Engine.RunFrame(); break;
+            case "dropdown": Get<Dropdown>(a[1]).value = Int(a, 2, 0); Engine.RunFrame(); break;
             case "color":
                 if (!ColorUtility.TryParseHtmlString(a[2], out var col)) throw new ArgumentException("not a colour: " + a[2]);
                 Get<uCPf.ColorPicker>(a[1]).color = col; Engine.RunFrame(); break;
@@ -178,6 +180,7 @@ help                this list";
                 case Slider x: sb.Append($" [slider {x.value:0.###}]"); break;
                 case Toggle x: sb.Append(x.isOn ? " [on]" : " [off]"); break;
                 case InputField x: sb.Append($" [input \"{x.text}\"]"); break;
+                case Dropdown x when x.options.Count > 0: sb.Append($" [dropdown {x.options[x.value].text}]"); break;
                 case uCPf.ColorPicker x: sb.Append($" [colour {Hex(x.color)}]"); break;
                 case Button x: if (!x.interactable) sb.Append(" [disabled]"); break;
                 case Camera x when x.enabled: sb.Append($" [fov {x.fieldOfView:0.#}]"); break;
