@@ -33,11 +33,11 @@ namespace Game.Tests
             Assert.Equal(1, panel.alpha);
             Assert.Equal("E-mail*", Find("Canvas/FeedBackPanel/EmailLabel").GetComponent<Text>().text);
             var before = Server.Feedbacks.Count;
-            Run("input Canvas/FeedBackPanel/Email me@example.com", "input Canvas/FeedBackPanel/Topic Rims",
+            Run("dropdown Canvas/FeedBackPanel/SenderType 1", "input Canvas/FeedBackPanel/Email me@example.com", "input Canvas/FeedBackPanel/Topic Rims",
                 "input Canvas/FeedBackPanel/Text Great wheels", "click Canvas/FeedBackPanel/SendButton");
             Until(() => Find("Canvas/Dialogs/Dialog(Clone)") != null, "the result dialog");
             var sent = Server.Feedbacks.Skip(before).Single();
-            Assert.Equal(("me@example.com", "Rims", "Great wheels", "1"), (sent.Email, sent.Topic, sent.Text, sent.SenderType));
+            Assert.Equal(("me@example.com", "Rims", "Great wheels", "2"), (sent.Email, sent.Topic, sent.Text, sent.SenderType));
             Assert.Contains("Device: stand-in device", sent.AppType);
             Assert.Equal(LanguagesManager.GetString("#_Success"), Find("Canvas/Dialogs/Dialog(Clone)/Message").GetComponent<Text>().text);
             Run("frames 15");
@@ -58,6 +58,37 @@ namespace Game.Tests
             Assert.Equal((Color.white, Color.red), (email.color, text.color));
             Assert.Equal(before, Server.Feedbacks.Count);
             Assert.Null(Find("Canvas/Dialogs/Dialog(Clone)"));
+        }
+
+        [Fact]
+        public void SwipePanelFollowsTheDragTopScrollsUpSiteAndExitCallTheNativeAppAndTheGestureHintStopsAfterFourPlacements()
+        {
+            MainScene();
+            var panel = (RectTransform)Find("Canvas/Settings").transform;
+            Run("drag 540 1200 540 1150 5");
+            Assert.InRange(panel.anchoredPosition.y, 100, 149); // moved down with the finger, going back up
+            Run("frames 30");
+            Assert.Equal(150, panel.anchoredPosition.y);
+            Run("drag 540 1200 540 1000 5");
+            Assert.Equal(-124, panel.anchoredPosition.y);
+
+            var list = (RectTransform)Find("Canvas/DisksPanel/SizeScroll/Content").transform;
+            Run("click Canvas/DisksPanel/SizeScroll/Content/Size20", "frames 5");
+            Assert.Equal(-1785, list.anchoredPosition.y);
+            Run("click Canvas/DisksPanel/SizeScroll/ScrollTopButton", "frames 5");
+            Assert.Equal(0, list.anchoredPosition.y);
+
+            var printed = Printed(() => Run("click Canvas/Buttons/FeedbackButton", "frames 15", "click Canvas/FeedBackPanel/SiteButton", "click Canvas/Buttons/ExitButton"));
+            Assert.Contains("[native] openURL(\"https://carviewer.example/\")", printed);
+            Assert.Contains("[native] closeApp()", printed);
+
+            Until(() => Find("CarRoot/CarContainer/25671(Clone)") != null, "the saved car");
+            for (var i = 1; i <= 5; i++)
+            {
+                Run("send ClientMediator OpenAr 25671", "frames 3", "touch 540 960");
+                Assert.Equal((i < 5, i < 5), (Find("Canvas/TwoFingersRotate(Clone)") != null, Find("OverlayCanvas/ConfigurateButton/Circle").activeSelf));
+                Run("click OverlayCanvas/BackAr");
+            }
         }
 
         [Fact]
