@@ -18,6 +18,7 @@ click PATH          click the button at PATH (any other object there gets a fing
 slider PATH VALUE   set the slider at PATH
 toggle PATH on|off  set the toggle at PATH
 input PATH TEXT     type TEXT into the input field at PATH and end the edit
+dropdown PATH N     choose option N (from 0) of the dropdown at PATH
 color PATH #RRGGBB  pick a colour in the colour picker at PATH
 key KEY             press and release a key (KeyCode name, e.g. F9, Space)
 touch X Y           tap the screen at pixel X Y
@@ -33,21 +34,22 @@ help                this list";
 
     public HostCommands(TextWriter output) { this.output = output; }
 
-    static readonly System.Collections.Generic.List<(System.Reflection.FieldInfo field, object value)> statics = new System.Collections.Generic.List<(System.Reflection.FieldInfo, object)>();
-
-    /// <summary>Registers the scenes once, loads scene 0 and runs its first frame. A start after the
-    /// first sets the game's static fields back to their first values, as a new process would.</summary>
+    /// <summary>Registers the scenes once, loads scene 0 and runs its first frame. A start after the first
+    /// clears the game's static fields and runs their type initialisers again, as a new process would.</summary>
     public void Start()
     {
-        if (!registered)
-        {
-            GameScenes.Register(); registered = true;
-            foreach (var t in typeof(RootContainer).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-                    if (!f.IsLiteral && !f.IsInitOnly) statics.Add((f, f.GetValue(null)));
-        }
-        else foreach (var (f, v) in statics) f.SetValue(null, v);
         Engine.Reset();
+        if (!registered) { GameScenes.Register(); registered = true; }
+        else foreach (var t in typeof(RootContainer).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+        {
+            foreach (var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            if (t.TypeInitializer == null) continue;
+            var init = new System.Reflection.Emit.DynamicMethod("init", null, Type.EmptyTypes, t, true); // reflection would not run it twice
+            var il = init.GetILGenerator();
+            il.Emit(System.Reflection.Emit.OpCodes.Call, t.TypeInitializer); il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            init.Invoke(null, null);
+        }
         PlayerPrefs.Reload();
         SceneManager.LoadNow(0);
         Engine.RunFrame();
@@ -74,6 +76,7 @@ help                this list";
                 var f = Get<InputField>(a[1]);
                 f.Type(a.Length > 2 ? a[2] : "");
                 Engine.RunFrame(); break;
+            case "dropdown": Get<Dropdown>(a[1]).value = Int(a, 2, 0); Engine.RunFrame(); break;
             case "color":
                 if (!ColorUtility.TryParseHtmlString(a[2], out var col)) throw new ArgumentException("not a colour: " + a[2]);
                 Get<uCPf.ColorPicker>(a[1]).color = col; Engine.RunFrame(); break;
@@ -138,6 +141,7 @@ help                this list";
             if (i == 0) Input.Press(KeyCode.Mouse0);
             if (i == frames) Input.Release(KeyCode.Mouse0);
             Input.SetTouches(new UnityEngine.Touch { fingerId = 0, position = p, deltaPosition = p - prev, phase = phase, tapCount = 1, deltaTime = Time.deltaTime });
+            UnityEngine.EventSystems.EventSystem.Finger(phase, p);
             Engine.RunFrame();
         }
         Input.SetTouches();
@@ -195,6 +199,7 @@ help                this list";
                 case Slider x: sb.Append($" [slider {x.value:0.###}]"); break;
                 case Toggle x: sb.Append(x.isOn ? " [on]" : " [off]"); break;
                 case InputField x: sb.Append($" [input \"{x.text}\"]"); break;
+                case Dropdown x when x.options.Count > 0: sb.Append($" [dropdown {x.options[x.value].text}]"); break;
                 case uCPf.ColorPicker x: sb.Append($" [colour {Hex(x.color)}]"); break;
                 case Button x: if (!x.interactable) sb.Append(" [disabled]"); break;
                 case Camera x when x.enabled: sb.Append($" [fov {x.fieldOfView:0.#}]"); break;
