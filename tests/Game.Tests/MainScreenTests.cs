@@ -50,7 +50,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SwipePanelFollowsTheDragTopScrollsUpSiteAndExitCallTheNativeAppAndTheGestureHintStopsAfterFourPlacements()
+        public void SwipePanelFollowsTheDragTopScrollsUpSiteAndExitCallTheNativeAppTheGestureHintStopsAfterFourPlacementsAndTheDownloadBarStartsFromZero()
         {
             MainScene();
             var panel = (RectTransform)Find("Canvas/Settings").transform;
@@ -78,6 +78,13 @@ namespace Game.Tests
                 Assert.Equal((i < 5, i < 5), (Find("Canvas/TwoFingersRotate(Clone)") != null, Find("OverlayCanvas/ConfigurateButton/Circle").activeSelf));
                 Run("click OverlayCanvas/BackAr");
             }
+
+            var percent = Find("Canvas/DownloadProgress/Percent").GetComponent<Text>();
+            var shown = new System.Collections.Generic.List<string>();
+            BundleDownloader.Single.SetupPersistantHandler(e => shown.Add(percent.text)); // after the bar's own handler
+            Run("send ClientMediator LoadCar 25555");
+            Until(() => Find("CarRoot/CarContainer/25555(Clone)") != null, "the new car");
+            Assert.Equal(new[] { "0.0%", "100.0%" }, shown.Take(2));
         }
 
         [Fact]

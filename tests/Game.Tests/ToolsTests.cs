@@ -126,8 +126,12 @@ namespace Game.Tests
 
                 var update = Path.Combine(data, "storage/json/data/API_getUpdate.json");
                 File.WriteAllText(update, File.ReadAllText(update).Replace("\"update_wheels\":1506686415", "\"update_wheels\":1506686416"));
-                Run("restart");
-                StampsRead();
+                using (var printed = new ConsoleCapture())
+                {
+                    Run("restart");
+                    StampsRead();
+                    Until(() => printed.ToString().Contains("/api/getUBrandsList/?topic_id=1&kuzov_id=25671"), "the rim makers fetched again");
+                }
                 Assert.False(File.Exists(stale));
                 Assert.Equal("1506686416", PlayerPrefs.GetString("update_wheels"));
             }
