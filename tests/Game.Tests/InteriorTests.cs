@@ -76,8 +76,8 @@ namespace Game.Tests
             OpenInterior(false);
             Run("send ClientMediator LoadCar 25555");
             var button = Find("Canvas/InteriorButton");
-            Until(() => Find("CarRoot/CarContainer/25555(Clone)") != null, "car 25555");
-            Assert.False(button.activeSelf);
+            // The download's own handler, which sets the button, runs after the car is in place, at the latest a frame later.
+            Until(() => Find("CarRoot/CarContainer/25555(Clone)") != null && !button.activeSelf, "car 25555 with no interior button");
 
             var rc = RootContainer.RC;
             var tint = rc.carContainer.sliderTonirovo4ka;
