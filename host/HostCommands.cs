@@ -85,8 +85,8 @@ help                this list";
                 Input.Press(k); Engine.RunFrame(); Input.Release(k); Engine.RunFrame(); break;
             case "touch": Touch(new Vector2(Float(a[1]), Float(a[2])), new Vector2(Float(a[1]), Float(a[2])), 1); break;
             case "drag": Touch(new Vector2(Float(a[1]), Float(a[2])), new Vector2(Float(a[3]), Float(a[4])), Int(a, 5, 10)); break;
-            case "pinch": Pinch(Float(a[1]), Float(a[2]), Int(a, 3, 10)); break;
-            case "twist": Twist(Float(a[1]), Int(a, 2, 10)); break;
+            case "pinch": var d1 = Float(a[1]); var d2 = Float(a[2]); TwoFingers(t => new Vector2((d1 + (d2 - d1) * t) / 2, 0), Int(a, 3, 10), false); break;
+            case "twist": var deg = Float(a[1]); TwoFingers(t => Quaternion.Euler(0, 0, deg * t) * new Vector3(150, 0), Int(a, 2, 10), true); break;
             case "send":
                 var go = GameObject.Find(a[1]) ?? throw new ArgumentException("no object " + a[1]);
                 if (a.Length > 3) go.SendMessage(a[2], a[3]); else go.SendMessage(a[2]);
@@ -148,30 +148,16 @@ help                this list";
         Engine.RunFrame();
     }
 
-    static void Pinch(float d1, float d2, int frames)
+    /// <summary>Two fingers mirrored about the screen centre, the second at the centre plus half(t) as t goes from 0 to 1 over
+    /// N frames; with lift they lift a frame after the last move, so a gesture that skips a lifting finger sees all of it.</summary>
+    static void TwoFingers(Func<float, Vector2> half, int frames, bool lift)
     {
         var c = new Vector2(Screen.width / 2f, Screen.height / 2f);
-        for (var i = 0; i <= frames; i++)
+        var end = lift ? frames + 1 : frames;
+        for (var i = 0; i <= end; i++)
         {
-            float d = d1 + (d2 - d1) * i / frames, dp = d1 + (d2 - d1) * Math.Max(0, i - 1) / frames;
-            var phase = i == 0 ? TouchPhase.Began : i == frames ? TouchPhase.Ended : TouchPhase.Moved;
-            Input.SetTouches(
-                new UnityEngine.Touch { fingerId = 0, position = c - new Vector2(d / 2, 0), deltaPosition = new Vector2((d - dp) / -2, 0), phase = phase, deltaTime = Time.deltaTime },
-                new UnityEngine.Touch { fingerId = 1, position = c + new Vector2(d / 2, 0), deltaPosition = new Vector2((d - dp) / 2, 0), phase = phase, deltaTime = Time.deltaTime });
-            Engine.RunFrame();
-        }
-        Input.SetTouches();
-        Engine.RunFrame();
-    }
-
-    /// <summary>Two fingers 300 pixels apart turning about the screen centre; they lift a frame after the last turn, so all of it is seen.</summary>
-    static void Twist(float degrees, int frames)
-    {
-        var c = new Vector2(Screen.width / 2f, Screen.height / 2f);
-        for (var i = 0; i <= frames + 1; i++)
-        {
-            Vector2 r = Quaternion.Euler(0, 0, degrees * Math.Min(i, frames) / frames) * new Vector3(150, 0), rp = Quaternion.Euler(0, 0, degrees * Math.Min(Math.Max(0, i - 1), frames) / frames) * new Vector3(150, 0);
-            var phase = i == 0 ? TouchPhase.Began : i > frames ? TouchPhase.Ended : TouchPhase.Moved;
+            Vector2 r = half((float)Math.Min(i, frames) / frames), rp = half((float)Math.Min(Math.Max(0, i - 1), frames) / frames);
+            var phase = i == 0 ? TouchPhase.Began : i == end ? TouchPhase.Ended : TouchPhase.Moved;
             Input.SetTouches(
                 new UnityEngine.Touch { fingerId = 0, position = c - r, deltaPosition = rp - r, phase = phase, deltaTime = Time.deltaTime },
                 new UnityEngine.Touch { fingerId = 1, position = c + r, deltaPosition = r - rp, phase = phase, deltaTime = Time.deltaTime });
