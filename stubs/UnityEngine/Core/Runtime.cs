@@ -41,7 +41,8 @@ namespace UnityEngine
         public static RuntimePlatform platform = Enum.TryParse<RuntimePlatform>(Environment.GetEnvironmentVariable("GAME_PLATFORM"), out var p) ? p : RuntimePlatform.IPhonePlayer;
         public static bool isEditor => platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor;
         public static bool isPlaying => true;
-        public static SystemLanguage systemLanguage = SystemLanguage.English;
+        /// <summary>Setting GAME_LANGUAGE (a SystemLanguage name) chooses the device language; English by default.</summary>
+        public static SystemLanguage systemLanguage = Enum.TryParse<SystemLanguage>(Environment.GetEnvironmentVariable("GAME_LANGUAGE"), out var l) ? l : SystemLanguage.English;
         /// <summary>Setting GAME_DATA_DIR names the folder; by default one under the system temp folder.</summary>
         public static string persistentDataPath
         {
