@@ -41,7 +41,8 @@ public class LanguagesManager : MonoBehaviour
 		var systemMap = new Dictionary<SystemLanguage, Language>();
 		systemMap.Add(SystemLanguage.English, Language.EU);
 		systemMap.Add(SystemLanguage.Russian, Language.RU);
-		systemMap.Add(SystemLanguage.Dutch, Language.DE);
+		systemMap.Add(SystemLanguage.German, Language.DE);
+		systemMap.Add(SystemLanguage.Dutch, Language.NL);
 		systemMap.Add(SystemLanguage.Italian, Language.IT);
 		systemMap.Add(SystemLanguage.Spanish, Language.ES);
 		systemMap.Add(SystemLanguage.Arabic, Language.AR);
@@ -110,9 +111,9 @@ public class LanguagesManager : MonoBehaviour
         // If there is no save, try to load previous from system language
         SystemLanguage language = Application.systemLanguage;
         Language found = Language.EU;
-        // Unmapped system languages use DefaultLanguage; in both cases the result is saved as the
-        // choice.
-        if (!SystemToLang.TryGetValue(language, out found))
+        // Unmapped system languages, and those with no valid entry in langs, use DefaultLanguage;
+        // in both cases the result is saved as the choice.
+        if (!SystemToLang.TryGetValue(language, out found) || !langs.Exists(l => l != null && l.shortName == found && l.valid))
         {
             ChangeLanguage(DefaultLanguage, true);
             return;

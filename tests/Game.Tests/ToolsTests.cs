@@ -43,6 +43,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFirstStartTakesTheDeviceLanguageOrTheDefaultOneWhereThatHasNoTable()
+        {
+            try
+            {
+                foreach (var (device, title) in new[] { (SystemLanguage.Russian, "Язык"), (SystemLanguage.French, "Language"), (SystemLanguage.Dutch, "Language") })
+                {
+                    Application.systemLanguage = device;
+                    PlayerPrefs.DeleteAll();
+                    Run("restart");
+                    MainScene();
+                    Assert.Equal(title, Text("Canvas/LanguagesPanel/Title"));
+                }
+                var map = LanguagesManager.Instance.SystemToLang;
+                Assert.Equal((Language.NL, Language.DE), (map[SystemLanguage.Dutch], map[SystemLanguage.German]));
+            }
+            finally { Application.systemLanguage = SystemLanguage.English; }
+        }
+
+        [Fact]
         public void MusicOffStopsOnPlaysNextMovesAndLightsItsButton()
         {
             MainScene();
