@@ -21,7 +21,7 @@ public class LangString : Text
             string result = string.Empty;
 
             // Only strings starting with "#_" are treated as keys; anything else is shown verbatim
-            // and leaves nonLocalizedText unchanged.
+            // and kept, so a later re-translation does not bring back an older key.
             if (value.StartsWith("#_"))
             {
                 nonLocalizedText = value;
@@ -29,6 +29,7 @@ public class LangString : Text
             }
             else
             {
+                nonLocalizedText = value;
                 result = value;
             }
 
@@ -79,11 +80,12 @@ public class LangString : Text
 
     protected override void Awake()
     {
-        // Whatever text was set in the editor becomes the key; base.Awake is not called here.
+        // Whatever text was set in the editor becomes the key; base.Awake is not called here. The
+        // translation bypasses the setter so it does not replace the key.
         nonLocalizedText = this.text;
         if (Application.isPlaying && LanguagesManager.Instance != null)
         {
-            this.text = LanguagesManager.GetString(this.nonLocalizedText);
+            this.UpdateText(LanguagesManager.GetString(this.nonLocalizedText));
         }
     }
 

@@ -23,8 +23,10 @@ namespace Game.Tests
         {
             MainScene();
             Assert.Equal("Language", Text("Canvas/LanguagesPanel/Title"));
+            Run("click Canvas/Buttons/FeedbackButton", "frames 15");
             Run("click \"Canvas/LanguagesPanel/Buttons/Русский (RU)\"");
             Assert.Equal("Язык", Text("Canvas/LanguagesPanel/Title"));
+            Assert.Equal("E-mail*", Text("Canvas/FeedBackPanel/EmailLabel")); // a plain text set by code stays
             Assert.Equal("Очистить кэш", Text("Canvas/CachePanel/ClearButton/Text"));
             Assert.Equal("Низкое", Text("Canvas/QualityPanel/Buttons/QualityButton(Clone)/Text"));
             Assert.Equal((int)Language.RU, PlayerPrefs.GetInt("SavedLanguage"));
