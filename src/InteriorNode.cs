@@ -137,9 +137,10 @@ public class InteriorNode : MonoBehaviour
     {
         if (Application.isPlaying)
         {
-            // A leaf node colors every renderer under it; a node with children colors only its own
-            // renderer. Children must be filled in before Awake for this to pick correctly.
-            if (this.Children == null || this.Children.Count <= 0)
+            // An end-of-path node (one child or none) colors every renderer under it; a node with
+            // more children colors only its own renderer. Children must be filled in before Awake
+            // for this to pick correctly.
+            if (this.Children == null || this.Children.Count <= 1)
             {
                 this.renderers = base.GetComponentsInChildren<MeshRenderer>();
             }

@@ -96,6 +96,9 @@ namespace Game.Tests
             var rc = RootContainer.RC;
             Run("touch 540 100", "frames 2");
             Assert.All(Marks, m => Assert.True(m.enabled));
+            // The dashboard's one child node counts it as an end of path: a colour covers the child too.
+            Run("touch 540 1237", "frames 2", $"click \"{Panel}/Colors/ColorButton(Clone)[1]\"");
+            Assert.Equal(("Leather_Beige", "Leather_Beige"), (Mat("Dashboard").name, Mat("Dashboard/Console").name));
 
             var seats = Find(Interior + "/Salon/Seats").GetComponent<InteriorNode>();
             var leather = seats.AvailableTextures[0].texture;
