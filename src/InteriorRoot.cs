@@ -53,9 +53,8 @@ public class InteriorRoot : MonoBehaviour, IBundleDownloaded
 			installingSalon = null;
 			installing = null;
 
-			// The camera is turned off on reactivation, and only a completed download turns it
-			// back on.
-			EnableCamera (false);
+			// The reactivated interior gets its camera back, as a completed download gives it one.
+			EnableCamera (true);
 			yield break;
 		}
 

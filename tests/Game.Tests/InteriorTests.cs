@@ -122,6 +122,11 @@ namespace Game.Tests
             Assert.False(group.interactable);
             Assert.False(Find("InteriorRoot/Salon_25671(Clone)").activeSelf);
             Assert.Null(rc.interiorPanel.interiorRoot.installedSalon);
+
+            // Choosing the hidden salon again shows it with its camera.
+            var camera = Find(Interior + "/CameraPivot/Camera");
+            rc.interiorPanel.SetupInterior(salon);
+            Assert.True(Find("InteriorRoot/Salon_25671(Clone)").activeSelf && camera.activeSelf);
         }
     }
 }
