@@ -126,7 +126,8 @@ public class InteriorRoot : MonoBehaviour, IBundleDownloaded
 
 
 	/// <summary>
-	/// Ignores every event but Completed; the bundle's first asset is taken as the interior prefab.
+	/// Ignores every event but Completed, and a salon no longer being installed; the bundle's
+	/// first asset is taken as the interior prefab.
 	/// </summary>
 	public IEnumerator ProceedBundle (BundleDownloadingArgs args)
 	{
@@ -145,6 +146,9 @@ public class InteriorRoot : MonoBehaviour, IBundleDownloaded
 		yield return interiorAsset;
 
 		GameObject interiorGO = interiorAsset.asset as GameObject;
+		if (salon != installingSalon) {
+			yield break;
+		}
 		InstallInteriorBundle (salon, interiorGO);
 
 		installedSalon = salon;

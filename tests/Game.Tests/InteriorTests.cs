@@ -123,10 +123,16 @@ namespace Game.Tests
             Assert.False(Find("InteriorRoot/Salon_25671(Clone)").activeSelf);
             Assert.Null(rc.interiorPanel.interiorRoot.installedSalon);
 
-            // Choosing the hidden salon again shows it with its camera.
+            // Choosing the hidden salon again shows it with its camera; a salon asked for just before, whose download ends later, is not put over it.
             var camera = Find(Interior + "/CameraPivot/Camera");
             rc.interiorPanel.SetupInterior(salon);
             Assert.True(Find("InteriorRoot/Salon_25671(Clone)").activeSelf && camera.activeSelf);
+            rc.interiorPanel.SetupInterior(new SalonData { bundleIOS = salon.bundleIOS, udateIOS = salon.udateIOS });
+            rc.interiorPanel.SetupInterior(salon);
+            Until(() => BundleDownloader.Single.Objects.Count == 0, "the other salon's download ends");
+            Run("frames 5");
+            Assert.Same(salon, rc.interiorPanel.interiorRoot.interiorObject.Salon);
+            Assert.True(camera != null && camera.activeInHierarchy);
         }
     }
 }
