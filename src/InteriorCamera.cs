@@ -50,9 +50,10 @@ public class InteriorCamera : MonoBehaviour
     protected void Update()
     {
         // Each frame the leftover angle is scaled by damp*deltaTime. Example: 50 * 0.016 = 0.8, so
-        // it shrinks 20% per frame at 60 fps; a slow frame where the factor passes 1 makes it
-        // grow.
-        this.targetAngle = this.targetAngle * (this.damp * Time.deltaTime);
+        // it shrinks 20% per frame at 60 fps; a slow frame where the factor reaches 1 ends the
+        // ease-out instead of letting the angle grow.
+        float factor = this.damp * Time.deltaTime;
+        this.targetAngle = this.targetAngle * (factor < 1f ? factor : 0f);
         this.targetAngle.z = 0f;
         base.transform.localEulerAngles += this.targetAngle;
     }

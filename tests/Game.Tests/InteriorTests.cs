@@ -61,6 +61,10 @@ namespace Game.Tests
             Assert.InRange(yaw, 340f, 350f);
             Run("frames 30");
             Assert.Equal(yaw, cam.localEulerAngles.y);
+            Engine.FrameTime = 0.1f; // at 10 frames a second the ease-out ends at once, and never grows
+            try { Run("drag 540 900 740 900", "frames 2"); yaw = cam.localEulerAngles.y; Run("frames 10"); }
+            finally { Engine.FrameTime = 1f / 30; }
+            Assert.Equal(yaw, cam.localEulerAngles.y);
 
             Run("click Canvas/InteriorMenu/ExitButton");
             Assert.True(car.activeSelf);
