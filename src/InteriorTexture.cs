@@ -87,11 +87,11 @@ public class InteriorTexture : MonoBehaviour
 
 			var c = t.GetComponent<InteriorColor> ();
 
-			// Stops at the first child without InteriorColor, so later children are never
-			// collected.
+			// Children without InteriorColor are skipped; the colours after them are still
+			// collected and laid out.
 			if (c == null) 
 			{
-				return;
+				continue;
 			}
 
 			Colors.Add (c);
