@@ -119,9 +119,8 @@ public class Translations
         {
             if (s1 == null)
                 continue;
-            // Splitting on '=' keeps only the part before a second '=', so a value containing '='
-            // is cut short.
-            string[] keyval1 = s1.Split(reduce, StringSplitOptions.RemoveEmptyEntries);
+            // Splitting at the first '=' only, so a value containing '=' is kept whole.
+            string[] keyval1 = s1.Split(reduce, 2, StringSplitOptions.RemoveEmptyEntries);
             if (keyval1 == null || keyval1.Length < 2)
                 continue;
 
