@@ -21,11 +21,22 @@ public class InteriorCamera : MonoBehaviour
 
     private void Start()
     {
-        // Handlers are added and never removed.
+        // Handlers are added here and removed in OnDestroy.
         TouchInput i = TouchInput.Instance;
         i.OnTap += this.OnTap;
         TouchInput j = TouchInput.Instance;
         j.OnDrag += this.OnDrag;
+    }
+
+    private void OnDestroy()
+    {
+        // A replaced interior's camera lets go, so its handler cannot break the taps and drags of
+        // the next one.
+        if (TouchInput.Instance != null)
+        {
+            TouchInput.Instance.OnTap -= this.OnTap;
+            TouchInput.Instance.OnDrag -= this.OnDrag;
+        }
     }
 
     private void OnTap(TouchEvent<TapData> tapData)
