@@ -68,7 +68,7 @@ public class SwipePanel : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDr
         {
 
 
-            if (Input.touchCount > 0)
+            if (Input.touchCount > 0 && !isAnimationStarted)
             {
                 Touch touch = Input.touches[0];
                 Vector2 touchPos = touch.position;

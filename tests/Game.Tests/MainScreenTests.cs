@@ -52,6 +52,7 @@ namespace Game.Tests
         [Fact]
         public void SwipePanelFollowsTheDragTopScrollsUpSiteAndExitCallTheNativeAppTheGestureHintStopsAfterFourPlacementsAndTheDownloadBarStartsFromZero()
         {
+            Input.touchPressureSupported = true; // the swipe panel reads touches on such a device
             MainScene();
             var panel = (RectTransform)Find("Canvas/Settings").transform;
             Run("drag 540 1200 540 1150 5");
@@ -60,6 +61,10 @@ namespace Game.Tests
             Assert.Equal(150, panel.anchoredPosition.y);
             Run("drag 540 1200 540 1000 5");
             Assert.Equal(-124, panel.anchoredPosition.y);
+            Run("drag 540 3 540 3 3"); // a finger held at the bottom edge opens it by one animation
+            Assert.Equal(-124 + 1 + 4 + 9 + 16 + 25, panel.anchoredPosition.y);
+            Run("frames 30");
+            Assert.Equal(150, panel.anchoredPosition.y);
 
             var list = (RectTransform)Find("Canvas/DisksPanel/SizeScroll/Content").transform;
             Run("click Canvas/DisksPanel/SizeScroll/Content/Size20", "frames 5");

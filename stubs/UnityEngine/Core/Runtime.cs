@@ -118,7 +118,7 @@ namespace UnityEngine
         static Touch[] touchList = new Touch[0];
         public static Vector3 mousePosition;
         public static DeviceOrientation deviceOrientation = DeviceOrientation.Portrait;
-        public static bool touchPressureSupported => false;
+        public static bool touchPressureSupported; // the device's; a test may set it
         public static int touchCount => touchList.Length;
         public static Touch[] touches => touchList.ToArray();
         public static Touch GetTouch(int i) => touchList[i];
@@ -140,7 +140,7 @@ namespace UnityEngine
         /// <summary>Host: the touches of the coming frame.</summary>
         public static void SetTouches(params Touch[] t) => touchList = t ?? new Touch[0];
         internal static void EndFrame() { down.Clear(); up.Clear(); }
-        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); touchList = new Touch[0]; axes.Clear(); }
+        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); touchList = new Touch[0]; axes.Clear(); touchPressureSupported = false; }
     }
 
     public static class Screen
