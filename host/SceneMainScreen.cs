@@ -271,6 +271,7 @@ public static partial class GameScenes
             var top = Add<ScrollButton>(Btn("ScrollTopButton", rc.SizeScroll.transform, "Top").gameObject);
             top.ButtonN = 1;
             top.GetComponent<Button>().onClick.AddListener(top.SetPosition);
+            Btn("ScrollDownButton", rc.SizeScroll.transform, "Down", rc.SizeScroll.MoveDown);
         }
         var fit = Add<MaxSize>(canvas.Find("FeedBackPanel").gameObject);
         fit.sizeFit = (RectTransform)canvas;

@@ -57,7 +57,7 @@ public class ScrollRectSnapVertical : MonoBehaviour {
 				{
 					filter = true;
 					// The stored value is the index plus 15, which the size filter uses; MoveDown
-					// subtracts 16 to get back to a 1-based button.
+					// subtracts 15 to get the 1-based button one row before it.
 					currentButton = minButtonNum+15;
 				}
 			}
@@ -120,6 +120,6 @@ public class ScrollRectSnapVertical : MonoBehaviour {
 
 	public void MoveDown()
 	{
-		SetButton(currentButton-16);
+		SetButton(currentButton-15);
 	}
 }

@@ -69,6 +69,8 @@ namespace Game.Tests
             var list = (RectTransform)Find("Canvas/DisksPanel/SizeScroll/Content").transform;
             Run("click Canvas/DisksPanel/SizeScroll/Content/Size20", "frames 5");
             Assert.Equal(-1785, list.anchoredPosition.y);
+            Run("click Canvas/DisksPanel/SizeScroll/ScrollDownButton", "frames 5");
+            Assert.Equal(-1428, list.anchoredPosition.y); // one row back, to 19
             Run("click Canvas/DisksPanel/SizeScroll/ScrollTopButton", "frames 5");
             Assert.Equal(0, list.anchoredPosition.y);
 
