@@ -31,7 +31,7 @@ public class Util
         }
 
         var r = new Rect(0, 0, tex.width, tex.height);
-        var p = new Vector2(tex.width / 2f, tex.height / 2f);
+        var p = new Vector2(0.5f, 0.5f);
         var s = Sprite.Create(tex, r, p, 1f, 0, SpriteMeshType.FullRect);
         return s;
     }

@@ -95,13 +95,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BannerMaterialCarriesTheTextureFromTheServersBundle()
+        public void BannerMaterialCarriesTheTextureFromTheServersBundleAndARimPictureIsCentredOnItsSprite()
         {
             MainScene();
             var banner = Find("Scene/Banner").GetComponent<MaterialInstance>();
             Until(() => banner.MyMaterial.mainTexture != null, "the banner texture");
             Assert.Equal("Banner_1", banner.MyMaterial.mainTexture.name);
             Assert.Same(banner.MyMaterial, banner.GetComponent<MeshRenderer>().sharedMaterial);
+
+            Run("click Canvas/Settings/CurrentDiskButton");
+            Image rim = null;
+            Until(() => (rim = Find("Canvas/Settings/CurrentDisk/DiskConfig(Clone)/Image")?.GetComponent<Image>())?.sprite != null, "the installed rim's picture");
+            Assert.Equal(rim.sprite.rect.size / 2, rim.sprite.pivot); // centred: the pivot is given normalized, kept in pixels
         }
 
         [Fact]
