@@ -79,8 +79,8 @@ public class MusicControl : MonoBehaviour {
 		if(NunberButton!=null)
 			NunberButton.SetActive(!enable);
 
-		// Sets mute to the enable argument itself, so enabling music also sets mute to true.
-		mute = enable;
+		// Muted while off, so Update restarts or advances tracks only while music is on.
+		mute = !enable;
 	}
 	
 	public void StopPlay()
