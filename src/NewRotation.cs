@@ -261,6 +261,8 @@ public class NewRotation : MonoBehaviour
             yawTarget -= 10f * Time.deltaTime * Mathf.Min(1f, (getNowTimestamp() - rotateEnd - 1) / 2);
         }
 
+        yawTarget = Mathf.Clamp(yawTarget, minYaw, maxYaw);
+
         if (Mathf.Abs(pitch - pitchTarget) + Mathf.Abs(yaw - yawTarget) > 0.1)
         {
             pitch += (pitchTarget - pitch) * easing;
