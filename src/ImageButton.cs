@@ -24,6 +24,9 @@ public class ImageButton : ImageCachable
         if (action == null)
             MyButton.onClick.RemoveAllListeners();
         else
+        {
+            MyButton.onClick.RemoveListener(Clicked);
             MyButton.onClick.AddListener(Clicked);
+        }
     }
 }
