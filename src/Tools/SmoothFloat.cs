@@ -78,6 +78,8 @@ namespace Tools
             // MoveTowards steps at most ChangingSpeed*delta and never overshoots. With speed 2 and
             // delta 0.5, Current moves 1 unit per call.
             Current = Mathf.MoveTowards(Current, Necessary, ChangingSpeed*delta);
+            if (OnValueChanged != null)
+                OnValueChanged(Current);
 
             // Finishes within the default float tolerance, so Current can differ slightly from
             // Necessary.
