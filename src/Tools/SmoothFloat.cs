@@ -37,10 +37,9 @@ namespace Tools
                 return necessary;
             }
             set {
-                // The new value is compared with Current, not with the old target. For example,
-                // with Current at 5 moving toward 10, setting 5 is ignored and the value keeps
-                // moving to 10.
-                if (!FloatComparer.s_ComparerWithDefaultTolerance.Equals(Current, value))
+                // The new value is compared with the old target, so with Current at 5 moving
+                // toward 10, setting 5 turns it back to 5.
+                if (!FloatComparer.s_ComparerWithDefaultTolerance.Equals(necessary, value))
                 {
                     necessary = value;
                     NowRight = false;
