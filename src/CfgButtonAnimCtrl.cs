@@ -17,6 +17,7 @@ public class CfgButtonAnimCtrl : MonoBehaviour
         // Each enable raises "RunCount" by one; the first enable stores 1. From 4 on the hint
         // starts disabled and no gesture is spawned.
         int timesAppRun = 1;
+        wasShow = true;
         if (PlayerPrefs.HasKey("RunCount"))
         {
             timesAppRun = PlayerPrefs.GetInt("RunCount");
