@@ -100,7 +100,7 @@ public class Panel : BasePanel
         current = null;
         if (BackButton != null)
         {
-            BackButton.gameObject.SetActive(true);
+            BackButton.gameObject.SetActive(false);
         }
     }
 
