@@ -36,10 +36,11 @@ public class PanelCenterer : MonoBehaviour {
         var newPivot = rect.pivot;
         if (childs < centerIfLessThan) {
             newPivot.x = 0.5f;
+            if (addBackButtonPadding) {
+                layout.padding.left = xPadding;
+            }
         } else {
             newPivot.x = 0f;
-            // Padding is only ever added here, never put back when the row shrinks below the limit
-            // again.
             if (addBackButtonPadding) {
                 layout.padding.left = xPadding + backButtonPadding;
             }
