@@ -10,7 +10,7 @@ public class MaterialInstance : MonoBehaviour {
     
     void Awake() {
         MeshRenderer mr = this.GetComponent<MeshRenderer>();
-        this.RealMaterial = mr.material;
+        this.RealMaterial = mr.sharedMaterial;
         this.MyMaterial = new Material(this.RealMaterial);
         mr.material = this.MyMaterial;
     }
