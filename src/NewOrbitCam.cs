@@ -99,6 +99,7 @@ public class NewOrbitCam : MonoBehaviour {
 		{
 			// Showing a panel applies at once, while hiding waits 0.1 s. If this object is
 			// inactive, the call is dropped and HasPanel keeps its old value.
+			StopAllCoroutines();
 			StartCoroutine( setHasPanel( value, value ? 0f : 0.1f ) );
 		}
 	}

@@ -115,6 +115,7 @@ public class OrbitCamera : MonoBehaviour {
 		// once; hiding waits 0.1 s.
 		if ( HorizontalPivot.gameObject.activeSelf )
 		{
+			StopAllCoroutines();
 			StartCoroutine( setHasPanel( value, value ? 0f : 0.1f ) );
 		}
 	}
