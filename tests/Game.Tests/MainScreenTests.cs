@@ -88,10 +88,11 @@ namespace Game.Tests
 
             var percent = Find("Canvas/DownloadProgress/Percent").GetComponent<Text>();
             var shown = new System.Collections.Generic.List<string>();
-            BundleDownloader.Single.SetupPersistantHandler(e => shown.Add(percent.text)); // after the bar's own handler
+            BundleDownloader.Single.SetupPersistantHandler(e => shown.Add(e.Action + " " + percent.text)); // after the bar's own handler
             Run("send ClientMediator LoadCar 25555");
             Until(() => Find("CarRoot/CarContainer/25555(Clone)") != null, "the new car");
-            Assert.Equal(new[] { "0.0%", "100.0%" }, shown.Take(2));
+            Assert.Equal("Started 0.0%", shown[0]); // progress events, if the download is slow enough to send them, also read 0 at first
+            Assert.Contains("Completed 100.0%", shown);
         }
 
         [Fact]
