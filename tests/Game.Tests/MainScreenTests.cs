@@ -52,6 +52,7 @@ namespace Game.Tests
         [Fact]
         public void SwipePanelFollowsTheDragTopScrollsUpSiteAndExitCallTheNativeAppTheGestureHintStopsAfterFourPlacementsAndTheDownloadBarStartsFromZero()
         {
+            Input.touchPressureSupported = true; // the swipe panel reads touches on such a device
             MainScene();
             var panel = (RectTransform)Find("Canvas/Settings").transform;
             Run("drag 540 1200 540 1150 5");
@@ -60,10 +61,16 @@ namespace Game.Tests
             Assert.Equal(150, panel.anchoredPosition.y);
             Run("drag 540 1200 540 1000 5");
             Assert.Equal(-124, panel.anchoredPosition.y);
+            Run("drag 540 3 540 3 3"); // a finger held at the bottom edge opens it by one animation
+            Assert.Equal(-124 + 1 + 4 + 9 + 16 + 25, panel.anchoredPosition.y);
+            Run("frames 30");
+            Assert.Equal(150, panel.anchoredPosition.y);
 
             var list = (RectTransform)Find("Canvas/DisksPanel/SizeScroll/Content").transform;
             Run("click Canvas/DisksPanel/SizeScroll/Content/Size20", "frames 5");
             Assert.Equal(-1785, list.anchoredPosition.y);
+            Run("click Canvas/DisksPanel/SizeScroll/ScrollDownButton", "frames 5");
+            Assert.Equal(-1428, list.anchoredPosition.y); // one row back, to 19
             Run("click Canvas/DisksPanel/SizeScroll/ScrollTopButton", "frames 5");
             Assert.Equal(0, list.anchoredPosition.y);
 
@@ -81,20 +88,26 @@ namespace Game.Tests
 
             var percent = Find("Canvas/DownloadProgress/Percent").GetComponent<Text>();
             var shown = new System.Collections.Generic.List<string>();
-            BundleDownloader.Single.SetupPersistantHandler(e => shown.Add(percent.text)); // after the bar's own handler
+            BundleDownloader.Single.SetupPersistantHandler(e => shown.Add(e.Action + " " + percent.text)); // after the bar's own handler
             Run("send ClientMediator LoadCar 25555");
             Until(() => Find("CarRoot/CarContainer/25555(Clone)") != null, "the new car");
-            Assert.Equal(new[] { "0.0%", "100.0%" }, shown.Take(2));
+            Assert.Equal("Started 0.0%", shown[0]); // progress events, if the download is slow enough to send them, also read 0 at first
+            Assert.Contains("Completed 100.0%", shown);
         }
 
         [Fact]
-        public void BannerMaterialCarriesTheTextureFromTheServersBundle()
+        public void BannerMaterialCarriesTheTextureFromTheServersBundleAndARimPictureIsCentredOnItsSprite()
         {
             MainScene();
             var banner = Find("Scene/Banner").GetComponent<MaterialInstance>();
             Until(() => banner.MyMaterial.mainTexture != null, "the banner texture");
             Assert.Equal("Banner_1", banner.MyMaterial.mainTexture.name);
             Assert.Same(banner.MyMaterial, banner.GetComponent<MeshRenderer>().sharedMaterial);
+
+            Run("click Canvas/Settings/CurrentDiskButton");
+            Image rim = null;
+            Until(() => (rim = Find("Canvas/Settings/CurrentDisk/DiskConfig(Clone)/Image")?.GetComponent<Image>())?.sprite != null, "the installed rim's picture");
+            Assert.Equal(rim.sprite.rect.size / 2, rim.sprite.pivot); // centred: the pivot is given normalized, kept in pixels
         }
 
         [Fact]
