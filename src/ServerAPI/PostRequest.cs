@@ -22,7 +22,9 @@ namespace ServerAPI
 				// The form is built only when args are given. SendRequest fails with a request
 				// error if the form is null.
 				requestArgs = new WWWForm();
-				requestArgs.headers.Add("apptoken", "APP_TOKEN_PLACEHOLDER");
+				// headers gives a copy, so it is kept and sent with the form's data.
+				requestHeaders = requestArgs.headers;
+				requestHeaders.Add("apptoken", "APP_TOKEN_PLACEHOLDER");
 				StringBuilder logSb = new StringBuilder("PostRequest. Request args... \n");
 				foreach (KeyValuePair<string, string> entry in args)
 				{
@@ -55,7 +57,7 @@ namespace ServerAPI
 					answerContainer.SetRequestError();
 				yield break;
 			}
-			using (WWW request = new WWW(requestUrl, requestArgs))
+			using (WWW request = new WWW(requestUrl, requestArgs.data, requestHeaders))
 			{
 				yield return request;
 
@@ -116,6 +118,7 @@ namespace ServerAPI
 
 		private readonly string requestUrl; 
 		private readonly WWWForm requestArgs;
+		private readonly Dictionary<string, string> requestHeaders;
 
 		private bool allowParallel = false;
 	}

@@ -27,7 +27,7 @@ namespace ApiServer
         /// any other non-zero code as a generic error.</summary>
         public const int BadArgs = 1, WrongLogin = 2, UserExists = 3, BadToken = 4, NotFound = 5, NotPaid = 6, WrongCode = 7;
 
-        public sealed class Feedback { public string AppType, SenderType, Email, Topic, Text; }
+        public sealed class Feedback { public string AppType, SenderType, Email, Topic, Text, AppToken; }
         sealed class User
         {
             public int Id, LangId;
@@ -152,7 +152,7 @@ namespace ApiServer
                 {
                     Dictionary<string, string> args = ReadArgs(ctx.Request);
                     string json;
-                    lock (gate) json = Api(parts[1], args);
+                    lock (gate) json = Api(parts[1], args, ctx.Request.Headers["apptoken"]);
                     if (json == null) { status = 404; json = Answer(new JsonArray(), NotFound, "Unknown call " + parts[1]); }
                     body = Encoding.UTF8.GetBytes(json);
                 }
@@ -228,7 +228,7 @@ namespace ApiServer
         static int Arg(Dictionary<string, string> a, string k) => Catalog.Arg(a, k);
         static string Str(Dictionary<string, string> a, string k) => Catalog.Str(a, k);
 
-        string Api(string call, Dictionary<string, string> a)
+        string Api(string call, Dictionary<string, string> a, string appToken)
         {
             JsonArray items;
             User u;
@@ -241,7 +241,7 @@ namespace ApiServer
                 case "getutuningslist": return Ok(Catalog.Tunings(a));
                 case "getugenerationslist": return Ok(Catalog.Generations(a));
                 case "getbanners": return Ok(Catalog.Banners());
-                case "feedback": return SaveFeedback(a);
+                case "feedback": return SaveFeedback(a, appToken);
                 // account (POST /apiUser/...)
                 case "reg": return Register(a);
                 case "auth":
@@ -382,10 +382,10 @@ namespace ApiServer
         }
 
         // ---- feedback
-        string SaveFeedback(Dictionary<string, string> a)
+        string SaveFeedback(Dictionary<string, string> a, string appToken)
         {
             var f = new Feedback { AppType = Str(a, "apptype"), SenderType = Str(a, "sendertype"), Email = Str(a, "email"),
-                Topic = Str(a, "topic"), Text = Str(a, "text") };
+                Topic = Str(a, "topic"), Text = Str(a, "text"), AppToken = appToken };
             if (!f.Email.Contains('@') || f.Text.Trim() == "") return Err(BadArgs, "E-mail and text are required");
             Feedbacks.Add(f);
             Console.WriteLine("[server] feedback #" + Feedbacks.Count + " from " + f.Email + " (sendertype " + f.SenderType + "; " + f.AppType + "): ["

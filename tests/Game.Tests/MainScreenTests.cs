@@ -27,7 +27,7 @@ namespace Game.Tests
                 "input Canvas/FeedBackPanel/Text Great wheels", "click Canvas/FeedBackPanel/SendButton");
             Until(() => Find("Canvas/Dialogs/Dialog(Clone)") != null, "the result dialog");
             var sent = Server.Feedbacks.Skip(before).Single();
-            Assert.Equal(("me@example.com", "Rims", "Great wheels", "2"), (sent.Email, sent.Topic, sent.Text, sent.SenderType));
+            Assert.Equal(("me@example.com", "Rims", "Great wheels", "2", "APP_TOKEN_PLACEHOLDER"), (sent.Email, sent.Topic, sent.Text, sent.SenderType, sent.AppToken));
             Assert.Equal(LanguagesManager.GetString("#_Success"), Find("Canvas/Dialogs/Dialog(Clone)/Message").GetComponent<Text>().text);
             Run("frames 15");
             Assert.Equal(0, panel.alpha);
