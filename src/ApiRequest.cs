@@ -109,9 +109,8 @@ public class ApiRequest<T> where T : class
 			if (Answer == null) {
 				Debug.LogErrorFormat ("Result = null for type {0}, and json =\n{1}", typeof(T).ToString (), json);
 			}
-			// The in-memory cache keeps answers even when their code is nonzero, as long as data
-			// is present.
-			if (cache < CacheStyle.Save && Answer != null && string.IsNullOrEmpty (Request.error) && Answer.data != null) {
+			// The in-memory cache keeps only successful answers, so a failed one is asked again.
+			if (cache < CacheStyle.Save && Answer != null && string.IsNullOrEmpty (Request.error) && Answer.data != null && Data != null) {
 				ApiRequestUtil.CacheRequest (CachedUrl, Answer);
 			}
 		}

@@ -101,6 +101,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedAnswerIsAskedForAgainAndStaysAFailure()
+        {
+            MainScene();
+            var data = new System.Collections.Generic.List<CarsButtonsPanel.CarKuzovClient[]>();
+            System.Collections.IEnumerator Twice()
+            {
+                for (var i = 0; i < 2; i++) { var r = ApiFactory.GetKuzov(out _, "99999"); yield return r.MakeRequest(); data.Add(r.Data); }
+            }
+            Find("CacheManager").GetComponent<CacheManagerUI>().StartCoroutine(Twice());
+            Until(() => data.Count == 2, "two answers");
+            Assert.Equal(new CarsButtonsPanel.CarKuzovClient[][] { null, null }, data);
+        }
+
+        [Fact]
         public void ChangedUpdateStampOnTheServerWipesCachedAnswersAtNextStart()
         {
             var data = Path.Combine(Path.GetTempPath(), "game-tests-server-" + Guid.NewGuid().ToString("N"));
