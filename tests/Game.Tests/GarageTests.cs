@@ -147,6 +147,13 @@ namespace Game.Tests
             Assert.False(PlayerPrefs.HasKey("Brakes"));
             DiskPart[] Spokes() => Object.FindObjectsOfType<DiskPart>().Where(p => p.name == "Spoke_Face" && p.transform.parent.name.StartsWith("disk")).ToArray();
             Until(() => b.tryToPaint2 == 0 && Spokes().Length == 4 && Spokes().All(p => ColorUtility.ToHtmlStringRGB(p.GetActualColor()) == "FF0000"), "the rims painted");
+
+            b.saveParams.brake_paints = new List<GarageApiAnswers.BrakePaint> { new GarageApiAnswers.BrakePaint { color = "00FF00", mode = "2" } };
+            b.saveParams.tuning_brakes = null;
+            PlayerPrefs.SetString("Brakes", "{}");
+            b.BuildOther();
+            Assert.Equal(("00FF00", 2), (ColorUtility.ToHtmlStringRGB(BrakesPainter.GetColors()[0].color), BrakesPainter.GetColors()[0].material));
+            Assert.False(PlayerPrefs.HasKey("Brakes"));
         }
     }
 }

@@ -216,13 +216,13 @@ namespace UI.Garage
 
 
             Color back = Color.clear;
-            // The first paint entry is the background colour and the second is the line colour. A
-            // non-empty list with only one entry throws when reading index 1.
+            // The first paint entry is the background colour and the second is the line colour; a
+            // missing entry leaves its colour clear.
             if(saveParams.brake_paints.Count != 0)
                 ColorUtility.TryParseHtmlString("#" + saveParams.brake_paints[0].color, out back);
             Color line = Color.clear;
 
-            if (saveParams.brake_paints.Count != 0)
+            if (saveParams.brake_paints.Count > 1)
                 ColorUtility.TryParseHtmlString("#" + saveParams.brake_paints[1].color, out line);
 
             int intMaterial2 = 0;
@@ -259,8 +259,8 @@ namespace UI.Garage
 
 
 
-            // An id of 0 means no brakes, so the key set above is removed again.
-            if (saveParams.tuning_brakes.id == 0)
+            // A missing record or an id of 0 means no brakes, so the key set above is removed again.
+            if (saveParams.tuning_brakes == null || saveParams.tuning_brakes.id == 0)
                 PlayerPrefs.DeleteKey("Brakes");
 
         }
