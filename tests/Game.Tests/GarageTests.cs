@@ -125,6 +125,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ParametersShowARimWithoutImage()
+        {
+            LogIn();
+            Run("click Canvas/GarageButton");
+            var image = new JsonImage { src = "https://api.carviewer.example/storage/images/thumbs/cxy/57/25671/610208-300-150.png", udate = "1" };
+            Find(G + "Parameters").GetComponent<ParametersElementsGroup>().SetParams(new GarageApiAnswers.GetUCarsAnswer {
+                wheel = new apiDisk.CarDisk { model = "VX-10", mader_id = 310 },
+                tuning_aerodynamics = new TuningsButtonsPanel.TuningAerodynamics { title = "Aero kit", brand_id = 700, image = image },
+                tuning_brakes = new GarageApiAnswers.TuningBrakes { title = "Corsa Race 8", brand_id = 420, image = image } });
+            Assert.Equal(("VX-10", "Aero kit", "Corsa Race 8"), (TextAt(G + "Parameters/#_Disks/Name"), TextAt(G + "Parameters/#_Tuning/Name"), TextAt(G + "Parameters/#_Brakes/Name")));
+        }
+
+        [Fact]
         public void BuildOtherRestoresPaintOffsetsSuspensionTintAndTheRimWithItsPaint()
         {
             WaitForTheCar();

@@ -88,8 +88,9 @@ namespace UI.Garage
             {
                 var diskParameter = parameterElements[ParameterElement.ParameterType.Disks];
 
-                // Unlike the other parts, wheel.image is not checked for null before use.
-                StartCoroutine(LoadCashableImage(diskParameter.Image, requestAnswer.wheel.image.src, requestAnswer.wheel.image.udate));
+                // A wheel without an image record loads no image.
+                if (requestAnswer.wheel.image != null)
+                    StartCoroutine(LoadCashableImage(diskParameter.Image, requestAnswer.wheel.image.src, requestAnswer.wheel.image.udate));
 
                 diskParameter.Name.text = requestAnswer.wheel.model;
                 // Wheels with this maker id get no buy button; any other maker opens the map for
