@@ -48,7 +48,7 @@ public class DiskConfigPanel : MonoBehaviour
     {
         WhereToBuy.onClick.AddListener(() =>
         {
-            Singleton<TransmitterToClient>.Instance.OpenTuningsOnMap(wheelId);
+            Singleton<TransmitterToClient>.Instance.OpenWheelsOnMap(wheelId);
         });
     }
 

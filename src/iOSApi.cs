@@ -51,12 +51,9 @@ public class iOSApi : MonoBehaviour
         Debug.Log("Send to client userLogOut");
     }
 
-    /// <summary>
-    /// Always sends ShowWheel regardless of the method name.
-    /// </summary>
     public void OpenTuningsOnMap(int maderId)
     {
-        ShowMapCall(MapCallType.ShowWheel, maderId);
+        ShowMapCall(MapCallType.ShowTuning, maderId);
     }
 
     public void ExitUnity()

@@ -79,6 +79,11 @@ namespace Client
 
         public void OpenTuningsOnMap(int maderId)
         {
+            ShowMapCall(MapCallType.ShowTuning, maderId);
+        }
+
+        public void OpenWheelsOnMap(int maderId)
+        {
             ShowMapCall(MapCallType.ShowWheel, maderId);
         }
 

@@ -45,7 +45,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "1A33CC" }, Colors("support_paint"));
             Until(() => Find(Panel + Card + "ButtonPaint").activeSelf, "Paint after the download");
             Assert.Equal("Corsa Race 8", Find(Panel + Card + "Title").GetComponent<UnityEngine.UI.Text>().text);
-            Assert.Contains("[native] openMap(0, \"420\")", Printed("click " + Panel + Card + "ButtonBuy"));
+            Assert.Contains("[native] openMap(1, \"420\")", Printed("click " + Panel + Card + "ButtonBuy"));
 
             Run("click " + Panel + Card + "ButtonPaint", "frames 50");
             Assert.False(Find("Canvas/BrakesPanel").activeSelf);
@@ -66,7 +66,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "0000FF" }, Colors("support_label_paint"));
             Run("click " + Panel + "BackButtonToConfig");
             Assert.Equal("Corsa Race 8", Titles("Canvas/BrakesConfigPanel/BrakesFrame"));
-            Assert.Contains("openMap(0, \"420\")", Printed("click Canvas/BrakesConfigPanel/" + Card + "ButtonBuy"));
+            Assert.Contains("openMap(1, \"420\")", Printed("click Canvas/BrakesConfigPanel/" + Card + "ButtonBuy"));
         }
 
         [Fact]

@@ -125,7 +125,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ParametersShowARimWithoutImage()
+        public void ParametersShowARimWithoutImageAndEachWhereToBuyOpensItsMap()
         {
             LogIn();
             Run("click Canvas/GarageButton");
@@ -135,6 +135,8 @@ namespace Game.Tests
                 tuning_aerodynamics = new TuningsButtonsPanel.TuningAerodynamics { title = "Aero kit", brand_id = 700, image = image },
                 tuning_brakes = new GarageApiAnswers.TuningBrakes { title = "Corsa Race 8", brand_id = 420, image = image } });
             Assert.Equal(("VX-10", "Aero kit", "Corsa Race 8"), (TextAt(G + "Parameters/#_Disks/Name"), TextAt(G + "Parameters/#_Tuning/Name"), TextAt(G + "Parameters/#_Brakes/Name")));
+            Run("click " + G + "Parameters/#_Disks/WhereToBuy", "click " + G + "Parameters/#_Tuning/WhereToBuy", "click " + G + "Parameters/#_Brakes/WhereToBuy");
+            Assert.All(new[] { "(0, \"310\")", "(1, \"700\")", "(1, \"420\")" }, m => Assert.Contains("[native] openMap" + m, Printed));
         }
 
         [Fact]

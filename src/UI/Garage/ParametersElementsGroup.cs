@@ -102,7 +102,7 @@ namespace UI.Garage
                     diskParameter.WtbButton.onClick.AddListener(() =>
                     {
                         Debug.Log("OpenWheel " + requestAnswer.wheel.mader_id);
-                        TransmitterToClient.Instance.OpenTuningsOnMap(requestAnswer.wheel.mader_id);
+                        TransmitterToClient.Instance.OpenWheelsOnMap(requestAnswer.wheel.mader_id);
                     });
                 }
                 else
