@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Tools;
 using UI.Garage;
 using UnityEngine;
@@ -71,19 +72,19 @@ namespace Garage
                 args.Add("token", myToken);
 
 				float toneGlass = CarContainer.sliderTonirovo4ka.value;
-				args.Add("toneGlass", toneGlass.ToString());
+				args.Add("toneGlass", toneGlass.ToString(CultureInfo.InvariantCulture));
 
 				float suspension = CarContainer.posadkaSlider.value;
-				args.Add("suspension", suspension.ToString());
+				args.Add("suspension", suspension.ToString(CultureInfo.InvariantCulture));
 
 				float offsetFront = InstalDisksScena2.viletDiskFront.value;
-				args.Add("offset_front", offsetFront.ToString());
+				args.Add("offset_front", offsetFront.ToString(CultureInfo.InvariantCulture));
 
 				float offsetBack = InstalDisksScena2.viletDiskBack.value;
-				args.Add("offset_rear", offsetBack.ToString());
+				args.Add("offset_rear", offsetBack.ToString(CultureInfo.InvariantCulture));
 
 				float razvalValue = InstalDisksScena2.razval.value;
-				args.Add("razval", razvalValue.ToString());
+				args.Add("razval", razvalValue.ToString(CultureInfo.InvariantCulture));
 
 				// Reads the JSON written by CarBuilder.BuildCar. If the key is absent, kuzov may
 				// be null, and kuzov.isTuning below then throws, which makes this method return

@@ -104,7 +104,11 @@ namespace Game.Tests
             Run("slider Canvas/Settings/SliderTonirovka 0.5", "slider Canvas/Settings/SliderPosadka -0.05", "slider Canvas/Settings/SliderViletFront 0.02",
                 "slider Canvas/Settings/SliderViletBack 0.03", "slider Canvas/Settings/SliderRazval 3");
             RootContainer.RC.carPainter.SetColor(new Color32(0x12, 0x34, 0x56, 255));
-            var a = maker.MakeArgsForUpdateUCar(7);
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // a device that writes 0,5
+            Dictionary<string, string> a;
+            try { a = maker.MakeArgsForUpdateUCar(7); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             var expected = new[] { ("ucar_id", "7"), ("toneGlass", "0.5"), ("suspension", "-0.05"), ("offset_front", "0.02"), ("offset_rear", "0.03"), ("razval", "3"),
                 ("kuzov_id", "25671"), ("tuning_id", "0"), ("wheel_id", "9848"), ("wheel_diam", "20"), ("color", "123456"), ("texture", "none"),
                 ("material", ((int)RootContainer.RC.carPainter.currentPaintMode).ToString()) };
