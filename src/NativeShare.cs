@@ -59,8 +59,9 @@ public class NativeShare : MonoBehaviour
             ArBtn.GetComponent<CanvasGroup>().alpha = (1 - Garage.GetComponent<CanvasGroup>().alpha);
             UiOff.GetComponent<CanvasGroup>().alpha = (1 - Garage.GetComponent<CanvasGroup>().alpha);
 
-            ArBtn.GetComponent<CanvasGroup>().interactable = true;
-            UiOff.GetComponent<CanvasGroup>().interactable = true;
+            // The options panel's lock above still holds.
+            ArBtn.GetComponent<CanvasGroup>().interactable = OptionsPanel.alpha <= 0;
+            UiOff.GetComponent<CanvasGroup>().interactable = OptionsPanel.alpha <= 0;
         }
     }
     #region Screenshot

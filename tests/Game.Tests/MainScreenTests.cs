@@ -98,7 +98,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShareWritesScreenshotCallsNativeShareAndBringsUiBackAndVideoModeHidesThenRestores()
+        public void ShareWritesScreenshotCallsNativeShareAndBringsUiBackVideoModeHidesThenRestoresAndOptionsLockArAndUiOff()
         {
             MainScene();
             var ui = Find("Canvas").GetComponent<CanvasGroup>();
@@ -122,6 +122,12 @@ namespace Game.Tests
             Assert.Equal((0f, false, false, true), (ui.alpha, Find("Canvas/Buttons/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
             Run("click OverlayCanvas/UiOnButton");
             Assert.Equal((1f, true, true, false), (ui.alpha, Find("Canvas/Buttons/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
+
+            (bool, bool) Usable() => (Find("Canvas/Buttons/ArButton").GetComponent<Button>().IsInteractable(), Find("Canvas/UiOffButton").GetComponent<Button>().IsInteractable());
+            Run("click Canvas/AccountButton", "frames 30");
+            Assert.Equal((false, false), Usable()); // not while the options panel shows
+            Run("click Canvas/OptionPanel/CloseButton", "frames 30");
+            Assert.Equal((true, true), Usable());
         }
 
         [Fact]
