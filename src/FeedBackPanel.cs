@@ -35,14 +35,23 @@ public class FeedBackPanel : MonoBehaviour
     public Button CancelButton;
 
     private SingleCoroutine singleFeedBack;
+    private AccountManager accountManager;
 
     /// <summary>
-    /// Subscribes on every enable and never unsubscribes here, so each enable adds another handler.
+    /// Subscribes on every enable and unsubscribes on every disable, so a disabled or destroyed
+    /// panel gets no profile events.
     /// </summary>
     private void OnEnable()
     {
-        AccountManager.Instance.OnProfileUpdated += OnProfileUpdated;
-        AccountManager.Instance.OnUserLogOut += OnUserLogOut;
+        accountManager = AccountManager.Instance;
+        accountManager.OnProfileUpdated += OnProfileUpdated;
+        accountManager.OnUserLogOut += OnUserLogOut;
+    }
+
+    private void OnDisable()
+    {
+        accountManager.OnProfileUpdated -= OnProfileUpdated;
+        accountManager.OnUserLogOut -= OnUserLogOut;
     }
 
     private void Awake()

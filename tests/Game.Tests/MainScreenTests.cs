@@ -15,7 +15,7 @@ namespace Game.Tests
         void MainScene() => Until(() => SceneManager.GetActiveScene().name == "diskKonfig" && Find("Canvas/Buttons/FeedbackButton") != null, "main scene");
 
         [Fact]
-        public void FeedbackWithEmailAndTextReachesServerAndShowsSuccess()
+        public void FeedbackWithEmailAndTextReachesServerAndShowsSuccessAndADestroyedPanelHearsNoProfile()
         {
             MainScene();
             var panel = Find("Canvas/FeedBackPanel").GetComponent<CanvasGroup>();
@@ -32,6 +32,12 @@ namespace Game.Tests
             Run("frames 15");
             Assert.Equal(0, panel.alpha);
             Assert.Equal("", Find("Canvas/FeedBackPanel/Text").GetComponent<InputField>().text);
+
+            var email = Find("Canvas/FeedBackPanel/Email").GetComponent<InputField>();
+            UnityEngine.Object.Destroy(Find("Canvas/FeedBackPanel"));
+            Run("frames 1", "send ClientMediator SetToken " + Server.AddUser(Guid.NewGuid().ToString("N") + "@example.com", "secret1"));
+            Until(() => Account.AccountManager.Instance.CurrentUserData != null, "the profile");
+            Assert.Equal("me@example.com", email.text); // the destroyed panel is left alone
         }
 
         [Fact]
