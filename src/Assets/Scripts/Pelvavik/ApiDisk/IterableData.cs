@@ -3,8 +3,8 @@ using System.Collections;
 namespace Assets.Scripts.Pelvavik.ApiDisk
 {
     /// <summary>
-    /// Serves as both the sequence and its own enumerator, so only one enumeration can run at a
-    /// time; index must start at -1 for the first MoveNext to land on element 0.
+    /// Each enumeration of the sequence gets its own cursor over data, from element 0. Used as an
+    /// enumerator itself, index must start at -1 for the first MoveNext to land on element 0.
     /// </summary>
     [System.Serializable]
     public class IterableData<T> : IEnumerable, IEnumerator
@@ -27,7 +27,7 @@ namespace Assets.Scripts.Pelvavik.ApiDisk
 
         public IEnumerator GetEnumerator()
         {
-            return this;
+            return data.GetEnumerator();
         }
 
         #endregion
