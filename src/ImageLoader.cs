@@ -56,6 +56,7 @@ public class ImageLoader : System.IDisposable {
                 yield break;
             }
             Debug.LogFormat("Unable to load image from cache: {0}, because {1}", resource.GetLocalPath(), myWWW.error);
+            myWWW.Dispose();
         }
 
         myWWW = this.CreateUrl();
