@@ -267,9 +267,11 @@ namespace UI.Account
 				{
 					// The avatar is fetched before the panel switches, so the account view opens
 					// only after the download finishes.
+					// A failed download leaves the avatar as it was; the request is released either way.
 					WWW www = new WWW(avatarUrl);
 					yield return www;
-					Sprite avatarSprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0f, 0f));
+					Sprite avatarSprite = string.IsNullOrEmpty(www.error) ? Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0f, 0f)) : null;
+					www.Dispose();
 					if (avatarSprite != null)
 					{
 						AccountPanel.Avatar.sprite = avatarSprite;
