@@ -62,8 +62,7 @@ public class CacheManager : Singleton<CacheManager>
 	{
 		// Request cache is cleared alongside the files; a failure on one file is logged and the
 		// rest are still deleted.
-		var firstCache = new CacheManagerUI();
-		StartCoroutine(firstCache.ClearRequestCache());
+		StartCoroutine(CacheManagerUI.ClearRequestCache());
 
 		foreach (var file in GetFiles())
 			try

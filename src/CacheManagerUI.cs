@@ -122,7 +122,7 @@ public class CacheManagerUI : CacheManager {
 		yield return null;
 	}
 
-	public  IEnumerator ClearRequestCache()
+	public static IEnumerator ClearRequestCache()
 	{
 		// Only files directly in the request folder are deleted; subfolders stay.
 		System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(CacheManagerUI.requestCachePath);
