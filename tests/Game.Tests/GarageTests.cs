@@ -104,7 +104,11 @@ namespace Game.Tests
             Run("slider Canvas/Settings/SliderTonirovka 0.5", "slider Canvas/Settings/SliderPosadka -0.05", "slider Canvas/Settings/SliderViletFront 0.02",
                 "slider Canvas/Settings/SliderViletBack 0.03", "slider Canvas/Settings/SliderRazval 3");
             RootContainer.RC.carPainter.SetColor(new Color32(0x12, 0x34, 0x56, 255));
-            var a = maker.MakeArgsForUpdateUCar(7);
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // a device that writes 0,5
+            Dictionary<string, string> a;
+            try { a = maker.MakeArgsForUpdateUCar(7); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             var expected = new[] { ("ucar_id", "7"), ("toneGlass", "0.5"), ("suspension", "-0.05"), ("offset_front", "0.02"), ("offset_rear", "0.03"), ("razval", "3"),
                 ("kuzov_id", "25671"), ("tuning_id", "0"), ("wheel_id", "9848"), ("wheel_diam", "20"), ("color", "123456"), ("texture", "none"),
                 ("material", ((int)RootContainer.RC.carPainter.currentPaintMode).ToString()) };
@@ -122,6 +126,21 @@ namespace Game.Tests
             a = maker.MakeArgsForAddUCar();
             foreach (var (k, v) in new[] { ("kuzov_id", "25672"), ("tuning_id", "7001"), ("wheel_id", "9851"), ("brake_id", "4101"), ("brake_paints[0][color]", "FF0000"),
                 ("brake_paints[1][part]", "2"), ("brake_paints[1][color]", "FFFFFF"), ("brake_paints[1][mode]", "2") }) Assert.Equal(v, a[k]);
+        }
+
+        [Fact]
+        public void ParametersShowARimWithoutImageAndEachWhereToBuyOpensItsMap()
+        {
+            LogIn();
+            Run("click Canvas/GarageButton");
+            var image = new JsonImage { src = "https://api.carviewer.example/storage/images/thumbs/cxy/57/25671/610208-300-150.png", udate = "1" };
+            Find(G + "Parameters").GetComponent<ParametersElementsGroup>().SetParams(new GarageApiAnswers.GetUCarsAnswer {
+                wheel = new apiDisk.CarDisk { model = "VX-10", mader_id = 310 },
+                tuning_aerodynamics = new TuningsButtonsPanel.TuningAerodynamics { title = "Aero kit", brand_id = 700, image = image },
+                tuning_brakes = new GarageApiAnswers.TuningBrakes { title = "Corsa Race 8", brand_id = 420, image = image } });
+            Assert.Equal(("VX-10", "Aero kit", "Corsa Race 8"), (TextAt(G + "Parameters/#_Disks/Name"), TextAt(G + "Parameters/#_Tuning/Name"), TextAt(G + "Parameters/#_Brakes/Name")));
+            Run("click " + G + "Parameters/#_Disks/WhereToBuy", "click " + G + "Parameters/#_Tuning/WhereToBuy", "click " + G + "Parameters/#_Brakes/WhereToBuy");
+            Assert.All(new[] { "(0, \"310\")", "(1, \"700\")", "(1, \"420\")" }, m => Assert.Contains("[native] openMap" + m, Printed));
         }
 
         [Fact]
@@ -147,6 +166,13 @@ namespace Game.Tests
             Assert.False(PlayerPrefs.HasKey("Brakes"));
             DiskPart[] Spokes() => Object.FindObjectsOfType<DiskPart>().Where(p => p.name == "Spoke_Face" && p.transform.parent.name.StartsWith("disk")).ToArray();
             Until(() => b.tryToPaint2 == 0 && Spokes().Length == 4 && Spokes().All(p => ColorUtility.ToHtmlStringRGB(p.GetActualColor()) == "FF0000"), "the rims painted");
+
+            b.saveParams.brake_paints = new List<GarageApiAnswers.BrakePaint> { new GarageApiAnswers.BrakePaint { color = "00FF00", mode = "2" } };
+            b.saveParams.tuning_brakes = null;
+            PlayerPrefs.SetString("Brakes", "{}");
+            b.BuildOther();
+            Assert.Equal(("00FF00", 2), (ColorUtility.ToHtmlStringRGB(BrakesPainter.GetColors()[0].color), BrakesPainter.GetColors()[0].material));
+            Assert.False(PlayerPrefs.HasKey("Brakes"));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Game.Tests
         void MainScene() => Until(() => SceneManager.GetActiveScene().name == "diskKonfig" && Find("Canvas/Buttons/FeedbackButton") != null, "main scene");
 
         [Fact]
-        public void FeedbackWithEmailAndTextReachesServerAndShowsSuccess()
+        public void FeedbackWithEmailAndTextReachesServerAndShowsSuccessAndADestroyedPanelHearsNoProfile()
         {
             MainScene();
             var panel = Find("Canvas/FeedBackPanel").GetComponent<CanvasGroup>();
@@ -27,11 +27,17 @@ namespace Game.Tests
                 "input Canvas/FeedBackPanel/Text Great wheels", "click Canvas/FeedBackPanel/SendButton");
             Until(() => Find("Canvas/Dialogs/Dialog(Clone)") != null, "the result dialog");
             var sent = Server.Feedbacks.Skip(before).Single();
-            Assert.Equal(("me@example.com", "Rims", "Great wheels", "2"), (sent.Email, sent.Topic, sent.Text, sent.SenderType));
+            Assert.Equal(("me@example.com", "Rims", "Great wheels", "2", "APP_TOKEN_PLACEHOLDER"), (sent.Email, sent.Topic, sent.Text, sent.SenderType, sent.AppToken));
             Assert.Equal(LanguagesManager.GetString("#_Success"), Find("Canvas/Dialogs/Dialog(Clone)/Message").GetComponent<Text>().text);
             Run("frames 15");
             Assert.Equal(0, panel.alpha);
             Assert.Equal("", Find("Canvas/FeedBackPanel/Text").GetComponent<InputField>().text);
+
+            var email = Find("Canvas/FeedBackPanel/Email").GetComponent<InputField>();
+            UnityEngine.Object.Destroy(Find("Canvas/FeedBackPanel"));
+            Run("frames 1", "send ClientMediator SetToken " + Server.AddUser(Guid.NewGuid().ToString("N") + "@example.com", "secret1"));
+            Until(() => Account.AccountManager.Instance.CurrentUserData != null, "the profile");
+            Assert.Equal("me@example.com", email.text); // the destroyed panel is left alone
         }
 
         [Fact]
@@ -111,7 +117,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShareWritesScreenshotCallsNativeShareAndBringsUiBackAndVideoModeHidesThenRestores()
+        public void ShareWritesScreenshotCallsNativeShareAndBringsUiBackVideoModeHidesThenRestoresAndOptionsLockArAndUiOff()
         {
             MainScene();
             var ui = Find("Canvas").GetComponent<CanvasGroup>();
@@ -135,6 +141,12 @@ namespace Game.Tests
             Assert.Equal((0f, false, false, true), (ui.alpha, Find("Canvas/Buttons/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
             Run("click OverlayCanvas/UiOnButton");
             Assert.Equal((1f, true, true, false), (ui.alpha, Find("Canvas/Buttons/ArButton").activeSelf, Find("Canvas/UiOffButton").activeSelf, Find("OverlayCanvas/UiOnButton").activeSelf));
+
+            (bool, bool) Usable() => (Find("Canvas/Buttons/ArButton").GetComponent<Button>().IsInteractable(), Find("Canvas/UiOffButton").GetComponent<Button>().IsInteractable());
+            Run("click Canvas/AccountButton", "frames 30");
+            Assert.Equal((false, false), Usable()); // not while the options panel shows
+            Run("click Canvas/OptionPanel/CloseButton", "frames 30");
+            Assert.Equal((true, true), Usable());
         }
 
         [Fact]
