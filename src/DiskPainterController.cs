@@ -479,7 +479,8 @@ public class DiskPainterController : MonoBehaviour
         foreach (object obj in this.DiskSpawnerPivot.transform)
         {
             // Destroy is deferred to the end of the frame, so the old rim's DiskParts still exist
-            // when FindObjectsOfType runs below.
+            // when FindObjectsOfType runs below; its painter leaves Painters now.
+            this.Painters.Remove(((Transform)obj).GetComponent<DiskPainter>());
             UnityEngine.Object.Destroy(((Transform)obj).gameObject);
         }
         // The new rim starts with an empty paint set even though saved paint is reapplied below.
@@ -497,7 +498,7 @@ public class DiskPainterController : MonoBehaviour
             }
         }
         this.Button.SetActive(flag);
-        // Painters only grows here; painters on destroyed rims stay in the list as nulls.
+        // The painter of the rim destroyed above was removed, so no null stays in Painters.
         this.Painters.Add(diskPainter);
         gameObject.transform.SetParent(this.DiskSpawnerPivot.transform);
         gameObject.transform.localPosition = Vector3.zero;

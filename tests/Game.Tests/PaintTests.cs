@@ -117,9 +117,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PaintIsSavedAsPackedRgbaWithModeNumbers()
+        public void PaintIsSavedAsPackedRgbaWithModeNumbersAlsoAfterTheInstalledRimsCardWasOpened()
         {
             Ready();
+            Run("click Canvas/Settings/CurrentDiskButton", "click Canvas/Settings/CurrentDiskButton");
             Run("click Canvas/CarPaintButton", $"color {Car}FirstColorPicker #2040C0", $"click {Car}ModeMinus",
                 "click Canvas/DiskPaintButton", $"click {Rim}Parts/Spoke_Face", $"color {Rim}DiskColorPicker #FF8000", $"click {Rim}ChromeButton", "frames 1");
             Assert.Equal(0x2040C0FF, PlayerPrefs.GetInt("saveColorRGBA"));
