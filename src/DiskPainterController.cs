@@ -373,8 +373,6 @@ public class DiskPainterController : MonoBehaviour
                     }
                 }
                 Debug.Log("Part = " + paints[i].part.ToString());
-                // A part with no entry yet has its mode applied to the scene but is not recorded
-                // in the saved set.
                 paints[i].mode = newMode;
 
                 flag = false;
@@ -400,6 +398,16 @@ public class DiskPainterController : MonoBehaviour
                 }
                 break;
             }
+        }
+        // A part with no entry yet gets one with its current colour, so the mode is saved too.
+        if (flag)
+        {
+            paints.Add(new DiskPaintInfo.DiskPaintColors
+            {
+                color = Util.ColorToInt(oldColor),
+                part = this.CurrentPart,
+                mode = newMode
+            });
         }
         foreach (DiskPainter diskPainter in this.Painters)
         {

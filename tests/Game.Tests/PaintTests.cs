@@ -122,10 +122,13 @@ namespace Game.Tests
             Ready();
             Run("click Canvas/Settings/CurrentDiskButton", "click Canvas/Settings/CurrentDiskButton");
             Run("click Canvas/CarPaintButton", $"color {Car}FirstColorPicker #2040C0", $"click {Car}ModeMinus",
-                "click Canvas/DiskPaintButton", $"click {Rim}Parts/Spoke_Face", $"color {Rim}DiskColorPicker #FF8000", $"click {Rim}ChromeButton", "frames 1");
+                "click Canvas/DiskPaintButton", $"click {Rim}Parts/Spoke_Face", $"color {Rim}DiskColorPicker #FF8000", $"click {Rim}ChromeButton",
+                $"click {Rim}Parts/Lip", $"click {Rim}MatteButton", "frames 1");
             Assert.Equal(0x2040C0FF, PlayerPrefs.GetInt("saveColorRGBA"));
             Assert.Equal((int)PaintMode.Glossy, PlayerPrefs.GetInt("saveColorMode"));
-            Assert.Equal("{\"diskId\":0,\"paints\":[{\"part\":6,\"color\":-8388353,\"mode\":1}]}", PlayerPrefs.GetString("savedDiskPaint"));
+            // A mode picked for a part with no colour yet is saved with the part's own colour (#F2F2F2).
+            Assert.Equal("{\"diskId\":0,\"paints\":[{\"part\":6,\"color\":-8388353,\"mode\":1},{\"part\":3,\"color\":-218959105,\"mode\":3}]}",
+                PlayerPrefs.GetString("savedDiskPaint"));
         }
     }
 }
