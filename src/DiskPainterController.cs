@@ -491,8 +491,10 @@ public class DiskPainterController : MonoBehaviour
             this.Painters.Remove(((Transform)obj).GetComponent<DiskPainter>());
             UnityEngine.Object.Destroy(((Transform)obj).gameObject);
         }
-        // The new rim starts with an empty paint set even though saved paint is reapplied below.
-        this.currentPaintInfo = new DiskPaintInfo();
+        // A new rim starts with an empty paint set, and the saved paint reapplied below becomes its
+        // set; a copy of the same rim (firstInstall false) keeps the current set.
+        if (firstInstall)
+            this.currentPaintInfo = new DiskPaintInfo();
         GameObject gameObject = Instantiate<GameObject>(diskObjectFront);
         DiskPainter diskPainter = gameObject.AddComponent<DiskPainter>();
         diskPainter.Init();
@@ -573,6 +575,7 @@ public class DiskPainterController : MonoBehaviour
             {
                 return flag;
             }
+            this.currentPaintInfo = diskPaintInfo;
             foreach (DiskPaintInfo.DiskPaintColors diskPaintColors in diskPaintInfo.paints)
             {
                 foreach (DiskPart diskPart2 in array)

@@ -86,8 +86,11 @@ namespace Game.Tests
             Ready();
             Until(() => RimParts().Length == 28 && RimLooks().Count(kv => kv.Value == "Matte #FF8000FF") == 4, "the saved rim paint");
             Assert.Equal(painted, RimLooks());
+            // A new colour on one part keeps the other parts' restored paint in the saved set.
+            Run("click Canvas/DiskPaintButton", $"click {Rim}Parts/Window", $"color {Rim}DiskColorPicker #00FF00");
+            Assert.Contains("{\"part\":3,\"color\":-8388353,\"mode\":3}", PlayerPrefs.GetString("savedDiskPaint"));
 
-            Run("click Canvas/DiskPaintButton", $"click {Rim}ResetButton");
+            Run($"click {Rim}ResetButton");
             Until(() => RimParts().Length == 28 && RimLooks().All(kv => before[kv.Key] == kv.Value), "the rim's own materials");
             Assert.False(PlayerPrefs.HasKey("savedDiskPaint"));
         }
@@ -120,10 +123,9 @@ namespace Game.Tests
         public void PaintIsSavedAsPackedRgbaWithModeNumbersAlsoAfterTheInstalledRimsCardWasOpened()
         {
             Ready();
-            Run("click Canvas/Settings/CurrentDiskButton", "click Canvas/Settings/CurrentDiskButton");
             Run("click Canvas/CarPaintButton", $"color {Car}FirstColorPicker #2040C0", $"click {Car}ModeMinus",
-                "click Canvas/DiskPaintButton", $"click {Rim}Parts/Spoke_Face", $"color {Rim}DiskColorPicker #FF8000", $"click {Rim}ChromeButton",
-                $"click {Rim}Parts/Lip", $"click {Rim}MatteButton", "frames 1");
+                "click Canvas/DiskPaintButton", $"click {Rim}Parts/Spoke_Face", $"color {Rim}DiskColorPicker #FF8000", $"click {Rim}ChromeButton");
+            Run("click Canvas/Settings/CurrentDiskButton", "click Canvas/Settings/CurrentDiskButton", $"click {Rim}Parts/Lip", $"click {Rim}MatteButton", "frames 1");
             Assert.Equal(0x2040C0FF, PlayerPrefs.GetInt("saveColorRGBA"));
             Assert.Equal((int)PaintMode.Glossy, PlayerPrefs.GetInt("saveColorMode"));
             // A mode picked for a part with no colour yet is saved with the part's own colour (#F2F2F2).
