@@ -202,8 +202,7 @@ public class DiskPainterController : MonoBehaviour
     }
 
     /// <summary>
-    /// Whitens every part in AllParts and drops the saved paint; currentPaintInfo itself is left as
-    /// it is.
+    /// Whitens every part in AllParts and drops the saved paint and the current paint set.
     /// </summary>
     public void ResetCurrentPaint()
     {
@@ -241,6 +240,7 @@ public class DiskPainterController : MonoBehaviour
                 }
             }
         }
+        this.currentPaintInfo = new DiskPaintInfo();
         PlayerPrefs.DeleteKey("savedDiskPaint");
     }
 
