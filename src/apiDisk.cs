@@ -908,12 +908,13 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 			Paintable = PainterController.InstallDisk(diskObjectFront, true);
 		}
 		var parts = FindObjectsOfType<DiskPart>();
-		// PainterController is used here even when the null check above was false, so a missing
-		// painter controller fails at this line.
-		PainterController.AllParts.Clear(); 
-		foreach (var part in parts)
-        {
-			PainterController.AllParts.Add(part);
+		if (PainterController != null)
+		{
+			PainterController.AllParts.Clear(); 
+			foreach (var part in parts)
+			{
+				PainterController.AllParts.Add(part);
+			}
 		}
 		Destroy(loaderImg);
 		carBuilder.GarageLoader.SetActive(false);

@@ -112,6 +112,9 @@ namespace Game.Tests
             Assert.Equal(new[] { "Front", "Front", "Back", "Back" }, Wheels.Select(Model));
             Proceed("Front");
             Assert.Equal(new[] { "Front", "Front", "Back", "Back" }, Wheels.Select(Model));
+            RootContainer.RC.painterController = null; // a scene without the rim painter still gets the rims
+            Proceed("All");
+            Assert.All(Wheels, w => Assert.Equal("All", Model(w)));
         }
     }
 }
