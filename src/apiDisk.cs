@@ -322,6 +322,7 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 
 	private void FilterDisks(string request)
 	{
+		restoreButton = null;
 		if (currentDiskConfig != null && currentDiskConfig.RestoreButton != null)
 		{
 			currentDiskConfig.RestoreButton.SetActive(true);
@@ -334,8 +335,8 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		for (int i = 0; i < buttons.Count; i++)
 		{
 			MenuButton button = buttons[i];
-			// The button hidden behind the open config panel is skipped here. The config block
-			// above re-shows it when the panel is destroyed.
+			// The config block above closes the open config panel and clears restoreButton, so
+			// the button it hid is filtered like the others.
 			if (button == restoreButton)
 				continue;
 
