@@ -45,6 +45,9 @@ public class AddDiskConfig : MonoBehaviour
             DiskImage.color = Color.clear;
             bool paintable = RootContainer.RC.painterController.InstallDisk(RootContainer.RC.instalDisks.FL, false);
             ConfigPanel.SetCanPaint(paintable);
+            // No disk saved yet for this car: there is nothing more to show.
+            if (info == null)
+                return;
             if (info.mader_id == 0)
             { ConfigPanel.WhereToBuy.gameObject.SetActive(false); }
             else

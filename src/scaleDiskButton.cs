@@ -18,6 +18,11 @@ public class scaleDiskButton : MonoBehaviour
     {
         // minD equal to maxD means one allowed size, so stepping is turned off.
         var data = JsonUtility.FromJson<apiDisk.CarDisk>(PlayerPrefs.GetString("saveDiskJson"));
+        if (data == null)
+        {
+            Debug.Log("No disk");
+            return;
+        }
         var minD = Convert.ToInt32(data.minD);
         var maxD = Convert.ToInt32(data.maxD);
 

@@ -90,6 +90,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InstalledRimsCardOpensBeforeTheCarAskedForByTheNativeAppHasItsRimSaved()
+        {
+            Run("send ClientMediator LoadCar 25555");
+            Until(() => PlayerPrefs.GetString("saveCarJson").Contains("25555"), "the car saved", Slow);
+            Assert.False(PlayerPrefs.HasKey("saveDiskJson"));
+            Assert.DoesNotContain("Exception", Printed("click Canvas/Settings/CurrentDiskButton", "frames 2"));
+            Assert.True(Find("Canvas/Settings/CurrentDisk/DiskConfig(Clone)/NextButton").activeSelf);
+            Until(() => PlayerPrefs.GetString("saveDiskJson").Contains("9852"), "the car's rim saved", Slow);
+            Run("click Canvas/Settings/CurrentDiskButton", "click Canvas/Settings/CurrentDiskButton", "frames 2");
+            Assert.Equal("17", Find("Canvas/Settings/CurrentDisk/DiskConfig(Clone)/Size").GetComponent<Text>().text);
+        }
+
+        [Fact]
         public void BundleGivesAllWheelsOneModelOrFrontAndBackModelsAndWithoutBothNothingChanges()
         {
             Started();
