@@ -62,7 +62,7 @@ public class AddDiskConfig : MonoBehaviour
             ConfigPanel.TitleText.text = info.colname;
             ConfigPanel.BodyText.text = info.model;
 
-            if (info.mader_name != "none")
+            if (info.mader_name != "none" && info.mader_name != string.Empty)
             {
                 StartCoroutine(LoadLogo( info.image.src, info.udate));
             }
@@ -83,7 +83,7 @@ public class AddDiskConfig : MonoBehaviour
                             }
                         }
                     }
-                    else
+                    else if (iscar >= 0 && iscar < RootContainer.RC.Cars.brands.Length)
                     {
                         StartCoroutine(LoadLogo(RootContainer.RC.Cars.brands[iscar].image, RootContainer.RC.Cars.brands[iscar].udate));
                     }
@@ -104,7 +104,7 @@ public class AddDiskConfig : MonoBehaviour
                                 StartCoroutine(LoadLogo(item.image, item.udate));
                         }
                     }
-                    else
+                    else if (iscar >= 0 && iscar < RootContainer.RC.Cars.brands.Length)
                     {
                         StartCoroutine(LoadLogo(RootContainer.RC.Cars.brands[iscar].image, RootContainer.RC.Cars.brands[iscar].udate));
                     }
