@@ -176,6 +176,12 @@ public class instalDisksScena2 : MonoBehaviour
 		{
 			viletDiskAll.value = PlayerPrefs.GetFloat("saveViletAll");
 		}
+		// With the combine toggle already on, the loaded front and back offsets stay until the
+		// combined slider moves.
+		if (toggleAll.isOn)
+		{
+			prevAllValue = viletDiskAll.value;
+		}
 
 		LoadRazval();
 						

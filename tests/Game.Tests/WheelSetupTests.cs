@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -68,6 +69,16 @@ namespace Game.Tests
             Assert.Equal(new[] { 0.05f, 0.05f }, new[] { "SliderViletFront", "SliderViletBack" }.Select(n => HostCommands.Get<Slider>(S + n).value));
             Assert.Equal(new[] { -0.85f, 0.85f, -0.85f, 0.85f }, new[] { "FL", "FR", "BL", "BR" }.Select(w => (float)System.Math.Round(Wheel(w).position.x, 3)));
             Assert.Equal(0.05f, PlayerPrefs.GetFloat("saveViletAll"));
+
+            // A scene whose combine toggle is on from the start keeps the saved front and back offsets.
+            Run($"toggle {S}ToggleViletAll off", $"slider {S}SliderViletFront 0.02", $"slider {S}SliderViletBack 0.03", "frames 1");
+            System.Action<Scene, LoadSceneMode> on = (s, m) => { if (s.buildIndex == 1) HostCommands.Get<Toggle>(S + "ToggleViletAll").isOn = true; };
+            SceneManager.sceneLoaded += on;
+            try { Run("restart"); Until(() => Find(Car + "Body") != null && Wheel("FL").position.y > 0.3f, "car on its wheels again"); }
+            finally { SceneManager.sceneLoaded -= on; }
+            Run("frames 2");
+            Assert.Equal(new[] { 0.02f, 0.03f }, new[] { "SliderViletFront", "SliderViletBack" }.Select(n => HostCommands.Get<Slider>(S + n).value));
+            Assert.Equal(new[] { -0.82f, -0.83f }, new[] { "FL", "BL" }.Select(w => (float)System.Math.Round(Wheel(w).position.x, 3)));
         }
 
         [Fact]
