@@ -195,6 +195,11 @@ public class DiskPart : MonoBehaviour
             {
                 defaultTex = MyMaterial.GetTexture(name);
             }
+            else if (aliases != null && Array.Exists(aliases, MyMaterial.HasProperty))
+            {
+                // The old material holds this map under an alias, whose entry saves it here too.
+                continue;
+            }
             else if (next != null && next.HasProperty(name))
             {
                 Texture tex = next.GetTexture(name);
