@@ -30,9 +30,8 @@ public class DiskPart : MonoBehaviour {
 
     public DiskPartEnum Part = DiskPartEnum.Unknown;
     /// <summary>
-    /// Matches by substring of the upper-cased object name, so a name holding "EXTRAMATTE" also
-    /// contains "MATTE"-free "EXTRAMATTE" before "CLIPPINGEXTRAMATTE" is checked and maps to
-    /// ExtraMatte.
+    /// Matches by substring of the upper-cased object name, in enum order; a value the name holds
+    /// as part of "CLIPPING" + that value is passed over, so ClippingExtra parts reach their own.
     /// </summary>
     public DiskPartEnum GetPart() {
         Part = DiskPartEnum.Unknown;
@@ -41,7 +40,7 @@ public class DiskPart : MonoBehaviour {
         foreach(object val in diskPartEnums) {
             if(val.ToString() == DiskPartEnum.Unknown.ToString())
                 continue;
-            if(goName.Contains(val.ToString().ToUpper())) {
+            if(goName.Contains(val.ToString().ToUpper()) && !goName.Contains("CLIPPING" + val.ToString().ToUpper())) {
                 Part = (DiskPartEnum)System.Enum.Parse(typeof(DiskPartEnum), val.ToString());
                 break;
             }
