@@ -202,8 +202,7 @@ public class DiskPainterController : MonoBehaviour
     }
 
     /// <summary>
-    /// Whitens every part in AllParts and drops the saved paint; currentPaintInfo itself is left as
-    /// it is.
+    /// Whitens every part in AllParts and drops the saved paint and the current paint set.
     /// </summary>
     public void ResetCurrentPaint()
     {
@@ -241,6 +240,7 @@ public class DiskPainterController : MonoBehaviour
                 }
             }
         }
+        this.currentPaintInfo = new DiskPaintInfo();
         PlayerPrefs.DeleteKey("savedDiskPaint");
     }
 
@@ -373,8 +373,6 @@ public class DiskPainterController : MonoBehaviour
                     }
                 }
                 Debug.Log("Part = " + paints[i].part.ToString());
-                // A part with no entry yet has its mode applied to the scene but is not recorded
-                // in the saved set.
                 paints[i].mode = newMode;
 
                 flag = false;
@@ -400,6 +398,16 @@ public class DiskPainterController : MonoBehaviour
                 }
                 break;
             }
+        }
+        // A part with no entry yet gets one with its current colour, so the mode is saved too.
+        if (flag)
+        {
+            paints.Add(new DiskPaintInfo.DiskPaintColors
+            {
+                color = Util.ColorToInt(oldColor),
+                part = this.CurrentPart,
+                mode = newMode
+            });
         }
         foreach (DiskPainter diskPainter in this.Painters)
         {
@@ -479,11 +487,14 @@ public class DiskPainterController : MonoBehaviour
         foreach (object obj in this.DiskSpawnerPivot.transform)
         {
             // Destroy is deferred to the end of the frame, so the old rim's DiskParts still exist
-            // when FindObjectsOfType runs below.
+            // when FindObjectsOfType runs below; its painter leaves Painters now.
+            this.Painters.Remove(((Transform)obj).GetComponent<DiskPainter>());
             UnityEngine.Object.Destroy(((Transform)obj).gameObject);
         }
-        // The new rim starts with an empty paint set even though saved paint is reapplied below.
-        this.currentPaintInfo = new DiskPaintInfo();
+        // A new rim starts with an empty paint set, and the saved paint reapplied below becomes its
+        // set; a copy of the same rim (firstInstall false) keeps the current set.
+        if (firstInstall)
+            this.currentPaintInfo = new DiskPaintInfo();
         GameObject gameObject = Instantiate<GameObject>(diskObjectFront);
         DiskPainter diskPainter = gameObject.AddComponent<DiskPainter>();
         diskPainter.Init();
@@ -497,7 +508,7 @@ public class DiskPainterController : MonoBehaviour
             }
         }
         this.Button.SetActive(flag);
-        // Painters only grows here; painters on destroyed rims stay in the list as nulls.
+        // The painter of the rim destroyed above was removed, so no null stays in Painters.
         this.Painters.Add(diskPainter);
         gameObject.transform.SetParent(this.DiskSpawnerPivot.transform);
         gameObject.transform.localPosition = Vector3.zero;
@@ -564,6 +575,7 @@ public class DiskPainterController : MonoBehaviour
             {
                 return flag;
             }
+            this.currentPaintInfo = diskPaintInfo;
             foreach (DiskPaintInfo.DiskPaintColors diskPaintColors in diskPaintInfo.paints)
             {
                 foreach (DiskPart diskPart2 in array)
