@@ -13,16 +13,16 @@ public class Brakes : MonoBehaviour {
 
     /// <summary>
     /// Returns null when nothing was stored under "Brakes"; otherwise the stored JSON is applied to
-    /// a new Brakes.
+    /// a new Brakes on a new object (the engine makes no component from JSON alone).
     /// </summary>
     public static Brakes GetBrakes()
     {
         if (!PlayerPrefs.HasKey("Brakes"))
             return null;
 
-        Brakes isColors = null;
+        Brakes isColors = new GameObject("Brakes").AddComponent<Brakes>();
 
-        isColors = JsonUtility.FromJson<Brakes>(PlayerPrefs.GetString("Brakes"));
+        JsonUtility.FromJsonOverwrite(PlayerPrefs.GetString("Brakes"), isColors);
 
         return isColors;
     }

@@ -83,6 +83,7 @@ namespace Game.Tests
             Until(() => Colors("support_paint").SequenceEqual(new[] { "1A33CC" }), "caliper 4201 replaces 4102");
             Run("frames 5"); // the download's end saves its brakes again, after the earlier downloads' ends
             Assert.Equal(4201, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
+            Assert.Equal(4201, Brakes.GetBrakes().id);
             Run("send ClientMediator LoadBrakes 999", "frames 60");
             Assert.Equal(new[] { "1A33CC" }, Colors("support_paint"));
             Assert.Equal(4201, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
