@@ -19,8 +19,6 @@ public static partial class GameScenes
         c.BrakesLogo = Ui("BrakesLogo", t, typeof(UnityEngine.UI.Image));
         c.buttonBrakesConfig = p.buttonBrakesConfig;
         p.BackButtonToConfig.onClick.AddListener(() => { p.gameObject.SetActive(false); cp.SetActive(true); });
-        // The panel's card starts as a hidden card of the scene's own (the first caliper pick destroys it and shows its own).
-        p.config = Hidden(Object.Instantiate(p.buttonBrakesConfig, p.transform));
 
         var panel = Hidden(Ui("BrakesPaintPanel", canvas)).transform;
         var bp = rc.BrakesPainter = rc.instalDisks.brakesPainter = Add<BrakesPainter>(panel.gameObject);

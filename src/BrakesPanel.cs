@@ -216,8 +216,8 @@ public class BrakesPanel : MonoBehaviour, IBundleDownloaded {
 
 		bool isOk = BundleDownloader.Single.Download(resource, null, args =>
 		{
-		// Progress and Default events are ignored; only completion reveals painting and saves the
-		// selection.
+		// Progress and Default events are ignored; only completion reveals painting on the card, if
+		// one is shown, and saves the selection.
 		if (args.Action == BundleDownloadingArgs.EventType.Progress)
 			return;
 
@@ -226,8 +226,8 @@ public class BrakesPanel : MonoBehaviour, IBundleDownloaded {
 
 		if (args.Action == BundleDownloadingArgs.EventType.Completed)
 		{
-
-			config.transform.Find ("ButtonPaint").gameObject.SetActive (true);
+			if (config != null)
+				config.transform.Find ("ButtonPaint").gameObject.SetActive (true);
 			PlayerPrefs.SetString ("Brakes", JsonUtility.ToJson (brakes));
 			PlayerPrefs.Save ();
 		}
