@@ -25,6 +25,7 @@ public class BrakesPanel : MonoBehaviour, IBundleDownloaded {
 	public BrandBrakes[] brands;
 	public TuningBrakes[] brakes;
 	public BrandBrakes CurrentBrand;
+	public TuningBrakes CurrentBrakes;
 	public bool loadC;
 
 	void Start () {
@@ -176,12 +177,12 @@ public class BrakesPanel : MonoBehaviour, IBundleDownloaded {
 		yield return null;
 	}
 	/// <summary>
-	/// Only completed downloads are used; the rear-left and front-left groups are loaded one after
-	/// another and passed to the installer.
+	/// Only completed downloads of the brakes asked for last are used; the rear-left and front-left
+	/// groups are loaded one after another and passed to the installer.
 	/// </summary>
 	public IEnumerator ProceedBundle(BundleDownloadingArgs args)
 	{
-		if (args.Action != BundleDownloadingArgs.EventType.Completed)
+		if (args.Action != BundleDownloadingArgs.EventType.Completed || ((TuningBrakes)args.Extra).id != CurrentBrakes.id)
 			yield break;
 
 		var bundle = args.Bundle;
@@ -205,26 +206,27 @@ public class BrakesPanel : MonoBehaviour, IBundleDownloaded {
 
 	//функция загрузки тормозов в игру 
 	public void LoadBundleModelBodyAndAddToScene (TuningBrakes brakes, bool loadColors = false){
-		// The colour flag is stored in a field because ProceedBundle reads it later when the
-		// bundle arrives.
+		// The colour flag and the brakes are stored in fields because ProceedBundle reads them later
+		// when the bundle arrives; a download that ends after a later choice is then left unused.
 		loadC = loadColors;
+		CurrentBrakes = brakes;
 		string bundle = brakes.bundleAndr;
 
 
 		ResourceObject resource = new ResourceObject (bundle, brakes.udate);
 
 
-		bool isOk = BundleDownloader.Single.Download(resource, null, args =>
+		bool isOk = BundleDownloader.Single.Download(resource, brakes, args =>
 		{
-		// Progress and Default events are ignored; only completion reveals painting on the card, if
-		// one is shown, and saves the selection.
+		// Progress and Default events are ignored; only completion of the last choice reveals
+		// painting on its card, if one is shown, and saves the selection.
 		if (args.Action == BundleDownloadingArgs.EventType.Progress)
 			return;
 
 		if (args.Action == BundleDownloadingArgs.EventType.Unknown)
 			return;
 
-		if (args.Action == BundleDownloadingArgs.EventType.Completed)
+		if (args.Action == BundleDownloadingArgs.EventType.Completed && brakes.id == CurrentBrakes.id)
 		{
 			if (config != null)
 				config.transform.Find ("ButtonPaint").gameObject.SetActive (true);

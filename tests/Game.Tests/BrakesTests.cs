@@ -94,6 +94,11 @@ namespace Game.Tests
             Until(() => Installed() && BundleDownloader.Single.Objects.Count == 0, "saved calipers back, every download ended");
             Run("click " + Panel + "BrandsFrame/BrakesBrandButton(Clone)");
             Until(() => Find(Panel + "BrakesFrame/BrakesButton(Clone)[1]") != null, "Stahlberg calipers");
+            // SB-6 is downloaded, SB-4 comes from the cache first: the later end of SB-6 leaves SB-4, picked last, on the car and saved.
+            Run($"click {Panel}BrakesFrame/BrakesButton(Clone)[0]", $"click {Panel}BrakesFrame/BrakesButton(Clone)[1]");
+            Until(() => BundleDownloader.Single.Objects.Count == 0, "both downloads ended");
+            Assert.Equal(new[] { "E6CC1A" }, Colors("support_paint"));
+            Assert.Equal(4102, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
             foreach (var (i, title) in new[] { (0, "SB-6 Sport"), (1, "SB-4 Street") })
             {
                 Run($"click {Panel}BrakesFrame/BrakesButton(Clone)[{i}]", "frames 2");
