@@ -296,22 +296,26 @@ public class BrakesPainter : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A shared material has its own colour, so the saved colours are applied again after the swap.
+	/// A shared material has its own colour, so the saved colours, if any, are applied again after
+	/// the swap.
 	/// </summary>
 	public void SetMaterial_Glossy()
 	{
 		SetMaterial (BrakesMaterial.Glossy);
-		SetColors (JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportColor, JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportLogoColor, -1);
+		if (PlayerPrefs.HasKey ("BrakesColor"))
+			SetColors (JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportColor, JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportLogoColor, -1);
 	}
 	public void SetMaterial_Mate()
 	{
 		SetMaterial (BrakesMaterial.Mate);
-		SetColors (JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportColor, JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportLogoColor, -1);
+		if (PlayerPrefs.HasKey ("BrakesColor"))
+			SetColors (JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportColor, JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportLogoColor, -1);
 	}
 	public void SetMaterial_Chrome()
 	{
 		SetMaterial (BrakesMaterial.Chrome);
-		SetColors (JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportColor, JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportLogoColor, -1);
+		if (PlayerPrefs.HasKey ("BrakesColor"))
+			SetColors (JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportColor, JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor")).SupportLogoColor, -1);
 	}
 
 	/// <summary>

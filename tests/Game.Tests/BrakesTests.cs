@@ -67,6 +67,13 @@ namespace Game.Tests
             Run("click " + Panel + "BackButtonToConfig");
             Assert.Equal("Corsa Race 8", Titles("Canvas/BrakesConfigPanel/BrakesFrame"));
             Assert.Contains("openMap(0, \"420\")", Printed("click Canvas/BrakesConfigPanel/" + Card + "ButtonBuy"));
+
+            // A new car drops the saved caliper and its paint; a finish picked from the card still shown applies without them.
+            Run("click \"Canvas/CarsPanel/BrandsFrame/IndexOfButton - 1\"", "wait \"Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0[1]\" 3000",
+                "click \"Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0[1]\"", "click Canvas/CarsMessageBox/Panel/ButtonYes");
+            Assert.False(PlayerPrefs.HasKey("BrakesColor"));
+            Run("click Canvas/BrakesConfigPanel/" + Card + "ButtonPaint", "click " + Painter + "MateButton");
+            Assert.DoesNotContain("!", Output.ToString());
         }
 
         [Fact]
