@@ -29,13 +29,14 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
     }
     /// <summary>
     /// Each stored request is read once and its key deleted before loading, so a part is not loaded
-    /// again on a later start. The flag is set even when no key exists, so each check runs only on
-    /// the first frame unless the flag is cleared.
+    /// again on a later start. A wheel or tuning is looked up in its catalogue, so its check waits
+    /// for that catalogue; the flag is set even when no key exists, so each check runs once unless
+    /// the flag is cleared.
     /// </summary>
     private void Update()
     {
 
-        if (!wheelLoaded)
+        if (!wheelLoaded && data != null)
         {
            
             if (PlayerPrefs.HasKey("NeedToLoadDisksId"))
@@ -48,7 +49,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
             wheelLoaded = true;
         }
 
-        if (!tuningLoaded)
+        if (!tuningLoaded && TuningAll != null && TuningAll.Length > 0)
         {
             
             if (PlayerPrefs.HasKey("NeedToLoadTuningId"))

@@ -150,6 +150,11 @@ namespace Game.Tests
             Until(() => Saved.tuningId == 7003 && Saved.id == 25555, "kit 7003 saved");
             Until(() => Object.FindObjectOfType<LogicHandler>().CurrentTuningAerodynamics?.id == 7003, "kit 7003 installed");
             Assert.Equal(2, PlayerPrefs.GetInt("BrandId"));
+
+            Run("restart", "send ClientMediator LoadTuning 7001"); // asked for while loading: kept until the kits' catalogue is in
+            Until(() => SceneManager.GetActiveScene().name == "diskKonfig", "main scene after the restart");
+            Installed("7001(Clone)");
+            Until(() => Saved.tuningId == 7001, "kit 7001 saved");
         }
 
         static void Makers(params string[] titles) => Until(() => Find(Tuning + "TuningModelsFrame").GetComponentsInChildren<TuningButton>()
