@@ -32,8 +32,8 @@ public class HoodControl : MonoBehaviour
 	/// </summary>
 	public void SetEnabled(bool e)
 	{
-		// Always hides, whatever is passed, and leaves the flag as it is.
-		gameObject.SetActive(false);
+		// Shows or hides the control as asked, and leaves the flag as it is.
+		gameObject.SetActive(e);
 	}
 
 	public void ToggleHood()

@@ -112,6 +112,8 @@ namespace Game.Tests
             MainScene();
             Run("send ClientMediator LoadCar 25555");
             Installed("25555(Clone)");
+            Run("frames 1", "click Canvas/CarControls/HoodButton"); // the body has a hood, so its button is shown (its parts set up a frame after it is in place)
+            Assert.Equal("UP", Find("CarRoot/CarContainer/25555(Clone)/Body/HoodPivot").GetComponent<Animator>().State);
             Assert.Equal(25555, Saved.id);
             Assert.Equal(9852, Saved.OEMWheel.OEM_wheel_id);
             Assert.Equal(9852, JsonUtility.FromJson<apiDisk.CarDisk>(PlayerPrefs.GetString("saveDiskJson")).id);
