@@ -975,7 +975,8 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 backButton.gameObject.SetActive(true);
 
                 backButtonToBrands.gameObject.SetActive(false);
-                for (int i = 0; i < request.Data.Length; i++)
+                // A failed request lists no makers, and the panel is still shown below.
+                for (int i = 0; request.Data != null && i < request.Data.Length; i++)
                 {
                     bool passBrand = true;
                     foreach (var svBrand in lastBrand2)
@@ -1054,7 +1055,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 }
 
                 int last = 0;
-                for (int i = 0; i < brandTunings.Length; i++)
+                for (int i = 0; request.Data != null && i < brandTunings.Length; i++)
                 {
                     foreach (var itm in request.Data)
                     {

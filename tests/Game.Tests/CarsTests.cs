@@ -194,6 +194,11 @@ namespace Game.Tests
         {
             MainScene();
             var before = PlayerPrefs.GetString("saveCarJson");
+            var url = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:9/"); // the makers' list cannot be fetched
+            try { Click(Tuning + "TuningBrandsFrame/IndexOfButton - 1"); Until(() => Find(Tuning + "TuningModelsFrame").activeSelf, "the empty makers' list"); }
+            finally { System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", url); }
+            Click("Canvas/TuningPanel/BackButton");
             Click(Tuning + "TuningBrandsFrame/IndexOfButton - 1");
             Click(Tuning + "TuningModelsFrame/IndexOfButton - 1");
             Shows(Tuning + "TuningModelsFrame", "Carbonline Cross");
