@@ -922,8 +922,8 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         TuningButtons.Clear();
 
-        // Slot 0 of lastBrand2 stays empty because the counter is increased before each write; at
-        // most 29 makers fit before the array overflows.
+        // Slot 0 of lastBrand2 stays empty because the counter is increased before each write; the
+        // array grows when a maker does not fit.
         for (int s = 0; s < lastBrand2.Length; s++)
         {
             lastBrand2[s] = string.Empty;
@@ -993,6 +993,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                     if (passBrand)
                     {
                         lastBrandI2++;
+                        if (lastBrandI2 >= lastBrand2.Length) Array.Resize(ref lastBrand2, lastBrandI2 + 1);
                         lastBrand2[lastBrandI2] = request.Data[i].id;
                         TuningBrand2 brandTuning = request.Data[i];
 
@@ -1062,7 +1063,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                         if (itm.id == brandTunings[i].brand_id.ToString())
                         {
                             bool dont = false;
-                            for (int j = 0; j <= last; j++)
+                            for (int j = 0; j < last; j++)
                             {
                                 if (lastBrand3[j] == brandTunings[i].brand_id.ToString())
                                 {
@@ -1072,6 +1073,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
                             if (!dont)
                             {
+                                if (last >= lastBrand3.Length) Array.Resize(ref lastBrand3, last + 1);
                                 lastBrand3[last] = brandTunings[i].brand_id.ToString();
                                 last++;
                                 TuningBrand2 brandTuning = itm;
