@@ -43,7 +43,9 @@ public class TestBundleLoader : MonoBehaviour, IBundleDownloaded
 
             Debug.Log(item);
 
-            InstanceUnder(go, transform);
+            // Only GameObjects are placed; a material or texture in the bundle is skipped.
+            if (go != null)
+                InstanceUnder(go, transform);
             go = null;
         }
 
