@@ -5,6 +5,7 @@ public class instalCar : MonoBehaviour {
     public GameObject[] car;
     public static int i = 0;
 	void Awake () {
+        car[i].name = "car" + i;
         GameObject.Instantiate(car[i]);
 	}
 
@@ -13,8 +14,8 @@ public class instalCar : MonoBehaviour {
         if(i <= 24)
         {
             i++;
-            GameObject.Instantiate(car[i]);
             car[i].name = "car" + i;
+            GameObject.Instantiate(car[i]);
             if (GameObject.Find("car" + (i-1) + "(Clone)") != null)
             {
                 GameObject carClone = GameObject.Find("car" + (i - 1) + "(Clone)");
@@ -28,8 +29,8 @@ public class instalCar : MonoBehaviour {
         if (i >= 1)
         {
             i--;
-            GameObject.Instantiate(car[i]);
             car[i].name = "car" + i;
+            GameObject.Instantiate(car[i]);
             if (GameObject.Find("car" + (i + 1) + "(Clone)") != null)
             {
                 GameObject carClone = GameObject.Find("car" + (i + 1) + "(Clone)");
