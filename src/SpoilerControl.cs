@@ -55,7 +55,7 @@ public class SpoilerControl : MonoBehaviour
 	{
 		Animator result = null;
 		var carsModsGos = GameObject.FindGameObjectsWithTag("CarMod");
-		for (int i = 0; i < carsModsGos.Length; i++)
+		for (int i = 0; i < carsModsGos.Length && result == null; i++)
 		{
 			CarModification[] catrModifications = carsModsGos[i].GetComponents<CarModification>();
 
