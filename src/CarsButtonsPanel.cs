@@ -1014,11 +1014,12 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         if (!isCached2)
             yield return request2.MakeRequest();
 
-        // When the model list fails to load, this coroutine restarts itself without classes and
-        // with id 0, and it retries for as long as the request keeps returning no data.
+        // When the model list fails to load, this coroutine restarts itself a second later with the
+        // same arguments, and it retries for as long as the request keeps returning no data.
         if (request2.Data == null)
         {
-            StartCoroutine(LoadModelBodiesWithoutModelIdAndCreateButtons(markId));
+            yield return new WaitForSeconds(1);
+            StartCoroutine(LoadModelBodiesWithoutModelIdAndCreateButtons(markId, useclass, id));
             yield break;
         }
         if (brandModelsCoroutine != null)
