@@ -129,6 +129,10 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         {
             yield return request.MakeRequest();
         }
+        if (request.Data == null)
+        {
+            yield break;
+        }
         
         AllBrakes = request.Data;
         foreach (var b in AllBrakes)
