@@ -137,8 +137,7 @@ namespace Game.Tests
             Assert.True(Find("Canvas/TuningMessageBox/Panel/ButtonYes").activeInHierarchy);
             Click("Canvas/TuningMessageBox/Panel/ButtonYes");
             Installed("7001(Clone)");
-            Until(() => Saved.tuningId == 7001, "kit saved");
-            Assert.True(Saved.isTuning);
+            Until(() => Saved.tuningId == 7001 && Saved.isTuning, "kit saved"); // by the download's handler, which may run a frame after the car is in place
             Assert.Equal(25671, Saved.id);
             Assert.Equal(9848, JsonUtility.FromJson<apiDisk.CarDisk>(PlayerPrefs.GetString("saveDiskJson")).id);
 
