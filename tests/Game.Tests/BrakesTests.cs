@@ -67,6 +67,13 @@ namespace Game.Tests
             Run("click " + Panel + "BackButtonToConfig");
             Assert.Equal("Corsa Race 8", Titles("Canvas/BrakesConfigPanel/BrakesFrame"));
             Assert.Contains("openMap(1, \"420\")", Printed("click Canvas/BrakesConfigPanel/" + Card + "ButtonBuy"));
+
+            // A new car drops the saved caliper and its paint; a finish picked from the card still shown applies without them.
+            Run("click \"Canvas/CarsPanel/BrandsFrame/IndexOfButton - 1\"", "wait \"Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0[1]\" 3000",
+                "click \"Canvas/CarsPanel/ModelsFrame/IndexOfButton - 0|0[1]\"", "click Canvas/CarsMessageBox/Panel/ButtonYes");
+            Assert.False(PlayerPrefs.HasKey("BrakesColor"));
+            Run("click Canvas/BrakesConfigPanel/" + Card + "ButtonPaint", "click " + Painter + "MateButton");
+            Assert.DoesNotContain("!", Output.ToString());
         }
 
         [Fact]
@@ -83,6 +90,7 @@ namespace Game.Tests
             Until(() => Colors("support_paint").SequenceEqual(new[] { "1A33CC" }), "caliper 4201 replaces 4102");
             Run("frames 5"); // the download's end saves its brakes again, after the earlier downloads' ends
             Assert.Equal(4201, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
+            Assert.Equal(4201, Brakes.GetBrakes().id);
             Run("send ClientMediator LoadBrakes 999", "frames 60");
             Assert.Equal(new[] { "1A33CC" }, Colors("support_paint"));
             Assert.Equal(4201, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
@@ -93,6 +101,11 @@ namespace Game.Tests
             Until(() => Installed() && BundleDownloader.Single.Objects.Count == 0, "saved calipers back, every download ended");
             Run("click " + Panel + "BrandsFrame/BrakesBrandButton(Clone)");
             Until(() => Find(Panel + "BrakesFrame/BrakesButton(Clone)[1]") != null, "Stahlberg calipers");
+            // SB-6 is downloaded, SB-4 comes from the cache first: the later end of SB-6 leaves SB-4, picked last, on the car and saved.
+            Run($"click {Panel}BrakesFrame/BrakesButton(Clone)[0]", $"click {Panel}BrakesFrame/BrakesButton(Clone)[1]");
+            Until(() => BundleDownloader.Single.Objects.Count == 0, "both downloads ended");
+            Assert.Equal(new[] { "E6CC1A" }, Colors("support_paint"));
+            Assert.Equal(4102, JsonUtility.FromJson<Garage.GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes")).id);
             foreach (var (i, title) in new[] { (0, "SB-6 Sport"), (1, "SB-4 Street") })
             {
                 Run($"click {Panel}BrakesFrame/BrakesButton(Clone)[{i}]", "frames 2");

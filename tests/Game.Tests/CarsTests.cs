@@ -112,6 +112,8 @@ namespace Game.Tests
             MainScene();
             Run("send ClientMediator LoadCar 25555");
             Installed("25555(Clone)");
+            Run("frames 1", "click Canvas/CarControls/HoodButton"); // the body has a hood, so its button is shown (its parts set up a frame after it is in place)
+            Assert.Equal("UP", Find("CarRoot/CarContainer/25555(Clone)/Body/HoodPivot").GetComponent<Animator>().State);
             Assert.Equal(25555, Saved.id);
             Assert.Equal(9852, Saved.OEMWheel.OEM_wheel_id);
             Assert.Equal(9852, JsonUtility.FromJson<apiDisk.CarDisk>(PlayerPrefs.GetString("saveDiskJson")).id);
@@ -135,8 +137,7 @@ namespace Game.Tests
             Assert.True(Find("Canvas/TuningMessageBox/Panel/ButtonYes").activeInHierarchy);
             Click("Canvas/TuningMessageBox/Panel/ButtonYes");
             Installed("7001(Clone)");
-            Until(() => Saved.tuningId == 7001, "kit saved");
-            Assert.True(Saved.isTuning);
+            Until(() => Saved.tuningId == 7001 && Saved.isTuning, "kit saved"); // by the download's handler, which may run a frame after the car is in place
             Assert.Equal(25671, Saved.id);
             Assert.Equal(9848, JsonUtility.FromJson<apiDisk.CarDisk>(PlayerPrefs.GetString("saveDiskJson")).id);
 
@@ -150,6 +151,11 @@ namespace Game.Tests
             Until(() => Saved.tuningId == 7003 && Saved.id == 25555, "kit 7003 saved");
             Until(() => Object.FindObjectOfType<LogicHandler>().CurrentTuningAerodynamics?.id == 7003, "kit 7003 installed");
             Assert.Equal(2, PlayerPrefs.GetInt("BrandId"));
+
+            Run("restart", "send ClientMediator LoadTuning 7001"); // asked for while loading: kept until the kits' catalogue is in
+            Until(() => SceneManager.GetActiveScene().name == "diskKonfig", "main scene after the restart");
+            Installed("7001(Clone)");
+            Until(() => Saved.tuningId == 7001, "kit 7001 saved");
         }
 
         static void Makers(params string[] titles) => Until(() => Find(Tuning + "TuningModelsFrame").GetComponentsInChildren<TuningButton>()
@@ -187,6 +193,11 @@ namespace Game.Tests
         {
             MainScene();
             var before = PlayerPrefs.GetString("saveCarJson");
+            var url = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:9/"); // the makers' list cannot be fetched
+            try { Click(Tuning + "TuningBrandsFrame/IndexOfButton - 1"); Until(() => Find(Tuning + "TuningModelsFrame").activeSelf, "the empty makers' list"); }
+            finally { System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", url); }
+            Click("Canvas/TuningPanel/BackButton");
             Click(Tuning + "TuningBrandsFrame/IndexOfButton - 1");
             Click(Tuning + "TuningModelsFrame/IndexOfButton - 1");
             Shows(Tuning + "TuningModelsFrame", "Carbonline Cross");
