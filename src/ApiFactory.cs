@@ -52,7 +52,7 @@ public class ApiFactory
 			// Nothing here checks the code in the answer's data block, so an error answer saved
 			// earlier is used as-is.
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarDisk>> (json);
-			request.Data = (CarDisk[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -76,7 +76,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarDiskBrand>> (json);
-			request.Data = (CarDiskBrand[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -95,7 +95,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<BrandBrakes>> (json);
-			request.Data = (BrandBrakes[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -112,7 +112,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningBrakes>> (json);
-			request.Data = (TuningBrakes[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 
@@ -141,7 +141,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarDisk>> (json);
-			request.Data = (CarDisk[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -162,7 +162,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningBrand>> (json);
-			request.Data = (TuningBrand[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -177,7 +177,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningBrand2>> (json);
-			request.Data = (TuningBrand2[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -204,7 +204,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningAerodynamics>> (json);
-			request.Data = (TuningAerodynamics[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -219,7 +219,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningBrand2>> (json);
-			request.Data = (TuningBrand2[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -237,7 +237,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningAerodynamics>> (json);
-			request.Data = (TuningAerodynamics[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -256,7 +256,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarBrand>> (json);
-			request.Data = (CarBrand[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -272,7 +272,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarModel>> (json);
-			request.Data = (CarModel[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -287,7 +287,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarModelBody>> (json);
-			request.Data = (CarModelBody[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
@@ -303,7 +303,7 @@ public class ApiFactory
 			cached = true;
 			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarModelBody>> (json);
-			request.Data = (CarModelBody[])request.Answer.items;
+			request.Data = request.Answer.items;
 		}
 		return request;
 	}
