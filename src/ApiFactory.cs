@@ -25,8 +25,7 @@ public class ApiFactory
 		GC.Collect ();
 		cached = false;
 		var args = new Dictionary<string, string> { { "kuzov_id", kuzov } };
-		var request = Create<CarKuzovClient> ("GetUKuzov", args, revision, CacheStyle.Ignore); //Считывание характеристик кузова по его id
-		return request;
+		return Create<CarKuzovClient> ("GetUKuzov", args, revision, CacheStyle.Ignore); //Считывание характеристик кузова по его id
 	}
 
 	/// <summary>

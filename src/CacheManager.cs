@@ -45,8 +45,7 @@ public class CacheManager : Singleton<CacheManager>
 			{
 				var fInfo = new FileInfo(file);
 
-				var l = fInfo.Length;
-				size += l;
+				size += fInfo.Length;
 			}
 			catch (Exception e)
 			{

@@ -20,7 +20,7 @@ public class TestBundleLoader : MonoBehaviour, IBundleDownloaded
         ResourceObject resObject = new ResourceObject(bundleName, udate);
         // This object is passed as the IBundleDownloaded handler; the returned value is not used
         // here.
-        var result = BundleDownloader.Single.Download(
+        BundleDownloader.Single.Download(
             resObject,
             null,
             args => { },
