@@ -7,7 +7,7 @@ public class ImageCachable : MonoBehaviour
 {
     public Image MyImage;
 
-    protected CachedImage Image;
+    protected CachedImage cachedImage;
 
     public bool Error;
 
@@ -30,14 +30,14 @@ public class ImageCachable : MonoBehaviour
     public virtual bool SetImage(ResourceObject img)
     {
         MyImage.enabled = false;
-        if (Image != null)
+        if (cachedImage != null)
         {
-            Image.Dispose();
-            Image = null;
+            cachedImage.Dispose();
+            cachedImage = null;
             loaded = false;
         }
         ImageResource = img;
-        Image = new CachedImage(img);
+        cachedImage = new CachedImage(img);
         return true;
     }
 
@@ -70,7 +70,7 @@ public class ImageCachable : MonoBehaviour
     {
         MyImage.enabled = false;
 
-        if (Image == null)
+        if (cachedImage == null)
         {
             Error = true;
             yield break;
@@ -78,14 +78,14 @@ public class ImageCachable : MonoBehaviour
 
         MyImage.enabled = false;
 
-        yield return Image.LoadTexture();
+        yield return cachedImage.LoadTexture();
 
-        ImageLoaded(Image.MyTexture);
+        ImageLoaded(cachedImage.MyTexture);
     }
 
     public virtual void ImageLoaded(Texture2D texture)
     {
-        MyImage.sprite = Util.SpriteFromTexture(Image.MyTexture);
+        MyImage.sprite = Util.SpriteFromTexture(cachedImage.MyTexture);
         
         var color = MyImage.color;
         color.a = 0;
@@ -101,10 +101,10 @@ public class ImageCachable : MonoBehaviour
     {
         StopAllCoroutines();
 
-        if (Image != null)
+        if (cachedImage != null)
         {
-            Image.Dispose();
-            Image = null;
+            cachedImage.Dispose();
+            cachedImage = null;
             loaded = false;
         }
 

@@ -30,7 +30,7 @@ public class ImageDisposeButton : ImageButton
 
     public void HideImage()
     {
-        if (Image == null)
+        if (cachedImage == null)
             return;
 
         if (!wasActive) 
@@ -38,7 +38,7 @@ public class ImageDisposeButton : ImageButton
 
         MyImage.enabled = false;
         DropLoading();
-        Image.Dispose();
+        cachedImage.Dispose();
         wasActive = false;
     }
 
@@ -49,7 +49,7 @@ public class ImageDisposeButton : ImageButton
 
     public virtual IEnumerator ShowImage()
     {
-        if (Image != null && !wasActive)
+        if (cachedImage != null && !wasActive)
         { 
             wasActive = true;
             DropLoading();
