@@ -36,11 +36,11 @@ public class ApiRequest<T> where T : class
 		this.rev = revision;
 	}
 
-	public WWW CreateWWW (string Url) {
+	public WWW CreateWWW (string url) {
 		Dictionary<string, string> headers = new Dictionary<string, string>();
 		headers.Add("Authorization", ApiRequestUtil.GetBasicAuth());
 		headers.Add("apptoken", "YOUR_APP_TOKEN");
-		return new WWW (ApiRequestUtil.ModifyUrl (Url, false), null, headers);
+		return new WWW (ApiRequestUtil.ModifyUrl (url, false), null, headers);
 	}
 
 	/// <summary>
@@ -82,12 +82,12 @@ public class ApiRequest<T> where T : class
 				Directory.CreateDirectory (requestCachePath);
 			}
 
-			string newurl = ApiFactory.UrlToFilename (Url);
+			string fileName = ApiFactory.UrlToFilename (Url);
 			// The raw answer is written to disk before it is checked. Error answers are saved too,
 			// and the ApiFactory file-cache shortcuts will later load them.
-			StreamWriter sr = File.CreateText(requestCachePath + newurl);
-			sr.WriteLine (json);
-			sr.Close();
+			StreamWriter writer = File.CreateText(requestCachePath + fileName);
+			writer.WriteLine (json);
+			writer.Close();
 			Answer = JsonUtility.FromJson<ApiAnswer<T>> (json);
 			if (Answer == null) {
 				Debug.LogErrorFormat ("Unable to deserialize {0} from {1}", typeof(T).ToString (), json);
