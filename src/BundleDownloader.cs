@@ -64,20 +64,20 @@ public class BundleDownloader : MonoBehaviour {
     /// Refuses a null bundle or one already in Objects. A bundle can run again only after the
     /// download finishes and its entry is removed.
     /// </summary>
-    public bool Download(ResourceObject bundle, Object extra, BundleDownloadingEvent evHandler, IBundleDownloaded dParent, bool autoUnload = true) {
+    public bool Download(ResourceObject bundle, Object extra, BundleDownloadingEvent handler, IBundleDownloaded parent, bool autoUnload = true) {
 		if (bundle == null) {
 			Debug.LogErrorFormat ("Not starting download because {0} and bundle {1}", CanDownload (), bundle);
 			return false;
 		}
-		BundleDownloaderObject tBundleDownObj = null;
-		if (Objects.TryGetValue (bundle, out tBundleDownObj)) {
+		BundleDownloaderObject entry = null;
+		if (Objects.TryGetValue (bundle, out entry)) {
 			Debug.LogErrorFormat ("Bundle already downloading {0}", bundle.url);
 			return false;
 		} else {
-			Objects.Add (bundle, new BundleDownloaderObject() { parent = dParent, extra = extra });
+			Objects.Add (bundle, new BundleDownloaderObject() { parent = parent, extra = extra });
 		}
-		if (evHandler != null) {
-            Objects[bundle].handler += evHandler;
+		if (handler != null) {
+            Objects[bundle].handler += handler;
 		}
 		StartCoroutine (DownloadBundle (bundle, autoUnload));
 		return true;
@@ -86,8 +86,8 @@ public class BundleDownloader : MonoBehaviour {
     IEnumerator DownloadBundle(ResourceObject bundleResource, bool autoUnload)
     {
         AssetBundle loadedBundle = null;
-        var dObject = Objects[bundleResource];
-        PersistantHandler(new BundleDownloadingArgs { Action = BundleDownloadingArgs.EventType.Started, Extra = dObject.extra });
+        var entry = Objects[bundleResource];
+        PersistantHandler(new BundleDownloadingArgs { Action = BundleDownloadingArgs.EventType.Started, Extra = entry.extra });
 		BundleLoader Loader = null;
 		using(Loader = new BundleLoader (bundleResource, autoUnload, CacheStyle.None)) {
             // Tries the cache first. The network path runs only when no bundle came back from the
@@ -100,28 +100,28 @@ public class BundleDownloader : MonoBehaviour {
                 // Sends a progress event once per frame until the loader finishes or fails.
                 while (!Loader.DoneOrError) {
                     progress = Loader.Progress;
-					BundleDownloadingArgs tArgs = new BundleDownloadingArgs() { Action = BundleDownloadingArgs.EventType.Progress, Progress = progress, Extra = dObject.extra };
-                    PersistantHandler(tArgs);
-                    dObject.handler(tArgs);
+					BundleDownloadingArgs progressArgs = new BundleDownloadingArgs() { Action = BundleDownloadingArgs.EventType.Progress, Progress = progress, Extra = entry.extra };
+                    PersistantHandler(progressArgs);
+                    entry.handler(progressArgs);
                     yield return new WaitForEndOfFrame();
 				}
 				if (!String.IsNullOrEmpty(Loader.Error))
 				{
-					PersistantHandler(new BundleDownloadingArgs { Action = BundleDownloadingArgs.EventType.Error, Progress = -1, Extra = dObject.extra, Error = Loader.Error});
+					PersistantHandler(new BundleDownloadingArgs { Action = BundleDownloadingArgs.EventType.Error, Progress = -1, Extra = entry.extra, Error = Loader.Error});
 				}
 				yield return Loader.DownloadComplete ();
 			}
 			loadedBundle = Loader.loadedBundle;
-			BundleDownloadingArgs args = new BundleDownloadingArgs() { Action = BundleDownloadingArgs.EventType.Completed, Progress = 1, Bundle = loadedBundle, BundleName = Loader.bundleName, Extra = dObject.extra };
+			BundleDownloadingArgs args = new BundleDownloadingArgs() { Action = BundleDownloadingArgs.EventType.Completed, Progress = 1, Bundle = loadedBundle, BundleName = Loader.bundleName, Extra = entry.extra };
             PersistantHandler(args);
-            if (dObject.parent != null)
+            if (entry.parent != null)
             {
                 // Waits for the parent to process the bundle before the caller's handler runs and
                 // before the entry is removed.
-                yield return StartCoroutine(dObject.parent.ProceedBundle(args));
+                yield return StartCoroutine(entry.parent.ProceedBundle(args));
             }
             // A download that gave no bundle ends with Error for the caller's handler.
-            dObject.handler(loadedBundle != null ? args : new BundleDownloadingArgs { Action = BundleDownloadingArgs.EventType.Error, Progress = -1, Extra = dObject.extra, Error = "no bundle from " + bundleResource.url });
+            entry.handler(loadedBundle != null ? args : new BundleDownloadingArgs { Action = BundleDownloadingArgs.EventType.Error, Progress = -1, Extra = entry.extra, Error = "no bundle from " + bundleResource.url });
 		    // Removing the entry here is what lets the same bundle be downloaded again.
 		    DetachCustomHandler(bundleResource);
             loadedBundle = null;
@@ -136,8 +136,8 @@ public class BundleDownloader : MonoBehaviour {
 	}
     void DetachCustomHandler(ResourceObject bundle)
     {
-		BundleDownloaderObject tRObject = null;
-		if (!Objects.TryGetValue (bundle, out tRObject)) {
+		BundleDownloaderObject entry = null;
+		if (!Objects.TryGetValue (bundle, out entry)) {
 			return;
 		}
 		Objects.Remove (bundle);
