@@ -61,10 +61,10 @@ public class CacheManagerUI : CacheManager {
 		var size = base.RecalcCacheSize();
 		double divider = 1;
 
-		var r = this.SizeNotation(size, out divider);
+		var unit = this.SizeNotation(size, out divider);
 
 		this.CacheSizeText.text = (size / divider).ToString("0.0");
-		this.CacheNoteText.text = r;
+		this.CacheNoteText.text = unit;
 
 		return size;
 	}
