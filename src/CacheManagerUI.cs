@@ -12,8 +12,8 @@ public class CacheManagerUI : CacheManager {
 	private const long MB = 1048576;
 	private const long GB = 1073741824;
 
-	public long KBThreshold = 2*1024;
-	public long MBThreshold = 1048576;
+	public long KBThreshold = 2*KB;
+	public long MBThreshold = MB;
 	public long GBThreshold = 2147483648;
 
 	private string data;
