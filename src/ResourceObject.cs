@@ -42,9 +42,9 @@ public class ResourceObject
         }
     }
 
-    public static void SaveToCache(ResourceObject o, byte[] data)
+    public static void SaveToCache(ResourceObject resource, byte[] data)
     {
-        o.SaveToCache(data);
+        resource.SaveToCache(data);
     }
 
     public string GetLocalPath()
@@ -63,14 +63,14 @@ public class ResourceObject
 
     public bool CacheValid()
     {
-        string t = GetLocalPath();
-        t = t.Replace("file://", string.Empty);
-        t = t + ".cache";
+        string path = GetLocalPath();
+        path = path.Replace("file://", string.Empty);
+        path = path + ".cache";
         try
         {
-            if (System.IO.File.Exists(t))
+            if (System.IO.File.Exists(path))
             {
-                string date = System.IO.File.ReadAllText(t);
+                string date = System.IO.File.ReadAllText(path);
                 // A non-numeric cache file throws here and is treated as invalid.
                 if (this.revision == Convert.ToUInt64(date))
                 {
@@ -93,12 +93,12 @@ public class ResourceObject
     {
         if (data == null)
             return;
-        string t = GetLocalPath();
-        t = t.Replace("file://", string.Empty);
+        string path = GetLocalPath();
+        path = path.Replace("file://", string.Empty);
         // The data is written before its revision file, so the revision file exists only once the
         // data has been written.
-        System.IO.File.WriteAllBytes(t, data);
-        System.IO.File.WriteAllText(t + ".cache", this.revision.ToString());
+        System.IO.File.WriteAllBytes(path, data);
+        System.IO.File.WriteAllText(path + ".cache", this.revision.ToString());
         if (Application.platform == RuntimePlatform.WebGLPlayer)
         {
             // On WebGL the in-memory file system must be flushed to browser storage or the cache
