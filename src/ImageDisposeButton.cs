@@ -15,9 +15,9 @@ public class ImageDisposeButton : ImageButton
 
     protected bool wasActive = false;
 
-    public void SetExtra(object e)
+    public void SetExtra(object extra)
     {
-        MyExtra = e;
+        MyExtra = extra;
     }
 
     protected virtual void OnDisable()
