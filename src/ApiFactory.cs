@@ -43,10 +43,10 @@ public class ApiFactory
 		var request = Create<CarDisk> ("getUWheelsList", args, revision, CacheStyle.Ignore);
 		// The cache file name comes from the final URL. Any change to the args, their order or the
 		// platform flag gives a different file and misses the old one.
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists (CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists (CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			// A file that does not parse gives a null Answer, and the next line then throws.
 			// Nothing here checks the code in the answer's data block, so an error answer saved
 			// earlier is used as-is.
@@ -70,10 +70,10 @@ public class ApiFactory
 		args.Add ("finishD", finish_D.ToString ());
 		args.Add ("oem", oem.ToString ());
 		var request = Create<CarDiskBrand> ("getUBrandsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists (CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists (CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarDiskBrand>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -89,10 +89,10 @@ public class ApiFactory
 		var args = new Dictionary<string, string> { { "topic_id", "5" } };
 		args.Add ("kuzov_id", kuzov_id.ToString ());
 		ApiRequest<BrandBrakes> request = Create<BrandBrakes> ("getUBrandsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists (CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists (CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<BrandBrakes>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -106,10 +106,10 @@ public class ApiFactory
 		args.Add ("brand_id", brand_id.ToString ());
 		args.Add ("fromweb", (Application.platform == RuntimePlatform.WebGLPlayer ? "1" : "0"));
 		ApiRequest<TuningBrakes> request = Create<TuningBrakes> ("getUTuningsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists (CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists (CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningBrakes>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -135,10 +135,10 @@ public class ApiFactory
 		args.Add ("fromweb", (Application.platform == RuntimePlatform.WebGLPlayer ? "1" : "0"));
 		args.Add ("oem", oem.ToString ());
 		var request = Create<CarDisk> ("getUWheelsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists (CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists (CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarDisk>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -156,10 +156,10 @@ public class ApiFactory
 		// Because the URL ignores kuzov, a cached answer for one body is returned for any other
 		// body.
 		var request = CreateStatic<TuningBrand> ("API_getUMarksList2.json", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists(CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists(CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningBrand>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -171,10 +171,10 @@ public class ApiFactory
 		var args = new Dictionary<string, string>{ {"topic_id", "2"} };
 		args.Add ("kuzov_id", kuzov.ToString());
 		var request = Create<TuningBrand2 > ("getUBrandsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists(CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists(CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningBrand2>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -198,10 +198,10 @@ public class ApiFactory
 		args.Add ("marka_id", marka_id.ToString());
 		args.Add ("fromweb", (Application.platform == RuntimePlatform.WebGLPlayer ? "1" : "0"));
 		var request = Create<TuningAerodynamics> ("getUTuningsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists(CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists(CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningAerodynamics>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -213,10 +213,10 @@ public class ApiFactory
 		var args = new Dictionary<string, string>{ {"topic_id", "2"} };
 		args.Add ("marka_id", marka_id.ToString());
 		var request = Create<TuningBrand2> ("getUBrandsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists(CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists(CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningBrand2>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -231,10 +231,10 @@ public class ApiFactory
 		var args = new Dictionary<string, string>{ {"topic_id", "2"} };
 		args.Add ("fromweb", (Application.platform == RuntimePlatform.WebGLPlayer ? "1" : "0"));
 		var request = Create<TuningAerodynamics> ("getUTuningsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists(CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists(CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<TuningAerodynamics>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -250,10 +250,10 @@ public class ApiFactory
 		cached = false;
 		var args = new Dictionary<string, string>();
 		var request = CreateStatic<CarBrand> ("API_getUMarksList.json", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists(CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists(CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarBrand>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -266,10 +266,10 @@ public class ApiFactory
 		// The mark id is baked into the static file name because CreateStatic ignores args. For
 		// example, mark 7 gives "API_getUModelsList_7.json".
 		var request = CreateStatic<CarModel> (String.Format("API_getUModelsList_{0}.json", mark.ToString()), args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists(CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists(CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarModel>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -281,10 +281,10 @@ public class ApiFactory
 		var args = new Dictionary<string, string>{ {"marka_id", mark.ToString()} };
 		args.Add ("fromweb", (Application.platform == RuntimePlatform.WebGLPlayer ? "1" : "0"));
 		var request = Create<CarModelBody> ("getUGenerationsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists(CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists(CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarModelBody>> (json);
 			request.Data = request.Answer.items;
 		}
@@ -297,10 +297,10 @@ public class ApiFactory
 		args.Add ("model_id", modelid.ToString ());
 		args.Add ("fromweb", (Application.platform == RuntimePlatform.WebGLPlayer ? "1" : "0"));
 		var request = Create<CarModelBody> ("getUGenerationsList", args, revision, CacheStyle.Ignore);
-		string url = ApiFactory.UrlToFilename (request.Url);
-		if (File.Exists(CacheManagerUI.requestCachePath + url)) {
+		string fileName = ApiFactory.UrlToFilename (request.Url);
+		if (File.Exists(CacheManagerUI.requestCachePath + fileName)) {
 			cached = true;
-			string json = File.ReadAllText (CacheManagerUI.requestCachePath + url);
+			string json = File.ReadAllText (CacheManagerUI.requestCachePath + fileName);
 			request.Answer = JsonUtility.FromJson<ApiAnswer<CarModelBody>> (json);
 			request.Data = request.Answer.items;
 		}
