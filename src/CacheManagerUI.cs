@@ -12,8 +12,8 @@ public class CacheManagerUI : CacheManager {
 	private const long MB = 1048576;
 	private const long GB = 1073741824;
 
-	public long KBThreshold = 2*1024;
-	public long MBThreshold = 1048576;
+	public long KBThreshold = 2*KB;
+	public long MBThreshold = MB;
 	public long GBThreshold = 2147483648;
 
 	private string data;
@@ -61,10 +61,10 @@ public class CacheManagerUI : CacheManager {
 		var size = base.RecalcCacheSize();
 		double divider = 1;
 
-		var r = this.SizeNotation(size, out divider);
+		var unit = this.SizeNotation(size, out divider);
 
 		this.CacheSizeText.text = (size / divider).ToString("0.0");
-		this.CacheNoteText.text = r;
+		this.CacheNoteText.text = unit;
 
 		return size;
 	}
