@@ -26,7 +26,7 @@ public class DiskPainter : MonoBehaviour {
         MyParts = new Dictionary<DiskPart.DiskPartEnum, List<DiskPart>>();
         // Matches the twelve DiskPartEnum values; a list exists for every key, so lookups by part
         // always succeed.
-        int maxCount = 12; //whatever has in enum
+        int maxCount = (int)DiskPart.DiskPartEnum.Last; //whatever has in enum
         for(int i = 0; i < maxCount; i++)
             this.MyParts[(DiskPart.DiskPartEnum)i] = new List<DiskPart>();
         var children = this.gameObject.GetComponentsInChildren<Transform>();

@@ -449,7 +449,7 @@ public class DiskPainterController : MonoBehaviour
     /// </summary>
     public void SetCurrentPart(string partName)
     {
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < (int)DiskPart.DiskPartEnum.Last; i++)
         {
             if (((DiskPart.DiskPartEnum)i).ToString().StartsWith(partName, StringComparison.InvariantCultureIgnoreCase))
             {
