@@ -261,7 +261,7 @@ public class DiskPainterController : MonoBehaviour
             return;
         }
         List<DiskPaintInfo.DiskPaintColors> paints = this.currentPaintInfo.paints;
-        bool flag = true;
+        bool isNewPart = true;
         for (int i = 0; i < paints.Count; i++)
         {
             if (paints[i].part == this.CurrentPart)
@@ -270,11 +270,11 @@ public class DiskPainterController : MonoBehaviour
                 newMode = paints[i].mode;
                 paints[i].mode = mode;
 
-                flag = false;
+                isNewPart = false;
                 break;
             }
         }
-        if (flag)
+        if (isNewPart)
         {
             paints.Add(new DiskPaintInfo.DiskPaintColors
             {
@@ -307,13 +307,13 @@ public class DiskPainterController : MonoBehaviour
 
         Debug.Log("!!!!!!!");
         List<DiskPaintInfo.DiskPaintColors> paints = this.currentPaintInfo.paints;
-        bool flag = true;
+        bool isNewPart = true;
         // FindObjectsOfType replaces this array, and it searches the whole scene, not only
         // AllParts.
-        DiskPart[] array = new DiskPart[200];
+        DiskPart[] diskParts = new DiskPart[200];
         try
         {
-            array = FindObjectsOfType<DiskPart>();
+            diskParts = FindObjectsOfType<DiskPart>();
         }
         catch
         {
@@ -323,9 +323,9 @@ public class DiskPainterController : MonoBehaviour
         // With several parts of CurrentPart, oldColor ends up as the last one found; black if none
         // has a renderer.
         Color oldColor = Color.black;
-        if (array != null)
+        if (diskParts != null)
         {
-            foreach (DiskPart diskPart in array)
+            foreach (DiskPart diskPart in diskParts)
             {
                 if (diskPart.Part == this.CurrentPart)
                 {
@@ -349,10 +349,10 @@ public class DiskPainterController : MonoBehaviour
             if (paints[i].part == this.CurrentPart)
             {
                 Debug.Log("GEL OLD COLOR 000 !!!!!!!!!!!!!!!!!");
-                if (array != null)
+                if (diskParts != null)
                 {
                     Debug.Log("GEL OLD COLOR 111 !!!!!!!!!!!!!!!!!");
-                    foreach (DiskPart diskPart in array)
+                    foreach (DiskPart diskPart in diskParts)
                     {
                         Debug.Log("GEL OLD COLOR 222 !!!!!!!!!!!!!!!!!");
                         if (diskPart.Part == this.CurrentPart)
@@ -375,10 +375,10 @@ public class DiskPainterController : MonoBehaviour
                 Debug.Log("Part = " + paints[i].part.ToString());
                 paints[i].mode = newMode;
 
-                flag = false;
-                if (array != null)
+                isNewPart = false;
+                if (diskParts != null)
                 {
-                    foreach (DiskPart diskPart in array)
+                    foreach (DiskPart diskPart in diskParts)
                     {
                         if (diskPart.Part == this.CurrentPart)
                         {
@@ -400,7 +400,7 @@ public class DiskPainterController : MonoBehaviour
             }
         }
         // A part with no entry yet gets one with its current colour, so the mode is saved too.
-        if (flag)
+        if (isNewPart)
         {
             paints.Add(new DiskPaintInfo.DiskPaintColors
             {
@@ -416,9 +416,9 @@ public class DiskPainterController : MonoBehaviour
                 return;
             }
             diskPainter.PaintMode(this.CurrentPart, newMode);
-            if (array != null)
+            if (diskParts != null)
             {
-                foreach (DiskPart diskPart in array)
+                foreach (DiskPart diskPart in diskParts)
                 {
                     if (diskPart.Part == this.CurrentPart)
                     {
@@ -495,23 +495,23 @@ public class DiskPainterController : MonoBehaviour
         // set; a copy of the same rim (firstInstall false) keeps the current set.
         if (firstInstall)
             this.currentPaintInfo = new DiskPaintInfo();
-        GameObject gameObject = Instantiate<GameObject>(diskObjectFront);
-        DiskPainter diskPainter = gameObject.AddComponent<DiskPainter>();
+        GameObject disk = Instantiate<GameObject>(diskObjectFront);
+        DiskPainter diskPainter = disk.AddComponent<DiskPainter>();
         diskPainter.Init();
-        bool flag = false;
+        bool paintable = false;
         foreach (List<DiskPart> list in diskPainter.MyParts.Values)
         {
             if (list != null && list.Count > 0)
             {
-                flag = true;
+                paintable = true;
                 break;
             }
         }
-        this.Button.SetActive(flag);
+        this.Button.SetActive(paintable);
         // The painter of the rim destroyed above was removed, so no null stays in Painters.
         this.Painters.Add(diskPainter);
-        gameObject.transform.SetParent(this.DiskSpawnerPivot.transform);
-        gameObject.transform.localPosition = Vector3.zero;
+        disk.transform.SetParent(this.DiskSpawnerPivot.transform);
+        disk.transform.localPosition = Vector3.zero;
         this.DiskInstalled.Invoke();
 
         // On first install the untouched look is recorded for RestPaint2 and the saved paint is
@@ -520,20 +520,20 @@ public class DiskPainterController : MonoBehaviour
         {
             this.oldPartsColor.Clear();
             this.oldPartsMaterial.Clear();
-            DiskPart[] array = new DiskPart[200];
+            DiskPart[] diskParts = new DiskPart[200];
             try
             {
-                array = FindObjectsOfType<DiskPart>();
+                diskParts = FindObjectsOfType<DiskPart>();
             }
             catch
             {
             }
             Shader shader = Shader.Find("Beffio/Car Paint Opaque");
-            if (array == null)
+            if (diskParts == null)
             {
-                return flag;
+                return paintable;
             }
-            foreach (DiskPart diskPart in array)
+            foreach (DiskPart diskPart in diskParts)
             {
                 // Parts are snapshotted before any saved paint is applied, so the dictionaries
                 // hold the original look.
@@ -573,14 +573,14 @@ public class DiskPainterController : MonoBehaviour
             }
             if (diskPaintInfo == null)
             {
-                return flag;
+                return paintable;
             }
             this.currentPaintInfo = diskPaintInfo;
             foreach (DiskPaintInfo.DiskPaintColors diskPaintColors in diskPaintInfo.paints)
             {
-                foreach (DiskPart diskPart2 in array)
+                foreach (DiskPart diskPart in diskParts)
                 {
-                    if (diskPart2.Part == diskPaintColors.part)
+                    if (diskPart.Part == diskPaintColors.part)
                     {
                         try
                         {
@@ -588,16 +588,16 @@ public class DiskPainterController : MonoBehaviour
                             // would overwrite the colour.
                             if (diskPaintColors.mode != DiskPaintMode.Unknown)
                             {
-                                diskPart2.SetMode(diskPaintColors.mode);
+                                diskPart.SetMode(diskPaintColors.mode);
                             }
-                            if (diskPart2.gameObject.GetComponent<Renderer>())
+                            if (diskPart.gameObject.GetComponent<Renderer>())
                             {
-                                if (diskPart2.gameObject.GetComponent<Renderer>().material.shader == shader)
+                                if (diskPart.gameObject.GetComponent<Renderer>().material.shader == shader)
                                 {
-                                    diskPart2.gameObject.GetComponent<Renderer>().material.SetColor("_DiffuseColor", Util.ColorFromInt(diskPaintColors.color));
+                                    diskPart.gameObject.GetComponent<Renderer>().material.SetColor("_DiffuseColor", Util.ColorFromInt(diskPaintColors.color));
                                     continue;
                                 }
-                                diskPart2.gameObject.GetComponent<Renderer>().material.SetColor("_Color", Util.ColorFromInt(diskPaintColors.color));
+                                diskPart.gameObject.GetComponent<Renderer>().material.SetColor("_Color", Util.ColorFromInt(diskPaintColors.color));
                             }
                         }
                         catch
@@ -607,7 +607,7 @@ public class DiskPainterController : MonoBehaviour
                 }
             }
         }
-        return flag;
+        return paintable;
     }
 
     /// <summary>
@@ -633,8 +633,8 @@ public class DiskPainterController : MonoBehaviour
             PlayerPrefs.DeleteKey("intKeyDisk");
         }
         PlayerPrefs.DeleteKey("savedDiskPaint");
-        apiDisk.CarDisk c = UnityEngine.JsonUtility.FromJson<apiDisk.CarDisk>(PlayerPrefs.GetString("saveDiskJson"));
-        RootContainer.RC.DiskApi.LoadAndInstall(c, null, false);
+        apiDisk.CarDisk disk = UnityEngine.JsonUtility.FromJson<apiDisk.CarDisk>(PlayerPrefs.GetString("saveDiskJson"));
+        RootContainer.RC.DiskApi.LoadAndInstall(disk, null, false);
     }
 
     /// <summary>
@@ -646,9 +646,9 @@ public class DiskPainterController : MonoBehaviour
         Shader shader = Shader.Find("Beffio/Car Paint Opaque");
         foreach (DiskPart diskPart in allParts)
         {
-            foreach (KeyValuePair<string, Material> keyValuePair in this.oldPartsMaterial)
+            foreach (KeyValuePair<string, Material> savedMaterial in this.oldPartsMaterial)
             {
-                if (keyValuePair.Key == diskPart.Part.ToString())
+                if (savedMaterial.Key == diskPart.Part.ToString())
                 {
                     try
                     {
@@ -656,7 +656,7 @@ public class DiskPainterController : MonoBehaviour
                         {
                             // Assigning Renderer.material sets the renderer's materials to this
                             // instance.
-                            diskPart.gameObject.GetComponent<Renderer>().material = keyValuePair.Value;
+                            diskPart.gameObject.GetComponent<Renderer>().material = savedMaterial.Value;
                         }
                     }
                     catch
@@ -664,9 +664,9 @@ public class DiskPainterController : MonoBehaviour
                     }
                 }
             }
-            foreach (KeyValuePair<string, Color> keyValuePair2 in this.oldPartsColor)
+            foreach (KeyValuePair<string, Color> savedColor in this.oldPartsColor)
             {
-                if (keyValuePair2.Key == diskPart.Part.ToString())
+                if (savedColor.Key == diskPart.Part.ToString())
                 {
                     try
                     {
@@ -674,12 +674,12 @@ public class DiskPainterController : MonoBehaviour
                         {
                             if (diskPart.gameObject.GetComponent<Renderer>().material.shader == shader)
                             {
-                                diskPart.gameObject.GetComponent<Renderer>().material.SetColor("_DiffuseColor", keyValuePair2.Value);
-                                diskPart.gameObject.GetComponent<Renderer>().material.SetColor("_Color", keyValuePair2.Value);
+                                diskPart.gameObject.GetComponent<Renderer>().material.SetColor("_DiffuseColor", savedColor.Value);
+                                diskPart.gameObject.GetComponent<Renderer>().material.SetColor("_Color", savedColor.Value);
                             }
                             else
                             {
-                                diskPart.gameObject.GetComponent<Renderer>().material.SetColor("_Color", keyValuePair2.Value);
+                                diskPart.gameObject.GetComponent<Renderer>().material.SetColor("_Color", savedColor.Value);
                             }
                         }
                     }
