@@ -484,12 +484,12 @@ public class DiskPainterController : MonoBehaviour
     /// </summary>
     public bool InstallDisk(GameObject diskObjectFront, bool firstInstall = true)
     {
-        foreach (object obj in this.DiskSpawnerPivot.transform)
+        foreach (Transform child in this.DiskSpawnerPivot.transform)
         {
             // Destroy is deferred to the end of the frame, so the old rim's DiskParts still exist
             // when FindObjectsOfType runs below; its painter leaves Painters now.
-            this.Painters.Remove(((Transform)obj).GetComponent<DiskPainter>());
-            UnityEngine.Object.Destroy(((Transform)obj).gameObject);
+            this.Painters.Remove(child.GetComponent<DiskPainter>());
+            UnityEngine.Object.Destroy(child.gameObject);
         }
         // A new rim starts with an empty paint set, and the saved paint reapplied below becomes its
         // set; a copy of the same rim (firstInstall false) keeps the current set.
