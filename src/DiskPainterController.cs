@@ -246,7 +246,6 @@ public class DiskPainterController : MonoBehaviour
 
     public void SaveColorsToPlayerPrefs()
     {
-        List<DiskPaintInfo.DiskPaintColors> paints = this.currentPaintInfo.paints;
         Util.SaveToPrefs<DiskPaintInfo>("savedDiskPaint", this.currentPaintInfo);
     }
 
@@ -266,9 +265,7 @@ public class DiskPainterController : MonoBehaviour
         {
             if (paints[i].part == this.CurrentPart)
             {
-                DiskPaintMode mode = paints[i].mode;
                 newMode = paints[i].mode;
-                paints[i].mode = mode;
 
                 isNewPart = false;
                 break;

@@ -27,8 +27,7 @@ public class OemWheelStruct
 
     public string GetOEMWheelBundle()
     {
-        RuntimePlatform platform = Application.platform;
-        if (platform != RuntimePlatform.Android)
+        if (Application.platform != RuntimePlatform.Android)
         {
             return bundleOEM;
         }
@@ -38,8 +37,7 @@ public class OemWheelStruct
 
     public ulong GetOEMWheelUdate()
     {
-        RuntimePlatform platform = Application.platform;
-        if (platform != RuntimePlatform.Android)
+        if (Application.platform != RuntimePlatform.Android)
         {
             return udateOEM;
         }

@@ -28,7 +28,6 @@ public class SwitcherDiskPainter : MonoBehaviour {
 	{
 		get{return _PainterAvailable;}
 		set{
-				bool val = value;
 				// The event fires only on a real change.
 				if (value != _PainterAvailable)
 				{

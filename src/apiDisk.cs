@@ -360,7 +360,6 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		DisksFrame.gameObject.GetComponent<ScrollRect>().horizontalNormalizedPosition = 0;
 		DisksFrame.gameObject.SetActive(false);
 		DisksFrame.gameObject.SetActive(true);
-		var pos = DisksFrame.gameObject.GetComponent<ScrollRect>().horizontalNormalizedPosition;
 		if (true)
         {
 			DisksFrame.gameObject.GetComponent<ScrollRect>().horizontalNormalizedPosition = 0;
@@ -1306,10 +1305,9 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		ColorBlock cb = img.gameObject.GetComponent<Button>().colors;
 		// Color takes 0..1 components, so these values of 255 are clamped to white.
 		cb.normalColor = new Color(255f, 255f, 255f, 255f);
-		ColorBlock buttonc1 = cb;
-		img.gameObject.GetComponent<Button>().colors = buttonc1;
+		img.gameObject.GetComponent<Button>().colors = cb;
 
-		yield return buttonc1;
+		yield return cb;
 	}
 
 	public void BackToTheRoots()

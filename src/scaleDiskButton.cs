@@ -73,8 +73,7 @@ public class scaleDiskButton : MonoBehaviour
 
             scaleDiskAction.toyN = newToy;
             PlayerPrefs.SetInt("intKeyDisk", scaleDiskAction.toyN);
-            var id = scaleDiskAction.toyN;
-            SetupTextForCurrent(id);
+            SetupTextForCurrent(scaleDiskAction.toyN);
         });
     }
 
