@@ -77,12 +77,12 @@ public class DiskPainter : MonoBehaviour {
     /// </summary>
     public Dictionary<DiskPart.DiskPartEnum, Color> GetActualColors() {
         Dictionary<DiskPart.DiskPartEnum, Color> dict = new Dictionary<DiskPart.DiskPartEnum, Color>();
-        foreach(KeyValuePair<DiskPart.DiskPartEnum, List<DiskPart>> val in MyParts) {
-            if(val.Value == null || val.Key == DiskPart.DiskPartEnum.Unknown)
+        foreach(KeyValuePair<DiskPart.DiskPartEnum, List<DiskPart>> entry in MyParts) {
+            if(entry.Value == null || entry.Key == DiskPart.DiskPartEnum.Unknown)
                 continue;
-            if(val.Value.Count <= 0)
+            if(entry.Value.Count <= 0)
                 continue;
-            dict[val.Key] = val.Value[0].GetActualColor();
+            dict[entry.Key] = entry.Value[0].GetActualColor();
         }
         return dict;
     }

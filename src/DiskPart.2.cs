@@ -186,27 +186,27 @@ public class DiskPart : MonoBehaviour
 
     void SaveMaps(Material next)
     {
-        foreach (var ctor in MapsTransition)
+        foreach (var transition in MapsTransition)
         {
-            string name = ctor.Key;
-            var aliases = ctor.Value;
+            string mapName = transition.Key;
+            var aliases = transition.Value;
             Texture defaultTex = null;
-            if (MyMaterial.HasProperty(name))
+            if (MyMaterial.HasProperty(mapName))
             {
-                defaultTex = MyMaterial.GetTexture(name);
+                defaultTex = MyMaterial.GetTexture(mapName);
             }
             else if (aliases != null && Array.Exists(aliases, MyMaterial.HasProperty))
             {
                 // The old material holds this map under an alias, whose entry saves it here too.
                 continue;
             }
-            else if (next != null && next.HasProperty(name))
+            else if (next != null && next.HasProperty(mapName))
             {
-                Texture tex = next.GetTexture(name);
+                Texture tex = next.GetTexture(mapName);
                 if (tex != null)
                     defaultTex = tex;
             }
-            SavedMaps[name] = defaultTex;
+            SavedMaps[mapName] = defaultTex;
             if (aliases != null)
                 foreach (var alias in aliases)
                     SavedMaps[alias] = defaultTex;
@@ -215,11 +215,11 @@ public class DiskPart : MonoBehaviour
 
     void RestoreMaps()
     {
-        foreach (var ctor in SavedMaps)
+        foreach (var savedMap in SavedMaps)
         {
-            if (!MyMaterial.HasProperty(ctor.Key))
+            if (!MyMaterial.HasProperty(savedMap.Key))
                 continue;
-            MyMaterial.SetTexture(ctor.Key, ctor.Value);
+            MyMaterial.SetTexture(savedMap.Key, savedMap.Value);
         }
     }
 

@@ -37,11 +37,11 @@ public class DiskPart : MonoBehaviour {
         Part = DiskPartEnum.Unknown;
         string goName = this.name.ToUpper().Trim();
         System.Array diskPartEnums = System.Enum.GetValues(typeof(DiskPartEnum));
-        foreach(object val in diskPartEnums) {
-            if(val.ToString() == DiskPartEnum.Unknown.ToString())
+        foreach(object partValue in diskPartEnums) {
+            if(partValue.ToString() == DiskPartEnum.Unknown.ToString())
                 continue;
-            if(goName.Contains(val.ToString().ToUpper()) && !goName.Contains("CLIPPING" + val.ToString().ToUpper())) {
-                Part = (DiskPartEnum)System.Enum.Parse(typeof(DiskPartEnum), val.ToString());
+            if(goName.Contains(partValue.ToString().ToUpper()) && !goName.Contains("CLIPPING" + partValue.ToString().ToUpper())) {
+                Part = (DiskPartEnum)System.Enum.Parse(typeof(DiskPartEnum), partValue.ToString());
                 break;
             }
         }
