@@ -186,19 +186,19 @@ public class instalDisksScena2 : MonoBehaviour
 		LoadRazval();
 						
 		diskIndex = 0;
-		bool pm = false;
+		bool parketnik = false;
 		if (PlayerPrefs.HasKey("carSaveJson"))
 		{
-			CarsButtonsPanel.CarKuzov cr = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(PlayerPrefs.GetString("carSaveJson"));
-			if (cr != null)
+			CarsButtonsPanel.CarKuzov savedCar = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(PlayerPrefs.GetString("carSaveJson"));
+			if (savedCar != null)
 			{
-				pm = cr.parketnik;
+				parketnik = savedCar.parketnik;
 			}
 		}
 
 		// toyN indexes the kit array picked by the saved body flag; an index past the array throws
 		// here.
-		GameObject[] tiresKits = scaleDiskAction.GetTiresKits(pm);
+		GameObject[] tiresKits = scaleDiskAction.GetTiresKits(parketnik);
 		GameObject toyPref = tiresKits[scaleDiskAction.toyN];
 								
 		pDisk = Resources.Load(pDiskResource) as GameObject;
@@ -221,25 +221,25 @@ public class instalDisksScena2 : MonoBehaviour
 		Debug.Log("Init Default Disks");
 		// Front wheels use pDisk and rear wheels zDisk; the tyres are all from one prefab. Each
 		// copy is placed at its wheel's pose after parenting.
-		GameObject Brake = Instantiate(pref);
-		Brake.name = "diskFL";
-		Brake.transform.parent = FL.transform;
-		Brake.transform.position = FL.transform.position;
-		Brake.transform.rotation = FL.transform.rotation;
+		GameObject diskFL = Instantiate(pref);
+		diskFL.name = "diskFL";
+		diskFL.transform.parent = FL.transform;
+		diskFL.transform.position = FL.transform.position;
+		diskFL.transform.rotation = FL.transform.rotation;
 
-		GameObject toys = Instantiate(toyPref);
-		toys.name = "toyNFL";
-		toys.transform.parent = FL.transform;
-		toys.transform.position = FL.transform.position;
-		toys.transform.rotation = FL.transform.rotation;
+		GameObject toysFL = Instantiate(toyPref);
+		toysFL.name = "toyNFL";
+		toysFL.transform.parent = FL.transform;
+		toysFL.transform.position = FL.transform.position;
+		toysFL.transform.rotation = FL.transform.rotation;
 
 
 
-		GameObject BrakeFR = Instantiate(pref);
-		BrakeFR.name = "diskFR";
-		BrakeFR.transform.parent = FR.transform;
-		BrakeFR.transform.position = FR.transform.position;
-		BrakeFR.transform.rotation = FR.transform.rotation;
+		GameObject diskFR = Instantiate(pref);
+		diskFR.name = "diskFR";
+		diskFR.transform.parent = FR.transform;
+		diskFR.transform.position = FR.transform.position;
+		diskFR.transform.rotation = FR.transform.rotation;
 
 		GameObject toysFR = Instantiate(toyPref);
 		toysFR.name = "toyNFR";
@@ -248,11 +248,11 @@ public class instalDisksScena2 : MonoBehaviour
 		toysFR.transform.rotation = FR.transform.rotation;
 
 
-		GameObject BrakeBL = Instantiate(prefzad);
-		BrakeBL.name = "diskBL";
-		BrakeBL.transform.parent = BL.transform;
-		BrakeBL.transform.position = BL.transform.position;
-		BrakeBL.transform.rotation = BL.transform.rotation;
+		GameObject diskBL = Instantiate(prefzad);
+		diskBL.name = "diskBL";
+		diskBL.transform.parent = BL.transform;
+		diskBL.transform.position = BL.transform.position;
+		diskBL.transform.rotation = BL.transform.rotation;
 
 		GameObject toysBL = Instantiate(toyPref);
 		toysBL.name = "toyNBL";
@@ -260,11 +260,11 @@ public class instalDisksScena2 : MonoBehaviour
 		toysBL.transform.position = BL.transform.position;
 		toysBL.transform.rotation = BL.transform.rotation;
 
-		GameObject BrakeBR = Instantiate(prefzad);
-		BrakeBR.name = "diskBR";
-		BrakeBR.transform.parent = BR.transform;
-		BrakeBR.transform.position = BR.transform.position;
-		BrakeBR.transform.rotation = BR.transform.rotation;
+		GameObject diskBR = Instantiate(prefzad);
+		diskBR.name = "diskBR";
+		diskBR.transform.parent = BR.transform;
+		diskBR.transform.position = BR.transform.position;
+		diskBR.transform.rotation = BR.transform.rotation;
 
 		GameObject toysBR = Instantiate(toyPref);
 		toysBR.name = "toyNBR";
@@ -273,7 +273,7 @@ public class instalDisksScena2 : MonoBehaviour
 		toysBR.transform.rotation = BR.transform.rotation;
 
 		// Order is FL, FR, BL, BR, the order painters are added to the controller.
-		GameObject[] diskGradient = new GameObject[] { Brake, BrakeFR, BrakeBL, BrakeBR };
+		GameObject[] disks = new GameObject[] { diskFL, diskFR, diskBL, diskBR };
 
 		DiskPainterController painterController = RootContainer.RC.painterController;
 
@@ -283,7 +283,7 @@ public class instalDisksScena2 : MonoBehaviour
 			// earlier disks.
 			painterController.Painters.Clear();
 
-			foreach (var item in diskGradient)
+			foreach (var item in disks)
 			{
 				var painter = item.AddComponent<DiskPainter>();
 				
@@ -293,7 +293,7 @@ public class instalDisksScena2 : MonoBehaviour
 			}
 
 			// Only the front-left disk is passed to InstallDisk.
-			painterController.InstallDisk(Brake, true);
+			painterController.InstallDisk(diskFL, true);
 
 			painterController.DiskInstalled.Invoke();
 
