@@ -215,13 +215,10 @@ public class instalDisksScena2 : MonoBehaviour
 			throw new ArgumentNullException("zDiskResource");
 		}
 
-		GameObject pref = pDisk;
-		GameObject prefzad = zDisk;
-
 		Debug.Log("Init Default Disks");
 		// Front wheels use pDisk and rear wheels zDisk; the tyres are all from one prefab. Each
 		// copy is placed at its wheel's pose after parenting.
-		GameObject diskFL = Instantiate(pref);
+		GameObject diskFL = Instantiate(pDisk);
 		diskFL.name = "diskFL";
 		diskFL.transform.parent = FL.transform;
 		diskFL.transform.position = FL.transform.position;
@@ -235,7 +232,7 @@ public class instalDisksScena2 : MonoBehaviour
 
 
 
-		GameObject diskFR = Instantiate(pref);
+		GameObject diskFR = Instantiate(pDisk);
 		diskFR.name = "diskFR";
 		diskFR.transform.parent = FR.transform;
 		diskFR.transform.position = FR.transform.position;
@@ -248,7 +245,7 @@ public class instalDisksScena2 : MonoBehaviour
 		toysFR.transform.rotation = FR.transform.rotation;
 
 
-		GameObject diskBL = Instantiate(prefzad);
+		GameObject diskBL = Instantiate(zDisk);
 		diskBL.name = "diskBL";
 		diskBL.transform.parent = BL.transform;
 		diskBL.transform.position = BL.transform.position;
@@ -260,7 +257,7 @@ public class instalDisksScena2 : MonoBehaviour
 		toysBL.transform.position = BL.transform.position;
 		toysBL.transform.rotation = BL.transform.rotation;
 
-		GameObject diskBR = Instantiate(prefzad);
+		GameObject diskBR = Instantiate(zDisk);
 		diskBR.name = "diskBR";
 		diskBR.transform.parent = BR.transform;
 		diskBR.transform.position = BR.transform.position;
