@@ -971,7 +971,7 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 
 			if (painter.size == -1)
 			{
-				scaleDiskAction.toyN = diskRadius - 16;
+				scaleDiskAction.toyN = diskRadius - scaleDiskAction.minDiskDiameter;
 			}
 			else
 			{
@@ -1122,7 +1122,7 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		yield return null;
 		bool isCached = false;
 
-		var request = ApiFactory.WheelBrandsRequestByDiameter(out isCached, kuzov, (int)currentMode, 16, 24);
+		var request = ApiFactory.WheelBrandsRequestByDiameter(out isCached, kuzov, (int)currentMode, scaleDiskAction.minDiskDiameter, 24);
 		if (!isCached)
 			yield return request.MakeRequest();
 

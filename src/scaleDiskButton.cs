@@ -49,7 +49,7 @@ public class scaleDiskButton : MonoBehaviour
             {
                 // currentButton holds an inch value; 16 subtracted turns it into a toyN index, and
                 // 15 keeps the current index.
-                scaleDiskAction.toyN = RootContainer.RC.SizeScroll.currentButton - 16;
+                scaleDiskAction.toyN = RootContainer.RC.SizeScroll.currentButton - scaleDiskAction.minDiskDiameter;
                 SetupTextForCurrent(scaleDiskAction.toyN);
                 AddListener();
             }
@@ -79,8 +79,7 @@ public class scaleDiskButton : MonoBehaviour
 
     public void SetupTextForCurrent(int toyN)
     {
-        // Has to match scaleDiskAction.minDiskDiameter.
-        var minDiskDiameter = 16;
+        var minDiskDiameter = scaleDiskAction.minDiskDiameter;
 
 
         var prevText = buttonPrev.GetComponentInChildren<Text>(true);

@@ -30,7 +30,7 @@ public class scaleDiskButtonAll : MonoBehaviour
     public void ChangeRadius()
     {
         // Empty or "∞" text fails to parse, so the value stays 15.
-        int currentRadius = 15;
+        int currentRadius = MinR;
         try
         {
             currentRadius = Convert.ToInt32(currentScaleText.GetComponentInChildren<Text>().text);
@@ -73,12 +73,12 @@ public class scaleDiskButtonAll : MonoBehaviour
         }
 
         // These run after the branches above so they overwrite the number 15 with "∞".
-        if (currentRadius == 15)
+        if (currentRadius == MinR)
         {
             currentScaleText.GetComponentInChildren<Text>().text = "∞";
         }
 
-        if (currentRadius - 1 == 15)
+        if (currentRadius - 1 == MinR)
         {
             buttonPrev.GetComponentInChildren<Text>().text = "∞";
         }
