@@ -404,16 +404,16 @@ public class scaleDiskAction
     public static int GetCurrentDiskToy()
     {
         var wheels = WheelHelper.FindWheels();
-        var CurScale = 1;
+        var index = 1;
         for (var i = 0; i < ds.Length; i++)
         {
             if (wheels[0].transform.localScale.x == ds[i])
             {
-                CurScale = i;
+                index = i;
                 break;
             }
         }
-        return CurScale;
+        return index;
     }
 
 

@@ -64,8 +64,8 @@ public class scaleDiskButton : MonoBehaviour
     {
         GetComponent<Button>().onClick.AddListener(() =>
         {
-            var i = direction == Direction.Up ? 1 : -1;
-            var newToy = scaleDiskAction.toyN + i;
+            var step = direction == Direction.Up ? 1 : -1;
+            var newToy = scaleDiskAction.toyN + step;
             if (newToy < 0 || newToy >= scaleDiskAction.ds.Length)
             {
                 return;
@@ -105,7 +105,7 @@ public class scaleDiskButton : MonoBehaviour
     /// <summary>
     /// The argument is shown as-is, so pass inches, not an index.
     /// </summary>
-    public void SetupOneSize(int toyN)
+    public void SetupOneSize(int diameter)
     {
         var prevText = buttonPrev.GetComponentInChildren<Text>(true);
         var nextText = buttonNext.GetComponentInChildren<Text>(true);
@@ -115,7 +115,7 @@ public class scaleDiskButton : MonoBehaviour
 
         buttonPrev.gameObject.SetActive(false);
         buttonNext.gameObject.SetActive(false);
-        currentScaleText.text = toyN.ToString();
+        currentScaleText.text = diameter.ToString();
     }
 
     public enum Direction
