@@ -15,7 +15,7 @@ public class scaleDiskAction
     /// Wheel scale per index, 17 entries for 16..32 inches; index 2 (18) is 1.0, and each step adds
     /// about 0.051, e.g. index 4 (20) gives 1.103.
     /// </summary>
-    public static float[] ds = new []{
+    public static float[] DiskScales = new []{
         0.897f,
         0.949f,
         1f,
@@ -37,9 +37,9 @@ public class scaleDiskAction
 
     /// <summary>
     /// Per-index local scale for the tire model on non-parketnik cars; must keep the same length as
-    /// ds because SetToy indexes it by the same value.
+    /// DiskScales because SetToy indexes it by the same value.
     /// </summary>
-    private static readonly Vector3[] DiskArNonParketnik = new[]
+    private static readonly Vector3[] TireScalesNonParketnik = new[]
     {
             new Vector3(1.05f, 1.05f, 1.05f),
             new Vector3(1.08f, 1.07f, 1.07f),
@@ -64,7 +64,7 @@ public class scaleDiskAction
     /// Tire scale for parketnik models; these load at a much larger base size, and every index from
     /// 8 up reuses one value.
     /// </summary>
-    private static readonly Vector3[] DiskArParketnik = new[]
+    private static readonly Vector3[] TireScalesParketnik = new[]
     {
             new Vector3(28.31661f, 28.31661f, 28.31661f),
             new Vector3(26.76502f, 26.76502f, 26.76502f),
@@ -156,7 +156,7 @@ public class scaleDiskAction
     }
 
     /// <summary>
-    /// Only 15 entries, fewer than ds; GetShadowScale indexes these, so callers must stay below 15.
+    /// Only 15 entries, fewer than DiskScales; GetShadowScale indexes these, so callers must stay below 15.
     /// </summary>
     private static float[] shadowScalesToyo = new[]
     {
@@ -203,9 +203,9 @@ public class scaleDiskAction
     public static void SetDiameter(float diam)
     {
         int currentValue = 2;
-        for (int i = 0; i < ds.Length; i++)
+        for (int i = 0; i < DiskScales.Length; i++)
         {
-            if (diam == ds[i])
+            if (diam == DiskScales[i])
             {
                 currentValue = i;
                 break;
@@ -258,9 +258,9 @@ public class scaleDiskAction
         Vector3 diskSize = Vector3.one;
         // From index 11 (27 inches) up, width stays at 1 and only height and depth grow.
         if (value >= 11)
-            diskSize = new Vector3(1, ds[toyN], ds[toyN]);
+            diskSize = new Vector3(1, DiskScales[toyN], DiskScales[toyN]);
         else
-            diskSize = Vector3.one * ds[toyN];
+            diskSize = Vector3.one * DiskScales[toyN];
 
         // Car type comes from the saved car JSON; a missing or empty key gives no carStats here.
         var carStats = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(PlayerPrefs.GetString("saveCarJson"));
@@ -284,11 +284,11 @@ public class scaleDiskAction
 
             if (!parketnik)
             {
-                toy.transform.localScale = DiskArNonParketnik[value];
+                toy.transform.localScale = TireScalesNonParketnik[value];
             }
             else
             {
-                toy.transform.localScale = DiskArParketnik[value];
+                toy.transform.localScale = TireScalesParketnik[value];
             }
 
         }
@@ -345,8 +345,8 @@ public class scaleDiskAction
         {
             if (toysResources == null)
             {
-                toysResources = new GameObject[ds.Length];
-                for (int i = 0; i < ds.Length; i++)
+                toysResources = new GameObject[DiskScales.Length];
+                for (int i = 0; i < DiskScales.Length; i++)
                 {
                     string key = string.Format("toyo_unity{0}", i + minDiskDiameter);
                     toysResources[i] = Resources.Load(key) as GameObject;
@@ -366,8 +366,8 @@ public class scaleDiskAction
         {
             if (toysNitoResources == null)
             {
-                toysNitoResources = new GameObject[ds.Length];
-                for (int i = 0; i < ds.Length; i++)
+                toysNitoResources = new GameObject[DiskScales.Length];
+                for (int i = 0; i < DiskScales.Length; i++)
                 {
                     string key = string.Format("nito{0}", i + minDiskDiameter);
                     toysNitoResources[i] = Resources.Load(key) as GameObject;
@@ -383,13 +383,13 @@ public class scaleDiskAction
     }
 
     /// <summary>
-    /// Inches to scale, clamped to the table, so 10 gives ds[0] and 40 gives ds[16].
+    /// Inches to scale, clamped to the table, so 10 gives DiskScales[0] and 40 gives DiskScales[16].
     /// </summary>
     public static float ScaleForDiameter(int Diam)
     {
         int i = Diam - minDiskDiameter;
-        i = Mathf.Clamp(i, 0, ds.Length - 1);
-        return ds[i];
+        i = Mathf.Clamp(i, 0, DiskScales.Length - 1);
+        return DiskScales[i];
     }
 
     private static float[] GetShadowScale(bool parketnik)
@@ -405,9 +405,9 @@ public class scaleDiskAction
     {
         var wheels = WheelHelper.FindWheels();
         var index = 1;
-        for (var i = 0; i < ds.Length; i++)
+        for (var i = 0; i < DiskScales.Length; i++)
         {
-            if (wheels[0].transform.localScale.x == ds[i])
+            if (wheels[0].transform.localScale.x == DiskScales[i])
             {
                 index = i;
                 break;

@@ -57,7 +57,7 @@ public class scaleDiskButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Steps one index and ignores steps past the ds range; the minD/maxD limits only hide buttons
+    /// Steps one index and ignores steps past the DiskScales range; the minD/maxD limits only hide buttons
     /// through SetupTextForCurrent.
     /// </summary>
     public void AddListener()
@@ -66,7 +66,7 @@ public class scaleDiskButton : MonoBehaviour
         {
             var step = direction == Direction.Up ? 1 : -1;
             var newToy = scaleDiskAction.toyN + step;
-            if (newToy < 0 || newToy >= scaleDiskAction.ds.Length)
+            if (newToy < 0 || newToy >= scaleDiskAction.DiskScales.Length)
             {
                 return;
             }
