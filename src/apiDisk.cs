@@ -403,9 +403,9 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		StartCoroutine(CreateButtonsBrandsAndAddThemToScene(id));
     }
 
-	public void ChangeMode(bool Mode)
+	public void ChangeMode(bool custom)
     {
-		if (Mode == true)
+		if (custom == true)
         {
 			OnModeChanged(COEM.Custom, true);
 			AllWheelsButtonImg.color = EnableButtonColor;
@@ -771,9 +771,9 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		_builder = true;
 	}
 
-	public bool LoadAndInstall(CarDisk disk, Action<BundleDownloadingArgs> onEnd, bool bl = false)
+	public bool LoadAndInstall(CarDisk disk, Action<BundleDownloadingArgs> onEnd, bool builder = false)
 	{
-		_builder = bl;
+		_builder = builder;
 		ResourceObject file = new ResourceObject(disk.GetBundle(), disk.udate);
 
 		bool isDownloading = BundleDownloader.Single.Download(file, disk, (args) =>
@@ -931,11 +931,11 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		if (loaderImg == null)
 		{
 			MenuButton btn = null;
-			foreach (MenuButton btn2 in DisksButtonList)
+			foreach (MenuButton candidate in DisksButtonList)
 			{
-				if (btn2 != null && btn2.NestedObject == disk)
+				if (candidate != null && candidate.NestedObject == disk)
 				{
-					btn = btn2;
+					btn = candidate;
 					break;
 				}
 			}
@@ -1037,62 +1037,62 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 			return;
 		}
 
-		DiskConfigPanel Panel = Instantiate(diskConfig);
+		DiskConfigPanel configPanel = Instantiate(diskConfig);
 
-		Panel.RestoreButton = button.gameObject;
+		configPanel.RestoreButton = button.gameObject;
 
-		this.currentDiskConfig = Panel;
+		this.currentDiskConfig = configPanel;
 		
 		restoreButton = button;
 		int savedIndex = button.transform.GetSiblingIndex();
-		Panel.transform.SetParent(DisksFrame.transform);
+		configPanel.transform.SetParent(DisksFrame.transform);
 		// The config panel takes the hidden button's place in the layout order, so it appears
 		// where the user clicked.
-		Panel.transform.SetSiblingIndex(savedIndex);
+		configPanel.transform.SetSiblingIndex(savedIndex);
 		if (savedIndex == 0)
 		{
 			DisksLayout.padding.left = 100;
 		}
-		else if (savedIndex == Panel.transform.childCount)
+		else if (savedIndex == configPanel.transform.childCount)
         {
 			Debug.Log("Last child...");
         }
 		button.gameObject.SetActive(false);
-		Panel.name = diskConfigName;
+		configPanel.name = diskConfigName;
 		var oldScale = disksObject.Wheels[0].transform.localScale;
 		int maxD = currentSelectBrandDisk.maxD;
 		int minD = currentSelectBrandDisk.minD;
 		// The range is normalized, so data with minD and maxD reversed still scales correctly.
 		if (maxD < minD) { int swap = maxD; maxD = minD; minD = swap; }
-		float res = 1;
+		float scale = 1;
 		if (maxD == minD)
         {
-			res = scaleDiskAction.ScaleForDiameter(maxD);
+			scale = scaleDiskAction.ScaleForDiameter(maxD);
 		}
 		else
         {
 			// For a range, the scale is taken one step below maxD. For example, a 17..20 range
 			// scales for 19, and a single size of 18 scales for 18.
-			res = scaleDiskAction.ScaleForDiameter(maxD - 1);
+			scale = scaleDiskAction.ScaleForDiameter(maxD - 1);
 		}
 		// The scale and toyN are stored in PlayerPrefs so the chosen size can be restored later.
-		PlayerPrefs.SetFloat("floatKeyDisk", res);
-		scaleDiskAction.SetDiameter(res);
+		PlayerPrefs.SetFloat("floatKeyDisk", scale);
+		scaleDiskAction.SetDiameter(scale);
 		PlayerPrefs.SetInt("intKeyDisk", scaleDiskAction.toyN);
-		Panel.TitleText.text = currentSelectBrandDisk.colname;
-		Panel.BodyText.text = currentSelectBrandDisk.model;
+		configPanel.TitleText.text = currentSelectBrandDisk.colname;
+		configPanel.BodyText.text = currentSelectBrandDisk.model;
 		
-		Panel.SetupWhereToBuy(currentSelectBrandDisk.mader_id);
+		configPanel.SetupWhereToBuy(currentSelectBrandDisk.mader_id);
 		if (lastBrand.id == "1683")
 		{
-			Panel.WhereToBuy.gameObject.SetActive(false);
+			configPanel.WhereToBuy.gameObject.SetActive(false);
 		}
-		Panel.SetCanPaint(paintable);
+		configPanel.SetCanPaint(paintable);
 
-		Panel.Image.SetImage(button.ImageResource);
-		StartCoroutine(Panel.Image.LoadImage());
+		configPanel.Image.SetImage(button.ImageResource);
+		StartCoroutine(configPanel.Image.LoadImage());
 
-		Panel.MyRect.localScale = new Vector3(1, 1, 1);
+		configPanel.MyRect.localScale = new Vector3(1, 1, 1);
 		Resources.UnloadUnusedAssets();
 	}
 
@@ -1241,9 +1241,9 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		Resources.UnloadUnusedAssets();
 	}
 
-	private IEnumerator LoadBrandLogo(string image, string u)
+	private IEnumerator LoadBrandLogo(string image, string udate)
     {
-		BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, u));
+		BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, udate));
 		StartCoroutine(BrandImage.GetComponent<ImageCachable>().LoadImage());
 		BrandImage.color = new Color32(255, 255, 255, 255);
 		yield return null;
@@ -1264,7 +1264,7 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		}
 	}
 
-	IEnumerator LoadImage(string url, Image img, string wd, string hg)
+	IEnumerator LoadImage(string url, Image img, string width, string height)
 	{
 		string imageCachePath = Application.persistentDataPath + "/images/";
 		string newUrl = ApiFactory.UrlToFilename(url);
@@ -1272,8 +1272,8 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 		int imgWidth = 0;
 		int imgHeight = 0;
 
-		int.TryParse(wd, out imgWidth);
-		int.TryParse(hg, out imgHeight);
+		int.TryParse(width, out imgWidth);
+		int.TryParse(height, out imgHeight);
 
 		if (!File.Exists(imageCachePath + newUrl + ".png"))
 		{
@@ -1285,7 +1285,7 @@ public class apiDisk : MonoBehaviour, IBundleDownloaded
 			}
 
 			File.WriteAllBytes((imageCachePath + newUrl + ".png"), www.bytes);
-			// The sprite rect comes from the wd and hg strings. Values that fail to parse give 0,
+			// The sprite rect comes from the width and height strings. Values that fail to parse give 0,
 			// which makes the rect empty.
 			newSprite = Sprite.Create(www.texture, new Rect(0, 0, imgWidth, imgHeight), new Vector2(0.5f, 0.5f), 100.0f);
 			Debug.Log("SAVE TO CACHE####################");
