@@ -26,10 +26,10 @@ public class AddDiskConfig : MonoBehaviour
 
     public void SetConfig()
     {
-        int iscar = PlayerPrefs.GetInt("CurrentCarId");
-        int rid = JsonUtility.FromJson<CarKuzov>(PlayerPrefs.GetString("saveCarJson")).id;
+        int brandIndex = PlayerPrefs.GetInt("CurrentCarId");
+        int carId = JsonUtility.FromJson<CarKuzov>(PlayerPrefs.GetString("saveCarJson")).id;
 
-        if (rid == 25671 && !PlayerPrefs.HasKey("saveDiskJson"))
+        if (carId == 25671 && !PlayerPrefs.HasKey("saveDiskJson"))
         {
             ConfigPanel.NextButton.SetActive(false);
             ConfigPanel.PrevButton.SetActive(false);
@@ -83,9 +83,9 @@ public class AddDiskConfig : MonoBehaviour
                             }
                         }
                     }
-                    else if (iscar >= 0 && iscar < RootContainer.RC.Cars.brands.Length)
+                    else if (brandIndex >= 0 && brandIndex < RootContainer.RC.Cars.brands.Length)
                     {
-                        StartCoroutine(LoadLogo(RootContainer.RC.Cars.brands[iscar].image, RootContainer.RC.Cars.brands[iscar].udate));
+                        StartCoroutine(LoadLogo(RootContainer.RC.Cars.brands[brandIndex].image, RootContainer.RC.Cars.brands[brandIndex].udate));
                     }
                 }
             }
@@ -104,33 +104,33 @@ public class AddDiskConfig : MonoBehaviour
                                 StartCoroutine(LoadLogo(item.image, item.udate));
                         }
                     }
-                    else if (iscar >= 0 && iscar < RootContainer.RC.Cars.brands.Length)
+                    else if (brandIndex >= 0 && brandIndex < RootContainer.RC.Cars.brands.Length)
                     {
-                        StartCoroutine(LoadLogo(RootContainer.RC.Cars.brands[iscar].image, RootContainer.RC.Cars.brands[iscar].udate));
+                        StartCoroutine(LoadLogo(RootContainer.RC.Cars.brands[brandIndex].image, RootContainer.RC.Cars.brands[brandIndex].udate));
                     }
                 }
             }
 
-            var ti = JsonUtility.FromJson<CarKuzov>(PlayerPrefs.GetString("saveCarJson"));
-            if (ti.isTuning && info.mader_name == "none")
+            var savedCar = JsonUtility.FromJson<CarKuzov>(PlayerPrefs.GetString("saveCarJson"));
+            if (savedCar.isTuning && info.mader_name == "none")
             {
-                var sa = PlayerPrefs.GetString("BrandLogo");
-                StartCoroutine(LoadLogo(sa, string.Empty));
+                var brandLogo = PlayerPrefs.GetString("BrandLogo");
+                StartCoroutine(LoadLogo(brandLogo, string.Empty));
             }
         }
     }
 
-    private IEnumerator LoadLogo(string image, ulong u)
+    private IEnumerator LoadLogo(string image, ulong udate)
     {
-        DiskImage.gameObject.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, u));
+        DiskImage.gameObject.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, udate));
         StartCoroutine(test.GetComponent<ImageCachable>().LoadImage());
         DiskImage.color = Color.white;
         yield return null;
     }
 
-    private IEnumerator LoadLogo(string image, string u)
+    private IEnumerator LoadLogo(string image, string udate)
     {
-        DiskImage.gameObject.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, u));
+        DiskImage.gameObject.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, udate));
         StartCoroutine(test.GetComponent<ImageCachable>().LoadImage());
         DiskImage.color = Color.white;
         yield return null;
