@@ -26,7 +26,7 @@ public class DiskPainter : MonoBehaviour {
         MyParts = new Dictionary<DiskPart.DiskPartEnum, List<DiskPart>>();
         // Matches the twelve DiskPartEnum values; a list exists for every key, so lookups by part
         // always succeed.
-        int maxCount = 12; //whatever has in enum
+        int maxCount = (int)DiskPart.DiskPartEnum.Last; //whatever has in enum
         for(int i = 0; i < maxCount; i++)
             this.MyParts[(DiskPart.DiskPartEnum)i] = new List<DiskPart>();
         var children = this.gameObject.GetComponentsInChildren<Transform>();
@@ -77,12 +77,12 @@ public class DiskPainter : MonoBehaviour {
     /// </summary>
     public Dictionary<DiskPart.DiskPartEnum, Color> GetActualColors() {
         Dictionary<DiskPart.DiskPartEnum, Color> dict = new Dictionary<DiskPart.DiskPartEnum, Color>();
-        foreach(KeyValuePair<DiskPart.DiskPartEnum, List<DiskPart>> val in MyParts) {
-            if(val.Value == null || val.Key == DiskPart.DiskPartEnum.Unknown)
+        foreach(KeyValuePair<DiskPart.DiskPartEnum, List<DiskPart>> entry in MyParts) {
+            if(entry.Value == null || entry.Key == DiskPart.DiskPartEnum.Unknown)
                 continue;
-            if(val.Value.Count <= 0)
+            if(entry.Value.Count <= 0)
                 continue;
-            dict[val.Key] = val.Value[0].GetActualColor();
+            dict[entry.Key] = entry.Value[0].GetActualColor();
         }
         return dict;
     }

@@ -49,7 +49,7 @@ public class scaleDiskButton : MonoBehaviour
             {
                 // currentButton holds an inch value; 16 subtracted turns it into a toyN index, and
                 // 15 keeps the current index.
-                scaleDiskAction.toyN = RootContainer.RC.SizeScroll.currentButton - 16;
+                scaleDiskAction.toyN = RootContainer.RC.SizeScroll.currentButton - scaleDiskAction.minDiskDiameter;
                 SetupTextForCurrent(scaleDiskAction.toyN);
                 AddListener();
             }
@@ -57,31 +57,29 @@ public class scaleDiskButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Steps one index and ignores steps past the ds range; the minD/maxD limits only hide buttons
+    /// Steps one index and ignores steps past the DiskScales range; the minD/maxD limits only hide buttons
     /// through SetupTextForCurrent.
     /// </summary>
     public void AddListener()
     {
         GetComponent<Button>().onClick.AddListener(() =>
         {
-            var i = direction == Direction.Up ? 1 : -1;
-            var newToy = scaleDiskAction.toyN + i;
-            if (newToy < 0 || newToy >= scaleDiskAction.ds.Length)
+            var step = direction == Direction.Up ? 1 : -1;
+            var newToy = scaleDiskAction.toyN + step;
+            if (newToy < 0 || newToy >= scaleDiskAction.DiskScales.Length)
             {
                 return;
             }
 
             scaleDiskAction.toyN = newToy;
             PlayerPrefs.SetInt("intKeyDisk", scaleDiskAction.toyN);
-            var id = scaleDiskAction.toyN;
-            SetupTextForCurrent(id);
+            SetupTextForCurrent(scaleDiskAction.toyN);
         });
     }
 
     public void SetupTextForCurrent(int toyN)
     {
-        // Has to match scaleDiskAction.minDiskDiameter.
-        var minDiskDiameter = 16;
+        var minDiskDiameter = scaleDiskAction.minDiskDiameter;
 
 
         var prevText = buttonPrev.GetComponentInChildren<Text>(true);
@@ -107,7 +105,7 @@ public class scaleDiskButton : MonoBehaviour
     /// <summary>
     /// The argument is shown as-is, so pass inches, not an index.
     /// </summary>
-    public void SetupOneSize(int toyN)
+    public void SetupOneSize(int diameter)
     {
         var prevText = buttonPrev.GetComponentInChildren<Text>(true);
         var nextText = buttonNext.GetComponentInChildren<Text>(true);
@@ -117,7 +115,7 @@ public class scaleDiskButton : MonoBehaviour
 
         buttonPrev.gameObject.SetActive(false);
         buttonNext.gameObject.SetActive(false);
-        currentScaleText.text = toyN.ToString();
+        currentScaleText.text = diameter.ToString();
     }
 
     public enum Direction
