@@ -19,7 +19,7 @@ namespace Account
         public delegate void ProfileUpdated();
         public event ProfileUpdated OnProfileUpdated;
 
-        public bool IsUserLogged2
+        public bool IsUserLogged
         {
             get
             {
@@ -63,7 +63,7 @@ namespace Account
 
         void Start()
         {
-            if (IsUserLogged2)
+            if (IsUserLogged)
             {
                 if (OnUserLogOn != null)
                     OnUserLogOn();

@@ -258,8 +258,8 @@ namespace UI.Account
 		public IEnumerator UpdateProfile ()
 		{
 			Debug.Log("***UpdateProfile");
-			Debug.Log("***accountManager.IsUserLogged2 " + accountManager.IsUserLogged2);
-			if (accountManager.IsUserLogged2)
+			Debug.Log("***accountManager.IsUserLogged2 " + accountManager.IsUserLogged);
+			if (accountManager.IsUserLogged)
 			{
 				AccountPanel.Email.text = accountManager.CurrentUserData.email;
 				string avatarUrl = accountManager.CurrentUserData.avatar_url;

@@ -163,7 +163,7 @@ namespace UI.Garage
 		/// </summary>
 		public void Open()
 		{
-			if (!AccountManager.Instance.IsUserLogged2)
+			if (!AccountManager.Instance.IsUserLogged)
 			{
 				dialogBuilder.OkDialog(LanguagesManager.GetString(StringKeys.Garage_NeedAuth), ShowAuthWindow);
 				Debug.Log("NoLogged!");
