@@ -39,9 +39,9 @@ namespace Client
             // example, maxD 17 and minD 19 become maxD 19 and minD 17.
             if (carDisk.maxD < carDisk.minD)
             {
-                int t1 = carDisk.maxD;
+                int oldMaxD = carDisk.maxD;
                 carDisk.maxD = carDisk.minD;
-                carDisk.minD = t1;
+                carDisk.minD = oldMaxD;
             }
 
 
@@ -78,15 +78,15 @@ namespace Client
             PlayerPrefs.SetString("saveCarJson", modelJson);
             PlayerPrefs.SetString("ModelId", id);
 
-            CarKuzov kuzov1 = JsonUtility.FromJson<CarKuzov>(modelJson);
+            CarKuzov kuzov = JsonUtility.FromJson<CarKuzov>(modelJson);
             // The loop does not break, so the last brand whose name occurs in the body name
             // decides CurrentCarId. The match is case-sensitive. If nothing matches, the earlier
             // value stays.
-            for (int cu = 0; cu < RootContainer.RC.Cars.brands.Length; cu++)
+            for (int brandIndex = 0; brandIndex < RootContainer.RC.Cars.brands.Length; brandIndex++)
             {
-                if (kuzov1.name.Contains(RootContainer.RC.Cars.brands[cu].name))
+                if (kuzov.name.Contains(RootContainer.RC.Cars.brands[brandIndex].name))
                 {
-                    PlayerPrefs.SetInt("CurrentCarId", cu);
+                    PlayerPrefs.SetInt("CurrentCarId", brandIndex);
                     PlayerPrefs.Save();
                 }
             }
