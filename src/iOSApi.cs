@@ -66,14 +66,13 @@ public class iOSApi : MonoBehaviour
     AndroidJavaObject getContext()
     {
         // Each call creates fresh Java references to the current activity and host class.
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        return jc.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        return playerClass.GetStatic<AndroidJavaObject>("currentActivity");
     }
 
     AndroidJavaClass getClass()
     {
-        AndroidJavaClass retVal = new AndroidJavaClass("com.brilara.new3dcar.UnityPlayerActivity");
-        return retVal;
+        return new AndroidJavaClass("com.brilara.new3dcar.UnityPlayerActivity");
     }
 
     public void shareIt(string content)

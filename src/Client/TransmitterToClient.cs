@@ -97,15 +97,13 @@ namespace Client
 
         private AndroidJavaObject getContext()
         {
-            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject context = jc.GetStatic<AndroidJavaObject>("currentActivity");
-            return context;
+            AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            return playerClass.GetStatic<AndroidJavaObject>("currentActivity");
         }
 
         private AndroidJavaClass getClass()
         {
-            AndroidJavaClass jc = new AndroidJavaClass("com.brilara.new3dcar.UnityPlayerActivity");
-            return jc;
+            return new AndroidJavaClass("com.brilara.new3dcar.UnityPlayerActivity");
         }
 
         public void shareIt(string content)
