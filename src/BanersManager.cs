@@ -11,16 +11,16 @@ public class BanersManager : MonoBehaviour, IBundleDownloaded
     protected List<BanerImage> Baners = new List<BanerImage>();
 
     /// <summary>
-    /// Both coroutines issue the same request; only LoadBaners starts downloads, while LoadBaners2
+    /// Both coroutines issue the same request; only LoadBaners starts downloads, while LoadBanersList
     /// just keeps the raw list in the public field.
     /// </summary>
     void Start()
     {
         StartCoroutine(LoadBaners());
-        StartCoroutine(LoadBaners2());
+        StartCoroutine(LoadBanersList());
     }
 
-    IEnumerator LoadBaners2()
+    IEnumerator LoadBanersList()
     {
         var request = ApiFactory.BanersRequest(0);
         yield return request.MakeRequest();
@@ -48,9 +48,9 @@ public class BanersManager : MonoBehaviour, IBundleDownloaded
 
             var id = banerImage.id;
 
-            var banerExists = Baners.Count(x => x != null && x.Id == id);
+            var banerImagesCount = Baners.Count(x => x != null && x.Id == id);
 
-            if (banerExists <= 0)
+            if (banerImagesCount <= 0)
             {
                 Debug.LogWarningFormat("No banners for id {0}", id);
                 continue;
@@ -100,14 +100,14 @@ public class BanersManager : MonoBehaviour, IBundleDownloaded
         // passing an int.
         var id = (int) args.Extra;
 
-        AssetBundleRequest requestAll = bundle.LoadAssetAsync(string.Format("Banner_{0}", id), typeof (Texture2D));
-        yield return requestAll;
+        AssetBundleRequest textureRequest = bundle.LoadAssetAsync(string.Format("Banner_{0}", id), typeof (Texture2D));
+        yield return textureRequest;
 
         Texture2D texture = null;
             
-        if (requestAll.asset != null)
+        if (textureRequest.asset != null)
         {
-            texture = requestAll.asset as Texture2D;
+            texture = textureRequest.asset as Texture2D;
         }
         else
         {
