@@ -127,7 +127,7 @@ public class FeedBackPanel : MonoBehaviour
         }
         EmailFieldImage.color = Color.white;
 
-        string toppic = Topic.text;
+        string topic = Topic.text;
         string message = Text.text;
 
         if (string.IsNullOrEmpty(Text.text))
@@ -138,7 +138,7 @@ public class FeedBackPanel : MonoBehaviour
         TextFieldImage.color = Color.white;
 
         AnswerContainer<FeedBackAnswer> requestContainer = new AnswerContainer<FeedBackAnswer>();
-        yield return FeedBack(requestContainer, sendertype, email, toppic, message);
+        yield return FeedBack(requestContainer, sendertype, email, topic, message);
 
         // RequestIsNormal false means the request itself failed; otherwise the server answered
         // with an error code.
