@@ -179,9 +179,9 @@ namespace Garage
 
 						bool found = false;
 
-						foreach (var item2 in DiskPaintModeStringsMatching.Values)
+						foreach (var modeString in DiskPaintModeStringsMatching.Values)
 						{
-							if (paintMode.Equals(item2))
+							if (paintMode.Equals(modeString))
 							{
 								found = true;
 								break;
@@ -205,9 +205,9 @@ namespace Garage
 				// for titled brakes with a non-zero id.
 				if (PlayerPrefs.HasKey("Brakes"))
 				{
-					GarageApiAnswers.TuningBrakes kuzov_ = JsonUtility.FromJson<GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes"));
+					GarageApiAnswers.TuningBrakes brakes = JsonUtility.FromJson<GarageApiAnswers.TuningBrakes>(PlayerPrefs.GetString("Brakes"));
 
-					args.Add("brake_id", kuzov_.id.ToString());
+					args.Add("brake_id", brakes.id.ToString());
 
 					int iter = 0;
 
