@@ -15,8 +15,7 @@ public class SliderArValue : MonoBehaviour
         float value = 1/SizeObject.transform.localScale.x;
         if (value > 10)
         {
-            int a = (int)value;
-            TextSizeTarget.text = "1:" + a;
+            TextSizeTarget.text = "1:" + (int)value;
         }
         else
         {
