@@ -38,8 +38,8 @@ namespace UI.Dialog
             newButtonText.text = label;
             newButtonText.color = colorValue;
 
-            var newButtonColor = newButton.GetComponent<Image>();
-            newButtonColor.color = colorValue;
+            var newButtonImage = newButton.GetComponent<Image>();
+            newButtonImage.color = colorValue;
 
             return newButton;
         }
