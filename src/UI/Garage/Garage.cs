@@ -458,8 +458,8 @@ namespace UI.Garage
 		/// </summary>
 		IEnumerator LoadCashableImage(Image image, string imagePath, string uDate)
 		{
-			ResourceObject ro = new ResourceObject(imagePath, uDate);
-			image.GetComponent<ImageCachable>().SetImage(ro);
+			ResourceObject resource = new ResourceObject(imagePath, uDate);
+			image.GetComponent<ImageCachable>().SetImage(resource);
 			StartCoroutine(image.GetComponent<ImageCachable>().LoadImage());
             yield return null;
         }

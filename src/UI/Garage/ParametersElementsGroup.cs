@@ -29,10 +29,10 @@ namespace UI.Garage
             { ParameterElement.ParameterType.Brakes, Instantiate(ParameterElementPanelPrefab, transform) }
         };
 
-            foreach (var pe in parameterElements)
+            foreach (var entry in parameterElements)
             {
-                var parameterElement = pe.Value;
-                parameterElement.Initialize(pe.Key);
+                var parameterElement = entry.Value;
+                parameterElement.Initialize(entry.Key);
             }
 
             // All panels start hidden until a car is selected.
@@ -60,11 +60,11 @@ namespace UI.Garage
 
             // Aerodynamics shows only with an image source and a title, so a half-filled record
             // hides the panel.
-            bool haveTuning_AertoData = requestAnswer.tuning_aerodynamics != null && requestAnswer.tuning_aerodynamics.image != null && !string.IsNullOrEmpty(requestAnswer.tuning_aerodynamics.image.src) && !string.IsNullOrEmpty(requestAnswer.tuning_aerodynamics.title);
+            bool haveTuning_AerodynamicsData = requestAnswer.tuning_aerodynamics != null && requestAnswer.tuning_aerodynamics.image != null && !string.IsNullOrEmpty(requestAnswer.tuning_aerodynamics.image.src) && !string.IsNullOrEmpty(requestAnswer.tuning_aerodynamics.title);
 
-            SetParameterShowState(ParameterElement.ParameterType.Aerodynamics, haveTuning_AertoData);
+            SetParameterShowState(ParameterElement.ParameterType.Aerodynamics, haveTuning_AerodynamicsData);
 
-            if (haveTuning_AertoData)
+            if (haveTuning_AerodynamicsData)
             {
                 var parameter = parameterElements[ParameterElement.ParameterType.Aerodynamics];
 
@@ -148,17 +148,17 @@ namespace UI.Garage
 
         public void HideAllParameters()
         {
-            foreach (var pe in parameterElements)
+            foreach (var entry in parameterElements)
             {
-                pe.Value.gameObject.SetActive(false);
+                entry.Value.gameObject.SetActive(false);
             }
         }
 
         IEnumerator LoadCashableImage(Image image, string imagePath, string uDate)
         {
             Debug.LogFormat("{0}, {1}, {2}", image.name, imagePath, uDate);
-            ResourceObject ro = new ResourceObject(imagePath, uDate);
-            image.GetComponent<ImageCachable>().SetImage(ro);
+            ResourceObject resource = new ResourceObject(imagePath, uDate);
+            image.GetComponent<ImageCachable>().SetImage(resource);
             StartCoroutine(image.GetComponent<ImageCachable>().LoadImage());
             yield return null;
         }
