@@ -225,18 +225,18 @@ namespace UI.Garage
             if (saveParams.brake_paints.Count > 1)
                 ColorUtility.TryParseHtmlString("#" + saveParams.brake_paints[1].color, out line);
 
-            int intMaterial2 = 0;
+            int brakesMaterial = 0;
 
             try
             {
                 if (saveParams.brake_paints.Count != 0)
-                    int.TryParse(saveParams.brake_paints[0].mode, out intMaterial2);
+                    int.TryParse(saveParams.brake_paints[0].mode, out brakesMaterial);
             }
             catch { }
 
             // Brake colours are left untouched when the saved car has no brake paints.
             if (saveParams.brake_paints.Count != 0)
-                brakesPainter.SaveColors(back, line, intMaterial2);
+                brakesPainter.SaveColors(back, line, brakesMaterial);
 
 
             if(saveParams.tuning_brakes != null)
@@ -274,13 +274,13 @@ namespace UI.Garage
 
 
 
-            DiskPart[] paratsests = new DiskPart[200];
+            DiskPart[] diskParts = new DiskPart[200];
             Debug.Log("///////////////********************///////////////////");
 
             DiskPaintInfo diskPaintInfo = new DiskPaintInfo();
 
 
-            paratsests = FindObjectsOfType<DiskPart>();
+            diskParts = FindObjectsOfType<DiskPart>();
 
 
 
@@ -314,7 +314,7 @@ namespace UI.Garage
                     }
 
 
-                    foreach (DiskPart item in paratsests)
+                    foreach (DiskPart item in diskParts)
                     {
                         if (item != null)
                         {
