@@ -44,7 +44,7 @@ public class EnableAd : MonoBehaviour
     public GameObject Interior;
     public Slider SliderArSize;
     public List<GameObject> planes;
-    private bool prebBrn;
+    private bool secondSceneBtnWasHidden;
 
     public void Start()
     {
@@ -78,10 +78,10 @@ public class EnableAd : MonoBehaviour
             UiOffBtn.SetActive(true);
             foreach (var plane in GameObject.FindGameObjectsWithTag("plane"))
             {
-                var ms = plane.GetComponentsInChildren<MeshRenderer>();
-                foreach (var m in ms)
+                var meshRenderers = plane.GetComponentsInChildren<MeshRenderer>();
+                foreach (var meshRenderer in meshRenderers)
                 {
-                    m.enabled = false;
+                    meshRenderer.enabled = false;
                 }
             }
         }
@@ -99,10 +99,10 @@ public class EnableAd : MonoBehaviour
             UiOffBtn.SetActive(false);
             foreach (var plane in GameObject.FindGameObjectsWithTag("plane"))
             {
-                var ms = plane.GetComponentsInChildren<MeshRenderer>();
-                foreach (var m in ms)
+                var meshRenderers = plane.GetComponentsInChildren<MeshRenderer>();
+                foreach (var meshRenderer in meshRenderers)
                 {
-                    m.enabled = true;
+                    meshRenderer.enabled = true;
                 }
             }
         }
@@ -134,11 +134,11 @@ public class EnableAd : MonoBehaviour
             // on.
             if (SecondSceneBtn.activeSelf)
             {
-                prebBrn = false;
+                secondSceneBtnWasHidden = false;
             }
             else
             {
-                prebBrn = true;
+                secondSceneBtnWasHidden = true;
             }
             SecondSceneBtn.SetActive(false);
             SecondSceneBtn2.SetActive(false);
@@ -158,10 +158,10 @@ public class EnableAd : MonoBehaviour
 
             foreach (var plane in GameObject.FindGameObjectsWithTag("plane"))
             {
-                var ms = plane.GetComponentsInChildren<MeshRenderer>();
-                foreach (var m in ms)
+                var meshRenderers = plane.GetComponentsInChildren<MeshRenderer>();
+                foreach (var meshRenderer in meshRenderers)
                 {
-                    m.enabled = true;
+                    meshRenderer.enabled = true;
                 }
             }
         }
@@ -177,7 +177,7 @@ public class EnableAd : MonoBehaviour
             scene.SetActive(true);
             TouchInput.SetActive(true);
             AllButtonsLayer.SetActive(true);
-            if (!prebBrn)
+            if (!secondSceneBtnWasHidden)
             {
                 SecondSceneBtn.SetActive(true);
             }
