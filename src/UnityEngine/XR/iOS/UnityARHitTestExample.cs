@@ -39,7 +39,7 @@ namespace UnityEngine.XR.iOS
       {
         // The name "crosshair" is what the tap test in Update matches against, so it must stay in
         // step with that check.
-        setUpCursor = Instantiate(setUpCursorPrefab) as GameObject;
+        setUpCursor = Instantiate(setUpCursorPrefab);
         setUpCursor.name = "crosshair";
         setUpCursor.SetActive(false);
       }
@@ -77,12 +77,12 @@ namespace UnityEngine.XR.iOS
         {
           // Euler(0, y, 0) discards any x and z tilt, keeping the car upright. Clockwise twists
           // increase y.
-          float rot_y = transform.rotation.eulerAngles.y + ((float)twist.deltaDistance * RotationCoeff);
+          float rot_y = transform.rotation.eulerAngles.y + (twist.deltaDistance * RotationCoeff);
           transform.rotation = Quaternion.Euler(0, rot_y, 0);
         }
         else
         {
-          float rot_y = transform.rotation.eulerAngles.y - ((float)twist.deltaDistance * RotationCoeff);
+          float rot_y = transform.rotation.eulerAngles.y - (twist.deltaDistance * RotationCoeff);
           transform.rotation = Quaternion.Euler(0, rot_y, 0);
         }
       }
