@@ -44,12 +44,12 @@ namespace UnityEngine.XR.iOS
         setUpCursor.SetActive(false);
       }
       int i = 0;
-      foreach (GameObject obj in GameObject.FindGameObjectsWithTag("plane"))
+      foreach (GameObject plane in GameObject.FindGameObjectsWithTag("plane"))
       {
         i++;
         // Moves every tagged plane far away so neither the centre ray nor a tap hits it at its old
         // position.
-        obj.transform.position = new Vector3(-10000, -10000, -10000);
+        plane.transform.position = new Vector3(-10000, -10000, -10000);
       }
       enableAdScript.SetupPlaneImage.SetActive(true);
     }
@@ -115,12 +115,12 @@ namespace UnityEngine.XR.iOS
       // Measures to the crosshair, not to the point, so setUpCursor must still exist. After
       // Destroy it is still valid until the frame ends. Example: 6 m maps to scale 1, 0 m to 0.05.
       // Beyond 6 m the scale is left unchanged.
-      float newScale = Vector3.Distance(ArCamera.gameObject.transform.position, setUpCursor.transform.position);
-      if (newScale >= 0 && newScale <= 6)
+      float distance = Vector3.Distance(ArCamera.gameObject.transform.position, setUpCursor.transform.position);
+      if (distance >= 0 && distance <= 6)
       {
-        float newScale2 = Map(newScale, 0, 6, 0.05f, 1);      
-        m_HitTransform.localScale = new Vector3(newScale2, newScale2, newScale2);      
-        enableAdScript.SliderArSize.value = newScale2;
+        float newScale = Map(distance, 0, 6, 0.05f, 1);      
+        m_HitTransform.localScale = new Vector3(newScale, newScale, newScale);      
+        enableAdScript.SliderArSize.value = newScale;
       }
       return true;
     }
@@ -235,10 +235,10 @@ namespace UnityEngine.XR.iOS
             //позиция курсора = точка попадания
             setUpCursor.transform.position = hit.point;
             //масштабируем курсор в зависимости от расстояния камеры до точки попадания
-            float curDitance = Vector3.Distance(ArCamera.gameObject.transform.position, setUpCursor.transform.position);
+            float cursorDistance = Vector3.Distance(ArCamera.gameObject.transform.position, setUpCursor.transform.position);
             // The cursor grows with distance so its on-screen size stays similar. At 1.8 m the
             // scale is 0.2.
-            setUpCursor.transform.localScale = new Vector3(curDitance/9, curDitance / 9, curDitance / 9);
+            setUpCursor.transform.localScale = new Vector3(cursorDistance/9, cursorDistance / 9, cursorDistance / 9);
           }
         }
         else
