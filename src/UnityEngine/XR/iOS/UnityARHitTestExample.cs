@@ -196,8 +196,7 @@ namespace UnityEngine.XR.iOS
         //соблюдение масштабирования модели
         if (transform.localScale.x < maxScale)
         {
-          Vector3 MoveToPos = transform.localScale + (Vector3.one * ScaleCoeff);
-          transform.localScale = MoveToPos;
+          transform.localScale = transform.localScale + (Vector3.one * ScaleCoeff);
         }
       }
       //При нажатии клавиши Down
@@ -206,8 +205,7 @@ namespace UnityEngine.XR.iOS
         //соблюдение масштабирования модели
         if (transform.localScale.x >0.2)
         {
-          Vector3 MoveToPos = transform.localScale - (Vector3.one * ScaleCoeff);
-          transform.localScale = MoveToPos;
+          transform.localScale = transform.localScale - (Vector3.one * ScaleCoeff);
         }
       } 
       if (transform.hasChanged)
