@@ -109,7 +109,7 @@ namespace UnityEngine.XR.iOS
       // divide by zero.
       return ((value - fromSource) / (toSource - fromSource) * (toTarget - fromTarget)) + fromTarget;
     }
-    bool HitTestWithResultType2(Vector3 point)
+    bool PlaceCar(Vector3 point)
     {
       m_HitTransform.position = point;
       // Measures to the crosshair, not to the point, so setUpCursor must still exist. After
@@ -124,7 +124,7 @@ namespace UnityEngine.XR.iOS
       }
       return true;
     }
-    void HitTestWithResultType3(Vector3 point)
+    void MoveCar(Vector3 point)
     {
       m_HitTransform.position = point;
     }
@@ -161,7 +161,7 @@ namespace UnityEngine.XR.iOS
           {
             if ((waitCurrent <= 0) && (!IsPointerOverUIObject()))
             {
-              HitTestWithResultType3(hit.point);
+              MoveCar(hit.point);
             }
           }
 
@@ -285,7 +285,7 @@ namespace UnityEngine.XR.iOS
                     enableAdScript.SliderArSize.gameObject.transform.parent.gameObject.SetActive(true);
                   }
                   //спавним автомобиль в позицию попадания луча
-                  HitTestWithResultType2(hit.collider.gameObject.transform.position);
+                  PlaceCar(hit.collider.gameObject.transform.position);
                 }
               }
             }
