@@ -39,17 +39,17 @@ namespace UnityEngine.XR.iOS
       {
         // The name "crosshair" is what the tap test in Update matches against, so it must stay in
         // step with that check.
-        setUpCursor = Instantiate(setUpCursorPrefab) as GameObject;
+        setUpCursor = Instantiate(setUpCursorPrefab);
         setUpCursor.name = "crosshair";
         setUpCursor.SetActive(false);
       }
       int i = 0;
-      foreach (GameObject obj in GameObject.FindGameObjectsWithTag("plane"))
+      foreach (GameObject plane in GameObject.FindGameObjectsWithTag("plane"))
       {
         i++;
         // Moves every tagged plane far away so neither the centre ray nor a tap hits it at its old
         // position.
-        obj.transform.position = new Vector3(-10000, -10000, -10000);
+        plane.transform.position = new Vector3(-10000, -10000, -10000);
       }
       enableAdScript.SetupPlaneImage.SetActive(true);
     }
@@ -77,12 +77,12 @@ namespace UnityEngine.XR.iOS
         {
           // Euler(0, y, 0) discards any x and z tilt, keeping the car upright. Clockwise twists
           // increase y.
-          float rot_y = transform.rotation.eulerAngles.y + ((float)twist.deltaDistance * RotationCoeff);
+          float rot_y = transform.rotation.eulerAngles.y + (twist.deltaDistance * RotationCoeff);
           transform.rotation = Quaternion.Euler(0, rot_y, 0);
         }
         else
         {
-          float rot_y = transform.rotation.eulerAngles.y - ((float)twist.deltaDistance * RotationCoeff);
+          float rot_y = transform.rotation.eulerAngles.y - (twist.deltaDistance * RotationCoeff);
           transform.rotation = Quaternion.Euler(0, rot_y, 0);
         }
       }
@@ -109,22 +109,22 @@ namespace UnityEngine.XR.iOS
       // divide by zero.
       return ((value - fromSource) / (toSource - fromSource) * (toTarget - fromTarget)) + fromTarget;
     }
-    bool HitTestWithResultType2(Vector3 point)
+    bool PlaceCar(Vector3 point)
     {
       m_HitTransform.position = point;
       // Measures to the crosshair, not to the point, so setUpCursor must still exist. After
       // Destroy it is still valid until the frame ends. Example: 6 m maps to scale 1, 0 m to 0.05.
       // Beyond 6 m the scale is left unchanged.
-      float newScale = Vector3.Distance(ArCamera.gameObject.transform.position, setUpCursor.transform.position);
-      if (newScale >= 0 && newScale <= 6)
+      float distance = Vector3.Distance(ArCamera.gameObject.transform.position, setUpCursor.transform.position);
+      if (distance >= 0 && distance <= 6)
       {
-        float newScale2 = Map(newScale, 0, 6, 0.05f, 1);      
-        m_HitTransform.localScale = new Vector3(newScale2, newScale2, newScale2);      
-        enableAdScript.SliderArSize.value = newScale2;
+        float newScale = Map(distance, 0, 6, 0.05f, 1);      
+        m_HitTransform.localScale = new Vector3(newScale, newScale, newScale);      
+        enableAdScript.SliderArSize.value = newScale;
       }
       return true;
     }
-    void HitTestWithResultType3(Vector3 point)
+    void MoveCar(Vector3 point)
     {
       m_HitTransform.position = point;
     }
@@ -161,7 +161,7 @@ namespace UnityEngine.XR.iOS
           {
             if ((waitCurrent <= 0) && (!IsPointerOverUIObject()))
             {
-              HitTestWithResultType3(hit.point);
+              MoveCar(hit.point);
             }
           }
 
@@ -196,8 +196,7 @@ namespace UnityEngine.XR.iOS
         //соблюдение масштабирования модели
         if (transform.localScale.x < maxScale)
         {
-          Vector3 MoveToPos = transform.localScale + (Vector3.one * ScaleCoeff);
-          transform.localScale = MoveToPos;
+          transform.localScale = transform.localScale + (Vector3.one * ScaleCoeff);
         }
       }
       //При нажатии клавиши Down
@@ -206,8 +205,7 @@ namespace UnityEngine.XR.iOS
         //соблюдение масштабирования модели
         if (transform.localScale.x >0.2)
         {
-          Vector3 MoveToPos = transform.localScale - (Vector3.one * ScaleCoeff);
-          transform.localScale = MoveToPos;
+          transform.localScale = transform.localScale - (Vector3.one * ScaleCoeff);
         }
       } 
       if (transform.hasChanged)
@@ -235,10 +233,10 @@ namespace UnityEngine.XR.iOS
             //позиция курсора = точка попадания
             setUpCursor.transform.position = hit.point;
             //масштабируем курсор в зависимости от расстояния камеры до точки попадания
-            float curDitance = Vector3.Distance(ArCamera.gameObject.transform.position, setUpCursor.transform.position);
+            float cursorDistance = Vector3.Distance(ArCamera.gameObject.transform.position, setUpCursor.transform.position);
             // The cursor grows with distance so its on-screen size stays similar. At 1.8 m the
             // scale is 0.2.
-            setUpCursor.transform.localScale = new Vector3(curDitance/9, curDitance / 9, curDitance / 9);
+            setUpCursor.transform.localScale = new Vector3(cursorDistance/9, cursorDistance / 9, cursorDistance / 9);
           }
         }
         else
@@ -287,7 +285,7 @@ namespace UnityEngine.XR.iOS
                     enableAdScript.SliderArSize.gameObject.transform.parent.gameObject.SetActive(true);
                   }
                   //спавним автомобиль в позицию попадания луча
-                  HitTestWithResultType2(hit.collider.gameObject.transform.position);
+                  PlaceCar(hit.collider.gameObject.transform.position);
                 }
               }
             }
