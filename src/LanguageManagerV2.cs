@@ -14,9 +14,9 @@ public class LanguageButton : MonoBehaviour
     public Button btn;
     public Image img;
     LangInfo myLang;
-    public void Init(LangInfo Lang)
+    public void Init(LangInfo lang)
     {
-        myLang = Lang;
+        myLang = lang;
         img.sprite = myLang.image;
         gameObject.name = string.Format("{0} ({1})", myLang.name, myLang.shortName);
         // Init adds a listener each time it is called, so calling it twice makes one click fire
@@ -51,13 +51,13 @@ public class LangInfo
         valid = translations.Load();
     }
 
-    public string GetString(string name)
+    public string GetString(string key)
     {
         // An unloaded language returns the key unchanged, so the key is what gets displayed.
         if (translations == null)
-            return name;
+            return key;
 
-        return translations.GetForName(name);
+        return translations.GetForName(key);
     }
 }
 
@@ -72,16 +72,16 @@ public class Translations
         this.values = new Dictionary<string, string>();
     }
 
-    public string GetForName(string name)
+    public string GetForName(string key)
     {
         if (values == null)
-            return name;
+            return key;
 
         // Missing keys fall back to the key itself rather than throwing.
-        if (!values.ContainsKey(name))
-            return name;
+        if (!values.ContainsKey(key))
+            return key;
 
-        return values[name];
+        return values[key];
     }
 
     public bool Load()
