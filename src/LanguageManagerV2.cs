@@ -88,15 +88,15 @@ public class Translations
     {
         // The resource name is the enum name plus ".LANG", for example RU.LANG.
         string filename = info.shortName + ".LANG";
-        UnityEngine.Object o = Resources.Load(filename);
-        if (o == null)
+        UnityEngine.Object asset = Resources.Load(filename);
+        if (asset == null)
         {
             UnityEngine.Debug.LogErrorFormat("Unable to find asset {0}", filename);
             return false;
         }
 
-        TextAsset text = o as TextAsset;
-        if (text == null)
+        TextAsset textAsset = asset as TextAsset;
+        if (textAsset == null)
         {
             UnityEngine.Debug.LogErrorFormat("Unable to cast TextAsset {0}", filename);
             return false;
@@ -104,40 +104,40 @@ public class Translations
 
         Stopwatch w = new Stopwatch();
         w.Start();
-        string txt = text.text;
+        string txt = textAsset.text;
         if (txt == null)
         {
             UnityEngine.Debug.LogErrorFormat("Unable to get text {0}", filename);
             return false;
         }
         
-        string[] reduce = new string[] { "=" };
+        string[] separator = new string[] { "=" };
         // Entries are separated by ';' and written as _key = "value", for example _play = "Play";
         // becomes "#_play" -> "Play".
-        string[] splitted = txt.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-        foreach (string s1 in splitted)
+        string[] entries = txt.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+        foreach (string entry in entries)
         {
-            if (s1 == null)
+            if (entry == null)
                 continue;
             // Splitting at the first '=' only, so a value containing '=' is kept whole.
-            string[] keyval1 = s1.Split(reduce, 2, StringSplitOptions.RemoveEmptyEntries);
-            if (keyval1 == null || keyval1.Length < 2)
+            string[] keyValue = entry.Split(separator, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (keyValue == null || keyValue.Length < 2)
                 continue;
 
-            string first = keyval1[0].Trim();
+            string key = keyValue[0].Trim();
             // Only keys starting with '_' are kept; the '#' is added so the stored key matches the
             // "#_" prefix that LangString looks for.
-            if (!first.StartsWith("_"))
+            if (!key.StartsWith("_"))
                 continue;
 
-            first = "#" + first;
-            string second = keyval1[1].Trim().Replace("\"", string.Empty);
+            key = "#" + key;
+            string value = keyValue[1].Trim().Replace("\"", string.Empty);
 
             // A later duplicate key overwrites the earlier one.
-            values[first] = second;
+            values[key] = value;
         }
 
-        long e = w.ElapsedMilliseconds;
+        long elapsedMs = w.ElapsedMilliseconds;
         return true;
     }
 }
