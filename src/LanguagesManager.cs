@@ -26,9 +26,8 @@ public class LanguagesManager : MonoBehaviour
             if (_instance != null)
                 return _instance;
 
-            var instance = FindObjectOfType<LanguagesManager>();
-            _instance = instance;
-            return instance;
+            _instance = FindObjectOfType<LanguagesManager>();
+            return _instance;
         }
 
     }
@@ -95,10 +94,9 @@ public class LanguagesManager : MonoBehaviour
             // A saved choice wins over the system language and is applied without saving it again.
             if (PlayerPrefs.HasKey("SavedLanguage"))
             {
-                int save = PlayerPrefs.GetInt("SavedLanguage");
                 // The saved int is cast straight back to the enum, so reordering Language would
                 // change which language is restored.
-                Language saved = (Language)save;
+                Language saved = (Language)PlayerPrefs.GetInt("SavedLanguage");
                 ChangeLanguage(saved, false);
                 return;
             }
@@ -127,8 +125,7 @@ public class LanguagesManager : MonoBehaviour
     {
         for (int i = 0; i < langs.Count; i++)
         {
-            LangInfo inf = langs[i];
-            inf.Load();
+            langs[i].Load();
         }
     }
 
