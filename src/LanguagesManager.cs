@@ -129,16 +129,16 @@ public class LanguagesManager : MonoBehaviour
         }
     }
 
-    public static string GetString(string name)
+    public static string GetString(string key)
     {
         // Returns the key when there is no manager or no language has been applied yet.
         if (Instance == null)
-            return name;
+            return key;
 
         if (Instance.current == null)
-            return name;
+            return key;
 
-        return Instance.current.GetString(name);
+        return Instance.current.GetString(key);
     }
 
     public void ChangeLanguage(Language to, bool save = true)
@@ -146,15 +146,15 @@ public class LanguagesManager : MonoBehaviour
         LangInfo next = null;
         for (int i = 0; i < langs.Count; i++)
         {
-            LangInfo a = langs[i];
-            if (a == null)
+            LangInfo lang = langs[i];
+            if (lang == null)
                 continue;
 
             // If several entries share a code the last valid one wins; an invalid or unknown code
             // leaves the current language unchanged.
-            if (a.shortName == to && a.valid)
+            if (lang.shortName == to && lang.valid)
             {
-                next = a;
+                next = lang;
             }
         }
 
