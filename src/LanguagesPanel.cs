@@ -15,11 +15,11 @@ public class LanguagesPanel : MonoBehaviour
     void Awake()
     {
         // Requires a LanguagesManager in the scene; a null Instance throws here.
-        var L = LanguagesManager.Instance;
-        L.LanguageChanged += LanguageChanged;
-        for (int i = 0; i < L.langs.Count; i++)
+        var manager = LanguagesManager.Instance;
+        manager.LanguageChanged += LanguageChanged;
+        for (int i = 0; i < manager.langs.Count; i++)
         {
-            LangInfo info = L.langs[i];
+            LangInfo info = manager.langs[i];
             // Languages whose table failed to load get no button.
             if (!info.valid)
                 continue;
