@@ -96,11 +96,11 @@ public class LangString : Text
         UpdateText(e.ToLang.GetString(nonLocalizedText));
     }
 
-    void UpdateText(string v)
+    void UpdateText(string shown)
     {
         // Writes base.text so the translated value does not pass back through the setter and
         // overwrite the key.
-        base.text = v;
+        base.text = shown;
         this.UpdateGeometry();
         this.SetAllDirty();
         this.SetLayoutDirty();
