@@ -22,10 +22,8 @@ public class InteriorCamera : MonoBehaviour
     private void Start()
     {
         // Handlers are added here and removed in OnDestroy.
-        TouchInput i = TouchInput.Instance;
-        i.OnTap += this.OnTap;
-        TouchInput j = TouchInput.Instance;
-        j.OnDrag += this.OnDrag;
+        TouchInput.Instance.OnTap += this.OnTap;
+        TouchInput.Instance.OnDrag += this.OnDrag;
     }
 
     private void OnDestroy()
