@@ -48,10 +48,10 @@ public class InteriorCamera : MonoBehaviour
         {
             return;
         }
-        Vector2 r1 = Vector2.Scale(dragData.data.Direction, this.sensetivity);
+        Vector2 turn = Vector2.Scale(dragData.data.Direction, this.sensetivity);
         // Drag X turns about Y and drag Y about X; the angle is also kept so Update can ease it
         // out after the drag.
-        this.targetAngle = new Vector3(r1.y, -r1.x, 0f);
+        this.targetAngle = new Vector3(turn.y, -turn.x, 0f);
         this.targetAngle.z = 0f;
         base.transform.localEulerAngles += this.targetAngle;
     }
