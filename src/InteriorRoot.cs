@@ -107,9 +107,9 @@ public class InteriorRoot : MonoBehaviour, IBundleDownloaded
 	/// </summary>
 	void InstallInteriorBundle(SalonData salon, GameObject prefab)
 	{
-		GameObject interiorGO = Instantiate (prefab) as GameObject;
+		GameObject interiorGO = Instantiate (prefab);
 		interiorGO.transform.SetParent (transform);
-		var interiorObj = interiorGO.gameObject.AddComponent<InteriorObject> ();
+		var interiorObj = interiorGO.AddComponent<InteriorObject> ();
 		interiorObj.Salon = salon;
 
 		myCamera = interiorObj.CameraTransform.GetChild(0).gameObject.GetComponent<InteriorCamera> ();
