@@ -29,16 +29,16 @@ public class InteriorMark : MonoBehaviour
         this.myNode = node;
     }
 
-    public void SetEnabled(bool e)
+    public void SetEnabled(bool enable)
     {
         // The state starts as true, so SetEnabled(true) right after creation does nothing.
-        if (this.cEnabled == e)
+        if (this.cEnabled == enable)
         {
             return;
         }
-        this.mr.enabled = e;
-        this.myCollider.enabled = e;
-        this.cEnabled = e;
+        this.mr.enabled = enable;
+        this.myCollider.enabled = enable;
+        this.cEnabled = enable;
     }
 
     public void Tap()

@@ -32,11 +32,11 @@ public class InteriorNode : MonoBehaviour
     {
     }
 
-    public void SetMarkEnabled(bool v)
+    public void SetMarkEnabled(bool enable)
     {
         if (markComponent != null)
         {
-            markComponent.SetEnabled(v);
+            markComponent.SetEnabled(enable);
         }
     }
 

@@ -33,9 +33,9 @@ public class InteriorRoot : MonoBehaviour, IBundleDownloaded
 		installing = StartCoroutine (InstallSalon (salon));
 	}
 
-	void EnableCamera (bool v)
+	void EnableCamera (bool enable)
 	{
-		myCamera.gameObject.SetActive (v);
+		myCamera.gameObject.SetActive (enable);
 	}
 
 	/// <summary>

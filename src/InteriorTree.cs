@@ -16,7 +16,7 @@ public class InteriorTree : MonoBehaviour
 	/// A node without a mark recurses into its children, so the whole subtree of unmarked nodes is
 	/// toggled.
 	/// </summary>
-	public void EnableNode(InteriorNode node, bool v)
+	public void EnableNode(InteriorNode node, bool enable)
 	{
 		if (node == null) 
 		{
@@ -27,12 +27,12 @@ public class InteriorTree : MonoBehaviour
 		{
 			foreach (var child in node.Children) 
 			{
-				EnableNode (child, v);
+				EnableNode (child, enable);
 			}
 		} 
 		else 
 		{
-			node.SetMarkEnabled (v);
+			node.SetMarkEnabled (enable);
 		}
 	}
 
