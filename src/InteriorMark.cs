@@ -8,11 +8,11 @@ public class InteriorMark : MonoBehaviour
     public InteriorNode myNode;
     public Collider myCollider;
     public MeshRenderer mr;
-    private bool cEnabled;
+    private bool isEnabled;
 
     public InteriorMark()
     {
-        this.cEnabled = true;
+        this.isEnabled = true;
     }
 
 
@@ -32,13 +32,13 @@ public class InteriorMark : MonoBehaviour
     public void SetEnabled(bool enable)
     {
         // The state starts as true, so SetEnabled(true) right after creation does nothing.
-        if (this.cEnabled == enable)
+        if (this.isEnabled == enable)
         {
             return;
         }
         this.mr.enabled = enable;
         this.myCollider.enabled = enable;
-        this.cEnabled = enable;
+        this.isEnabled = enable;
     }
 
     public void Tap()
