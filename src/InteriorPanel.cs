@@ -64,7 +64,7 @@ public class InteriorPanel : MonoBehaviour
 	/// <summary>
 	/// Текстура выбранна 
 	/// </summary>
-	protected void TexBtn_Clicked (InteriorTextureBtn arg0, InteriorTexture arg1)
+	protected void TexBtn_Clicked (InteriorTextureBtn button, InteriorTexture texture)
 	{
 
 
@@ -74,7 +74,7 @@ public class InteriorPanel : MonoBehaviour
 
 		foreach (var b in prevTexBtns) 
 		{
-			b.SetState (b == arg0);
+			b.SetState (b == button);
 		}
 
 
@@ -87,11 +87,11 @@ public class InteriorPanel : MonoBehaviour
 
 		prevColorBtns.Clear();
 
-		TextureName.SetText (arg1.TextureName);
+		TextureName.SetText (texture.TextureName);
 
-		Debug.LogFormat ("Texture Selected {0}", arg1.Colors.Count);
+		Debug.LogFormat ("Texture Selected {0}", texture.Colors.Count);
 
-		foreach (var c in arg1.Colors)
+		foreach (var c in texture.Colors)
 		{
 			var co = Instantiate (ColorButtonPrefab);
 			co.transform.SetParent (ColorsRoot);
@@ -107,11 +107,11 @@ public class InteriorPanel : MonoBehaviour
 	/// <summary>
 	/// Highlight is updated even when no node is selected; the colour's own texture is applied.
 	/// </summary>
-	void ColorSelected(InteriorColorBtn arg0, InteriorColor arg1)
+	void ColorSelected(InteriorColorBtn button, InteriorColor color)
 	{
 		foreach (var b in prevColorBtns) 
 		{
-			b.SetState (arg0 == b);
+			b.SetState (button == b);
 		}
 
 
@@ -121,7 +121,7 @@ public class InteriorPanel : MonoBehaviour
 		}
 
 		// MyTexture is only set in play mode, by InteriorTexture.Awake.
-		currentNode.SetTC (arg1.MyTexture, arg1);
+		currentNode.SetTC (color.MyTexture, color);
 	}
 
 	public void SelectNode(InteriorNode node)
