@@ -93,14 +93,14 @@ public class InteriorPanel : MonoBehaviour
 
 		foreach (var c in texture.Colors)
 		{
-			var co = Instantiate (ColorButtonPrefab);
-			co.transform.SetParent (ColorsRoot);
-			co.SetColor (c);
+			var colorBtn = Instantiate (ColorButtonPrefab);
+			colorBtn.transform.SetParent (ColorsRoot);
+			colorBtn.SetColor (c);
 
-			co.transform.localScale = Vector3.one;
+			colorBtn.transform.localScale = Vector3.one;
 
-			co.Clicked += ColorSelected;
-			prevColorBtns.Add (co);
+			colorBtn.Clicked += ColorSelected;
+			prevColorBtns.Add (colorBtn);
 		}
 	}
 
@@ -157,15 +157,15 @@ public class InteriorPanel : MonoBehaviour
 
 			foreach (var t in node.AvailableTextures) 
 			{
-				var tb = Instantiate (TextureButtonPrefab);
-				tb.SetTexture (t.texture);
-				tb.transform.SetParent (TexturesRoot);
+				var textureBtn = Instantiate (TextureButtonPrefab);
+				textureBtn.SetTexture (t.texture);
+				textureBtn.transform.SetParent (TexturesRoot);
 
-				tb.transform.localScale = Vector3.one;
+				textureBtn.transform.localScale = Vector3.one;
 
-				tb.Clicked += TexBtn_Clicked;
+				textureBtn.Clicked += TexBtn_Clicked;
 
-				prevTexBtns.Add (tb);
+				prevTexBtns.Add (textureBtn);
 			}
 
 			// The first texture is preselected so colours are shown immediately.
