@@ -188,8 +188,7 @@ public class InteriorPanel : MonoBehaviour
 			return;
 		}
 
-		var p = currentNode.Parent;
-		interiorRoot.interiorObject.Tree.SelectNode (p);
+		interiorRoot.interiorObject.Tree.SelectNode (currentNode.Parent);
 	}
 
 	public void HandleNodeSelected(InteriorNode node)
