@@ -13,11 +13,11 @@ public class InteriorTexturesContainer : MonoBehaviour
 	void Update ()
 	{ 
 		if (Application.isEditor && !Application.isPlaying) {
-			ReposeTextures ();
+			PlaceTextures ();
 		}
 	}
 
-	void ReposeTextures()
+	void PlaceTextures()
 	{
 		if (Textures == null || Textures.Count <= 0)
 		{
@@ -82,7 +82,7 @@ public class InteriorTexturesContainer : MonoBehaviour
 			Textures.Add (c);
 		}
 
-		ReposeTextures ();
+		PlaceTextures ();
 
 	}
 }
