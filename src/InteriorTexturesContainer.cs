@@ -71,15 +71,15 @@ public class InteriorTexturesContainer : MonoBehaviour
 
 		foreach(Transform t in this.transform)
 		{
-			var c = t.GetComponent<InteriorTexture> ();
+			var tex = t.GetComponent<InteriorTexture> ();
 
-			if (c == null) 
+			if (tex == null) 
 			{
 				continue;
 			}
 
-			c.Make ();
-			Textures.Add (c);
+			tex.Make ();
+			Textures.Add (tex);
 		}
 
 		PlaceTextures ();
