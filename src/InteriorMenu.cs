@@ -10,8 +10,8 @@ public class InteriorMenu : Panel
 	#region Tunings and Kuzov
 	public void TuningInstalled(TuningsButtonsPanel.TuningAerodynamics tuningAerodynamics)
 	{
-		var en = tuningAerodynamics != null && tuningAerodynamics.Salon != null && tuningAerodynamics.Salon.IsValid ();
-		InteriorButton.SetActive (en);
+		var hasSalon = tuningAerodynamics != null && tuningAerodynamics.Salon != null && tuningAerodynamics.Salon.IsValid ();
+		InteriorButton.SetActive (hasSalon);
 
 		if (tuningAerodynamics != null) {
 			
@@ -34,8 +34,8 @@ public class InteriorMenu : Panel
 
 	public void KuzovInstalled (CarsButtonsPanel.CarKuzov kuzov)
 	{
-		var en = kuzov != null && kuzov.Salon != null && kuzov.Salon.IsValid ();
-		InteriorButton.SetActive (en);
+		var hasSalon = kuzov != null && kuzov.Salon != null && kuzov.Salon.IsValid ();
+		InteriorButton.SetActive (hasSalon);
 	}
 
 	#endregion
