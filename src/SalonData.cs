@@ -16,8 +16,7 @@ public class SalonData
 	/// </summary>
 	public bool IsValid()
 	{
-		string bundle = GetBundle();
-		return !String.IsNullOrEmpty(bundle);
+		return !String.IsNullOrEmpty(GetBundle());
 	}
 
 	public string GetBundle()
