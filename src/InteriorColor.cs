@@ -55,18 +55,18 @@ public class InteriorColor : MonoBehaviour
     /// </summary>
     private void UpdateMaterial(bool onValidate)
     {
-        MeshRenderer r = base.GetComponent<MeshRenderer>();
-        if (r.sharedMaterial != null && this.ColorMaterial == null)
+        MeshRenderer meshRenderer = base.GetComponent<MeshRenderer>();
+        if (meshRenderer.sharedMaterial != null && this.ColorMaterial == null)
         {
-            this.ColorMaterial = r.sharedMaterial;
+            this.ColorMaterial = meshRenderer.sharedMaterial;
         }
-        else if (!onValidate && r.sharedMaterial != null && this.ColorMaterial != r.sharedMaterial)
+        else if (!onValidate && meshRenderer.sharedMaterial != null && this.ColorMaterial != meshRenderer.sharedMaterial)
         {
-            this.ColorMaterial = r.sharedMaterial;
+            this.ColorMaterial = meshRenderer.sharedMaterial;
         }
-        else if (onValidate && this.ColorMaterial != null && this.ColorMaterial != r.sharedMaterial)
+        else if (onValidate && this.ColorMaterial != null && this.ColorMaterial != meshRenderer.sharedMaterial)
         {
-            r.sharedMaterial = this.ColorMaterial;
+            meshRenderer.sharedMaterial = this.ColorMaterial;
         }
     }
 }
