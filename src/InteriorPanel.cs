@@ -64,7 +64,7 @@ public class InteriorPanel : MonoBehaviour
 	/// <summary>
 	/// Текстура выбранна 
 	/// </summary>
-	protected void TexBtn_Clicked (InteriorTextureBtn arg0, InteriorTexture arg1)
+	protected void TexBtn_Clicked (InteriorTextureBtn button, InteriorTexture texture)
 	{
 
 
@@ -74,7 +74,7 @@ public class InteriorPanel : MonoBehaviour
 
 		foreach (var b in prevTexBtns) 
 		{
-			b.SetState (b == arg0);
+			b.SetState (b == button);
 		}
 
 
@@ -87,31 +87,31 @@ public class InteriorPanel : MonoBehaviour
 
 		prevColorBtns.Clear();
 
-		TextureName.SetText (arg1.TextureName);
+		TextureName.SetText (texture.TextureName);
 
-		Debug.LogFormat ("Texture Selected {0}", arg1.Colors.Count);
+		Debug.LogFormat ("Texture Selected {0}", texture.Colors.Count);
 
-		foreach (var c in arg1.Colors)
+		foreach (var c in texture.Colors)
 		{
-			var co = Instantiate (ColorButtonPrefab);
-			co.transform.SetParent (ColorsRoot);
-			co.SetColor (c);
+			var colorBtn = Instantiate (ColorButtonPrefab);
+			colorBtn.transform.SetParent (ColorsRoot);
+			colorBtn.SetColor (c);
 
-			co.transform.localScale = Vector3.one;
+			colorBtn.transform.localScale = Vector3.one;
 
-			co.Clicked += ColorSelected;
-			prevColorBtns.Add (co);
+			colorBtn.Clicked += ColorSelected;
+			prevColorBtns.Add (colorBtn);
 		}
 	}
 
 	/// <summary>
 	/// Highlight is updated even when no node is selected; the colour's own texture is applied.
 	/// </summary>
-	void ColorSelected(InteriorColorBtn arg0, InteriorColor arg1)
+	void ColorSelected(InteriorColorBtn button, InteriorColor color)
 	{
 		foreach (var b in prevColorBtns) 
 		{
-			b.SetState (arg0 == b);
+			b.SetState (button == b);
 		}
 
 
@@ -121,7 +121,7 @@ public class InteriorPanel : MonoBehaviour
 		}
 
 		// MyTexture is only set in play mode, by InteriorTexture.Awake.
-		currentNode.SetTC (arg1.MyTexture, arg1);
+		currentNode.SetTC (color.MyTexture, color);
 	}
 
 	public void SelectNode(InteriorNode node)
@@ -157,15 +157,15 @@ public class InteriorPanel : MonoBehaviour
 
 			foreach (var t in node.AvailableTextures) 
 			{
-				var tb = Instantiate (TextureButtonPrefab);
-				tb.SetTexture (t.texture);
-				tb.transform.SetParent (TexturesRoot);
+				var textureBtn = Instantiate (TextureButtonPrefab);
+				textureBtn.SetTexture (t.texture);
+				textureBtn.transform.SetParent (TexturesRoot);
 
-				tb.transform.localScale = Vector3.one;
+				textureBtn.transform.localScale = Vector3.one;
 
-				tb.Clicked += TexBtn_Clicked;
+				textureBtn.Clicked += TexBtn_Clicked;
 
-				prevTexBtns.Add (tb);
+				prevTexBtns.Add (textureBtn);
 			}
 
 			// The first texture is preselected so colours are shown immediately.
@@ -188,8 +188,7 @@ public class InteriorPanel : MonoBehaviour
 			return;
 		}
 
-		var p = currentNode.Parent;
-		interiorRoot.interiorObject.Tree.SelectNode (p);
+		interiorRoot.interiorObject.Tree.SelectNode (currentNode.Parent);
 	}
 
 	public void HandleNodeSelected(InteriorNode node)

@@ -33,9 +33,9 @@ public class InteriorRoot : MonoBehaviour, IBundleDownloaded
 		installing = StartCoroutine (InstallSalon (salon));
 	}
 
-	void EnableCamera (bool v)
+	void EnableCamera (bool enable)
 	{
-		myCamera.gameObject.SetActive (v);
+		myCamera.gameObject.SetActive (enable);
 	}
 
 	/// <summary>
@@ -107,9 +107,9 @@ public class InteriorRoot : MonoBehaviour, IBundleDownloaded
 	/// </summary>
 	void InstallInteriorBundle(SalonData salon, GameObject prefab)
 	{
-		GameObject interiorGO = Instantiate (prefab) as GameObject;
+		GameObject interiorGO = Instantiate (prefab);
 		interiorGO.transform.SetParent (transform);
-		var interiorObj = interiorGO.gameObject.AddComponent<InteriorObject> ();
+		var interiorObj = interiorGO.AddComponent<InteriorObject> ();
 		interiorObj.Salon = salon;
 
 		myCamera = interiorObj.CameraTransform.GetChild(0).gameObject.GetComponent<InteriorCamera> ();

@@ -13,11 +13,11 @@ public class InteriorTexturesContainer : MonoBehaviour
 	void Update ()
 	{ 
 		if (Application.isEditor && !Application.isPlaying) {
-			ReposeTextures ();
+			PlaceTextures ();
 		}
 	}
 
-	void ReposeTextures()
+	void PlaceTextures()
 	{
 		if (Textures == null || Textures.Count <= 0)
 		{
@@ -71,18 +71,18 @@ public class InteriorTexturesContainer : MonoBehaviour
 
 		foreach(Transform t in this.transform)
 		{
-			var c = t.GetComponent<InteriorTexture> ();
+			var tex = t.GetComponent<InteriorTexture> ();
 
-			if (c == null) 
+			if (tex == null) 
 			{
 				continue;
 			}
 
-			c.Make ();
-			Textures.Add (c);
+			tex.Make ();
+			Textures.Add (tex);
 		}
 
-		ReposeTextures ();
+		PlaceTextures ();
 
 	}
 }

@@ -26,9 +26,8 @@ public class LanguagesManager : MonoBehaviour
             if (_instance != null)
                 return _instance;
 
-            var instance = FindObjectOfType<LanguagesManager>();
-            _instance = instance;
-            return instance;
+            _instance = FindObjectOfType<LanguagesManager>();
+            return _instance;
         }
 
     }
@@ -95,10 +94,9 @@ public class LanguagesManager : MonoBehaviour
             // A saved choice wins over the system language and is applied without saving it again.
             if (PlayerPrefs.HasKey("SavedLanguage"))
             {
-                int save = PlayerPrefs.GetInt("SavedLanguage");
                 // The saved int is cast straight back to the enum, so reordering Language would
                 // change which language is restored.
-                Language saved = (Language)save;
+                Language saved = (Language)PlayerPrefs.GetInt("SavedLanguage");
                 ChangeLanguage(saved, false);
                 return;
             }
@@ -127,21 +125,20 @@ public class LanguagesManager : MonoBehaviour
     {
         for (int i = 0; i < langs.Count; i++)
         {
-            LangInfo inf = langs[i];
-            inf.Load();
+            langs[i].Load();
         }
     }
 
-    public static string GetString(string name)
+    public static string GetString(string key)
     {
         // Returns the key when there is no manager or no language has been applied yet.
         if (Instance == null)
-            return name;
+            return key;
 
         if (Instance.current == null)
-            return name;
+            return key;
 
-        return Instance.current.GetString(name);
+        return Instance.current.GetString(key);
     }
 
     public void ChangeLanguage(Language to, bool save = true)
@@ -149,15 +146,15 @@ public class LanguagesManager : MonoBehaviour
         LangInfo next = null;
         for (int i = 0; i < langs.Count; i++)
         {
-            LangInfo a = langs[i];
-            if (a == null)
+            LangInfo lang = langs[i];
+            if (lang == null)
                 continue;
 
             // If several entries share a code the last valid one wins; an invalid or unknown code
             // leaves the current language unchanged.
-            if (a.shortName == to && a.valid)
+            if (lang.shortName == to && lang.valid)
             {
-                next = a;
+                next = lang;
             }
         }
 
