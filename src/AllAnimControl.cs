@@ -59,9 +59,9 @@ public class AllAnimControl : MonoBehaviour
 		var carsModsGos = GameObject.FindGameObjectsWithTag("CarMod");
 		for (int i = 0; i < carsModsGos.Length && result == null; i++)
 		{
-			CarModification[] catrModifications = carsModsGos[i].GetComponents<CarModification>();
+			CarModification[] carModifications = carsModsGos[i].GetComponents<CarModification>();
 
-			foreach (var mod in catrModifications)
+			foreach (var mod in carModifications)
 			{
 				if (mod.Type == CarObject.ModType.AllAnims)
 				{
