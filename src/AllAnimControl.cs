@@ -83,18 +83,18 @@ public class AllAnimControl : MonoBehaviour
 
 	public void OpenAll()
 	{
-		var mod = GetAllAnimator();
+		var animator = GetAllAnimator();
 		// With no animator the flag and icon stay unchanged.
-		if (mod == null) return;
-		mod.Play("UP", 0);
+		if (animator == null) return;
+		animator.Play("UP", 0);
 		flag = false;
 	}
 
 	public void CloseAll()
 	{
-		var mod = GetAllAnimator();
-		if (mod == null) return;
-		mod.Play("DOWN", 0);
+		var animator = GetAllAnimator();
+		if (animator == null) return;
+		animator.Play("DOWN", 0);
 		flag = true;
 	}
 

@@ -82,9 +82,9 @@ public class DoorsControl : MonoBehaviour
 
 	public void OpenDoors()
 	{
-		var mod = GetDoorsAnimator();
-		if (mod == null) return;
-		mod.Play("UP", 0);
+		var animator = GetDoorsAnimator();
+		if (animator == null) return;
+		animator.Play("UP", 0);
 		flag = false;
 		// Opening or closing the doors also moves the hood, keeping both buttons in step.
 		RootContainer.RC.hoodControl.OpenHood();
@@ -92,9 +92,9 @@ public class DoorsControl : MonoBehaviour
 
 	public void CloseDoors()
 	{
-		var mod = GetDoorsAnimator();
-		if (mod == null) return;
-		mod.Play("DOWN", 0);
+		var animator = GetDoorsAnimator();
+		if (animator == null) return;
+		animator.Play("DOWN", 0);
         flag = true;
         RootContainer.RC.hoodControl.CloseHood();
     }

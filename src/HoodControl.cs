@@ -85,24 +85,24 @@ public class HoodControl : MonoBehaviour
 
 	public void OpenHood()
 	{
-		var mod = GetHoodAnimators();
+		var animators = GetHoodAnimators();
 		// A null entry ends the loop before the flag changes, so later animators stay still and
 		// the icon is kept; with no animators the flag still flips.
-		for (int i = 0; i < mod.Length; i++)
+		for (int i = 0; i < animators.Length; i++)
 		{
-			if (mod[i] == null) return;
-			mod[i].Play("UP", 0);
+			if (animators[i] == null) return;
+			animators[i].Play("UP", 0);
 		}
 		flag = false;
 	}
 
 	public void CloseHood()
 	{
-		var mod = GetHoodAnimators();
-		for (int i = 0; i < mod.Length; i++)
+		var animators = GetHoodAnimators();
+		for (int i = 0; i < animators.Length; i++)
 		{
-			if (mod[i] == null) return;
-			mod[i].Play("DOWN", 0);
+			if (animators[i] == null) return;
+			animators[i].Play("DOWN", 0);
 		}
 		flag = true;
 	}

@@ -80,18 +80,18 @@ public class SpoilerControl : MonoBehaviour
 
 	public void UpSp()
 	{
-		var mod = GetSpoilerAnimator();
+		var animator = GetSpoilerAnimator();
 		// With no animator the flag and tint stay unchanged.
-		if (mod == null) return;
-		mod.Play("UP", 0);
+		if (animator == null) return;
+		animator.Play("UP", 0);
 		flag = false;
 	}
 
 	public void DownSp()
 	{
-		var mod = GetSpoilerAnimator();
-		if (mod == null) return;
-		mod.Play("DOWN", 0);
+		var animator = GetSpoilerAnimator();
+		if (animator == null) return;
+		animator.Play("DOWN", 0);
 		flag = true;
 	}
 
