@@ -29,11 +29,11 @@ public class AllAnimControl : MonoBehaviour
 	/// <summary>
 	///     Вкл/Выкл компонент
 	/// </summary>
-	public void SetEnabled(bool e)
+	public void SetEnabled(bool enable)
 	{
 		// Disabling resets to closed so the icon is right when shown again.
-		if (!e) flag = true;
-		gameObject.SetActive(e);
+		if (!enable) flag = true;
+		gameObject.SetActive(enable);
 	}
 
 	public void ToggleAll()

@@ -30,10 +30,10 @@ public class HoodControl : MonoBehaviour
 	/// <summary>
 	///     Вкл/Выкл компонент
 	/// </summary>
-	public void SetEnabled(bool e)
+	public void SetEnabled(bool enable)
 	{
 		// Shows or hides the control as asked, and leaves the flag as it is.
-		gameObject.SetActive(e);
+		gameObject.SetActive(enable);
 	}
 
 	public void ToggleHood()

@@ -27,11 +27,11 @@ public class SpoilerControl : MonoBehaviour
 	/// <summary>
 	///     Вкл/Выкл компонент
 	/// </summary>
-	public void SetEnabled(bool e)
+	public void SetEnabled(bool enable)
 	{
 		// Disabling resets to down so the tint is right when shown again.
-		if (!e) flag = true;
-		gameObject.SetActive(e);
+		if (!enable) flag = true;
+		gameObject.SetActive(enable);
 	}
 
 	public void toggleSpoiler()
