@@ -58,27 +58,27 @@ namespace Assets.Scripts.Pelvavik.Car
             if (modsInited)
                 return;
 
-            List<CarModification> coll = new List<CarModification>();
+            List<CarModification> mods = new List<CarModification>();
 
             // Matching is substring and case-sensitive. A transform that matches several keys gets
             // one CarModification per match, and is listed under each of those types.
-            foreach (KeyValuePair<string, ModType> kp in ModTypes)
+            foreach (KeyValuePair<string, ModType> entry in ModTypes)
             {
-                string name = kp.Key;
-                ModType mType = kp.Value;
+                string fragment = entry.Key;
+                ModType mType = entry.Value;
 
                 // Includes inactive children and the root itself. The child list is gathered again
                 // for every key.
-                Transform[] trCol = GetComponentsInChildren<Transform>(true);
+                Transform[] transforms = GetComponentsInChildren<Transform>(true);
 
-                foreach (Transform tr in trCol)
+                foreach (Transform tr in transforms)
                 {
-                    if (tr.name.Contains(name))
+                    if (tr.name.Contains(fragment))
                     {
                         CarModification mod = tr.gameObject.AddComponent<CarModification>();
                         mod.Type = mType;
                         mod.Init();
-                        coll.Add(mod);
+                        mods.Add(mod);
 
                         if (ModLists.ContainsKey(mType))
                         {
@@ -101,7 +101,7 @@ namespace Assets.Scripts.Pelvavik.Car
 
             // Only the spoiler, hood, doors and all-parts types switch a UI control on. Cover
             // parts are collected but have no control here.
-            foreach  (CarModification mod in coll)
+            foreach  (CarModification mod in mods)
             {
                 if (mod.Type == ModType.SpoilerAnimation)
                 {
@@ -121,7 +121,7 @@ namespace Assets.Scripts.Pelvavik.Car
                 }
             }
 
-            MyMods = coll;
+            MyMods = mods;
 
             // Requires RootContainer.RC and its controls to exist at the moment mods are set up.
             RootContainer.RC.spoilerControl.SetEnabled(hasSpoilerAnimations);
