@@ -28,10 +28,10 @@ public class CarContainer : MonoBehaviour
     public float stoykaScaleCoef = 1f;
 
     /*Settings for suspension*/
-    private float stoykaZ = 1f;
-    private float stoykaZ2 = 1f;
-    private float stoykaZ3 = 0.94f;
-    private float stoykaZ4 = 10f;
+    private float stoykaZFactor = 1f;
+    private float stoykaRefScale = 1f;
+    private float stoykaBaseZ = 0.94f;
+    private float stoykaScaleDivisor = 10f;
 
     public void ResetPosadka() {
         posadkaSlider.value = 0f;
@@ -238,16 +238,16 @@ public class CarContainer : MonoBehaviour
                     // With a parent scale of 1 and a slider value of 0, this gives 0.94. Each
                     // +0.01 on the slider lowers it by 0.01.
                     RootContainer.RC.instalDisks.Stoyka_FL.transform.localScale = new Vector3( 1, 1,
-                            ( stoykaZ3 - posadkaSlider.value ) * ( stoykaZ ) - ( stoykaZ2 - transform.parent.transform.localScale.x ) / stoykaZ4 );
+                            ( stoykaBaseZ - posadkaSlider.value ) * ( stoykaZFactor ) - ( stoykaRefScale - transform.parent.transform.localScale.x ) / stoykaScaleDivisor );
 
                     RootContainer.RC.instalDisks.Stoyka_FR.transform.localScale = new Vector3( 1, 1,
-                            ( stoykaZ3 - posadkaSlider.value ) * ( stoykaZ ) - ( stoykaZ2 - transform.parent.transform.localScale.x ) / stoykaZ4 );
+                            ( stoykaBaseZ - posadkaSlider.value ) * ( stoykaZFactor ) - ( stoykaRefScale - transform.parent.transform.localScale.x ) / stoykaScaleDivisor );
 
                     RootContainer.RC.instalDisks.Stoyka_BL.transform.localScale = new Vector3( 1, 1,
-                            ( stoykaZ3 - posadkaSlider.value ) * ( stoykaZ ) - ( stoykaZ2 - transform.parent.transform.localScale.x ) / stoykaZ4 );
+                            ( stoykaBaseZ - posadkaSlider.value ) * ( stoykaZFactor ) - ( stoykaRefScale - transform.parent.transform.localScale.x ) / stoykaScaleDivisor );
 
                     RootContainer.RC.instalDisks.Stoyka_BR.transform.localScale = new Vector3( 1, 1,
-                            ( stoykaZ3 - posadkaSlider.value ) * ( stoykaZ ) - ( stoykaZ2 - transform.parent.transform.localScale.x ) / stoykaZ4 );
+                            ( stoykaBaseZ - posadkaSlider.value ) * ( stoykaZFactor ) - ( stoykaRefScale - transform.parent.transform.localScale.x ) / stoykaScaleDivisor );
                 }
 
                 PlayerPrefs.SetFloat( "savePosadka", posadkaSlider.value );
