@@ -146,18 +146,18 @@ public class CarContainer : MonoBehaviour
 
         foreach (CarModification mod in mods)
         {
-            MeshRenderer r = mod.Renderer;
-            if (r == null)
+            MeshRenderer meshRenderer = mod.Renderer;
+            if (meshRenderer == null)
                 continue;
 
             switch (mod.Type)
             {
                 case CarObject.ModType.ToneGlass:
-                    r.material = matToneGlass;
+                    meshRenderer.material = matToneGlass;
 
                     if (Car_ref != null)
                     {
-                        r.probeAnchor = Car_ref.transform;
+                        meshRenderer.probeAnchor = Car_ref.transform;
                     }
 
                     break;
@@ -165,7 +165,7 @@ public class CarContainer : MonoBehaviour
 
                     if (Wall_fer != null)
                     {
-                        r.probeAnchor = Wall_fer.transform;
+                        meshRenderer.probeAnchor = Wall_fer.transform;
                     }
 
                     break;
