@@ -235,19 +235,19 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         Debug.Log("ReceiverFromClient LoadTuning" + id);
         // An empty result means the id was not found or the catalogue has not loaded yet; nothing
         // is saved then.
-        string tuning = GetTuningJson(id, true);
+        string carJson = GetTuningJson(id, true);
        
-        if(tuning == string.Empty)
+        if(carJson == string.Empty)
         {
             return;
         }
        
-        StartCoroutine(SaveTuning(tuning));
+        StartCoroutine(SaveTuning(carJson));
         // Second lookup returns the tuning itself rather than the car built from it.
-        string car = GetTuningJson(id, true, true);
-        TuningsButtonsPanel.TuningAerodynamics meshAndBundle = JsonUtility.FromJson<TuningsButtonsPanel.TuningAerodynamics>(car);
-        PlayerPrefs.SetString("saveCarJson", tuning);
-        var kuzov = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(tuning);
+        string tuningJson = GetTuningJson(id, true, true);
+        TuningsButtonsPanel.TuningAerodynamics meshAndBundle = JsonUtility.FromJson<TuningsButtonsPanel.TuningAerodynamics>(tuningJson);
+        PlayerPrefs.SetString("saveCarJson", carJson);
+        var kuzov = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(carJson);
         
         // Every brand whose name occurs in the car name is matched, so the last match in the array
         // wins.
@@ -261,7 +261,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         }
         Debug.Log("LoadTuning = " + id);
         RootContainer.RC.Tuning.TuningLoad(meshAndBundle);
-        PlayerPrefs.SetString("saveCarJson", tuning);
+        PlayerPrefs.SetString("saveCarJson", carJson);
         // Zero is treated as no brand, so the stored BrandId is kept.
         if (meshAndBundle.kuzovs[0].marka_id != 0)
             PlayerPrefs.SetInt("BrandId", meshAndBundle.kuzovs[0].marka_id);
