@@ -12,7 +12,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
     public Tools.OnStartActiveControl onStart;
 
     private Garage.GarageApiAnswers.TuningBrakes[] AllBrakes;
-    private apiDisk.CarDisk[] data;
+    private apiDisk.CarDisk[] AllDisks;
     public  TuningsButtonsPanel.TuningAerodynamics[] TuningAll;
     public  CarsButtonsPanel.CarKuzov[] a;
     private void Start()
@@ -36,7 +36,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
     private void Update()
     {
 
-        if (!wheelLoaded && data != null)
+        if (!wheelLoaded && AllDisks != null)
         {
            
             if (PlayerPrefs.HasKey("NeedToLoadDisksId"))
@@ -178,11 +178,11 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
     {
         StartCoroutine(GetAllDisks());
         string disk = string.Empty;
-        if(data == null)
+        if(AllDisks == null)
         {
             return string.Empty;
         }
-        foreach(var d in data)
+        foreach(var d in AllDisks)
         {
             if(id == d.id.ToString())
             { 
@@ -209,7 +209,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         {
             yield break;
         }
-        data = request.Data;
+        AllDisks = request.Data;
     }
     /// <summary>
     /// Rewrites the diameter three times, a second apart, so a value set by other code during the
