@@ -135,13 +135,13 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         }
         
         AllBrakes = request.Data;
-        foreach (var b in AllBrakes)
+        foreach (var brakes in AllBrakes)
         {
-            if(b.id.ToString() == id)
+            if(brakes.id.ToString() == id)
             {
-                string json = JsonUtility.ToJson(b);
+                string json = JsonUtility.ToJson(brakes);
                 PlayerPrefs.SetString("Brakes", json);
-                RootContainer.RC.BrakesPanel.LoadBundleModelBodyAndAddToScene(b);
+                RootContainer.RC.BrakesPanel.LoadBundleModelBodyAndAddToScene(brakes);
 
             }
         }
@@ -182,11 +182,11 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         {
             return string.Empty;
         }
-        foreach(var d in AllDisks)
+        foreach(var carDisk in AllDisks)
         {
-            if(id == d.id.ToString())
+            if(id == carDisk.id.ToString())
             { 
-                disk = JsonUtility.ToJson(d);
+                disk = JsonUtility.ToJson(carDisk);
                 PlayerPrefs.SetString("saveDiskJson", disk);
             }
         }
@@ -331,8 +331,8 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
                     // Diameter is the mean of the wheel's min and max less 15, e.g. min 16 and max
                     // 20 give 18 - 15 = 3. Integer division drops a half, so 17 and 20 also give
                     // 3.
-                    int value = (disk.maxD + disk.minD) / 2 - 15;
-                    PlayerPrefs.SetInt("intKeyDisk",value);
+                    int diam = (disk.maxD + disk.minD) / 2 - 15;
+                    PlayerPrefs.SetInt("intKeyDisk",diam);
                     PlayerPrefs.SetString("BrandLogo", t.OEMWheel.brandlogo.src);
                     PlayerPrefs.SetString("BrandUdate", t.OEMWheel.brandlogo.udate.ToString());
                     if(t.kuzovs[0].marka_id != 0)
