@@ -205,11 +205,9 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
     {
         if (Mode == default(COEM))
             return 0;
-        int kuzov = 0;
         // "saveCarJson" must exist whenever Mode is not the default. An absent key gives an empty
         // string to FromJson.
-        kuzov = JsonUtility.FromJson<CarKuzov>(PlayerPrefs.GetString("saveCarJson")).id;
-        return kuzov;
+        return JsonUtility.FromJson<CarKuzov>(PlayerPrefs.GetString("saveCarJson")).id;
     }
     public int Brand;
 
@@ -326,8 +324,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
             if (item2 == null)
                 continue;
                 // Bodies are filtered by their own name, not by the model name.
-                bool f = item2.name.ToLower().IndexOf(request) >= 0;
-                item.gameObject.SetActive(f);
+                item.gameObject.SetActive(item2.name.ToLower().IndexOf(request) >= 0);
         }
         ModelsFrame.gameObject.SetActive(false);
         ModelsFrame.gameObject.SetActive(true);
@@ -481,13 +478,12 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         }
         ClassesOpen = false;
         BrandButtonsList.Clear();
-        var framePanel = BrandsFrame;
 
         for (int i = 0; i < brands.Length; i++)
         {
             var brand = brands[i];
             var button = Instantiate(brandButtonPrefab);
-            button.transform.SetParent(framePanel);
+            button.transform.SetParent(BrandsFrame);
             button.name = buttonNamePrefix + i;
 
             button.SetExtra(i);
@@ -680,7 +676,6 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
             ModelsFrame.gameObject.SetActive(true);
             BrandsFrame.gameObject.SetActive(false);
             ClassesFrame.gameObject.SetActive(false);
-            var framePanel = ModelsFrame;
             yield return null;
             // Both loops skip bodies with no bundle for the current platform, but SecondIndex
             // keeps the position in the full array so that the click handler finds the right body.
@@ -696,7 +691,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
                         if (string.IsNullOrEmpty(kuzov.GetBundle()))
                             continue;
                         var button = Instantiate(kuzovButtonPrefab);
-                        button.transform.SetParent(framePanel);
+                        button.transform.SetParent(ModelsFrame);
                         // Every body of the same model gets the same name, so names are not
                         // unique.
                         button.name = buttonNamePrefix + i + "|0";
@@ -726,7 +721,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
                         if (string.IsNullOrEmpty(kuzov.GetBundle()))
                             continue;
                         var button = Instantiate(kuzovButtonPrefab);
-                        button.transform.SetParent(framePanel);
+                        button.transform.SetParent(ModelsFrame);
                         button.name = buttonNamePrefix + i + "|0";
 
                         button.FirstIndex = i;
@@ -1151,8 +1146,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
     public static string Get(string key)
     {
-        string ret = File.ReadAllText(Application.persistentDataPath + key);
-        return ret;
+        return File.ReadAllText(Application.persistentDataPath + key);
     }
 
 
