@@ -848,7 +848,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         PlayerPrefs.DeleteKey("Brakes");
         PlayerPrefs.DeleteKey("BrakesColor");
-        textProcentLoader = loadingImg.GetComponent<Text>() as Text;
+        textProcentLoader = loadingImg.GetComponent<Text>();
         textProcentLoader.enabled = false;
         // The loader is attached to the clicked body button so that the progress is shown over it.
         loadingImg.transform.parent = savedTransformOfButtonForLoader;
@@ -1116,7 +1116,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         {
             // When CarLoad started the install (_builder is true), the car values set up by the
             // builder are kept. Otherwise they are reset for the new car.
-            if (!_builder == true)
+            if (!_builder)
                 RootContainer.RC.instalDisks.DropCarValues();
 
             RootContainer.RC.spoilerControl.flag = true;
