@@ -306,7 +306,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         //End Дропдаун фильтр
     }
 
-    private void FilterKuzovs(string request, bool FiterByClasses = false)
+    private void FilterKuzovs(string request, bool filterByClasses = false)
     {
         //Дропдаун фильтр
         List<CarKuzovButton> valuesToFilter =  ModelButtonsList;
@@ -320,11 +320,11 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 item.gameObject.SetActive(true);
                 continue;
             }
-            var item2 = item.NestedObject as CarKuzov;
-            if (item2 == null)
+            var kuzov = item.NestedObject as CarKuzov;
+            if (kuzov == null)
                 continue;
                 // Bodies are filtered by their own name, not by the model name.
-                item.gameObject.SetActive(item2.name.ToLower().IndexOf(request) >= 0);
+                item.gameObject.SetActive(kuzov.name.ToLower().IndexOf(request) >= 0);
         }
         ModelsFrame.gameObject.SetActive(false);
         ModelsFrame.gameObject.SetActive(true);
@@ -399,18 +399,18 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         if (PlayerPrefs.HasKey("loadTuning"))
         {
-            var pp = PlayerPrefs.GetString("loadTuning");
-            Debug.LogErrorFormat("Tuning: {0}", pp);
+            var storedTuning = PlayerPrefs.GetString("loadTuning");
+            Debug.LogErrorFormat("Tuning: {0}", storedTuning);
             // The expected format is "brand;kuzov;id". The key is deleted only when all three
             // parse, so a malformed value stays and is retried on every start.
-            var ints = pp.Split(';');
-            if (ints.Length >= 3)
+            var parts = storedTuning.Split(';');
+            if (parts.Length >= 3)
             {
                 Debug.LogError("Waiting for ints");
                 int brand;
                 int kuzov;
                 int id;
-                if (int.TryParse(ints[0], out brand) && int.TryParse(ints[1], out kuzov) && int.TryParse(ints[2], out id))
+                if (int.TryParse(parts[0], out brand) && int.TryParse(parts[1], out kuzov) && int.TryParse(parts[2], out id))
                 {
                     Debug.LogErrorFormat("Removing string {0}, {1}, {2}", brand, kuzov, id);
                     yield return StartCoroutine(LoadTuningWithBrandAndId(brand, kuzov, id));
@@ -1038,10 +1038,10 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         brandModelsCoroutine = null;
     }
 
-    private IEnumerator LoadBrandLogo(string image, ulong u)
+    private IEnumerator LoadBrandLogo(string image, ulong udate)
     {
         BrandImage.color = Color.white;
-        BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, u));
+        BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, udate));
         yield return StartCoroutine(BrandImage.GetComponent<ImageCachable>().LoadImage());
         // The logo frame is shown only if the user is still on a body page once the logo has
         // loaded, so a late logo does not appear over the brand list.
