@@ -598,14 +598,14 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
             BrandsFrame.gameObject.SetActive(false);
             ClassesFrame.gameObject.SetActive(true);
             bool isCached = false;
-            var request2 = ApiFactory.Models(Brand, out isCached);
+            var modelsRequest = ApiFactory.Models(Brand, out isCached);
             if (!isCached)
-                yield return request2.MakeRequest();
+                yield return modelsRequest.MakeRequest();
 
-            if (request2.Data == null)
+            if (modelsRequest.Data == null)
                 yield break;
 
-            var CarModels = request2.Data;
+            var CarModels = modelsRequest.Data;
             AllClasses.Clear();
             // The server may return several models with the same name. Only the first of each name
             // gets a class button, and its id is the one used when the button is clicked.
@@ -650,14 +650,14 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         else
         {
             bool isCached = false;
-            var request3 = ApiFactory.GensByMarkListAndModel(Brand, CurrentClassId, out isCached);
+            var bodiesRequest = ApiFactory.GensByMarkListAndModel(Brand, CurrentClassId, out isCached);
             if (!isCached)
-                yield return request3.MakeRequest();
+                yield return bodiesRequest.MakeRequest();
 
-            if (request3.Data == null)
+            if (bodiesRequest.Data == null)
                 yield break;
 
-            Models = request3.Data;
+            Models = bodiesRequest.Data;
             Page = CurrentPage.Kuzovs;
             if (ClassesOpen)
             {
@@ -1004,14 +1004,14 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 break;
             }
         }
-        bool isCached2 = false;
-        var request2 = ApiFactory.Models(Brand, out isCached2);
-        if (!isCached2)
-            yield return request2.MakeRequest();
+        bool modelsCached = false;
+        var modelsRequest = ApiFactory.Models(Brand, out modelsCached);
+        if (!modelsCached)
+            yield return modelsRequest.MakeRequest();
 
         // When the model list fails to load, this coroutine restarts itself a second later with the
         // same arguments, and it retries for as long as the request keeps returning no data.
-        if (request2.Data == null)
+        if (modelsRequest.Data == null)
         {
             yield return new WaitForSeconds(1);
             StartCoroutine(LoadModelBodiesWithoutModelIdAndCreateButtons(markId, useclass, id));
