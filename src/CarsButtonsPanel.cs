@@ -446,9 +446,9 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         }
 
 
-        // boolCar is static. It is false after a brand or class was clicked, so the brand list is
+        // onBrandsList is static. It is false after a brand or class was clicked, so the brand list is
         // not rebuilt on a later Start.
-        if (boolCar)
+        if (onBrandsList)
         {
             BackButton.gameObject.SetActive(false);
             StartCoroutine(LoadMarksAndCreateButtons());
@@ -522,7 +522,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
     {
         button.SetClickHandler(() =>
         {
-            boolCar = false;
+            onBrandsList = false;
             // MyExtra holds the index into brands as it was when the button was made. This relies
             // on brands not being replaced without the buttons being rebuilt, which
             // LoadMarksAndCreateButtons ensures by recreating on any id or udate change.
@@ -812,7 +812,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
     {
         button.SetClickHandler(() =>
         {
-            boolCar = false;
+            onBrandsList = false;
             // The loop only scans and has no effect. The class id is what changes the list that is
             // loaded.
             for (int i = 0; i < brands.Length; i++)
@@ -896,7 +896,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
             BackButton.gameObject.SetActive(false);
             BackButtonToClasses.SetActive(false);
             StartCoroutine(LoadMarksAndCreateButtons());
-            boolCar = true;
+            onBrandsList = true;
         }
 
     }
@@ -1052,7 +1052,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         yield return null;
     }
-    public static bool boolCar = true;
+    public static bool onBrandsList = true;
 
     public static bool _builder = false;
 
