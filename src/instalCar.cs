@@ -3,22 +3,22 @@ using Assets.Scripts.Pelvavik.UI;
 
 public class instalCar : MonoBehaviour {
     public GameObject[] car;
-    public static int i = 0;
+    public static int carIndex = 0;
 	void Awake () {
-        car[i].name = "car" + i;
-        GameObject.Instantiate(car[i]);
+        car[carIndex].name = "car" + carIndex;
+        GameObject.Instantiate(car[carIndex]);
 	}
 
     public void nextCarInst()
     {
-        if(i <= 24)
+        if(carIndex <= 24)
         {
-            i++;
-            car[i].name = "car" + i;
-            GameObject.Instantiate(car[i]);
-            if (GameObject.Find("car" + (i-1) + "(Clone)") != null)
+            carIndex++;
+            car[carIndex].name = "car" + carIndex;
+            GameObject.Instantiate(car[carIndex]);
+            if (GameObject.Find("car" + (carIndex-1) + "(Clone)") != null)
             {
-                GameObject carClone = GameObject.Find("car" + (i - 1) + "(Clone)");
+                GameObject carClone = GameObject.Find("car" + (carIndex - 1) + "(Clone)");
                 Destroy(carClone);
             }
         }
@@ -26,14 +26,14 @@ public class instalCar : MonoBehaviour {
 
     public void backCarInst()
     {
-        if (i >= 1)
+        if (carIndex >= 1)
         {
-            i--;
-            car[i].name = "car" + i;
-            GameObject.Instantiate(car[i]);
-            if (GameObject.Find("car" + (i + 1) + "(Clone)") != null)
+            carIndex--;
+            car[carIndex].name = "car" + carIndex;
+            GameObject.Instantiate(car[carIndex]);
+            if (GameObject.Find("car" + (carIndex + 1) + "(Clone)") != null)
             {
-                GameObject carClone = GameObject.Find("car" + (i + 1) + "(Clone)");
+                GameObject carClone = GameObject.Find("car" + (carIndex + 1) + "(Clone)");
                 Destroy(carClone);
             }
         }

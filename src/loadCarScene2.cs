@@ -33,7 +33,7 @@ public class loadCarScene2 : MonoBehaviour
 	{
 		bool usedSD = false;
 
-		z = instalCar.i;
+		z = instalCar.carIndex;
 
 		// A test prefab takes priority and skips the stored-setup check entirely.
 		if (ForTestCarPrefab != null)
