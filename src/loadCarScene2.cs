@@ -10,10 +10,10 @@ public class loadCarScene2 : MonoBehaviour
 {
 	public string CarResourceName;
 	public GameObject ForTestCarPrefab;
-	private int z;
-	private bool flag = false;
+	private int carIndex;
+	private bool canShowInfoCam = false;
 	public GameObject InfoCam;
-	private GameObject x;
+	private GameObject infoCamInstance;
 	private float adoptedScale;
 	public int DefaultDiskDiam = 19;
 
@@ -33,7 +33,7 @@ public class loadCarScene2 : MonoBehaviour
 	{
 		bool usedSD = false;
 
-		z = instalCar.carIndex;
+		carIndex = instalCar.carIndex;
 
 		// A test prefab takes priority and skips the stored-setup check entirely.
 		if (ForTestCarPrefab != null)
@@ -43,7 +43,7 @@ public class loadCarScene2 : MonoBehaviour
 				throw new ArgumentNullException("CarResorceName");
 
 			RootContainer.RC.carContainer.InstallCar(prefab, null, false, true);
-			flag = true;
+			canShowInfoCam = true;
 			return;
 		}
 
@@ -61,7 +61,7 @@ public class loadCarScene2 : MonoBehaviour
 			}
 		}
 		
-		flag = true;
+		canShowInfoCam = true;
 		return;
 	}
 
@@ -142,20 +142,20 @@ public class loadCarScene2 : MonoBehaviour
 
 	public void instInfoCam()
 	{
-		// flag guards against creating the camera twice or destroying it twice.
-		if (flag)
+		// canShowInfoCam guards against creating the camera twice or destroying it twice.
+		if (canShowInfoCam)
 		{
-			x = Instantiate(InfoCam);
-			flag = false;
+			infoCamInstance = Instantiate(InfoCam);
+			canShowInfoCam = false;
 		}
 	}
 
 	public void destroyInfoCam()
 	{
-		if (!flag)
+		if (!canShowInfoCam)
 		{
-			Destroy(x);
-			flag = true;
+			Destroy(infoCamInstance);
+			canShowInfoCam = true;
 		}
 	}
 
