@@ -47,10 +47,10 @@ public class loadCarScene2 : MonoBehaviour
 			return;
 		}
 
-		GameObject com = Resources.Load(CarResourceName) as GameObject;
-		if (com == null)
+		GameObject carPrefab = Resources.Load(CarResourceName) as GameObject;
+		if (carPrefab == null)
 			throw new ArgumentNullException("CarResorceName");
-        RootContainer.RC.carContainer.InstallCar(com, null, false, true);
+        RootContainer.RC.carContainer.InstallCar(carPrefab, null, false, true);
 
 		// Defaults are written only when there is no stored car and no pending tuning id.
 		if (!PlayerPrefs.HasKey("saveCarJson") || String.IsNullOrEmpty(PlayerPrefs.GetString("saveCarJson")))
@@ -80,11 +80,11 @@ public class loadCarScene2 : MonoBehaviour
 	{
 		Debug.Log(PlayerPrefs.GetString("savedDiskPaint"));
 		// Returns early without scaling the disks when no paint info is stored.
-		DiskPaintInfo inf = Util.GetFromPrefs<DiskPaintInfo>("savedDiskPaint");
-		if (inf == null) return;
+		DiskPaintInfo paintInfo = Util.GetFromPrefs<DiskPaintInfo>("savedDiskPaint");
+		if (paintInfo == null) return;
 	    if (RootContainer.RC.painterController != null)
 	    {
-	        RootContainer.RC.painterController.SetPaintParts(inf);
+	        RootContainer.RC.painterController.SetPaintParts(paintInfo);
 	    }
 		scaleDisks();
 	}
