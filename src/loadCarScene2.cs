@@ -113,8 +113,7 @@ public class loadCarScene2 : MonoBehaviour
 
             RootContainer.RC.DiskApi.LoadAndInstallWithUI(element, () =>
             {
-                var apiElement = element;
-                int sizeApply = apiElement.minD;
+                int sizeApply = element.minD;
 
                 // A min diameter of 0 falls back to 19.
                 if (sizeApply == 0) sizeApply = 19;
@@ -130,8 +129,7 @@ public class loadCarScene2 : MonoBehaviour
         // from DefaultDiskDiam.
         if (PlayerPrefs.HasKey("intKeyDisk") && PlayerPrefs.HasKey("saveDiskJson"))
         {
-            int toy = PlayerPrefs.GetInt("intKeyDisk");
-            scaleDiskAction.toyN = toy;
+            scaleDiskAction.toyN = PlayerPrefs.GetInt("intKeyDisk");
 
             return;
         }
