@@ -26,10 +26,9 @@ public class LoadScene : MonoBehaviour {
 			// Progress stops at 0.9 while activation is held, so 0.45 shows as 50% and 0.9 as
 			// 100%.
 			float progress = Mathf.Clamp01(ao.progress / 0.9f);
-			float _Progress = progress * 100;
-			int Progress = (int)_Progress;
+			int percent = (int)(progress * 100);
 			
-			text.text = "Loading " + Progress +"%";
+			text.text = "Loading " + percent +"%";
 				
 			if(ao.progress == 0.9f){
 				ao.allowSceneActivation = true;
