@@ -5,17 +5,17 @@ public class QUARERALoadCarScene : MonoBehaviour
 {
     public GameObject a;
 
-    public bool LoadWheel(string p)
+    public bool LoadWheel(string diskId)
     {
-        string disk = RootContainer.RC.DiskApi.GetDisk(p);
+        string disk = RootContainer.RC.DiskApi.GetDisk(diskId);
         PlayerPrefs.SetString("saveDiskJson", disk);
         SceneManager.LoadScene(1);
         return true;
     }
 
-    private bool LoadTuning(string p)
+    private bool LoadTuning(string tuningId)
     {
-        string tuningJson = RootContainer.RC.Tuning.GetTuningJson(p, false, false);
+        string tuningJson = RootContainer.RC.Tuning.GetTuningJson(tuningId, false, false);
         PlayerPrefs.SetString("saveCarJson", tuningJson);
         Debug.Log(tuningJson);
         SceneManager.LoadScene(1);

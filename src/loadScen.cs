@@ -7,9 +7,9 @@ using UnityEngine.SceneManagement;
 public class loadScen : MonoBehaviour {
     public int x;
 
-    public void loadLevel(int x)
+    public void loadLevel(int buildIndex)
     {
-        SceneManager.LoadScene(x);
+        SceneManager.LoadScene(buildIndex);
     }
     public void loadlevl()
     {
