@@ -29,11 +29,11 @@ public class AllAnimControl : MonoBehaviour
 	/// <summary>
 	///     Вкл/Выкл компонент
 	/// </summary>
-	public void SetEnabled(bool e)
+	public void SetEnabled(bool enable)
 	{
 		// Disabling resets to closed so the icon is right when shown again.
-		if (!e) flag = true;
-		gameObject.SetActive(e);
+		if (!enable) flag = true;
+		gameObject.SetActive(enable);
 	}
 
 	public void ToggleAll()
@@ -59,9 +59,9 @@ public class AllAnimControl : MonoBehaviour
 		var carsModsGos = GameObject.FindGameObjectsWithTag("CarMod");
 		for (int i = 0; i < carsModsGos.Length && result == null; i++)
 		{
-			CarModification[] catrModifications = carsModsGos[i].GetComponents<CarModification>();
+			CarModification[] carModifications = carsModsGos[i].GetComponents<CarModification>();
 
-			foreach (var mod in catrModifications)
+			foreach (var mod in carModifications)
 			{
 				if (mod.Type == CarObject.ModType.AllAnims)
 				{
@@ -83,18 +83,18 @@ public class AllAnimControl : MonoBehaviour
 
 	public void OpenAll()
 	{
-		var mod = GetAllAnimator();
+		var animator = GetAllAnimator();
 		// With no animator the flag and icon stay unchanged.
-		if (mod == null) return;
-		mod.Play("UP", 0);
+		if (animator == null) return;
+		animator.Play("UP", 0);
 		flag = false;
 	}
 
 	public void CloseAll()
 	{
-		var mod = GetAllAnimator();
-		if (mod == null) return;
-		mod.Play("DOWN", 0);
+		var animator = GetAllAnimator();
+		if (animator == null) return;
+		animator.Play("DOWN", 0);
 		flag = true;
 	}
 

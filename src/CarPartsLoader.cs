@@ -12,7 +12,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
     public Tools.OnStartActiveControl onStart;
 
     private Garage.GarageApiAnswers.TuningBrakes[] AllBrakes;
-    private apiDisk.CarDisk[] data;
+    private apiDisk.CarDisk[] AllDisks;
     public  TuningsButtonsPanel.TuningAerodynamics[] TuningAll;
     public  CarsButtonsPanel.CarKuzov[] a;
     private void Start()
@@ -36,7 +36,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
     private void Update()
     {
 
-        if (!wheelLoaded && data != null)
+        if (!wheelLoaded && AllDisks != null)
         {
            
             if (PlayerPrefs.HasKey("NeedToLoadDisksId"))
@@ -135,13 +135,13 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         }
         
         AllBrakes = request.Data;
-        foreach (var b in AllBrakes)
+        foreach (var brakes in AllBrakes)
         {
-            if(b.id.ToString() == id)
+            if(brakes.id.ToString() == id)
             {
-                string json = JsonUtility.ToJson(b);
+                string json = JsonUtility.ToJson(brakes);
                 PlayerPrefs.SetString("Brakes", json);
-                RootContainer.RC.BrakesPanel.LoadBundleModelBodyAndAddToScene(b);
+                RootContainer.RC.BrakesPanel.LoadBundleModelBodyAndAddToScene(brakes);
 
             }
         }
@@ -178,15 +178,15 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
     {
         StartCoroutine(GetAllDisks());
         string disk = string.Empty;
-        if(data == null)
+        if(AllDisks == null)
         {
             return string.Empty;
         }
-        foreach(var d in data)
+        foreach(var carDisk in AllDisks)
         {
-            if(id == d.id.ToString())
+            if(id == carDisk.id.ToString())
             { 
-                disk = JsonUtility.ToJson(d);
+                disk = JsonUtility.ToJson(carDisk);
                 PlayerPrefs.SetString("saveDiskJson", disk);
             }
         }
@@ -209,7 +209,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         {
             yield break;
         }
-        data = request.Data;
+        AllDisks = request.Data;
     }
     /// <summary>
     /// Rewrites the diameter three times, a second apart, so a value set by other code during the
@@ -235,19 +235,19 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         Debug.Log("ReceiverFromClient LoadTuning" + id);
         // An empty result means the id was not found or the catalogue has not loaded yet; nothing
         // is saved then.
-        string tuning = GetTuningJson(id, true);
+        string carJson = GetTuningJson(id, true);
        
-        if(tuning == string.Empty)
+        if(carJson == string.Empty)
         {
             return;
         }
        
-        StartCoroutine(SaveTuning(tuning));
+        StartCoroutine(SaveTuning(carJson));
         // Second lookup returns the tuning itself rather than the car built from it.
-        string car = GetTuningJson(id, true, true);
-        TuningsButtonsPanel.TuningAerodynamics meshAndBundle = JsonUtility.FromJson<TuningsButtonsPanel.TuningAerodynamics>(car);
-        PlayerPrefs.SetString("saveCarJson", tuning);
-        var kuzov = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(tuning);
+        string tuningJson = GetTuningJson(id, true, true);
+        TuningsButtonsPanel.TuningAerodynamics meshAndBundle = JsonUtility.FromJson<TuningsButtonsPanel.TuningAerodynamics>(tuningJson);
+        PlayerPrefs.SetString("saveCarJson", carJson);
+        var kuzov = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(carJson);
         
         // Every brand whose name occurs in the car name is matched, so the last match in the array
         // wins.
@@ -261,7 +261,7 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
         }
         Debug.Log("LoadTuning = " + id);
         RootContainer.RC.Tuning.TuningLoad(meshAndBundle);
-        PlayerPrefs.SetString("saveCarJson", tuning);
+        PlayerPrefs.SetString("saveCarJson", carJson);
         // Zero is treated as no brand, so the stored BrandId is kept.
         if (meshAndBundle.kuzovs[0].marka_id != 0)
             PlayerPrefs.SetInt("BrandId", meshAndBundle.kuzovs[0].marka_id);
@@ -331,8 +331,8 @@ public class CarPartsLoader : Tools.Singleton<CarPartsLoader>
                     // Diameter is the mean of the wheel's min and max less 15, e.g. min 16 and max
                     // 20 give 18 - 15 = 3. Integer division drops a half, so 17 and 20 also give
                     // 3.
-                    int value = (disk.maxD + disk.minD) / 2 - 15;
-                    PlayerPrefs.SetInt("intKeyDisk",value);
+                    int diam = (disk.maxD + disk.minD) / 2 - 15;
+                    PlayerPrefs.SetInt("intKeyDisk",diam);
                     PlayerPrefs.SetString("BrandLogo", t.OEMWheel.brandlogo.src);
                     PlayerPrefs.SetString("BrandUdate", t.OEMWheel.brandlogo.udate.ToString());
                     if(t.kuzovs[0].marka_id != 0)

@@ -205,11 +205,9 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
     {
         if (Mode == default(COEM))
             return 0;
-        int kuzov = 0;
         // "saveCarJson" must exist whenever Mode is not the default. An absent key gives an empty
         // string to FromJson.
-        kuzov = JsonUtility.FromJson<CarKuzov>(PlayerPrefs.GetString("saveCarJson")).id;
-        return kuzov;
+        return JsonUtility.FromJson<CarKuzov>(PlayerPrefs.GetString("saveCarJson")).id;
     }
     public int Brand;
 
@@ -308,7 +306,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         //End Дропдаун фильтр
     }
 
-    private void FilterKuzovs(string request, bool FiterByClasses = false)
+    private void FilterKuzovs(string request, bool filterByClasses = false)
     {
         //Дропдаун фильтр
         List<CarKuzovButton> valuesToFilter =  ModelButtonsList;
@@ -322,12 +320,11 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 item.gameObject.SetActive(true);
                 continue;
             }
-            var item2 = item.NestedObject as CarKuzov;
-            if (item2 == null)
+            var kuzov = item.NestedObject as CarKuzov;
+            if (kuzov == null)
                 continue;
                 // Bodies are filtered by their own name, not by the model name.
-                bool f = item2.name.ToLower().IndexOf(request) >= 0;
-                item.gameObject.SetActive(f);
+                item.gameObject.SetActive(kuzov.name.ToLower().IndexOf(request) >= 0);
         }
         ModelsFrame.gameObject.SetActive(false);
         ModelsFrame.gameObject.SetActive(true);
@@ -402,18 +399,18 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         if (PlayerPrefs.HasKey("loadTuning"))
         {
-            var pp = PlayerPrefs.GetString("loadTuning");
-            Debug.LogErrorFormat("Tuning: {0}", pp);
+            var storedTuning = PlayerPrefs.GetString("loadTuning");
+            Debug.LogErrorFormat("Tuning: {0}", storedTuning);
             // The expected format is "brand;kuzov;id". The key is deleted only when all three
             // parse, so a malformed value stays and is retried on every start.
-            var ints = pp.Split(';');
-            if (ints.Length >= 3)
+            var parts = storedTuning.Split(';');
+            if (parts.Length >= 3)
             {
                 Debug.LogError("Waiting for ints");
                 int brand;
                 int kuzov;
                 int id;
-                if (int.TryParse(ints[0], out brand) && int.TryParse(ints[1], out kuzov) && int.TryParse(ints[2], out id))
+                if (int.TryParse(parts[0], out brand) && int.TryParse(parts[1], out kuzov) && int.TryParse(parts[2], out id))
                 {
                     Debug.LogErrorFormat("Removing string {0}, {1}, {2}", brand, kuzov, id);
                     yield return StartCoroutine(LoadTuningWithBrandAndId(brand, kuzov, id));
@@ -449,9 +446,9 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         }
 
 
-        // boolCar is static. It is false after a brand or class was clicked, so the brand list is
+        // onBrandsList is static. It is false after a brand or class was clicked, so the brand list is
         // not rebuilt on a later Start.
-        if (boolCar)
+        if (onBrandsList)
         {
             BackButton.gameObject.SetActive(false);
             StartCoroutine(LoadMarksAndCreateButtons());
@@ -481,13 +478,12 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         }
         ClassesOpen = false;
         BrandButtonsList.Clear();
-        var framePanel = BrandsFrame;
 
         for (int i = 0; i < brands.Length; i++)
         {
             var brand = brands[i];
             var button = Instantiate(brandButtonPrefab);
-            button.transform.SetParent(framePanel);
+            button.transform.SetParent(BrandsFrame);
             button.name = buttonNamePrefix + i;
 
             button.SetExtra(i);
@@ -526,7 +522,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
     {
         button.SetClickHandler(() =>
         {
-            boolCar = false;
+            onBrandsList = false;
             // MyExtra holds the index into brands as it was when the button was made. This relies
             // on brands not being replaced without the buttons being rebuilt, which
             // LoadMarksAndCreateButtons ensures by recreating on any id or udate change.
@@ -602,14 +598,14 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
             BrandsFrame.gameObject.SetActive(false);
             ClassesFrame.gameObject.SetActive(true);
             bool isCached = false;
-            var request2 = ApiFactory.Models(Brand, out isCached);
+            var modelsRequest = ApiFactory.Models(Brand, out isCached);
             if (!isCached)
-                yield return request2.MakeRequest();
+                yield return modelsRequest.MakeRequest();
 
-            if (request2.Data == null)
+            if (modelsRequest.Data == null)
                 yield break;
 
-            var CarModels = request2.Data;
+            var CarModels = modelsRequest.Data;
             AllClasses.Clear();
             // The server may return several models with the same name. Only the first of each name
             // gets a class button, and its id is the one used when the button is clicked.
@@ -654,14 +650,14 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         else
         {
             bool isCached = false;
-            var request3 = ApiFactory.GensByMarkListAndModel(Brand, CurrentClassId, out isCached);
+            var bodiesRequest = ApiFactory.GensByMarkListAndModel(Brand, CurrentClassId, out isCached);
             if (!isCached)
-                yield return request3.MakeRequest();
+                yield return bodiesRequest.MakeRequest();
 
-            if (request3.Data == null)
+            if (bodiesRequest.Data == null)
                 yield break;
 
-            Models = request3.Data;
+            Models = bodiesRequest.Data;
             Page = CurrentPage.Kuzovs;
             if (ClassesOpen)
             {
@@ -680,7 +676,6 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
             ModelsFrame.gameObject.SetActive(true);
             BrandsFrame.gameObject.SetActive(false);
             ClassesFrame.gameObject.SetActive(false);
-            var framePanel = ModelsFrame;
             yield return null;
             // Both loops skip bodies with no bundle for the current platform, but SecondIndex
             // keeps the position in the full array so that the click handler finds the right body.
@@ -696,7 +691,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
                         if (string.IsNullOrEmpty(kuzov.GetBundle()))
                             continue;
                         var button = Instantiate(kuzovButtonPrefab);
-                        button.transform.SetParent(framePanel);
+                        button.transform.SetParent(ModelsFrame);
                         // Every body of the same model gets the same name, so names are not
                         // unique.
                         button.name = buttonNamePrefix + i + "|0";
@@ -726,7 +721,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
                         if (string.IsNullOrEmpty(kuzov.GetBundle()))
                             continue;
                         var button = Instantiate(kuzovButtonPrefab);
-                        button.transform.SetParent(framePanel);
+                        button.transform.SetParent(ModelsFrame);
                         button.name = buttonNamePrefix + i + "|0";
 
                         button.FirstIndex = i;
@@ -817,7 +812,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
     {
         button.SetClickHandler(() =>
         {
-            boolCar = false;
+            onBrandsList = false;
             // The loop only scans and has no effect. The class id is what changes the list that is
             // loaded.
             for (int i = 0; i < brands.Length; i++)
@@ -853,7 +848,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         PlayerPrefs.DeleteKey("Brakes");
         PlayerPrefs.DeleteKey("BrakesColor");
-        textProcentLoader = loadingImg.GetComponent<Text>() as Text;
+        textProcentLoader = loadingImg.GetComponent<Text>();
         textProcentLoader.enabled = false;
         // The loader is attached to the clicked body button so that the progress is shown over it.
         loadingImg.transform.parent = savedTransformOfButtonForLoader;
@@ -901,7 +896,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
             BackButton.gameObject.SetActive(false);
             BackButtonToClasses.SetActive(false);
             StartCoroutine(LoadMarksAndCreateButtons());
-            boolCar = true;
+            onBrandsList = true;
         }
 
     }
@@ -1009,14 +1004,14 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 break;
             }
         }
-        bool isCached2 = false;
-        var request2 = ApiFactory.Models(Brand, out isCached2);
-        if (!isCached2)
-            yield return request2.MakeRequest();
+        bool modelsCached = false;
+        var modelsRequest = ApiFactory.Models(Brand, out modelsCached);
+        if (!modelsCached)
+            yield return modelsRequest.MakeRequest();
 
         // When the model list fails to load, this coroutine restarts itself a second later with the
         // same arguments, and it retries for as long as the request keeps returning no data.
-        if (request2.Data == null)
+        if (modelsRequest.Data == null)
         {
             yield return new WaitForSeconds(1);
             StartCoroutine(LoadModelBodiesWithoutModelIdAndCreateButtons(markId, useclass, id));
@@ -1043,10 +1038,10 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         brandModelsCoroutine = null;
     }
 
-    private IEnumerator LoadBrandLogo(string image, ulong u)
+    private IEnumerator LoadBrandLogo(string image, ulong udate)
     {
         BrandImage.color = Color.white;
-        BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, u));
+        BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, udate));
         yield return StartCoroutine(BrandImage.GetComponent<ImageCachable>().LoadImage());
         // The logo frame is shown only if the user is still on a body page once the logo has
         // loaded, so a late logo does not appear over the brand list.
@@ -1057,7 +1052,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         yield return null;
     }
-    public static bool boolCar = true;
+    public static bool onBrandsList = true;
 
     public static bool _builder = false;
 
@@ -1121,7 +1116,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
         {
             // When CarLoad started the install (_builder is true), the car values set up by the
             // builder are kept. Otherwise they are reset for the new car.
-            if (!_builder == true)
+            if (!_builder)
                 RootContainer.RC.instalDisks.DropCarValues();
 
             RootContainer.RC.spoilerControl.flag = true;
@@ -1151,8 +1146,7 @@ public class CarsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
     public static string Get(string key)
     {
-        string ret = File.ReadAllText(Application.persistentDataPath + key);
-        return ret;
+        return File.ReadAllText(Application.persistentDataPath + key);
     }
 
 

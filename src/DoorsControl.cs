@@ -29,11 +29,11 @@ public class DoorsControl : MonoBehaviour
 	/// <summary>
 	///     Вкл/Выкл компонент
 	/// </summary>
-	public void SetEnabled(bool e)
+	public void SetEnabled(bool enable)
 	{
 		// Disabling resets to closed so the icon is right when shown again.
-		if (!e) flag = true;
-		gameObject.SetActive(e);
+		if (!enable) flag = true;
+		gameObject.SetActive(enable);
 	}
 
 	public void ToggleDoors()
@@ -59,9 +59,9 @@ public class DoorsControl : MonoBehaviour
 		var carsModsGos = GameObject.FindGameObjectsWithTag("CarMod");
 		for (int i = 0; i < carsModsGos.Length && result == null; i++)
 		{
-			CarModification[] catrModifications = carsModsGos[i].GetComponents<CarModification>();
+			CarModification[] carModifications = carsModsGos[i].GetComponents<CarModification>();
 
-			foreach (var mod in catrModifications)
+			foreach (var mod in carModifications)
 			{
 				if (mod.Type == CarObject.ModType.DoorsAnimation)
 				{
@@ -82,9 +82,9 @@ public class DoorsControl : MonoBehaviour
 
 	public void OpenDoors()
 	{
-		var mod = GetDoorsAnimator();
-		if (mod == null) return;
-		mod.Play("UP", 0);
+		var animator = GetDoorsAnimator();
+		if (animator == null) return;
+		animator.Play("UP", 0);
 		flag = false;
 		// Opening or closing the doors also moves the hood, keeping both buttons in step.
 		RootContainer.RC.hoodControl.OpenHood();
@@ -92,9 +92,9 @@ public class DoorsControl : MonoBehaviour
 
 	public void CloseDoors()
 	{
-		var mod = GetDoorsAnimator();
-		if (mod == null) return;
-		mod.Play("DOWN", 0);
+		var animator = GetDoorsAnimator();
+		if (animator == null) return;
+		animator.Play("DOWN", 0);
         flag = true;
         RootContainer.RC.hoodControl.CloseHood();
     }

@@ -30,10 +30,10 @@ public class HoodControl : MonoBehaviour
 	/// <summary>
 	///     Вкл/Выкл компонент
 	/// </summary>
-	public void SetEnabled(bool e)
+	public void SetEnabled(bool enable)
 	{
 		// Shows or hides the control as asked, and leaves the flag as it is.
-		gameObject.SetActive(e);
+		gameObject.SetActive(enable);
 	}
 
 	public void ToggleHood()
@@ -60,9 +60,9 @@ public class HoodControl : MonoBehaviour
 		var carsModsGos = GameObject.FindGameObjectsWithTag("CarMod");
 		for (int i = 0; i < carsModsGos.Length; i++)
 		{
-			CarModification[] catrModifications = carsModsGos[i].GetComponents<CarModification>();
+			CarModification[] carModifications = carsModsGos[i].GetComponents<CarModification>();
 
-			foreach (var mod in catrModifications)
+			foreach (var mod in carModifications)
 			{
 				if (mod.Type == CarObject.ModType.HoodAnimation)
 				{
@@ -85,24 +85,24 @@ public class HoodControl : MonoBehaviour
 
 	public void OpenHood()
 	{
-		var mod = GetHoodAnimators();
+		var animators = GetHoodAnimators();
 		// A null entry ends the loop before the flag changes, so later animators stay still and
 		// the icon is kept; with no animators the flag still flips.
-		for (int i = 0; i < mod.Length; i++)
+		for (int i = 0; i < animators.Length; i++)
 		{
-			if (mod[i] == null) return;
-			mod[i].Play("UP", 0);
+			if (animators[i] == null) return;
+			animators[i].Play("UP", 0);
 		}
 		flag = false;
 	}
 
 	public void CloseHood()
 	{
-		var mod = GetHoodAnimators();
-		for (int i = 0; i < mod.Length; i++)
+		var animators = GetHoodAnimators();
+		for (int i = 0; i < animators.Length; i++)
 		{
-			if (mod[i] == null) return;
-			mod[i].Play("DOWN", 0);
+			if (animators[i] == null) return;
+			animators[i].Play("DOWN", 0);
 		}
 		flag = true;
 	}

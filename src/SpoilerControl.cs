@@ -27,11 +27,11 @@ public class SpoilerControl : MonoBehaviour
 	/// <summary>
 	///     Вкл/Выкл компонент
 	/// </summary>
-	public void SetEnabled(bool e)
+	public void SetEnabled(bool enable)
 	{
 		// Disabling resets to down so the tint is right when shown again.
-		if (!e) flag = true;
-		gameObject.SetActive(e);
+		if (!enable) flag = true;
+		gameObject.SetActive(enable);
 	}
 
 	public void toggleSpoiler()
@@ -57,9 +57,9 @@ public class SpoilerControl : MonoBehaviour
 		var carsModsGos = GameObject.FindGameObjectsWithTag("CarMod");
 		for (int i = 0; i < carsModsGos.Length && result == null; i++)
 		{
-			CarModification[] catrModifications = carsModsGos[i].GetComponents<CarModification>();
+			CarModification[] carModifications = carsModsGos[i].GetComponents<CarModification>();
 
-			foreach (var mod in catrModifications)
+			foreach (var mod in carModifications)
 			{
 				if (mod.Type == CarObject.ModType.SpoilerAnimation)
 				{
@@ -80,18 +80,18 @@ public class SpoilerControl : MonoBehaviour
 
 	public void UpSp()
 	{
-		var mod = GetSpoilerAnimator();
+		var animator = GetSpoilerAnimator();
 		// With no animator the flag and tint stay unchanged.
-		if (mod == null) return;
-		mod.Play("UP", 0);
+		if (animator == null) return;
+		animator.Play("UP", 0);
 		flag = false;
 	}
 
 	public void DownSp()
 	{
-		var mod = GetSpoilerAnimator();
-		if (mod == null) return;
-		mod.Play("DOWN", 0);
+		var animator = GetSpoilerAnimator();
+		if (animator == null) return;
+		animator.Play("DOWN", 0);
 		flag = true;
 	}
 

@@ -10,10 +10,10 @@ public class loadCarScene2 : MonoBehaviour
 {
 	public string CarResourceName;
 	public GameObject ForTestCarPrefab;
-	private int z;
-	private bool flag = false;
+	private int carIndex;
+	private bool canShowInfoCam = false;
 	public GameObject InfoCam;
-	private GameObject x;
+	private GameObject infoCamInstance;
 	private float adoptedScale;
 	public int DefaultDiskDiam = 19;
 
@@ -33,7 +33,7 @@ public class loadCarScene2 : MonoBehaviour
 	{
 		bool usedSD = false;
 
-		z = instalCar.i;
+		carIndex = instalCar.carIndex;
 
 		// A test prefab takes priority and skips the stored-setup check entirely.
 		if (ForTestCarPrefab != null)
@@ -43,14 +43,14 @@ public class loadCarScene2 : MonoBehaviour
 				throw new ArgumentNullException("CarResorceName");
 
 			RootContainer.RC.carContainer.InstallCar(prefab, null, false, true);
-			flag = true;
+			canShowInfoCam = true;
 			return;
 		}
 
-		GameObject com = Resources.Load(CarResourceName) as GameObject;
-		if (com == null)
+		GameObject carPrefab = Resources.Load(CarResourceName) as GameObject;
+		if (carPrefab == null)
 			throw new ArgumentNullException("CarResorceName");
-        RootContainer.RC.carContainer.InstallCar(com, null, false, true);
+        RootContainer.RC.carContainer.InstallCar(carPrefab, null, false, true);
 
 		// Defaults are written only when there is no stored car and no pending tuning id.
 		if (!PlayerPrefs.HasKey("saveCarJson") || String.IsNullOrEmpty(PlayerPrefs.GetString("saveCarJson")))
@@ -61,7 +61,7 @@ public class loadCarScene2 : MonoBehaviour
 			}
 		}
 		
-		flag = true;
+		canShowInfoCam = true;
 		return;
 	}
 
@@ -80,11 +80,11 @@ public class loadCarScene2 : MonoBehaviour
 	{
 		Debug.Log(PlayerPrefs.GetString("savedDiskPaint"));
 		// Returns early without scaling the disks when no paint info is stored.
-		DiskPaintInfo inf = Util.GetFromPrefs<DiskPaintInfo>("savedDiskPaint");
-		if (inf == null) return;
+		DiskPaintInfo paintInfo = Util.GetFromPrefs<DiskPaintInfo>("savedDiskPaint");
+		if (paintInfo == null) return;
 	    if (RootContainer.RC.painterController != null)
 	    {
-	        RootContainer.RC.painterController.SetPaintParts(inf);
+	        RootContainer.RC.painterController.SetPaintParts(paintInfo);
 	    }
 		scaleDisks();
 	}
@@ -113,8 +113,7 @@ public class loadCarScene2 : MonoBehaviour
 
             RootContainer.RC.DiskApi.LoadAndInstallWithUI(element, () =>
             {
-                var apiElement = element;
-                int sizeApply = apiElement.minD;
+                int sizeApply = element.minD;
 
                 // A min diameter of 0 falls back to 19.
                 if (sizeApply == 0) sizeApply = 19;
@@ -130,8 +129,7 @@ public class loadCarScene2 : MonoBehaviour
         // from DefaultDiskDiam.
         if (PlayerPrefs.HasKey("intKeyDisk") && PlayerPrefs.HasKey("saveDiskJson"))
         {
-            int toy = PlayerPrefs.GetInt("intKeyDisk");
-            scaleDiskAction.toyN = toy;
+            scaleDiskAction.toyN = PlayerPrefs.GetInt("intKeyDisk");
 
             return;
         }
@@ -142,20 +140,20 @@ public class loadCarScene2 : MonoBehaviour
 
 	public void instInfoCam()
 	{
-		// flag guards against creating the camera twice or destroying it twice.
-		if (flag)
+		// canShowInfoCam guards against creating the camera twice or destroying it twice.
+		if (canShowInfoCam)
 		{
-			x = Instantiate(InfoCam);
-			flag = false;
+			infoCamInstance = Instantiate(InfoCam);
+			canShowInfoCam = false;
 		}
 	}
 
 	public void destroyInfoCam()
 	{
-		if (!flag)
+		if (!canShowInfoCam)
 		{
-			Destroy(x);
-			flag = true;
+			Destroy(infoCamInstance);
+			canShowInfoCam = true;
 		}
 	}
 
