@@ -249,10 +249,10 @@ public class NewRotation : MonoBehaviour
 
         if (rotating)
         {
-            float num4 = ml.x - m.x;
-            float num5 = ml.y - m.y;
-            pitchTarget = Mathf.Max(-maxPitchUp, Mathf.Min(maxPitchDown, pitchTarget + num5 * sensivity));
-            yawTarget -= num4 * sensivity;
+            float dx = ml.x - m.x;
+            float dy = ml.y - m.y;
+            pitchTarget = Mathf.Max(-maxPitchUp, Mathf.Min(maxPitchDown, pitchTarget + dy * sensivity));
+            yawTarget -= dx * sensivity;
             ml.x = m.x;
             ml.y = m.y;
         }
