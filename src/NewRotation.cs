@@ -14,9 +14,9 @@ public class NewRotation : MonoBehaviour
 
     private Quaternion oldQuat;
 
-    private Vector2 m;
+    private Vector2 pointer;
 
-    private Vector2 ml;
+    private Vector2 lastPointer;
 
     public Camera Camera;
 
@@ -60,8 +60,8 @@ public class NewRotation : MonoBehaviour
     {
         oldQuat = default(Quaternion);
         rotating = false;
-        m = new Vector2(0f, 0f);
-        ml = new Vector2(0f, 0f);
+        pointer = new Vector2(0f, 0f);
+        lastPointer = new Vector2(0f, 0f);
         base.gameObject.transform.eulerAngles = new Vector3(pitch, yaw, 0f);
         rotateEnd = 0;
         touchInd = -1;
@@ -70,16 +70,16 @@ public class NewRotation : MonoBehaviour
     private void onMouseDown()
     {
         rotating = true;
-        m.x = Input.mousePosition.x;
-        m.y = Input.mousePosition.y;
-        ml.x = m.x;
-        ml.y = m.y;
+        pointer.x = Input.mousePosition.x;
+        pointer.y = Input.mousePosition.y;
+        lastPointer.x = pointer.x;
+        lastPointer.y = pointer.y;
     }
 
     private void onMouseMove()
     {
-        m.x = Input.mousePosition.x;
-        m.y = Input.mousePosition.y;
+        pointer.x = Input.mousePosition.x;
+        pointer.y = Input.mousePosition.y;
     }
 
     private int getNowTimestamp()
@@ -111,10 +111,10 @@ public class NewRotation : MonoBehaviour
 
             Touch touch = Input.touches[0];
             touchInd = touch.fingerId;
-            m.x = touch.position.x;
-            m.y = touch.position.y;
-            ml.x = m.x;
-            ml.y = m.y;
+            pointer.x = touch.position.x;
+            pointer.y = touch.position.y;
+            lastPointer.x = pointer.x;
+            lastPointer.y = pointer.y;
         }
     }
 
@@ -130,8 +130,8 @@ public class NewRotation : MonoBehaviour
             Touch touch = Input.touches[i];
             if (touch.fingerId == touchInd)
             {
-                m.x = touch.position.x;
-                m.y = touch.position.y;
+                pointer.x = touch.position.x;
+                pointer.y = touch.position.y;
                 break;
             }
         }
@@ -249,12 +249,12 @@ public class NewRotation : MonoBehaviour
 
         if (rotating)
         {
-            float dx = ml.x - m.x;
-            float dy = ml.y - m.y;
+            float dx = lastPointer.x - pointer.x;
+            float dy = lastPointer.y - pointer.y;
             pitchTarget = Mathf.Max(-maxPitchUp, Mathf.Min(maxPitchDown, pitchTarget + dy * sensivity));
             yawTarget -= dx * sensivity;
-            ml.x = m.x;
-            ml.y = m.y;
+            lastPointer.x = pointer.x;
+            lastPointer.y = pointer.y;
         }
         else if (getNowTimestamp() - rotateEnd > 10 && boolFlagAutoRot)
         {

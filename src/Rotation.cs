@@ -41,8 +41,8 @@ public class Rotation : MonoBehaviour
 	public float zoomSens = 0.1f;
 	public Material TransparentDiskMaterial;
 
-	private Vector2 m = new Vector2(0, 0);
-	private Vector2 ml = new Vector2(0, 0);
+	private Vector2 pointer = new Vector2(0, 0);
+	private Vector2 lastPointer = new Vector2(0, 0);
 
 	public float smoothTime = 0.1f;
 
@@ -97,8 +97,8 @@ public class Rotation : MonoBehaviour
 
 		oldQuat = new Quaternion();
 		rotating = false;
-		m = new Vector2(0, 0);
-		ml = new Vector2(0, 0);
+		pointer = new Vector2(0, 0);
+		lastPointer = new Vector2(0, 0);
 		transform.eulerAngles = new Vector3(pitch, yaw, 0);
 		rotateEnd = 0;
 		touchInd = -1;
@@ -107,16 +107,16 @@ public class Rotation : MonoBehaviour
 	void onMouseDown()
 	{
 		rotating = true;
-		m.x = Input.mousePosition.x;
-		m.y = Input.mousePosition.y;
-		ml.x = m.x;
-		ml.y = m.y;
+		pointer.x = Input.mousePosition.x;
+		pointer.y = Input.mousePosition.y;
+		lastPointer.x = pointer.x;
+		lastPointer.y = pointer.y;
 	}
 
 	void onMouseMove()
 	{
-		m.x = Input.mousePosition.x;
-		m.y = Input.mousePosition.y;
+		pointer.x = Input.mousePosition.x;
+		pointer.y = Input.mousePosition.y;
 	}
 	int getNowTimestamp()
 	{
@@ -149,13 +149,13 @@ public class Rotation : MonoBehaviour
 		// touches never replace it.
 		if (touchInd != -1 || Input.touches.Length == 0) return;
 		Touch t = Input.touches[0];
-		// m and ml start equal, so the first frame after touch-down gives a zero drag delta
+		// pointer and lastPointer start equal, so the first frame after touch-down gives a zero drag delta
 		// instead of a jump from an old position.
 		touchInd = t.fingerId;
-		m.x = t.position.x;
-		m.y = t.position.y;
-		ml.x = m.x;
-		ml.y = m.y;
+		pointer.x = t.position.x;
+		pointer.y = t.position.y;
+		lastPointer.x = pointer.x;
+		lastPointer.y = pointer.y;
 	}
 
 	public void onTouchMove()
@@ -167,8 +167,8 @@ public class Rotation : MonoBehaviour
 			// Only the tracked finger moves the orbit. Other fingers are ignored.
 			if (t.fingerId == touchInd)
 			{
-				m.x = t.position.x;
-				m.y = t.position.y;
+				pointer.x = t.position.x;
+				pointer.y = t.position.y;
 				return;
 			}
 		}
@@ -507,14 +507,14 @@ public class Rotation : MonoBehaviour
 			return;
 		if (rotating)
 		{
-			float dx = ml.x - m.x;
-			float dy = ml.y - m.y;
+			float dx = lastPointer.x - pointer.x;
+			float dy = lastPointer.y - pointer.y;
 			// Dragging up tilts the view. Pitch is clamped to between -22 and +23 degrees around
 			// the pitchS base offset.
 			pitchTarget = Mathf.Max(-maxPitchUp, Mathf.Min(maxPitchDown, pitchTarget + dy * sensivity));
 			yawTarget -= dx * sensivity;
-			ml.x = m.x;
-			ml.y = m.y;
+			lastPointer.x = pointer.x;
+			lastPointer.y = pointer.y;
 		}
 		else
 		if (((getNowTimestamp() - rotateEnd) > 10) && boolFlagAutoRot)
