@@ -95,8 +95,7 @@ public class NewRotation : MonoBehaviour
 
     private long ConvertToTimestamp(DateTime value)
     {
-        long result = (value.Ticks - 621355968000000000L) / 10000000;
-        return result;
+        return (value.Ticks - 621355968000000000L) / 10000000;
     }
 
     public void onTouchStart()
