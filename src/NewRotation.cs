@@ -276,8 +276,8 @@ public class NewRotation : MonoBehaviour
 
     private void FieldOfView()
     {
-        Vector3 normalized = (Camera.transform.position - m_carModel.transform.position).normalized;
-        m_percent = Mathf.Abs(Vector3.Dot(normalized, m_carModel.transform.forward));
+        Vector3 toCam = (Camera.transform.position - m_carModel.transform.position).normalized;
+        m_percent = Mathf.Abs(Vector3.Dot(toCam, m_carModel.transform.forward));
         if (m_percent >= 0.2 || m_percent <= 0.4)
         {
             m_percent *= 0.4f;
