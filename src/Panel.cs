@@ -24,24 +24,23 @@ public class Panel : BasePanel
     {
         if (!(panel == current))
         {
-            Panel[] subPanels = SubPanels;
-            foreach (Panel panel2 in subPanels)
+            foreach (Panel subPanel in SubPanels)
             {
-                if (!(panel2 == null))
+                if (!(subPanel == null))
                 {
-                    if (panel2 == panel)
+                    if (subPanel == panel)
                     {
-                        panel2.Enable(true);
+                        subPanel.Enable(true);
                         if (push)
                         {
-                            BackBuffer.Push(panel2);
+                            BackBuffer.Push(subPanel);
                         }
 
                         current = panel;
                     }
                     else
                     {
-                        panel2.Enable(false);
+                        subPanel.Enable(false);
                     }
                 }
             }
