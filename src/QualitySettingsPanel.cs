@@ -18,9 +18,8 @@ public class QualitySettingsPanel : Panel
         string[] names = QualitySettings.names;
         for (int i = 0; i < names.Length; i++)
         {
-            string text = names[i];
-            string text2 = text.ToLower();
-            if (!text2.StartsWith("user "))
+            string lowerName = names[i].ToLower();
+            if (!lowerName.StartsWith("user "))
             {
                 continue;
             }
@@ -30,7 +29,7 @@ public class QualitySettingsPanel : Panel
             btn.transform.localPosition = Vector3.zero;
             btn.transform.SetParent(ButtonsRoot.transform);
             btn.transform.localScale = Vector3.one;
-            string name = "#_Quality_" + text2.Remove(0, 5);
+            string name = "#_Quality_" + lowerName.Remove(0, 5);
             btn.SetMode(i, name);
             btn.SetEnabled(CurrentMode == i);
             btn.btn.onClick.AddListener(delegate { SetQualityMode(btn.qualityMode); });
