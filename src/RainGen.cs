@@ -34,7 +34,7 @@ public class RainGen : MonoBehaviour
 			new Vector3(transform.position.x + Random.Range(-rain_range,rain_range), 
 			transform.position.y + Random.Range(-rain_range,rain_range), 
 			transform.position.z + Random.Range(-rain_range,rain_range))
-			, transform.rotation) as GameObject;
+			, transform.rotation);
 		
 		float size = Random.Range(drop_size.x, drop_size.y);
 		rain.transform.localScale = new Vector3(size,size,size);
