@@ -48,8 +48,8 @@ public class SwipePanel : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDr
         currentFramesCount = 0;
         isNeedToAnimateViceVersa = false;
         // Taps and drags only count within 80 pixels either side of the screen's centre line.
-        minPointX = (int)Screen.width / 2 - 80;
-        maxPointX = (int)Screen.width / 2 + 80;
+        minPointX = Screen.width / 2 - 80;
+        maxPointX = Screen.width / 2 + 80;
         sliderTrim = GameObject.Find("SliderPosadka");
         mainCamera = GameObject.Find("camTarget");
         
