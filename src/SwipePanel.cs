@@ -227,10 +227,10 @@ public class SwipePanel : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDr
                         {
                             // Only downward drags move the panel, and it is set to the top height
                             // minus the drag distance.
-                            float s = firstSwipeY - secondSwipeY;
-                            if (s > 0)
+                            float dragDistance = firstSwipeY - secondSwipeY;
+                            if (dragDistance > 0)
                             {
-                                gameObjectFrame.anchoredPosition = new Vector2(0, maxCenterY - s);
+                                gameObjectFrame.anchoredPosition = new Vector2(0, maxCenterY - dragDistance);
                             }
                         }
 
