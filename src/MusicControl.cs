@@ -14,7 +14,7 @@ public class MusicControl : MonoBehaviour {
     public GameObject NunberButton;
 	private bool mute=true;
 	private AudioSource audioSource;
-	int i=0;
+	int trackIndex=0;
 	// Use this for initialization
 	void Start () 
 	{
@@ -34,28 +34,28 @@ public class MusicControl : MonoBehaviour {
 	{
 		// Track switching assumes 7 clips and at least 7 track images, as the hard-coded 6 and 7
 		// show.
-		audioSource.clip = audioClip[i];
+		audioSource.clip = audioClip[trackIndex];
 		   
 		// The image for the previous track is hidden; at index 0 the previous one is the last, 6.
-		if(i==0 )
+		if(trackIndex==0 )
 		{
 			imageNTrack[6].SetActive(false);
 		}
 		else
 		{
-			imageNTrack[i-1].SetActive(false);
+			imageNTrack[trackIndex-1].SetActive(false);
 		}
 
-        imageNTrack[i].SetActive(true);
+        imageNTrack[trackIndex].SetActive(true);
         audioSource.Play();
         
 		mute=false;
 
-		i++;
+		trackIndex++;
 		
-		if (i==7)
+		if (trackIndex==7)
 		{
-			i=0;
+			trackIndex=0;
 		}
 	}
 
