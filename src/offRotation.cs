@@ -4,12 +4,12 @@ public class offRotation : MonoBehaviour
 {
     public OrbitCamera OrbitCamera;
 
-    private float t;
+    private float elapsed;
 
     private void Update()
     {
-        t += Time.deltaTime;
-        if (t >= 1f)
+        elapsed += Time.deltaTime;
+        if (elapsed >= 1f)
         {
             OrbitCamera.MouseSensivity = 2f;
         }
@@ -18,6 +18,6 @@ public class offRotation : MonoBehaviour
     public void OnTriggerEnter()
     {
         OrbitCamera.MouseSensivity = 0f;
-        t = 0f;
+        elapsed = 0f;
     }
 }
