@@ -11,8 +11,8 @@ public class InspectorTarget : MonoBehaviour
     void Start()
     {
         System.Type type = typeof(apiDisk);
-        FieldInfo[] ff = type.GetFields();
-        foreach (FieldInfo i in ff)
+        FieldInfo[] fields = type.GetFields();
+        foreach (FieldInfo field in fields)
         {
         }
     }
