@@ -7,9 +7,9 @@ public class PositionSetter : MonoBehaviour
 {
     public void SetPositionY(float y)
     {
-        var r = GetComponent<RectTransform>();
-        var p = r.anchoredPosition;
-        p.y = y;
-        r.anchoredPosition = p;
+        var rectTransform = GetComponent<RectTransform>();
+        var position = rectTransform.anchoredPosition;
+        position.y = y;
+        rectTransform.anchoredPosition = position;
     }
 }
