@@ -45,9 +45,9 @@ public class swipeModMainPanel : MonoBehaviour {
 			                        Animator anim = mainPanel.GetComponent<Animator> ();
 			                        anim.enabled = true;
 			                        anim.Play ("downPanel");
-			                        OrbitCamera swipe = target.GetComponent<OrbitCamera>();
+			                        OrbitCamera orbitCamera = target.GetComponent<OrbitCamera>();
 
-			                        swipe.SetHasPanel(false);
+			                        orbitCamera.SetHasPanel(false);
                                     buttonOn.SetActive (true);
                         }
                     }
