@@ -7,14 +7,14 @@ public class Log : MonoBehaviour
     public Text LogText;
     public Scrollbar scrollbar;
     public Button ButtonLog;
-    private Vector2 defaultTransform;
+    private Vector2 defaultSize;
     private RectTransform textBoxTransform;
     private ContentSizeFitter contentSizeFitter;
 
     private void Start()
     {
         textBoxTransform = LogText.GetComponent<RectTransform>();
-        defaultTransform = textBoxTransform.sizeDelta;
+        defaultSize = textBoxTransform.sizeDelta;
         // In Release mode only the button is hidden. Log capture still registers in OnEnable.
         if (Singleton<ApiConfig>.Instance.CurrentApiMode == ApiConfig.ApiMode.Release)
         {
@@ -59,6 +59,6 @@ public class Log : MonoBehaviour
 	public void ClearLog () 
 	{
 		LogText.text = string.Empty;
-        LogText.GetComponent<RectTransform>().sizeDelta = defaultTransform;
+        LogText.GetComponent<RectTransform>().sizeDelta = defaultSize;
     }
 }
