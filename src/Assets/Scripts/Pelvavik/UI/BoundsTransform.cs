@@ -20,10 +20,10 @@ namespace Assets.Scripts.Pelvavik.UI
 
         protected virtual void Update()
         {
-            Rect worldRect = MyTransform.rect;
+            Rect rect = MyTransform.rect;
 
-            xMin = MyTransform.TransformPoint(worldRect.xMin, 0, 0).x;
-            xMax = MyTransform.TransformPoint(worldRect.xMax, 0, 0).x;
+            xMin = MyTransform.TransformPoint(rect.xMin, 0, 0).x;
+            xMax = MyTransform.TransformPoint(rect.xMax, 0, 0).x;
         }
     }
 }
