@@ -40,10 +40,10 @@ public class MenuButton : ImageDisposeButton
         if (bounds == null)
             return false;
 
-        var r = MyRect.rect;
+        var rect = MyRect.rect;
 
-        var xmin = MyRect.TransformPoint(r.xMin, 0, 0).x;
-        var xmax = MyRect.TransformPoint(r.xMax, 0, 0).x;
+        var xmin = MyRect.TransformPoint(rect.xMin, 0, 0).x;
+        var xmax = MyRect.TransformPoint(rect.xMax, 0, 0).x;
         xMin = xmin;
         xMax = xmax;
         var bxmin = bounds.xMin;
