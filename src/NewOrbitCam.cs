@@ -183,13 +183,13 @@ public class NewOrbitCam : MonoBehaviour {
 		float hAngle = Mathf.Abs( Mathf.Sin( angle1*Mathf.Deg2Rad ) );			//Estimating horizontal angle of the rotation. From 0 to 1.
 		// Each term is within 0..1, so the distance ranges from 0 to
 		// HorizontalWeight+VerticalWeight.
-		float yAngle = this.HorizontalWeight*Mathf.Abs( Mathf.Cos( Vector3.Angle( this.Camera.forward, this.Target.right  )*Mathf.Deg2Rad ) ) + 
+		float distance = this.HorizontalWeight*Mathf.Abs( Mathf.Cos( Vector3.Angle( this.Camera.forward, this.Target.right  )*Mathf.Deg2Rad ) ) + 
 						this.VerticalWeight*Mathf.Abs( Mathf.Sin( Vector3.Angle( this.Camera.forward, this.Target.up )*Mathf.Deg2Rad ) );
 		Vector3 newTargetPosition = this.Target.position;
 		// This overwrites Target's world z every step and keeps its x and y.
 		newTargetPosition.z = -TargetOffset*Mathf.Cos( Vector3.Angle( this.Camera.forward, this.Target.forward )*Mathf.Deg2Rad );		//Using cos, becouse the target moves on the camera's forward axis
 		this.Target.position = newTargetPosition;
-		position.z = yAngle;
+		position.z = distance;
 		// With a panel open, the aim point drops 1 unit at 0° yaw and 0.5 units at 90°.
 		this.verticalOffset = this.HasPanel? 1 - hAngle*0.5f : 0;
 		return position;

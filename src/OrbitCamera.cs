@@ -195,13 +195,13 @@ public class OrbitCamera : MonoBehaviour {
 		Vector3 position = Vector3.zero;
 		// Each term is within 0..1, so the distance ranges from 0 to
 		// HorizontalWeight+VerticalWeight.
-		float yAngle = this.HorizontalWeight*Mathf.Abs( Mathf.Cos( Vector3.Angle( this.Camera.forward, this.Target.right  )*Mathf.Deg2Rad ) ) + 
+		float distance = this.HorizontalWeight*Mathf.Abs( Mathf.Cos( Vector3.Angle( this.Camera.forward, this.Target.right  )*Mathf.Deg2Rad ) ) + 
 						this.VerticalWeight*Mathf.Abs( Mathf.Sin( Vector3.Angle( this.Camera.forward, this.Target.up )*Mathf.Deg2Rad ) );
 		Vector3 newTargetPosition = this.Target.position;
 		newTargetPosition.z = -TargetOffset*Mathf.Cos( Vector3.Angle( this.Camera.forward, this.Target.forward )*Mathf.Deg2Rad );		//Using cos, becouse the target moves on the camera's forward axis
 		// This overwrites Target's world z every frame and keeps its x and y.
 		this.Target.position = newTargetPosition;
-		position.z = yAngle;
+		position.z = distance;
 		// With a panel open, the aim point drops by a fixed UpDownDist whatever the yaw.
 		this.verticalOffset = this.HasPanel? UpDownDist : 0;
 		return position;
