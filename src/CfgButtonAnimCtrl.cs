@@ -65,8 +65,7 @@ public class CfgButtonAnimCtrl : MonoBehaviour
         }
         else
         {
-            int timesAppRun = 0;
-            timesAppRun = PlayerPrefs.GetInt("RunCount");
+            int timesAppRun = PlayerPrefs.GetInt("RunCount");
             // This reads the count already raised by OnEnable, so the hint shows again only for a
             // stored value under 4.
             if (timesAppRun < 4)
