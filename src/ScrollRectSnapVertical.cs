@@ -28,8 +28,7 @@ public class ScrollRectSnapVertical : MonoBehaviour {
     public int test;
 
 	void Start () {
-		int bttnLenght = bttn.Length;
-		distance = new float[bttnLenght];
+		distance = new float[bttn.Length];
 		// Spacing comes from the first two buttons, so at least two are required and all must be
 		// evenly spaced.
 		bttnDistance = (int)Mathf.Abs(bttn[1].GetComponent<RectTransform>().anchoredPosition.y - bttn[0].GetComponent<RectTransform>().anchoredPosition.y);
