@@ -30,10 +30,9 @@ public class Util
             return null;
         }
 
-        var r = new Rect(0, 0, tex.width, tex.height);
-        var p = new Vector2(0.5f, 0.5f);
-        var s = Sprite.Create(tex, r, p, 1f, 0, SpriteMeshType.FullRect);
-        return s;
+        var rect = new Rect(0, 0, tex.width, tex.height);
+        var pivot = new Vector2(0.5f, 0.5f);
+        return Sprite.Create(tex, rect, pivot, 1f, 0, SpriteMeshType.FullRect);
     }
 
     public static bool ParseFloat(string val, out float parsed)
