@@ -112,10 +112,10 @@ public class Util
         rgba >>= 8;
         int r = (rgba & 0xFF);
 
-        c.a = Mathf.Clamp01((float)a / 255.0f);
-        c.r = Mathf.Clamp01((float)r / 255.0f);
-        c.g = Mathf.Clamp01((float)g / 255.0f);
-        c.b = Mathf.Clamp01((float)b / 255.0f);
+        c.a = Mathf.Clamp01(a / 255.0f);
+        c.r = Mathf.Clamp01(r / 255.0f);
+        c.g = Mathf.Clamp01(g / 255.0f);
+        c.b = Mathf.Clamp01(b / 255.0f);
 
         return c;
     }
