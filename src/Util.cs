@@ -68,15 +68,15 @@ public class Util
     }
 
 
-    public static Rect WorldRect(RectTransform Rect)
+    public static Rect WorldRect(RectTransform rectTransform)
     {
-        if (Rect == null)
+        if (rectTransform == null)
         {
             return new UnityEngine.Rect();
         }
 
         var corners = new Vector3[4];
-        Rect.GetWorldCorners(corners);
+        rectTransform.GetWorldCorners(corners);
         return RectFromCorners(corners);
     }
 
