@@ -42,7 +42,7 @@ namespace Pelvavik.TouchInput {
         /// Returns true only while a drag is active, which makes Update skip pinch handling for
         /// that frame.
         /// </summary>
-        private bool ProceesSingleTouch() {
+        private bool ProcessSingleTouch() {
 			Vector2 mPos = Camera.main.ScreenToViewportPoint(Input.mousePosition);
             if(Input.GetMouseButtonDown(0)) {
 				tapMousePos = mPos;
@@ -180,7 +180,7 @@ namespace Pelvavik.TouchInput {
 			}
             // Pinch handling starts only when there are two touches or Space is held with the
             // button down; otherwise the pinch is reset.
-            if(!isInAlt && Input.touchCount < 2 && ProceesSingleTouch()) //do we have a drag?
+            if(!isInAlt && Input.touchCount < 2 && ProcessSingleTouch()) //do we have a drag?
                 return;
 
             //if we are here, there is 2 touch
