@@ -19,9 +19,9 @@ namespace Grid
 
         void Update()
         {
-            Vector3 p = transform.localPosition;
-            p.z = startZ - Mathf.Repeat(startZ - p.z + currentSpeed * Time.deltaTime, cellSize);
-            transform.localPosition = p;
+            Vector3 position = transform.localPosition;
+            position.z = startZ - Mathf.Repeat(startZ - position.z + currentSpeed * Time.deltaTime, cellSize);
+            transform.localPosition = position;
         }
     }
 }
