@@ -89,18 +89,15 @@ namespace Pelvavik.TouchInput {
         /// Distance reported is a change between two real frames.
         /// </summary>
         private bool ProcessDoubleTouch(Vector2 first, Vector2 second) {			
-            Vector2 p0 = first;
-            Vector2 p1 = second;
-
             if(currentPinch == null) {
                 currentPinch = new PinchData();
-                currentPinch.First = p0;
-                currentPinch.Second = p1;
+                currentPinch.First = first;
+                currentPinch.Second = second;
                 return true;
             }
             currentPinch = currentPinch.Wrap(currentPinch); //for update one of the variables
-            currentPinch.First = p0;
-            currentPinch.Second = p1;
+            currentPinch.First = first;
+            currentPinch.Second = second;
             //same as drag, we are in pinch
             if(OnPinch != null) {
                 OnPinch(new TouchEvent<PinchData>(TouchPhase.Proceed, currentPinch));
