@@ -100,7 +100,7 @@ public class SwipePanel : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDr
 
             // Mouse position is turned into local space for the handle check, while the
             // bottom-edge test uses screen pixels.
-            Vector3 pos = transform.InverseTransformPoint(Input.mousePosition);
+            Vector3 localPos = transform.InverseTransformPoint(Input.mousePosition);
 
             // One mouse release is ignored right after a drag has snapped the panel, so it does
             // not start a new animation.
@@ -115,7 +115,7 @@ public class SwipePanel : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDr
                     isAnimationStarted = true;
                     StartCoroutine(AnimateSelf());
                 }
-                else if (pos.y <= maxCenterY && pos.y >= maxCenterY - 30 && position.x >= minPointX && position.x <= maxPointX)
+                else if (localPos.y <= maxCenterY && localPos.y >= maxCenterY - 30 && position.x >= minPointX && position.x <= maxPointX)
                 {
                     secondSwipeY = maxCenterY;
                     firstSwipeY = secondSwipeY;
