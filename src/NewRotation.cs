@@ -14,9 +14,9 @@ public class NewRotation : MonoBehaviour
 
     private Quaternion oldQuat;
 
-    private Vector2 m;
+    private Vector2 pointer;
 
-    private Vector2 ml;
+    private Vector2 lastPointer;
 
     public Camera Camera;
 
@@ -60,8 +60,8 @@ public class NewRotation : MonoBehaviour
     {
         oldQuat = default(Quaternion);
         rotating = false;
-        m = new Vector2(0f, 0f);
-        ml = new Vector2(0f, 0f);
+        pointer = new Vector2(0f, 0f);
+        lastPointer = new Vector2(0f, 0f);
         base.gameObject.transform.eulerAngles = new Vector3(pitch, yaw, 0f);
         rotateEnd = 0;
         touchInd = -1;
@@ -70,16 +70,16 @@ public class NewRotation : MonoBehaviour
     private void onMouseDown()
     {
         rotating = true;
-        m.x = Input.mousePosition.x;
-        m.y = Input.mousePosition.y;
-        ml.x = m.x;
-        ml.y = m.y;
+        pointer.x = Input.mousePosition.x;
+        pointer.y = Input.mousePosition.y;
+        lastPointer.x = pointer.x;
+        lastPointer.y = pointer.y;
     }
 
     private void onMouseMove()
     {
-        m.x = Input.mousePosition.x;
-        m.y = Input.mousePosition.y;
+        pointer.x = Input.mousePosition.x;
+        pointer.y = Input.mousePosition.y;
     }
 
     private int getNowTimestamp()
@@ -95,8 +95,7 @@ public class NewRotation : MonoBehaviour
 
     private long ConvertToTimestamp(DateTime value)
     {
-        long result = (value.Ticks - 621355968000000000L) / 10000000;
-        return result;
+        return (value.Ticks - 621355968000000000L) / 10000000;
     }
 
     public void onTouchStart()
@@ -111,10 +110,10 @@ public class NewRotation : MonoBehaviour
 
             Touch touch = Input.touches[0];
             touchInd = touch.fingerId;
-            m.x = touch.position.x;
-            m.y = touch.position.y;
-            ml.x = m.x;
-            ml.y = m.y;
+            pointer.x = touch.position.x;
+            pointer.y = touch.position.y;
+            lastPointer.x = pointer.x;
+            lastPointer.y = pointer.y;
         }
     }
 
@@ -130,8 +129,8 @@ public class NewRotation : MonoBehaviour
             Touch touch = Input.touches[i];
             if (touch.fingerId == touchInd)
             {
-                m.x = touch.position.x;
-                m.y = touch.position.y;
+                pointer.x = touch.position.x;
+                pointer.y = touch.position.y;
                 break;
             }
         }
@@ -249,12 +248,12 @@ public class NewRotation : MonoBehaviour
 
         if (rotating)
         {
-            float num4 = ml.x - m.x;
-            float num5 = ml.y - m.y;
-            pitchTarget = Mathf.Max(-maxPitchUp, Mathf.Min(maxPitchDown, pitchTarget + num5 * sensivity));
-            yawTarget -= num4 * sensivity;
-            ml.x = m.x;
-            ml.y = m.y;
+            float dx = lastPointer.x - pointer.x;
+            float dy = lastPointer.y - pointer.y;
+            pitchTarget = Mathf.Max(-maxPitchUp, Mathf.Min(maxPitchDown, pitchTarget + dy * sensivity));
+            yawTarget -= dx * sensivity;
+            lastPointer.x = pointer.x;
+            lastPointer.y = pointer.y;
         }
         else if (getNowTimestamp() - rotateEnd > 10 && boolFlagAutoRot)
         {
@@ -277,8 +276,8 @@ public class NewRotation : MonoBehaviour
 
     private void FieldOfView()
     {
-        Vector3 normalized = (Camera.transform.position - m_carModel.transform.position).normalized;
-        m_percent = Mathf.Abs(Vector3.Dot(normalized, m_carModel.transform.forward));
+        Vector3 toCam = (Camera.transform.position - m_carModel.transform.position).normalized;
+        m_percent = Mathf.Abs(Vector3.Dot(toCam, m_carModel.transform.forward));
         if (m_percent >= 0.2 || m_percent <= 0.4)
         {
             m_percent *= 0.4f;

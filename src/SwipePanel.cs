@@ -48,8 +48,8 @@ public class SwipePanel : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDr
         currentFramesCount = 0;
         isNeedToAnimateViceVersa = false;
         // Taps and drags only count within 80 pixels either side of the screen's centre line.
-        minPointX = (int)Screen.width / 2 - 80;
-        maxPointX = (int)Screen.width / 2 + 80;
+        minPointX = Screen.width / 2 - 80;
+        maxPointX = Screen.width / 2 + 80;
         sliderTrim = GameObject.Find("SliderPosadka");
         mainCamera = GameObject.Find("camTarget");
         
@@ -100,7 +100,7 @@ public class SwipePanel : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDr
 
             // Mouse position is turned into local space for the handle check, while the
             // bottom-edge test uses screen pixels.
-            Vector3 pos = transform.InverseTransformPoint(Input.mousePosition);
+            Vector3 localPos = transform.InverseTransformPoint(Input.mousePosition);
 
             // One mouse release is ignored right after a drag has snapped the panel, so it does
             // not start a new animation.
@@ -115,7 +115,7 @@ public class SwipePanel : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDr
                     isAnimationStarted = true;
                     StartCoroutine(AnimateSelf());
                 }
-                else if (pos.y <= maxCenterY && pos.y >= maxCenterY - 30 && position.x >= minPointX && position.x <= maxPointX)
+                else if (localPos.y <= maxCenterY && localPos.y >= maxCenterY - 30 && position.x >= minPointX && position.x <= maxPointX)
                 {
                     secondSwipeY = maxCenterY;
                     firstSwipeY = secondSwipeY;
@@ -227,10 +227,10 @@ public class SwipePanel : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDr
                         {
                             // Only downward drags move the panel, and it is set to the top height
                             // minus the drag distance.
-                            float s = firstSwipeY - secondSwipeY;
-                            if (s > 0)
+                            float dragDistance = firstSwipeY - secondSwipeY;
+                            if (dragDistance > 0)
                             {
-                                gameObjectFrame.anchoredPosition = new Vector2(0, maxCenterY - s);
+                                gameObjectFrame.anchoredPosition = new Vector2(0, maxCenterY - dragDistance);
                             }
                         }
 

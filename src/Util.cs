@@ -30,10 +30,9 @@ public class Util
             return null;
         }
 
-        var r = new Rect(0, 0, tex.width, tex.height);
-        var p = new Vector2(0.5f, 0.5f);
-        var s = Sprite.Create(tex, r, p, 1f, 0, SpriteMeshType.FullRect);
-        return s;
+        var rect = new Rect(0, 0, tex.width, tex.height);
+        var pivot = new Vector2(0.5f, 0.5f);
+        return Sprite.Create(tex, rect, pivot, 1f, 0, SpriteMeshType.FullRect);
     }
 
     public static bool ParseFloat(string val, out float parsed)
@@ -69,15 +68,15 @@ public class Util
     }
 
 
-    public static Rect WorldRect(RectTransform Rect)
+    public static Rect WorldRect(RectTransform rectTransform)
     {
-        if (Rect == null)
+        if (rectTransform == null)
         {
             return new UnityEngine.Rect();
         }
 
         var corners = new Vector3[4];
-        Rect.GetWorldCorners(corners);
+        rectTransform.GetWorldCorners(corners);
         return RectFromCorners(corners);
     }
 
@@ -113,10 +112,10 @@ public class Util
         rgba >>= 8;
         int r = (rgba & 0xFF);
 
-        c.a = Mathf.Clamp01((float)a / 255.0f);
-        c.r = Mathf.Clamp01((float)r / 255.0f);
-        c.g = Mathf.Clamp01((float)g / 255.0f);
-        c.b = Mathf.Clamp01((float)b / 255.0f);
+        c.a = Mathf.Clamp01(a / 255.0f);
+        c.r = Mathf.Clamp01(r / 255.0f);
+        c.g = Mathf.Clamp01(g / 255.0f);
+        c.b = Mathf.Clamp01(b / 255.0f);
 
         return c;
     }

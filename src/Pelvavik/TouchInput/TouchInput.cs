@@ -42,7 +42,7 @@ namespace Pelvavik.TouchInput {
         /// Returns true only while a drag is active, which makes Update skip pinch handling for
         /// that frame.
         /// </summary>
-        private bool ProceesSingleTouch() {
+        private bool ProcessSingleTouch() {
 			Vector2 mPos = Camera.main.ScreenToViewportPoint(Input.mousePosition);
             if(Input.GetMouseButtonDown(0)) {
 				tapMousePos = mPos;
@@ -89,18 +89,15 @@ namespace Pelvavik.TouchInput {
         /// Distance reported is a change between two real frames.
         /// </summary>
         private bool ProcessDoubleTouch(Vector2 first, Vector2 second) {			
-            Vector2 p0 = first;
-            Vector2 p1 = second;
-
             if(currentPinch == null) {
                 currentPinch = new PinchData();
-                currentPinch.First = p0;
-                currentPinch.Second = p1;
+                currentPinch.First = first;
+                currentPinch.Second = second;
                 return true;
             }
             currentPinch = currentPinch.Wrap(currentPinch); //for update one of the variables
-            currentPinch.First = p0;
-            currentPinch.Second = p1;
+            currentPinch.First = first;
+            currentPinch.Second = second;
             //same as drag, we are in pinch
             if(OnPinch != null) {
                 OnPinch(new TouchEvent<PinchData>(TouchPhase.Proceed, currentPinch));
@@ -180,7 +177,7 @@ namespace Pelvavik.TouchInput {
 			}
             // Pinch handling starts only when there are two touches or Space is held with the
             // button down; otherwise the pinch is reset.
-            if(!isInAlt && Input.touchCount < 2 && ProceesSingleTouch()) //do we have a drag?
+            if(!isInAlt && Input.touchCount < 2 && ProcessSingleTouch()) //do we have a drag?
                 return;
 
             //if we are here, there is 2 touch
