@@ -20,11 +20,11 @@ public class Brakes : MonoBehaviour {
         if (!PlayerPrefs.HasKey("Brakes"))
             return null;
 
-        Brakes isColors = new GameObject("Brakes").AddComponent<Brakes>();
+        Brakes brakes = new GameObject("Brakes").AddComponent<Brakes>();
 
-        JsonUtility.FromJsonOverwrite(PlayerPrefs.GetString("Brakes"), isColors);
+        JsonUtility.FromJsonOverwrite(PlayerPrefs.GetString("Brakes"), brakes);
 
-        return isColors;
+        return brakes;
     }
 
     /// <summary>
