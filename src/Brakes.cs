@@ -71,16 +71,16 @@ public class Brakes : MonoBehaviour {
 			child.gameObject.SetActive(false);
 		}
 
-		// The front-left mount gets the front prefab at normal scale; the variable names are
-		// swapped relative to the mounts they use.
-		GameObject brakes_fr = GameObject.Instantiate (brake_fl);
-		brakes_fr.transform.parent = RootContainer.RC.instalDisks.fl.transform;
-		brakes_fr.transform.localPosition = Vector3.zero;
-		brakes_fr.transform.rotation = RootContainer.RC.instalDisks.fl.transform.rotation;
-		brakes_fr.transform.localScale = new Vector3 (1, 1, 1);
+		// The front-left mount gets the front prefab at normal scale; each copy is named by the
+		// mount it is fitted to.
+		GameObject brakes_fl = GameObject.Instantiate (brake_fl);
+		brakes_fl.transform.parent = RootContainer.RC.instalDisks.fl.transform;
+		brakes_fl.transform.localPosition = Vector3.zero;
+		brakes_fl.transform.rotation = RootContainer.RC.instalDisks.fl.transform.rotation;
+		brakes_fl.transform.localScale = new Vector3 (1, 1, 1);
 
 		// Every renderer samples the one disk reflection probe so all four wheels reflect alike.
-		foreach (Transform child in brakes_fr.GetComponentsInChildren<Transform>()) {
+		foreach (Transform child in brakes_fl.GetComponentsInChildren<Transform>()) {
 
 			if (child.gameObject.GetComponent<MeshRenderer> ()) {
 				child.gameObject.GetComponent<MeshRenderer> ().probeAnchor = RootContainer.RC.instalDisks.brakesPainter.DiskReflection.gameObject.transform;
@@ -98,7 +98,7 @@ public class Brakes : MonoBehaviour {
 
 		// Only direct children are searched here, so a support tag deeper in the hierarchy is not
 		// found.
-		foreach (Transform child in brakes_fr.GetComponentInChildren<Transform> ()) {
+		foreach (Transform child in brakes_fl.GetComponentInChildren<Transform> ()) {
 			if (child.gameObject.tag == "support") {
 				RootContainer.RC.instalDisks.fl_support = child.gameObject;
 				RootContainer.RC.instalDisks.fl_support.transform.rotation = RootContainer.RC.instalDisks.supportRot [0];
@@ -107,15 +107,15 @@ public class Brakes : MonoBehaviour {
 		}
 
 
-		GameObject brakes_fl = GameObject.Instantiate (brake_fl);
-		brakes_fl.transform.parent = RootContainer.RC.instalDisks.fr.transform;
-		brakes_fl.transform.localPosition = Vector3.zero;
+		GameObject brakes_fr = GameObject.Instantiate (brake_fl);
+		brakes_fr.transform.parent = RootContainer.RC.instalDisks.fr.transform;
+		brakes_fr.transform.localPosition = Vector3.zero;
 		// The front-right copy is mirrored on X to make a right-hand kit from the left-hand
 		// prefab.
-		brakes_fl.transform.localScale = new Vector3 (-1, 1, 1);
-		brakes_fl.transform.rotation = RootContainer.RC.instalDisks.fr.transform.rotation;
+		brakes_fr.transform.localScale = new Vector3 (-1, 1, 1);
+		brakes_fr.transform.rotation = RootContainer.RC.instalDisks.fr.transform.rotation;
 
-		foreach (Transform child in brakes_fl.GetComponentsInChildren<Transform>()) {
+		foreach (Transform child in brakes_fr.GetComponentsInChildren<Transform>()) {
 
 			if (child.gameObject.GetComponent<MeshRenderer> ()) {
 				child.gameObject.GetComponent<MeshRenderer> ().probeAnchor = RootContainer.RC.instalDisks.brakesPainter.DiskReflection.gameObject.transform;
@@ -132,7 +132,7 @@ public class Brakes : MonoBehaviour {
 		}
 
 		// Front meshes keep the one name "rotMeshFR" on both sides.
-		foreach (Transform child in brakes_fl.GetComponentInChildren<Transform> ()) {
+		foreach (Transform child in brakes_fr.GetComponentInChildren<Transform> ()) {
 			if (child.gameObject.tag == "support") {
 				RootContainer.RC.instalDisks.fr_support = child.gameObject;
 				RootContainer.RC.instalDisks.fr_support.transform.rotation = RootContainer.RC.instalDisks.supportRot [1];
@@ -142,13 +142,13 @@ public class Brakes : MonoBehaviour {
 			}
 		}
 
-		GameObject brakes_br = GameObject.Instantiate (brake_bl);
-		brakes_br.transform.parent  = RootContainer.RC.instalDisks.bl.transform;
-		brakes_br.transform.localPosition = Vector3.zero;
-		brakes_br.transform.rotation = RootContainer.RC.instalDisks.bl.transform.rotation;
-		brakes_br.transform.localScale = new Vector3 (1, 1, 1);
+		GameObject brakes_bl = GameObject.Instantiate (brake_bl);
+		brakes_bl.transform.parent  = RootContainer.RC.instalDisks.bl.transform;
+		brakes_bl.transform.localPosition = Vector3.zero;
+		brakes_bl.transform.rotation = RootContainer.RC.instalDisks.bl.transform.rotation;
+		brakes_bl.transform.localScale = new Vector3 (1, 1, 1);
 
-		foreach (Transform child in brakes_br.GetComponentsInChildren<Transform>()) {
+		foreach (Transform child in brakes_bl.GetComponentsInChildren<Transform>()) {
 
 			if (child.gameObject.GetComponent<MeshRenderer> ()) {
 				child.gameObject.GetComponent<MeshRenderer> ().probeAnchor = RootContainer.RC.instalDisks.brakesPainter.DiskReflection.gameObject.transform;
@@ -165,21 +165,21 @@ public class Brakes : MonoBehaviour {
             }
 		}
 
-		foreach (Transform child in brakes_br.GetComponentInChildren<Transform> ()) {
+		foreach (Transform child in brakes_bl.GetComponentInChildren<Transform> ()) {
 			if (child.gameObject.tag == "support") {
 				RootContainer.RC.instalDisks.bl_support = child.gameObject;
 				RootContainer.RC.instalDisks.bl_support.transform.rotation = RootContainer.RC.instalDisks.supportRot [2];
 			}
 		}
 			
-		GameObject brakes_bl = GameObject.Instantiate (brake_bl);
-		brakes_bl.transform.parent  = RootContainer.RC.instalDisks.br.transform;
-		brakes_bl.transform.localPosition = Vector3.zero;
+		GameObject brakes_br = GameObject.Instantiate (brake_bl);
+		brakes_br.transform.parent  = RootContainer.RC.instalDisks.br.transform;
+		brakes_br.transform.localPosition = Vector3.zero;
 		// The back-right copy is mirrored the same way as the front-right one.
-		brakes_bl.transform.localScale = new Vector3 (-1, 1, 1);
-		brakes_bl.transform.rotation = RootContainer.RC.instalDisks.br.transform.rotation;
+		brakes_br.transform.localScale = new Vector3 (-1, 1, 1);
+		brakes_br.transform.rotation = RootContainer.RC.instalDisks.br.transform.rotation;
 
-		foreach (Transform child in brakes_bl.GetComponentsInChildren<Transform>()) {
+		foreach (Transform child in brakes_br.GetComponentsInChildren<Transform>()) {
 			if (child.gameObject.GetComponent<MeshRenderer> ()) {
 				child.gameObject.GetComponent<MeshRenderer> ().probeAnchor = RootContainer.RC.instalDisks.brakesPainter.DiskReflection.gameObject.transform;
 			}
@@ -188,7 +188,7 @@ public class Brakes : MonoBehaviour {
 			}
 		}
 
-		foreach (Transform child in brakes_bl.GetComponentInChildren<Transform> ()) {
+		foreach (Transform child in brakes_br.GetComponentInChildren<Transform> ()) {
 			if (child.gameObject.tag == "support") {
 				RootContainer.RC.instalDisks.br_support = child.gameObject;
 				RootContainer.RC.instalDisks.br_support.transform.rotation = RootContainer.RC.instalDisks.supportRot [3];
