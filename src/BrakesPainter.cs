@@ -246,9 +246,8 @@ public class BrakesPainter : MonoBehaviour {
 	static BrakesPaint BrakesColor()
 	{
 		if (PlayerPrefs.HasKey ("BrakesColor")) {
-			BrakesPaint JPaint = null;
-			JPaint = JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor"));
-			return (new BrakesPaint(JPaint.SupportColor, JPaint.SupportLogoColor, JPaint.SupportMaterial));                         
+			BrakesPaint savedPaint = JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor"));
+			return (new BrakesPaint(savedPaint.SupportColor, savedPaint.SupportLogoColor, savedPaint.SupportMaterial));                         
 		}
 		return null; 
 	}
@@ -261,16 +260,15 @@ public class BrakesPainter : MonoBehaviour {
 			{
 				JsonPaint[i] = new BrakesPainters();
 			}
-			BrakesPaint JPaint = null;
-			JPaint = JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor"));
+			BrakesPaint savedPaint = JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor"));
 
 			JsonPaint[0].key = 1;
-			JsonPaint[0].color = JPaint.SupportColor;
-			JsonPaint[0].material = JPaint.SupportMaterial;
+			JsonPaint[0].color = savedPaint.SupportColor;
+			JsonPaint[0].material = savedPaint.SupportMaterial;
 			
 			JsonPaint[1].key = 2;
-			JsonPaint[1].color = JPaint.SupportLogoColor;
-			JsonPaint[1].material = JPaint.SupportMaterial;
+			JsonPaint[1].color = savedPaint.SupportLogoColor;
+			JsonPaint[1].material = savedPaint.SupportMaterial;
 
 			return (JsonPaint);                         
 		}
@@ -282,10 +280,9 @@ public class BrakesPainter : MonoBehaviour {
 	/// </summary>
 	static public int GetMaterial()
 	{
-		BrakesPaint JPaint = null;
-		JPaint = JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor"));
+		BrakesPaint savedPaint = JsonUtility.FromJson<BrakesPaint> (PlayerPrefs.GetString ("BrakesColor"));
 
-		return JPaint.SupportMaterial;
+		return savedPaint.SupportMaterial;
 	}
 
 	public enum BrakesMaterial : int
