@@ -200,7 +200,7 @@ public class BrakesPainter : MonoBehaviour {
 	/// Passing -1 as the finish keeps the current one. Any other value calls SetMaterial, which
 	/// reapplies the saved colours.
 	/// </summary>
-	public void SetColors(Color supportColor, Color supportLogoColor, int materialColor = -1)
+	public void SetColors(Color supportColor, Color supportLogoColor, int material = -1)
     {
         fl_support.GetComponent<Renderer>().material.color = supportColor;
         fr_support.GetComponent<Renderer>().material.color = supportColor;
@@ -214,9 +214,9 @@ public class BrakesPainter : MonoBehaviour {
         fr_logo.GetComponent<Renderer>().material.color = supportLogoColor;
         bl_logo.GetComponent<Renderer>().material.color = supportLogoColor;                
         br_logo.GetComponent<Renderer>().material.color = supportLogoColor;
-        if (materialColor != -1)
+        if (material != -1)
         {
-            SetMaterial(materialColor);
+            SetMaterial(material);
         }
     }
 
