@@ -169,9 +169,9 @@ public class BrakesPanel : MonoBehaviour, IBundleDownloaded {
 		}
 	}
 	// загружаем логотип выбранного бренда
-	private IEnumerator LoadBrandLogo (string image, string u) {
+	private IEnumerator LoadBrandLogo (string image, string udate) {
 		var brandLogo = BrandLogo.transform.GetChild (0).GetComponent<Image> ();
-		brandLogo.GetComponent<ImageCachable> ().SetImage (new ResourceObject (image, u));
+		brandLogo.GetComponent<ImageCachable> ().SetImage (new ResourceObject (image, udate));
 		StartCoroutine (brandLogo.GetComponent<ImageCachable> ().LoadImage ());
 		brandLogo.color = Color.white;
 		yield return null;

@@ -899,9 +899,9 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
         }
     }
 
-    private IEnumerator LoadBrandLogo(string image, string u)
+    private IEnumerator LoadBrandLogo(string image, string udate)
     {
-        this.BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, u));
+        this.BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, udate));
         StartCoroutine(this.BrandImage.GetComponent<ImageCachable>().LoadImage());
         BrandImage.color = Color.white;
         yield return null;
