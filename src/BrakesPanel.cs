@@ -210,10 +210,9 @@ public class BrakesPanel : MonoBehaviour, IBundleDownloaded {
 		// when the bundle arrives; a download that ends after a later choice is then left unused.
 		loadC = loadColors;
 		CurrentBrakes = brakes;
-		string bundle = brakes.bundleAndr;
 
 
-		ResourceObject resource = new ResourceObject (bundle, brakes.udate);
+		ResourceObject resource = new ResourceObject (brakes.bundleAndr, brakes.udate);
 
 
 		bool isOk = BundleDownloader.Single.Download(resource, brakes, args =>
