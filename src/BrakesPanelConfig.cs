@@ -61,9 +61,9 @@ public class BrakesPanelConfig : MonoBehaviour
 	public IEnumerator CreateBrakesBrands()
 	{
         // An absent or empty "Brakes" value yields null, which selects the factory-brakes branch.
-        var LoadBrakes = JsonUtility.FromJson<TuningBrakes>(PlayerPrefs.GetString("Brakes"));
+        var savedBrakes = JsonUtility.FromJson<TuningBrakes>(PlayerPrefs.GetString("Brakes"));
         configEnable = true;
-		if (LoadBrakes == null)
+		if (savedBrakes == null)
 		{
             // This branch reads "saveCarJson" and expects it to hold a car; the car id picks which
             // image the factory entry shows.
@@ -129,12 +129,12 @@ public class BrakesPanelConfig : MonoBehaviour
 			config = Instantiate(buttonBrakesConfig);
 			config.transform.parent = BrakesFrame.transform;
 			config.transform.localScale = new Vector3(1f, 1f, 1f);
-			config.transform.GetChild(1).GetComponent<Text>().text = LoadBrakes.title;
-			config.GetComponent<ImageCachable>().SetImage(new ResourceObject(LoadBrakes.image.src, LoadBrakes.image.udate));
+			config.transform.GetChild(1).GetComponent<Text>().text = savedBrakes.title;
+			config.GetComponent<ImageCachable>().SetImage(new ResourceObject(savedBrakes.image.src, savedBrakes.image.udate));
 			StartCoroutine(config.GetComponent<ImageCachable>().LoadImage());
 
 			// Buy opens the map filtered by the saved brakes' brand id.
-			config.transform.Find("ButtonBuy").GetComponent<Button>().onClick.AddListener(() => { TransmitterToClient.Instance.OpenTuningsOnMap(LoadBrakes.brand_id); Debug.Log("Setup Button Buy"); });
+			config.transform.Find("ButtonBuy").GetComponent<Button>().onClick.AddListener(() => { TransmitterToClient.Instance.OpenTuningsOnMap(savedBrakes.brand_id); Debug.Log("Setup Button Buy"); });
 			config.transform.Find("ButtonPaint").GetComponent<Button>().onClick.AddListener(() => {
                 RootContainer.RC.BrakesPainterSwitcher.EnablePainter(true);
 			});
