@@ -75,7 +75,6 @@ public class BrakesPanelConfig : MonoBehaviour
                 config.transform.parent = BrakesFrame.transform;
                 config.transform.localScale = new Vector3(1f, 1f, 1f);
                 config.transform.GetChild(1).GetComponent<Text>().text = "OEM Brakes";
-                var index = PlayerPrefs.GetInt("CurrentCarId");
 
                 config.GetComponent<ImageCachable>().SetImage(new ResourceObject("https://images.example/storage/images/oem-brakes.png", 1479477169));
                 StartCoroutine(config.GetComponent<ImageCachable>().LoadImage());
@@ -90,7 +89,6 @@ public class BrakesPanelConfig : MonoBehaviour
                 config.transform.parent = BrakesFrame.transform;
                 config.transform.localScale = new Vector3(1f, 1f, 1f);
                 config.transform.GetChild(1).GetComponent<Text>().text = "OEM Brakes";
-                var index = PlayerPrefs.GetInt("CurrentCarId");
                 bool isTuning = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(PlayerPrefs.GetString("saveCarJson")).isTuning;
                 if (isTuning)
                 {
