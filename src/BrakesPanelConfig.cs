@@ -94,22 +94,22 @@ public class BrakesPanelConfig : MonoBehaviour
                 {
                     // Both branches pick the brand whose id matches "BrandId"; with no match no
                     // image is set before loading.
-                    foreach (var i in RootContainer.RC.Cars.brands)
+                    foreach (var brand in RootContainer.RC.Cars.brands)
                     {
-                        if (i.id == PlayerPrefs.GetInt("BrandId").ToString())
+                        if (brand.id == PlayerPrefs.GetInt("BrandId").ToString())
                         {
-                            config.GetComponent<ImageCachable>().SetImage(new ResourceObject(i.image, i.udate));
+                            config.GetComponent<ImageCachable>().SetImage(new ResourceObject(brand.image, brand.udate));
                         }
                     }
 
                 }
                 else
                 {
-                    foreach (var i in RootContainer.RC.Cars.brands)
+                    foreach (var brand in RootContainer.RC.Cars.brands)
                     {
-                        if (i.id == PlayerPrefs.GetInt("BrandId").ToString())
+                        if (brand.id == PlayerPrefs.GetInt("BrandId").ToString())
                         {
-                            config.GetComponent<ImageCachable>().SetImage(new ResourceObject(i.image, i.udate));
+                            config.GetComponent<ImageCachable>().SetImage(new ResourceObject(brand.image, brand.udate));
                         }
                     }
                 }
