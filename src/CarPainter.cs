@@ -76,24 +76,24 @@ public class CarPainter : MonoBehaviour {
         dirty = (lastColor != c);
         lastColor = c; 
 
-        foreach (string tmp in MaterialColorProps) {
-            if (tmp != "_Color_2") {
+        foreach (string property in MaterialColorProps) {
+            if (property != "_Color_2") {
                 // Material.SetColor is called for every name even where the shader lacks that
                 // property.
-                currentMaterial.SetColor (tmp, c);
+                currentMaterial.SetColor (property, c);
                 if(DefaultMaterial != null) {
-                    DefaultMaterial.SetColor (tmp, c);
+                    DefaultMaterial.SetColor (property, c);
                 }
             }
         }
     }
 
     public void SetColor2 (Color c) {
-        foreach (string tmp in MaterialColorProps) {
-            if (tmp == "_Color_2") {
-                currentMaterial.SetColor (tmp, c);
+        foreach (string property in MaterialColorProps) {
+            if (property == "_Color_2") {
+                currentMaterial.SetColor (property, c);
                 if(DefaultMaterial != null) {
-                    DefaultMaterial.SetColor (tmp, c);
+                    DefaultMaterial.SetColor (property, c);
                 }
             }
         }
@@ -108,11 +108,11 @@ public class CarPainter : MonoBehaviour {
         if (currentMaterial == null)
             return;
 
-        foreach (string tmp in MaterialTextureProps)
+        foreach (string property in MaterialTextureProps)
         {
-            if (currentMaterial.HasProperty(tmp))
+            if (currentMaterial.HasProperty(property))
             {
-                currentMaterial.SetTexture(tmp , tex);
+                currentMaterial.SetTexture(property , tex);
             }
         }
 
