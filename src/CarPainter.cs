@@ -119,15 +119,15 @@ public class CarPainter : MonoBehaviour {
         savedTexture = tex;
     }
 
-    void SetMaterial(Material m)
+    void SetMaterial(Material material)
     {
         try
         {
-            CarContainer c = RootContainer.RC.carContainer;
+            CarContainer container = RootContainer.RC.carContainer;
 
             // Throws when the car is missing or has no CPaint parts. The catch just logs, and then
             // currentMaterial is left unchanged.
-            List<CarModification> mods = c.currentCar.ModLists[CarObject.ModType.CPaint];
+            List<CarModification> mods = container.currentCar.ModLists[CarObject.ModType.CPaint];
 
             foreach (CarModification mod in mods)
             {
@@ -135,22 +135,22 @@ public class CarPainter : MonoBehaviour {
                 if (mod == null || mod.Renderer == null)
                     continue;
 
-                mod.Renderer.sharedMaterial = m;
+                mod.Renderer.sharedMaterial = material;
 
-                GameObject go = c.Car_ref;
+                GameObject anchor = container.Car_ref;
 
                 // Matte takes reflections from Wall_fer and every other mode from Car_ref.
                 // currentPaintMode has to be set before this call, which SetMode does.
                 if (currentPaintMode == PaintMode.Matte)
                 {
-                    go = c.Wall_fer;
+                    anchor = container.Wall_fer;
                 }
 
-                mod.Renderer.probeAnchor = go.transform;
+                mod.Renderer.probeAnchor = anchor.transform;
 
             }
 
-            currentMaterial = m;
+            currentMaterial = material;
             SetTexture(savedTexture);
 
         }
