@@ -227,9 +227,7 @@ public class CarPainter : MonoBehaviour {
 
         if (PlayerPrefs.HasKey("saveColorMode"))
         {
-            int mode = PlayerPrefs.GetInt("saveColorMode");
-
-            SetMode((PaintMode)mode);
+            SetMode((PaintMode)PlayerPrefs.GetInt("saveColorMode"));
         }
         else
         {
