@@ -17,7 +17,7 @@ public class CarPainter : MonoBehaviour {
     public Texture savedTexture;
     public Image BackgroundPainterImage;
     public ColorPicker picker;
-    int Nmod; 
+    int modeIndex; 
     public LangString t;
     public Material currentMaterial;
     public Color lastColor = Color.black;
@@ -234,7 +234,7 @@ public class CarPainter : MonoBehaviour {
             SetMode(PaintMode.Matte);
         }
 
-        Nmod = (int)currentPaintMode;
+        modeIndex = (int)currentPaintMode;
 		NameMod ();
     }
 
@@ -271,13 +271,13 @@ public class CarPainter : MonoBehaviour {
 	/// </summary>
 	public void SetModPlus() {
 		
-		Nmod++;
+		modeIndex++;
 
-		if(Nmod >= 7) {
-			Nmod = 0;
+		if(modeIndex >= 7) {
+			modeIndex = 0;
 		}
 
-        SetMode(Nmod);
+        SetMode(modeIndex);
 
 		NameMod ();
 
@@ -285,13 +285,13 @@ public class CarPainter : MonoBehaviour {
 
 	public void SetModMinus() {
 		
-		Nmod--;
+		modeIndex--;
 
-		if(Nmod <= -1) {
-			Nmod = 6;
+		if(modeIndex <= -1) {
+			modeIndex = 6;
 		}
 
-        SetMode(Nmod);
+        SetMode(modeIndex);
 
         NameMod ();
 
@@ -302,20 +302,20 @@ public class CarPainter : MonoBehaviour {
         SecondColorBtn.gameObject.SetActive(false);        
 	    textOne.SetActive (false);
 
-        if (Nmod == 0) {		
+        if (modeIndex == 0) {		
 			t.SetText("#_Glosy");
 		}
 
-		if (Nmod == 1) {		
+		if (modeIndex == 1) {		
 			t.SetText("#_Matte");
 		}
 
-		if (Nmod == 2) {		
+		if (modeIndex == 2) {		
 			t.SetText("#_metallic");
 
         }
 
-	    if (Nmod == 3)
+	    if (modeIndex == 3)
 	    {
             t.SetText("#_Chameleon");
 
@@ -327,15 +327,15 @@ public class CarPainter : MonoBehaviour {
             textOne.SetActive (true);
         } 
 
-        if (Nmod == 4) {       
+        if (modeIndex == 4) {       
 			t.SetText("#_Crome");
 		}
 
-		if (Nmod == 5) {
+		if (modeIndex == 5) {
 			t.SetText("#_CromeMatte");
 		}
 
-		if (Nmod == 6) {
+		if (modeIndex == 6) {
 			t.SetText("#_Carbon");
 		}
 	}
