@@ -9,10 +9,10 @@ public class MaterialInstance : MonoBehaviour {
     private Material RealMaterial;
     
     void Awake() {
-        MeshRenderer mr = this.GetComponent<MeshRenderer>();
-        this.RealMaterial = mr.sharedMaterial;
+        MeshRenderer meshRenderer = this.GetComponent<MeshRenderer>();
+        this.RealMaterial = meshRenderer.sharedMaterial;
         this.MyMaterial = new Material(this.RealMaterial);
-        mr.material = this.MyMaterial;
+        meshRenderer.material = this.MyMaterial;
     }
 
     /// <summary>
