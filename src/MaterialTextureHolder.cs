@@ -17,8 +17,7 @@ public class MaterialTextureHolder : MonoBehaviour
 			{
 				var go = new GameObject ();
 				go.name = "MaterialTextureHolder";
-				var holder = go.AddComponent<MaterialTextureHolder> ();
-				_instance = holder;
+				_instance = go.AddComponent<MaterialTextureHolder> ();
 			}
 
 			return _instance;
