@@ -82,7 +82,7 @@ public class MaterialTextureRenderer : IDisposable
 	{
 		GL.PushMatrix();
 		mat.SetPass(0);
-		GL.LoadPixelMatrix(0f, (float)width , (float)height, 0);
+		GL.LoadPixelMatrix(0f, width , height, 0);
 		// Draws one quad over the full size, sampling only the lower-left quarter of the texture
 		// (0 to 0.5).
 		GL.Begin(7);
