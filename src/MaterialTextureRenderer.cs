@@ -87,14 +87,14 @@ public class MaterialTextureRenderer : IDisposable
 		// (0 to 0.5).
 		GL.Begin(7);
 		GL.Color(Color.white);
-		float x = 0.5f;
+		float uvEnd = 0.5f;
 		GL.TexCoord3(0f, 0f, 0f);
 		GL.Vertex3(0f, 0f, 0f);
-		GL.TexCoord3(x, 0f, 0f);
+		GL.TexCoord3(uvEnd, 0f, 0f);
 		GL.Vertex3(width, 0f, 0f);
-		GL.TexCoord3(x, x, 0f);
+		GL.TexCoord3(uvEnd, uvEnd, 0f);
 		GL.Vertex3(width, height, 0f);
-		GL.TexCoord3(0f, x, 0f);
+		GL.TexCoord3(0f, uvEnd, 0f);
 		GL.Vertex3(0f, height, 0f);
 		GL.End();
 		GL.PopMatrix();
