@@ -263,12 +263,10 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
     /// </summary>
     private void FilterBrands(string request)
     {
-        List<TuningButton> TuningButtons = Page2;
-
         bool IsNullOrEmpty = string.IsNullOrEmpty(request);
         // Throws if request is null; the null check above only sets the flag.
         request = request.ToLower();
-        foreach (var button in TuningButtons)
+        foreach (var button in Page2)
         {
 
             if (IsNullOrEmpty)
@@ -293,11 +291,9 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
     private void FilterBrands2(string request)
     {
-        List<TuningBrandButton> TuningButtons = Page1;
-
         bool IsNullOrEmpty = string.IsNullOrEmpty(request);
         request = request.ToLower();
-        foreach (var button in TuningButtons)
+        foreach (var button in Page1)
         {
 
             if (IsNullOrEmpty)
@@ -324,8 +320,6 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
     private void FilterTunings(string request)
     {
         request = request.ToLower();
-
-        List<TuningButton> TuningButtons = this.TuningButtons;
 
         bool IsNullOrEmpty = string.IsNullOrEmpty(request);
 
