@@ -275,9 +275,9 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 continue;
             }
 
-            var tuning = button.NestedObject as TuningBrand2;
-            if (tuning == null) continue;
-            button.gameObject.SetActive(tuning.title.ToLower().IndexOf(request) >= 0);
+            var maker = button.NestedObject as TuningBrand2;
+            if (maker == null) continue;
+            button.gameObject.SetActive(maker.title.ToLower().IndexOf(request) >= 0);
         }
 
         // Toggling the frame and moving the scroll position back and forth makes the layout and
@@ -302,9 +302,9 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 continue;
             }
 
-            var tuning = button.NestedObject as TuningBrand;
-            if (tuning == null) continue;
-            button.gameObject.SetActive(tuning.name.ToLower().IndexOf(request) >= 0);
+            var brand = button.NestedObject as TuningBrand;
+            if (brand == null) continue;
+            button.gameObject.SetActive(brand.name.ToLower().IndexOf(request) >= 0);
         }
 
         TuningBrandsFrame.gameObject.SetActive(false);
@@ -338,9 +338,9 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 continue;
             }
 
-            TuningAerodynamics brand = button.NestedObject as TuningAerodynamics;
-            if (brand == null) continue;
-            button.gameObject.SetActive(brand.title.ToLower().IndexOf(request) >= 0);
+            TuningAerodynamics tuning = button.NestedObject as TuningAerodynamics;
+            if (tuning == null) continue;
+            button.gameObject.SetActive(tuning.title.ToLower().IndexOf(request) >= 0);
         }
 
         TuningModelsFrame.gameObject.SetActive(false);
