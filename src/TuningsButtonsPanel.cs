@@ -263,13 +263,13 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
     /// </summary>
     private void FilterBrands(string request)
     {
-        bool IsNullOrEmpty = string.IsNullOrEmpty(request);
+        bool isEmptyRequest = string.IsNullOrEmpty(request);
         // Throws if request is null; the null check above only sets the flag.
         request = request.ToLower();
         foreach (var button in Page2)
         {
 
-            if (IsNullOrEmpty)
+            if (isEmptyRequest)
             {
                 button.gameObject.SetActive(true);
                 continue;
@@ -291,12 +291,12 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
     private void FilterBrands2(string request)
     {
-        bool IsNullOrEmpty = string.IsNullOrEmpty(request);
+        bool isEmptyRequest = string.IsNullOrEmpty(request);
         request = request.ToLower();
         foreach (var button in Page1)
         {
 
-            if (IsNullOrEmpty)
+            if (isEmptyRequest)
             {
                 button.gameObject.SetActive(true);
                 continue;
@@ -321,7 +321,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
     {
         request = request.ToLower();
 
-        bool IsNullOrEmpty = string.IsNullOrEmpty(request);
+        bool isEmptyRequest = string.IsNullOrEmpty(request);
 
         for (int i = 0; i < TuningButtons.Count; i++)
         {
@@ -332,7 +332,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 continue;
             }
 
-            if (IsNullOrEmpty)
+            if (isEmptyRequest)
             {
                 button.gameObject.SetActive(true);
                 continue;
