@@ -444,11 +444,11 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
         PlayerPrefs.SetInt("Current", args.MyKuzov.id);
 
         bool tonirovka = (args.MyKuzov.interior);
-        var SliderInterior = RootContainer.RC.carContainer.sliderTonirovo4ka;
-        if (SliderInterior != null)
+        var tintSlider = RootContainer.RC.carContainer.sliderTonirovo4ka;
+        if (tintSlider != null)
         {
-            SliderInterior.interactable = tonirovka;
-            SliderInterior.value = tonirovka ? 0 : 1;
+            tintSlider.interactable = tonirovka;
+            tintSlider.value = tonirovka ? 0 : 1;
         }
     }
 
