@@ -903,11 +903,11 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
 
     /// <summary>
-    /// Rebuilds the kit list. selectedCar 1 shows the kits of the saved body, 0 shows makers (all,
+    /// Rebuilds the kit list. listMode 1 shows the kits of the saved body, 0 shows makers (all,
     /// or only those with kits for the saved car), and 2 shows one maker's kits. TuningPage records
     /// which list is shown so search runs the matching filter.
     /// </summary>
-    private IEnumerator CreateButtonsBrandTuningsAndAddThemToScene(int selectedCar = 0)
+    private IEnumerator CreateButtonsBrandTuningsAndAddThemToScene(int listMode = 0)
     {
         foreach (Transform child in TuningModelsFrame.transform)
         {
@@ -925,7 +925,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         lastBrandI2 = 0;
 
-        if (selectedCar == 1)
+        if (listMode == 1)
         {
             TuningPage = 1;
             CarsButtonsPanel.CarKuzov kuzov = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(PlayerPrefs.GetString("saveCarJson"));
@@ -952,7 +952,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 }
             }
         }
-        else if (selectedCar == 0)
+        else if (listMode == 0)
         {
             if (isAllTuning)
             {
@@ -1094,7 +1094,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 }
             }
         }
-        else if (selectedCar == 2)
+        else if (listMode == 2)
         {
             Debug.Log("22222222222");
             TuningPage = 3;
