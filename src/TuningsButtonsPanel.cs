@@ -923,7 +923,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
             lastBrand2[s] = string.Empty;
         }
 
-        lastBrandI2 = 0;
+        lastBrand2Index = 0;
 
         if (listMode == 1)
         {
@@ -986,9 +986,9 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
                     if (passBrand)
                     {
-                        lastBrandI2++;
-                        if (lastBrandI2 >= lastBrand2.Length) Array.Resize(ref lastBrand2, lastBrandI2 + 1);
-                        lastBrand2[lastBrandI2] = request.Data[i].id;
+                        lastBrand2Index++;
+                        if (lastBrand2Index >= lastBrand2.Length) Array.Resize(ref lastBrand2, lastBrand2Index + 1);
+                        lastBrand2[lastBrand2Index] = request.Data[i].id;
                         TuningBrand2 brandTuning = request.Data[i];
 
                         TuningButton button = Instantiate(tuningButtonPrefab);
@@ -1689,7 +1689,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
     public const string imageLogoBrandName = "ImageTuningBrandLogo";
 
     public const string tuningConfigName = "PrefPanelBodykitConfig";
-    private int lastBrandI2;
+    private int lastBrand2Index;
     public static bool _builder;
 
     public Assets.Scripts.Pelvavik.UI.BoundsTransform ButtonsMaskFrame;
