@@ -1582,17 +1582,15 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
         currentTuningConfig = tuningC;
         Transform framePanel = TuningModelsFrame.transform;
 
-        TuningButton button = tuningButton;
-
-        TuningAerodynamics brandTuning = button.NestedObject as TuningAerodynamics;
+        TuningAerodynamics brandTuning = tuningButton.NestedObject as TuningAerodynamics;
         tuningC.MyTuningAerodynamics = brandTuning;
-        Vector2 savedButtonAnchors = button.MyRect.anchoredPosition;
+        Vector2 savedButtonAnchors = tuningButton.MyRect.anchoredPosition;
         restoreTuning = tuningButton;
         // The sibling index is taken before the button is hidden, so the panel takes the button's
         // place in the layout.
-        int savedIndex = button.transform.GetSiblingIndex();
+        int savedIndex = tuningButton.transform.GetSiblingIndex();
 
-        button.gameObject.SetActive(false);
+        tuningButton.gameObject.SetActive(false);
 
         // Padding is added when the panel replaces the first button in the list.
         if (savedIndex == 0)
@@ -1600,7 +1598,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
             TuningModelsGroup.padding.left = 100;
         }
 
-        tuningC.Image.SetImage(button.ImageResource);
+        tuningC.Image.SetImage(tuningButton.ImageResource);
         StartCoroutine(tuningC.Image.LoadImage());
         tuningC.transform.SetParent(framePanel);
         tuningC.transform.SetSiblingIndex(savedIndex);
