@@ -1495,14 +1495,13 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
             }
             // Re-reads the saved car so tuningId and body id match the kit that was just fitted;
             // any other fields already stored are kept.
-            CarsButtonsPanel.CarKuzov SaveCarKuzov = null;
-            SaveCarKuzov =
+            CarsButtonsPanel.CarKuzov savedCar =
                 JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(PlayerPrefs.GetString("saveCarJson"));
-            if (SaveCarKuzov != null)
+            if (savedCar != null)
             {
-                SaveCarKuzov.tuningId = tuning.id;
-                SaveCarKuzov.id = tuning.kuzovs[0].kuzov_id;
-                PlayerPrefs.SetString("saveCarJson", JsonUtility.ToJson(SaveCarKuzov));
+                savedCar.tuningId = tuning.id;
+                savedCar.id = tuning.kuzovs[0].kuzov_id;
+                PlayerPrefs.SetString("saveCarJson", JsonUtility.ToJson(savedCar));
             }
         }
         else
