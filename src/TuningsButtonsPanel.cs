@@ -1448,10 +1448,10 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
         }
 
         AssetBundle bundle = args.Bundle;
-        string name = args.BundleName;
+        string bundleName = args.BundleName;
 
         // The asset inside the bundle is expected to carry the same name as the bundle.
-        AssetBundleRequest carAsset = bundle.LoadAssetAsync(name, typeof(GameObject));
+        AssetBundleRequest carAsset = bundle.LoadAssetAsync(bundleName, typeof(GameObject));
 
         yield return carAsset;
 
