@@ -1107,10 +1107,10 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                     StartCoroutine(CreateButtonsBrandTuningsAndAddThemToScene()));
                 backButton.gameObject.SetActive(false);
                 backButtonToBrands.gameObject.SetActive(true);
-                int _newSelectedBrand = 0;
-                int.TryParse(newSelectedBrand, out _newSelectedBrand);
+                int makerId = 0;
+                int.TryParse(newSelectedBrand, out makerId);
                 bool isCached = false;
-                var request = ApiFactory.Tunings(out isCached, _newSelectedBrand, 0, SelectedBrand);
+                var request = ApiFactory.Tunings(out isCached, makerId, 0, SelectedBrand);
                 if (!isCached)
                 {
                     yield return request.MakeRequest();
@@ -1161,10 +1161,10 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                     SelectedCarsButton.SetActive(true);
                     BrandImage.transform.parent.gameObject.SetActive(false);
                 });
-                int _newSelectedBrand = 0;
-                int.TryParse(newSelectedBrand, out _newSelectedBrand);
+                int makerId = 0;
+                int.TryParse(newSelectedBrand, out makerId);
                 bool isCached = false;
-                var request = ApiFactory.Tunings(out isCached, _newSelectedBrand, 0, SelectedBrand);
+                var request = ApiFactory.Tunings(out isCached, makerId, 0, SelectedBrand);
                 if (!isCached)
                 {
                     yield return request.MakeRequest();
