@@ -1518,7 +1518,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         // Looked up by name each time, so the scene must hold a GameObject named "CarBuilder" with
         // a CarBuilder component, or this line throws before _builder is reset.
-        CarBuilder _CarBuilder = GameObject.Find("CarBuilder").GetComponent<CarBuilder>();
+        CarBuilder sceneCarBuilder = GameObject.Find("CarBuilder").GetComponent<CarBuilder>();
         carAsset = null;
         bundle = null;
         args = null;
@@ -1526,12 +1526,12 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
         {
             if (_builder)
             {
-                _CarBuilder.BuildOther();
+                sceneCarBuilder.BuildOther();
             }
         }
         catch
         {
-            _CarBuilder.isLoad = false;
+            sceneCarBuilder.isLoad = false;
         }
 
         _builder = false;
