@@ -1576,13 +1576,13 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
             yield break;
         }
 
-        TuningConfigPanel tuningC = Instantiate(tuningConfig);
-        tuningC.RestoreButton = tuningButton.gameObject;
-        currentTuningConfig = tuningC;
+        TuningConfigPanel configPanel = Instantiate(tuningConfig);
+        configPanel.RestoreButton = tuningButton.gameObject;
+        currentTuningConfig = configPanel;
         Transform framePanel = TuningModelsFrame.transform;
 
         TuningAerodynamics brandTuning = tuningButton.NestedObject as TuningAerodynamics;
-        tuningC.MyTuningAerodynamics = brandTuning;
+        configPanel.MyTuningAerodynamics = brandTuning;
         Vector2 savedButtonAnchors = tuningButton.MyRect.anchoredPosition;
         restoreTuning = tuningButton;
         // The sibling index is taken before the button is hidden, so the panel takes the button's
@@ -1597,17 +1597,17 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
             TuningModelsGroup.padding.left = 100;
         }
 
-        tuningC.Image.SetImage(tuningButton.ImageResource);
-        StartCoroutine(tuningC.Image.LoadImage());
-        tuningC.transform.SetParent(framePanel);
-        tuningC.transform.SetSiblingIndex(savedIndex);
+        configPanel.Image.SetImage(tuningButton.ImageResource);
+        StartCoroutine(configPanel.Image.LoadImage());
+        configPanel.transform.SetParent(framePanel);
+        configPanel.transform.SetSiblingIndex(savedIndex);
 
-        tuningC.name = tuningConfigName;
-        GameObject title = tuningC.transform.Find(tuningConfigTitleName).gameObject;
+        configPanel.name = tuningConfigName;
+        GameObject title = configPanel.transform.Find(tuningConfigTitleName).gameObject;
         title.GetComponentInChildren<Text>().text = brandTuning.title;
 
         RectTransform rectTunings =
-            tuningC.GetComponentInChildren<RectTransform>();
+            configPanel.GetComponentInChildren<RectTransform>();
         rectTunings.localScale = new Vector3(1, 1, 1);
 
         // The bundle name is chosen for the current platform. The confirmation box only opens when
@@ -1621,7 +1621,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                     .Find(buttonNameMBPositive).gameObject;
 
             savedTuningForPositiveUserChoice = brandTuning;
-            savedTransformOfButtonForLoader = tuningC.transform;
+            savedTransformOfButtonForLoader = configPanel.transform;
             positiveButton.SetActive(true);
         }
         else
