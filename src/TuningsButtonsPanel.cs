@@ -1056,16 +1056,16 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                     {
                         if (itm.id == brandTunings[i].brand_id.ToString())
                         {
-                            bool dont = false;
+                            bool alreadyListed = false;
                             for (int j = 0; j < last; j++)
                             {
                                 if (lastBrand3[j] == brandTunings[i].brand_id.ToString())
                                 {
-                                    dont = true;
+                                    alreadyListed = true;
                                 }
                             }
 
-                            if (!dont)
+                            if (!alreadyListed)
                             {
                                 if (last >= lastBrand3.Length) Array.Resize(ref lastBrand3, last + 1);
                                 lastBrand3[last] = brandTunings[i].brand_id.ToString();
