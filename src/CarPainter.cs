@@ -17,7 +17,7 @@ public class CarPainter : MonoBehaviour {
     public Texture savedTexture;
     public Image BackgroundPainterImage;
     public ColorPicker picker;
-    int Nmod; 
+    int modeIndex; 
     public LangString t;
     public Material currentMaterial;
     public Color lastColor = Color.black;
@@ -76,24 +76,24 @@ public class CarPainter : MonoBehaviour {
         dirty = (lastColor != c);
         lastColor = c; 
 
-        foreach (string tmp in MaterialColorProps) {
-            if (tmp != "_Color_2") {
+        foreach (string property in MaterialColorProps) {
+            if (property != "_Color_2") {
                 // Material.SetColor is called for every name even where the shader lacks that
                 // property.
-                currentMaterial.SetColor (tmp, c);
+                currentMaterial.SetColor (property, c);
                 if(DefaultMaterial != null) {
-                    DefaultMaterial.SetColor (tmp, c);
+                    DefaultMaterial.SetColor (property, c);
                 }
             }
         }
     }
 
     public void SetColor2 (Color c) {
-        foreach (string tmp in MaterialColorProps) {
-            if (tmp == "_Color_2") {
-                currentMaterial.SetColor (tmp, c);
+        foreach (string property in MaterialColorProps) {
+            if (property == "_Color_2") {
+                currentMaterial.SetColor (property, c);
                 if(DefaultMaterial != null) {
-                    DefaultMaterial.SetColor (tmp, c);
+                    DefaultMaterial.SetColor (property, c);
                 }
             }
         }
@@ -108,26 +108,26 @@ public class CarPainter : MonoBehaviour {
         if (currentMaterial == null)
             return;
 
-        foreach (string tmp in MaterialTextureProps)
+        foreach (string property in MaterialTextureProps)
         {
-            if (currentMaterial.HasProperty(tmp))
+            if (currentMaterial.HasProperty(property))
             {
-                currentMaterial.SetTexture(tmp , tex);
+                currentMaterial.SetTexture(property , tex);
             }
         }
 
         savedTexture = tex;
     }
 
-    void SetMaterial(Material m)
+    void SetMaterial(Material material)
     {
         try
         {
-            CarContainer c = RootContainer.RC.carContainer;
+            CarContainer container = RootContainer.RC.carContainer;
 
             // Throws when the car is missing or has no CPaint parts. The catch just logs, and then
             // currentMaterial is left unchanged.
-            List<CarModification> mods = c.currentCar.ModLists[CarObject.ModType.CPaint];
+            List<CarModification> mods = container.currentCar.ModLists[CarObject.ModType.CPaint];
 
             foreach (CarModification mod in mods)
             {
@@ -135,22 +135,22 @@ public class CarPainter : MonoBehaviour {
                 if (mod == null || mod.Renderer == null)
                     continue;
 
-                mod.Renderer.sharedMaterial = m;
+                mod.Renderer.sharedMaterial = material;
 
-                GameObject go = c.Car_ref;
+                GameObject anchor = container.Car_ref;
 
                 // Matte takes reflections from Wall_fer and every other mode from Car_ref.
                 // currentPaintMode has to be set before this call, which SetMode does.
                 if (currentPaintMode == PaintMode.Matte)
                 {
-                    go = c.Wall_fer;
+                    anchor = container.Wall_fer;
                 }
 
-                mod.Renderer.probeAnchor = go.transform;
+                mod.Renderer.probeAnchor = anchor.transform;
 
             }
 
-            currentMaterial = m;
+            currentMaterial = material;
             SetTexture(savedTexture);
 
         }
@@ -227,16 +227,14 @@ public class CarPainter : MonoBehaviour {
 
         if (PlayerPrefs.HasKey("saveColorMode"))
         {
-            int mode = PlayerPrefs.GetInt("saveColorMode");
-
-            SetMode((PaintMode)mode);
+            SetMode((PaintMode)PlayerPrefs.GetInt("saveColorMode"));
         }
         else
         {
             SetMode(PaintMode.Matte);
         }
 
-        Nmod = (int)currentPaintMode;
+        modeIndex = (int)currentPaintMode;
 		NameMod ();
     }
 
@@ -273,13 +271,13 @@ public class CarPainter : MonoBehaviour {
 	/// </summary>
 	public void SetModPlus() {
 		
-		Nmod++;
+		modeIndex++;
 
-		if(Nmod >= 7) {
-			Nmod = 0;
+		if(modeIndex >= 7) {
+			modeIndex = 0;
 		}
 
-        SetMode(Nmod);
+        SetMode(modeIndex);
 
 		NameMod ();
 
@@ -287,13 +285,13 @@ public class CarPainter : MonoBehaviour {
 
 	public void SetModMinus() {
 		
-		Nmod--;
+		modeIndex--;
 
-		if(Nmod <= -1) {
-			Nmod = 6;
+		if(modeIndex <= -1) {
+			modeIndex = 6;
 		}
 
-        SetMode(Nmod);
+        SetMode(modeIndex);
 
         NameMod ();
 
@@ -304,20 +302,20 @@ public class CarPainter : MonoBehaviour {
         SecondColorBtn.gameObject.SetActive(false);        
 	    textOne.SetActive (false);
 
-        if (Nmod == 0) {		
+        if (modeIndex == 0) {		
 			t.SetText("#_Glosy");
 		}
 
-		if (Nmod == 1) {		
+		if (modeIndex == 1) {		
 			t.SetText("#_Matte");
 		}
 
-		if (Nmod == 2) {		
+		if (modeIndex == 2) {		
 			t.SetText("#_metallic");
 
         }
 
-	    if (Nmod == 3)
+	    if (modeIndex == 3)
 	    {
             t.SetText("#_Chameleon");
 
@@ -329,15 +327,15 @@ public class CarPainter : MonoBehaviour {
             textOne.SetActive (true);
         } 
 
-        if (Nmod == 4) {       
+        if (modeIndex == 4) {       
 			t.SetText("#_Crome");
 		}
 
-		if (Nmod == 5) {
+		if (modeIndex == 5) {
 			t.SetText("#_CromeMatte");
 		}
 
-		if (Nmod == 6) {
+		if (modeIndex == 6) {
 			t.SetText("#_Carbon");
 		}
 	}

@@ -263,23 +263,21 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
     /// </summary>
     private void FilterBrands(string request)
     {
-        List<TuningButton> TuningButtons = Page2;
-
-        bool IsNullOrEmpty = string.IsNullOrEmpty(request);
+        bool isEmptyRequest = string.IsNullOrEmpty(request);
         // Throws if request is null; the null check above only sets the flag.
         request = request.ToLower();
-        foreach (var button in TuningButtons)
+        foreach (var button in Page2)
         {
 
-            if (IsNullOrEmpty)
+            if (isEmptyRequest)
             {
                 button.gameObject.SetActive(true);
                 continue;
             }
 
-            var tuning = button.NestedObject as TuningBrand2;
-            if (tuning == null) continue;
-            button.gameObject.SetActive(tuning.title.ToLower().IndexOf(request) >= 0);
+            var maker = button.NestedObject as TuningBrand2;
+            if (maker == null) continue;
+            button.gameObject.SetActive(maker.title.ToLower().IndexOf(request) >= 0);
         }
 
         // Toggling the frame and moving the scroll position back and forth makes the layout and
@@ -293,22 +291,20 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
     private void FilterBrands2(string request)
     {
-        List<TuningBrandButton> TuningButtons = Page1;
-
-        bool IsNullOrEmpty = string.IsNullOrEmpty(request);
+        bool isEmptyRequest = string.IsNullOrEmpty(request);
         request = request.ToLower();
-        foreach (var button in TuningButtons)
+        foreach (var button in Page1)
         {
 
-            if (IsNullOrEmpty)
+            if (isEmptyRequest)
             {
                 button.gameObject.SetActive(true);
                 continue;
             }
 
-            var tuning = button.NestedObject as TuningBrand;
-            if (tuning == null) continue;
-            button.gameObject.SetActive(tuning.name.ToLower().IndexOf(request) >= 0);
+            var brand = button.NestedObject as TuningBrand;
+            if (brand == null) continue;
+            button.gameObject.SetActive(brand.name.ToLower().IndexOf(request) >= 0);
         }
 
         TuningBrandsFrame.gameObject.SetActive(false);
@@ -325,9 +321,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
     {
         request = request.ToLower();
 
-        List<TuningButton> TuningButtons = this.TuningButtons;
-
-        bool IsNullOrEmpty = string.IsNullOrEmpty(request);
+        bool isEmptyRequest = string.IsNullOrEmpty(request);
 
         for (int i = 0; i < TuningButtons.Count; i++)
         {
@@ -338,15 +332,15 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 continue;
             }
 
-            if (IsNullOrEmpty)
+            if (isEmptyRequest)
             {
                 button.gameObject.SetActive(true);
                 continue;
             }
 
-            TuningAerodynamics brand = button.NestedObject as TuningAerodynamics;
-            if (brand == null) continue;
-            button.gameObject.SetActive(brand.title.ToLower().IndexOf(request) >= 0);
+            TuningAerodynamics tuning = button.NestedObject as TuningAerodynamics;
+            if (tuning == null) continue;
+            button.gameObject.SetActive(tuning.title.ToLower().IndexOf(request) >= 0);
         }
 
         TuningModelsFrame.gameObject.SetActive(false);
@@ -450,11 +444,11 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
         PlayerPrefs.SetInt("Current", args.MyKuzov.id);
 
         bool tonirovka = (args.MyKuzov.interior);
-        var SliderInterior = RootContainer.RC.carContainer.sliderTonirovo4ka;
-        if (SliderInterior != null)
+        var tintSlider = RootContainer.RC.carContainer.sliderTonirovo4ka;
+        if (tintSlider != null)
         {
-            SliderInterior.interactable = tonirovka;
-            SliderInterior.value = tonirovka ? 0 : 1;
+            tintSlider.interactable = tonirovka;
+            tintSlider.value = tonirovka ? 0 : 1;
         }
     }
 
@@ -899,9 +893,9 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
         }
     }
 
-    private IEnumerator LoadBrandLogo(string image, string u)
+    private IEnumerator LoadBrandLogo(string image, string udate)
     {
-        this.BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, u));
+        this.BrandImage.GetComponent<ImageCachable>().SetImage(new ResourceObject(image, udate));
         StartCoroutine(this.BrandImage.GetComponent<ImageCachable>().LoadImage());
         BrandImage.color = Color.white;
         yield return null;
@@ -909,11 +903,11 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
 
     /// <summary>
-    /// Rebuilds the kit list. selectedCar 1 shows the kits of the saved body, 0 shows makers (all,
+    /// Rebuilds the kit list. listMode 1 shows the kits of the saved body, 0 shows makers (all,
     /// or only those with kits for the saved car), and 2 shows one maker's kits. TuningPage records
     /// which list is shown so search runs the matching filter.
     /// </summary>
-    private IEnumerator CreateButtonsBrandTuningsAndAddThemToScene(int selectedCar = 0)
+    private IEnumerator CreateButtonsBrandTuningsAndAddThemToScene(int listMode = 0)
     {
         foreach (Transform child in TuningModelsFrame.transform)
         {
@@ -929,9 +923,9 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
             lastBrand2[s] = string.Empty;
         }
 
-        lastBrandI2 = 0;
+        lastBrand2Index = 0;
 
-        if (selectedCar == 1)
+        if (listMode == 1)
         {
             TuningPage = 1;
             CarsButtonsPanel.CarKuzov kuzov = JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(PlayerPrefs.GetString("saveCarJson"));
@@ -958,7 +952,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 }
             }
         }
-        else if (selectedCar == 0)
+        else if (listMode == 0)
         {
             if (isAllTuning)
             {
@@ -992,9 +986,9 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
                     if (passBrand)
                     {
-                        lastBrandI2++;
-                        if (lastBrandI2 >= lastBrand2.Length) Array.Resize(ref lastBrand2, lastBrandI2 + 1);
-                        lastBrand2[lastBrandI2] = request.Data[i].id;
+                        lastBrand2Index++;
+                        if (lastBrand2Index >= lastBrand2.Length) Array.Resize(ref lastBrand2, lastBrand2Index + 1);
+                        lastBrand2[lastBrand2Index] = request.Data[i].id;
                         TuningBrand2 brandTuning = request.Data[i];
 
                         TuningButton button = Instantiate(tuningButtonPrefab);
@@ -1062,16 +1056,16 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                     {
                         if (itm.id == brandTunings[i].brand_id.ToString())
                         {
-                            bool dont = false;
+                            bool alreadyListed = false;
                             for (int j = 0; j < last; j++)
                             {
                                 if (lastBrand3[j] == brandTunings[i].brand_id.ToString())
                                 {
-                                    dont = true;
+                                    alreadyListed = true;
                                 }
                             }
 
-                            if (!dont)
+                            if (!alreadyListed)
                             {
                                 if (last >= lastBrand3.Length) Array.Resize(ref lastBrand3, last + 1);
                                 lastBrand3[last] = brandTunings[i].brand_id.ToString();
@@ -1100,7 +1094,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                 }
             }
         }
-        else if (selectedCar == 2)
+        else if (listMode == 2)
         {
             Debug.Log("22222222222");
             TuningPage = 3;
@@ -1113,10 +1107,10 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                     StartCoroutine(CreateButtonsBrandTuningsAndAddThemToScene()));
                 backButton.gameObject.SetActive(false);
                 backButtonToBrands.gameObject.SetActive(true);
-                int _newSelectedBrand = 0;
-                int.TryParse(newSelectedBrand, out _newSelectedBrand);
+                int makerId = 0;
+                int.TryParse(newSelectedBrand, out makerId);
                 bool isCached = false;
-                var request = ApiFactory.Tunings(out isCached, _newSelectedBrand, 0, SelectedBrand);
+                var request = ApiFactory.Tunings(out isCached, makerId, 0, SelectedBrand);
                 if (!isCached)
                 {
                     yield return request.MakeRequest();
@@ -1167,10 +1161,10 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                     SelectedCarsButton.SetActive(true);
                     BrandImage.transform.parent.gameObject.SetActive(false);
                 });
-                int _newSelectedBrand = 0;
-                int.TryParse(newSelectedBrand, out _newSelectedBrand);
+                int makerId = 0;
+                int.TryParse(newSelectedBrand, out makerId);
                 bool isCached = false;
-                var request = ApiFactory.Tunings(out isCached, _newSelectedBrand, 0, SelectedBrand);
+                var request = ApiFactory.Tunings(out isCached, makerId, 0, SelectedBrand);
                 if (!isCached)
                 {
                     yield return request.MakeRequest();
@@ -1454,10 +1448,10 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
         }
 
         AssetBundle bundle = args.Bundle;
-        string name = args.BundleName;
+        string bundleName = args.BundleName;
 
         // The asset inside the bundle is expected to carry the same name as the bundle.
-        AssetBundleRequest carAsset = bundle.LoadAssetAsync(name, typeof(GameObject));
+        AssetBundleRequest carAsset = bundle.LoadAssetAsync(bundleName, typeof(GameObject));
 
         yield return carAsset;
 
@@ -1501,14 +1495,13 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
             }
             // Re-reads the saved car so tuningId and body id match the kit that was just fitted;
             // any other fields already stored are kept.
-            CarsButtonsPanel.CarKuzov SaveCarKuzov = null;
-            SaveCarKuzov =
+            CarsButtonsPanel.CarKuzov savedCar =
                 JsonUtility.FromJson<CarsButtonsPanel.CarKuzov>(PlayerPrefs.GetString("saveCarJson"));
-            if (SaveCarKuzov != null)
+            if (savedCar != null)
             {
-                SaveCarKuzov.tuningId = tuning.id;
-                SaveCarKuzov.id = tuning.kuzovs[0].kuzov_id;
-                PlayerPrefs.SetString("saveCarJson", JsonUtility.ToJson(SaveCarKuzov));
+                savedCar.tuningId = tuning.id;
+                savedCar.id = tuning.kuzovs[0].kuzov_id;
+                PlayerPrefs.SetString("saveCarJson", JsonUtility.ToJson(savedCar));
             }
         }
         else
@@ -1525,7 +1518,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
 
         // Looked up by name each time, so the scene must hold a GameObject named "CarBuilder" with
         // a CarBuilder component, or this line throws before _builder is reset.
-        CarBuilder _CarBuilder = GameObject.Find("CarBuilder").GetComponent<CarBuilder>();
+        CarBuilder sceneCarBuilder = GameObject.Find("CarBuilder").GetComponent<CarBuilder>();
         carAsset = null;
         bundle = null;
         args = null;
@@ -1533,12 +1526,12 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
         {
             if (_builder)
             {
-                _CarBuilder.BuildOther();
+                sceneCarBuilder.BuildOther();
             }
         }
         catch
         {
-            _CarBuilder.isLoad = false;
+            sceneCarBuilder.isLoad = false;
         }
 
         _builder = false;
@@ -1583,22 +1576,20 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
             yield break;
         }
 
-        TuningConfigPanel tuningC = Instantiate(tuningConfig);
-        tuningC.RestoreButton = tuningButton.gameObject;
-        currentTuningConfig = tuningC;
+        TuningConfigPanel configPanel = Instantiate(tuningConfig);
+        configPanel.RestoreButton = tuningButton.gameObject;
+        currentTuningConfig = configPanel;
         Transform framePanel = TuningModelsFrame.transform;
 
-        TuningButton button = tuningButton;
-
-        TuningAerodynamics brandTuning = button.NestedObject as TuningAerodynamics;
-        tuningC.MyTuningAerodynamics = brandTuning;
-        Vector2 savedButtonAnchors = button.MyRect.anchoredPosition;
+        TuningAerodynamics brandTuning = tuningButton.NestedObject as TuningAerodynamics;
+        configPanel.MyTuningAerodynamics = brandTuning;
+        Vector2 savedButtonAnchors = tuningButton.MyRect.anchoredPosition;
         restoreTuning = tuningButton;
         // The sibling index is taken before the button is hidden, so the panel takes the button's
         // place in the layout.
-        int savedIndex = button.transform.GetSiblingIndex();
+        int savedIndex = tuningButton.transform.GetSiblingIndex();
 
-        button.gameObject.SetActive(false);
+        tuningButton.gameObject.SetActive(false);
 
         // Padding is added when the panel replaces the first button in the list.
         if (savedIndex == 0)
@@ -1606,17 +1597,17 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
             TuningModelsGroup.padding.left = 100;
         }
 
-        tuningC.Image.SetImage(button.ImageResource);
-        StartCoroutine(tuningC.Image.LoadImage());
-        tuningC.transform.SetParent(framePanel);
-        tuningC.transform.SetSiblingIndex(savedIndex);
+        configPanel.Image.SetImage(tuningButton.ImageResource);
+        StartCoroutine(configPanel.Image.LoadImage());
+        configPanel.transform.SetParent(framePanel);
+        configPanel.transform.SetSiblingIndex(savedIndex);
 
-        tuningC.name = tuningConfigName;
-        GameObject title = tuningC.transform.Find(tuningConfigTitleName).gameObject;
+        configPanel.name = tuningConfigName;
+        GameObject title = configPanel.transform.Find(tuningConfigTitleName).gameObject;
         title.GetComponentInChildren<Text>().text = brandTuning.title;
 
         RectTransform rectTunings =
-            tuningC.GetComponentInChildren<RectTransform>();
+            configPanel.GetComponentInChildren<RectTransform>();
         rectTunings.localScale = new Vector3(1, 1, 1);
 
         // The bundle name is chosen for the current platform. The confirmation box only opens when
@@ -1630,7 +1621,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
                     .Find(buttonNameMBPositive).gameObject;
 
             savedTuningForPositiveUserChoice = brandTuning;
-            savedTransformOfButtonForLoader = tuningC.transform;
+            savedTransformOfButtonForLoader = configPanel.transform;
             positiveButton.SetActive(true);
         }
         else
@@ -1695,7 +1686,7 @@ public class TuningsButtonsPanel : MonoBehaviour, IBundleDownloaded
     public const string imageLogoBrandName = "ImageTuningBrandLogo";
 
     public const string tuningConfigName = "PrefPanelBodykitConfig";
-    private int lastBrandI2;
+    private int lastBrand2Index;
     public static bool _builder;
 
     public Assets.Scripts.Pelvavik.UI.BoundsTransform ButtonsMaskFrame;
